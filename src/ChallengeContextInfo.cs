@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public struct ChallengeContextInfo
+{
+    public AddaChallengeType _type;
+    public string _ChallengeName;
+    public int _highScore;
+    public int _playerId;
+    public int _duration;
+    public string _startTerrain;
+    /// <summary>
+    /// A struct, so copies share this array but not the other fields.
+    /// </summary>
+    public string[] _gameTerrains;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no fields or methods of its own.
+/// </summary>
+public class GameCenterController : MonoBehaviour {
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Declared in step order; comparing values assumes this order holds.
+/// </summary>
+public enum PokeTutorialStates {
+	NotShown,
+	Started,
+	PlayerGivenPoke,
+	PlayerSentPoke,
+	Complete
+}

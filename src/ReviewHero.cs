@@ -1,0 +1,7 @@
+/// <summary>
+/// Order sets the underlying values.
+/// </summary>
+public enum ReviewHero {
+	Bhai,
+	SRK
+}

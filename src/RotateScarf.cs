@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RotateScarf : MonoBehaviour {
+
+    void Start () {
+        
+    }
+    
+    void Update () {
+    }
+}

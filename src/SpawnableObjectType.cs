@@ -1,0 +1,90 @@
+using UnityEngine;
+using System.Xml.Serialization;
+
+/// <summary>
+/// Spawnable object type.
+/// </summary>
+public enum SpawnableObjectType
+{
+	/// <summary>
+	/// Members are numbered by position from zero; append new ones at the end so stored integer ids
+	/// keep meaning.
+	/// </summary>
+	None,//Default
+	Bush_Small,
+	RockBig,
+	RockSmall, 
+	Spade3,
+	Shop,
+	Spade10,
+	TerrainEffector,
+	Coni3,
+	Coni5,
+	Rock_Coins,
+	Spade5_A,
+	Con_Laddoo5,
+	Laddoo5,
+	Spade5_D,
+	Laddoo10_Arc,
+	Word,
+	Bush_Medium,
+	Flag,
+	Mandir,
+	Belltower,
+	Beggar,
+	LaddooSymbol1,
+	Bush_Long,
+	LaddooSymbol2,
+	LaddooSymbol3,
+	LaddooSymbol4,
+	TutorialTrigger,
+	Tree3,
+	ChutkiBoard,
+	Kejriwal,
+	Coni10,
+	Pillar,
+	Ruins,
+	Milestone,
+	Mount_Pickup,
+	Laddoo_Propel,
+	Ramp_Sing,
+	LaddooThaali,
+	Ramp_Tut,
+	Ramp,
+	Platform,
+	Platformx3,
+	PlatformLong,
+	Platform_high,
+	Laddoo_J,
+	LauncherProjectile,
+	LauncherTarget,
+	StartProjectileMode,
+	EndProjectileMode,
+	RajniKanth,
+	Float_Word,
+	Swamiji,
+	Platform_Set,
+	PlatformFire,
+	LauncherTarget2,
+	Float_LauncherTarget,
+	Float_LauncherTarget2,
+	Arc,
+	Launcher_fire1,
+	Launcher_fire2,
+	Float_LaddooThaali,
+	RockQuad,
+	LaddooArc,
+	Float_LaddooJ,
+	Float_RockSingle,
+	Float_RockDouble,
+	PlatformLone,
+	Float_Launcher_fire_1,
+	Float_Launcher_fire_2,
+	GG_AdUnit_1,
+	Matka,
+	/// <summary>
+	/// GG_AdUnit_2 follows Matka, so the ad units are not a contiguous range.
+	/// </summary>
+	GG_AdUnit_2,
+	GG_AdUnit_3,		
+}
