@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 
+#if DUPLICATE_TYPE // built once, from AddaChallengeType.cs
 public enum AddaChallengeType
 {
 	None,
@@ -10,6 +11,7 @@ public enum AddaChallengeType
 	Laddoo_Collection,
 	Object_Collection
 }
+#endif
 
 [Serializable]
 public class AddaChallengeConfig

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+#if DUPLICATE_TYPE // built once, from AddaChallengeType.cs
 public enum AddaChallengeType
 {
 	MillionZap,
@@ -13,6 +14,7 @@ public enum AddaChallengeType
 	/// </summary>
 	None
 }
+#endif
 [CreateAssetMenu(fileName = "AddaMissionPanelConfiguration", menuName = "ScriptableObject/AddaMissionPanel", order = 1)]
 public class AddaMissionPanelConfig : ScriptableObject {
 	[System.Serializable]

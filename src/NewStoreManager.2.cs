@@ -8,7 +8,7 @@ using Fabric.Answers;
 /// locked, 1 buyable for laddoos, 2 bought, 3 bought and selected, 4 coming soon. The cache holds
 /// -1 for a key that was never written.
 /// </summary>
-public class NewStoreManager : MonoBehaviour
+public partial class NewStoreManager : MonoBehaviour
 {
 #region Initializers
 

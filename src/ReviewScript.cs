@@ -8,12 +8,14 @@ using System.Collections.Generic;
 
 using GreedyGame.Runtime;
 
+#if DUPLICATE_TYPE // built once, from ContextType.cs
 public enum ContextType
 {
     BeatFriends,
     RankUp,
     Bobble
 }
+#endif
 
 public class RateAppController : MonoBehaviour {
     [SerializeField]

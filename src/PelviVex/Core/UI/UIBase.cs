@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -13,5 +15,24 @@ namespace PelviVex.Core.UI
     /// </summary>
     public abstract class UIBase : MonoBehaviour
     {
+        // Read on every call rather than cached, so a cloned control never points at its
+        // original's rect.
+        public RectTransform GetRectTransform()
+        {
+            return GetComponent<RectTransform>();
+        }
+
+        // Calls step once now and then once per frame until it returns false. Runs as a
+        // coroutine on this object, so deactivating or destroying it stops the loop.
+        public void RunWhile(Func<bool> step)
+        {
+            StartCoroutine(RunWhileRoutine(step));
+        }
+
+        IEnumerator RunWhileRoutine(Func<bool> step)
+        {
+            while (step())
+                yield return null;
+        }
     }
 }

@@ -44,6 +44,12 @@ namespace PelviVex.Core.UI
         /*
          * Base controls
          */
+        // The curve's value at t, where 0 is the start of the transition and 1 its end.
+        public float GetCurveAtNormalizedTime(float t)
+        {
+            return _transitionCurve.Evaluate(t);
+        }
+
         public void StartTransition(Action onCompeleted = null)
         {
             _onCompleted = onCompeleted;

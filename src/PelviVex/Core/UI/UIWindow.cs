@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,12 +26,29 @@ namespace PelviVex.Core.UI
         private bool _open = false;
         public bool IsClosed { get { return !_open; } private set { _open = !value; } }
 
+        // Each callback stays set until replaced; none is cleared on close.
+        private Action _onBackButtonIntercept = null;
+        private Action _onClose = null;
+        private Action _onFocus = null;
+        private Action _onAllControlsTransitionInComplete = null;
+
         private void Initialize()
         {
             // Controls and transitions are reread on every Show so added children and components
             // are picked up.
             RefreshControlsList();
             InitTransitions();
+            InitControls();
+        }
+
+        // Every control under the window, nested or inactive, is initialised again on each Show;
+        // parents come before their children.
+        private void InitControls()
+        {
+            UIControl[] controls = GetComponentsInChildren<UIControl>(true);
+
+            foreach (UIControl c in controls)
+                c.Initialize();
         }
 
         private void InitTransitions()
@@ -76,6 +94,65 @@ namespace PelviVex.Core.UI
             }
         }
 
+        // Replaces the default back action (closing this window) while this window is current.
+        public void SetOnBackButtonInterceptHandler(Action handler)
+        {
+            _onBackButtonIntercept = handler;
+        }
+
+        // Runs after the window has closed and the window it covered has been shown again.
+        public void SetOnCloseCallback(Action callback)
+        {
+            _onClose = callback;
+        }
+
+        // Runs each time the window becomes the current one: when it opens, and when a window
+        // that covered it closes.
+        public void SetOnFocusCallback(Action callback)
+        {
+            _onFocus = callback;
+        }
+
+        // Runs once the Start transitions of the window's controls have all finished, each time
+        // the window opens from closed.
+        public void SetOnAllControlsTransitionInCompleteCallback(Action callback)
+        {
+            _onAllControlsTransitionInComplete = callback;
+        }
+
+        public bool IsCurrentWindow()
+        {
+            return _currentActiveWindow == this;
+        }
+
+        // Shows this window as if the given windows, oldest first, had been opened before it:
+        // closing it reopens the last of them, closing that one the one before, and so on.
+        public void ShowWithHistory(UIWindow[] history)
+        {
+            UIWindow previous = null;
+
+            foreach (UIWindow w in history)
+            {
+                if (w == null || w == this || w == previous)
+                    continue;
+
+                // The oldest window keeps whatever it already covered.
+                if (previous != null)
+                    w._previousWindow = previous;
+
+                w.transform.SetAsLastSibling();
+                w.gameObject.SetActive(true);
+                w.IsClosed = false;
+
+                previous = w;
+            }
+
+            if (previous != null)
+                _previousWindow = previous;
+
+            Show();
+        }
+
         public void Show()
         {
             if (_currentActiveWindow == this)
@@ -104,12 +181,14 @@ namespace PelviVex.Core.UI
                     _inTransition.StartTransition(() =>
                     {
                         OnInTransitionComplete();
+                        TransitionInControls();
                     });
 
                     return;
                 }
                 else {
                     OnInTransitionComplete();
+                    TransitionInControls();
                 }    
             }
             else {
@@ -121,6 +200,53 @@ namespace PelviVex.Core.UI
         {
             _currentActiveWindow = this;
             IsClosed = false;
+
+            if (_onFocus != null)
+                _onFocus();
+        }
+
+        // Plays the Start transition of each active control that has one, all at once, and
+        // reports when the last of them ends (at once if there are none).
+        void TransitionInControls()
+        {
+            List<UITransition> startTransitions = new List<UITransition>();
+
+            foreach (UIControl c in _controls)
+            {
+                if (!c.gameObject.activeInHierarchy)
+                    continue;
+
+                UITransition t = UITransition.FindTransitionOfType(TransitionType.Start, c.GetComponents<UITransition>());
+                if (t != null)
+                    startTransitions.Add(t);
+            }
+
+            int pending = startTransitions.Count;
+            if (pending == 0)
+            {
+                OnAllControlsTransitionInComplete();
+                return;
+            }
+
+            foreach (UITransition t in startTransitions)
+            {
+                t.StartTransition(() =>
+                {
+                    pending--;
+                    if (pending == 0)
+                        OnAllControlsTransitionInComplete();
+                });
+            }
+        }
+
+        void OnAllControlsTransitionInComplete()
+        {
+            // A window closed while its controls were still coming in does not report.
+            if (IsClosed)
+                return;
+
+            if (_onAllControlsTransitionInComplete != null)
+                _onAllControlsTransitionInComplete();
         }
 
         public void Close()
@@ -147,9 +273,16 @@ namespace PelviVex.Core.UI
                 _previousWindow.Show();
             }
 
+            // A closed window is never the current one, or a later Show would return at once.
+            if (_currentActiveWindow == this)
+                _currentActiveWindow = null;
+
             IsClosed = true;
             _previousWindow = null;
             gameObject.SetActive (false);
+
+            if (_onClose != null)
+                _onClose();
         }
 
         public void EnableControls(bool state)
@@ -168,7 +301,12 @@ namespace PelviVex.Core.UI
                 return;
 
             if (IsBackButtonPressed())
-                Close();
+            {
+                if (_onBackButtonIntercept != null)
+                    _onBackButtonIntercept();
+                else
+                    Close();
+            }
         }
 
         bool IsBackButtonPressed()

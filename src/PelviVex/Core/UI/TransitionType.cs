@@ -1,0 +1,9 @@
+namespace PelviVex.Core.UI
+{
+    // Start plays when a window or control comes in, Finish when it goes out.
+    public enum TransitionType
+    {
+        Start,
+        Finish
+    }
+}

@@ -1,0 +1,67 @@
+// The start: does the host's part and no more. It builds the main scene's objects, runs the engine
+// stand-in's frame loop and reads the player's input from standard input, one command a line:
+// frames N, tap, hold N, back, click NAME, quit.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        EngineLoop.LoadScene(MainScene.Build);
+        string line;
+        while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                continue;
+            if (!Run(words[0], words.Length > 1 ? words[1].Trim() : ""))
+                break;
+            Console.WriteLine("> " + line.Trim() + " | active: " + string.Join(", ", MainScene.ActiveScreens()));
+        }
+        return 0;
+    }
+
+    static bool Run(string command, string argument)
+    {
+        switch (command)
+        {
+            case "frames":
+                EngineLoop.Frames(int.Parse(argument));
+                return true;
+            case "tap":
+                Hold(1);
+                return true;
+            case "hold":
+                Hold(int.Parse(argument));
+                return true;
+            case "back":
+                Input.HostKeyDown(KeyCode.Escape);
+                EngineLoop.Frame();
+                return true;
+            case "click":
+                Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == argument && b.isActiveAndEnabled);
+                if (button == null)
+                    Console.WriteLine("no active button named " + argument);
+                else
+                    button.onClick.Invoke();
+                EngineLoop.Frame();
+                return true;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine("unknown command: " + command);
+                return true;
+        }
+    }
+
+    static void Hold(int frames)
+    {
+        Input.HostPointer(true);
+        EngineLoop.Frames(frames);
+        Input.HostPointer(false);
+        EngineLoop.Frame();
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine's WrapMode (Unity engine): how a curve or animation runs past its ends.
+namespace UnityEngine
+{
+    public enum WrapMode
+    {
+        Default = 0,
+        Once = 1,
+        Clamp = 1,
+        Loop = 2,
+        PingPong = 4,
+        ClampForever = 8
+    }
+}
