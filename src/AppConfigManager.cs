@@ -472,7 +472,7 @@ public class AppConfigManager : MonoBehaviour
 			{
 				Debug.LogWarning ("Multiplayer Mode config not found");
 			}
-			if (appConfigObj.ContainsKey ("laddooReviveCost"))
+			if (appConfigObj.ContainsKey ("laddooRevive"))
 			{
 				ProcessForLaddooRevive (appConfigObj);
 			} 
@@ -491,9 +491,6 @@ public class AppConfigManager : MonoBehaviour
 
 	private void ProcessForLaddooRevive (Dictionary<string, object> appConfigObj)
 	{
-		// Reads "laddooRevive" although TryPopulatingValues checks for "laddooReviveCost"; if only
-		// the checked key exists, this lookup throws and the outer catch skips the remaining
-		// sections.
 		var laddooReviveObj = appConfigObj["laddooRevive"] as Dictionary<string, object>;
 
 		foreach (var entry in laddooReviveObj)

@@ -149,8 +149,64 @@ public class GameManager : MonoBehaviour
         ZPlayerPrefs.SetInt(PLAYER_GAME_SESSIONS, _CachedSessionNumber);
         NewStoreManager.AddSessionNumToCharacter();
         RankAndMissionsHandler.AddSessionNumber();
+        IncrementLevelAttemptsCount(RankAndMissionsHandler.GetCurrentRank());
+        _GameOverReason = GameOverReason.Unknown;
 
         ZPlayerPrefs.Save();
+    }
+
+    // Why the run ended: set by what ends it (a valley fall), cleared when a run starts or is revived.
+    private static GameOverReason _GameOverReason = GameOverReason.Unknown;
+
+    public void SetGameOverReason(GameOverReason reason)
+    {
+        _GameOverReason = reason;
+    }
+
+    public GameOverReason GetGameOverReason()
+    {
+        return _GameOverReason;
+    }
+
+    private static string UNIQUE_RUN_ID = "UniqueRunId";
+
+    /// <summary>
+    /// One id per run: made on the first ask and kept until ResetPreferenceForUniqueRunId clears it
+    /// at game over.
+    /// </summary>
+    public static string GetUniqueRunId()
+    {
+        if (!ZPlayerPrefs.HasKey(UNIQUE_RUN_ID))
+        {
+            ZPlayerPrefs.SetString(UNIQUE_RUN_ID, Guid.NewGuid().ToString());
+            ZPlayerPrefs.Save();
+        }
+        return ZPlayerPrefs.GetString(UNIQUE_RUN_ID);
+    }
+
+    public static void ResetPreferenceForUniqueRunId()
+    {
+        ZPlayerPrefs.DeleteKey(UNIQUE_RUN_ID);
+        ZPlayerPrefs.Save();
+    }
+
+    private static string LEVEL_ATTEMPTS = "LevelAttempts_";
+
+    /// <summary>
+    /// Runs started at the given rank; SetSession counts each run.
+    /// </summary>
+    public static int GetLevelAttemptsCount(int rank)
+    {
+        if (!ZPlayerPrefs.HasKey(LEVEL_ATTEMPTS + rank))
+        {
+            return 0;
+        }
+        return ZPlayerPrefs.GetInt(LEVEL_ATTEMPTS + rank);
+    }
+
+    private static void IncrementLevelAttemptsCount(int rank)
+    {
+        ZPlayerPrefs.SetInt(LEVEL_ATTEMPTS + rank, GetLevelAttemptsCount(rank) + 1);
     }
 
     /// <summary>
@@ -557,6 +613,7 @@ public class GameManager : MonoBehaviour
     {
         //Keep game state manageable. DO NOT spaghettify
         _IsReady = true;
+        _GameOverReason = GameOverReason.Unknown;
 
         UIElements.SetActive(true);
         _GOText.text = string.Empty;

@@ -1,9 +1,9 @@
 /// <summary>
 /// Unknown is last, so adding a reason before it shifts its value.
 /// </summary>
-public enum GameOver_reason {
-	Fire,
-	Valley,
-	Win,
+public enum GameOverReason {
+	OUT_OF_BOUNDS,
+	VALLEY,
+	FINISHED,
 	Unknown
 }

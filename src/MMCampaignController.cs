@@ -105,7 +105,7 @@ public class MMCampaignController : MonoBehaviour
 
                 if (MMCampaignManager.HasCampaign(_PlacementID))
                 {
-                    GameOverManager.IncrementMMCampaignCampaignOnCount();
+                    GameOverManager.IncrementCampaignLoadedCount();
                 }
                 Sprite spriteShown = MMCampaignManager.GetSpriteToShow(_PlacementID);
                 if (_MyRenderer != null)
@@ -114,11 +114,11 @@ public class MMCampaignController : MonoBehaviour
                     // sprite or mismatch counts as no ad.
                     if (spriteShown != null && spriteShown.name == _MyRenderer.sprite.name)
                     {
-                        GameOverManager.IncrementMMCampaignAdCount();
+                        GameOverManager.IncrementAdCount();
                     }
                     else
                     {
-                        GameOverManager.IncrementMMCampaignNoAdCount();
+                        GameOverManager.IncrementNonAdCount();
                     }
                 }
                 else if (_MyImage != null)
@@ -126,11 +126,11 @@ public class MMCampaignController : MonoBehaviour
 
                     if (spriteShown != null && spriteShown.name == _MyImage.sprite.name)
                     {
-                        GameOverManager.IncrementMMCampaignAdCount();
+                        GameOverManager.IncrementAdCount();
                     }
                     else
                     {
-                        GameOverManager.IncrementMMCampaignNoAdCount();
+                        GameOverManager.IncrementNonAdCount();
                     }
                 }
             }

@@ -7,11 +7,5 @@ namespace PelviVex.UI { }
 // AddaInfoScreenChallengeTypeConfig
 namespace PelviVex.Challenges { }
 
-// APNSController, AppConfigManager (its DwarpalClient comes with the app config work)
-namespace PelviVex.Core.Chakravyuh { }
-
 // AddaChallengeStartScreen, AddaChallengeCompleteScreen, AddaGatewayPopup
 namespace Duck.Tutorial { }
-
-// AmplitudeManager
-namespace BHLog { }

@@ -381,11 +381,9 @@ public class PaymentsExperimentController: MonoBehaviour
     {
         GameObject expObj = GetExperimentObjectFor(Experiment.PAYMENT_BUTTON);
 
-        // This sets experiment 2's key although SetButtonReplaceExperimentOn is started under
-        // experiment 3.
         this.RunLater(1, () => {
             expObj.SetActive(false);
-            PlayerPrefs.SetInt(_EXPERIMENT2_STATE_KEY, 2);
+            PlayerPrefs.SetInt(_EXPERIMENT3_STATE_KEY, 2);
             PlayerPrefs.Save();
         });
     }
@@ -402,11 +400,9 @@ public class PaymentsExperimentController: MonoBehaviour
     {
         GameObject expObj = GetExperimentObjectFor(Experiment.DROP_OFF);
 
-        // This sets experiment 3's key although SetPaymentVendorExperimentOn is started under
-        // experiment 2.
         this.RunLater(2, () => {
             expObj.SetActive(false);
-            PlayerPrefs.SetInt(_EXPERIMENT3_STATE_KEY, 2);
+            PlayerPrefs.SetInt(_EXPERIMENT2_STATE_KEY, 2);
             PlayerPrefs.Save();
         });
 

@@ -224,6 +224,62 @@ public class PlayerController : MonoBehaviour
         return false;
     }
 
+    /// <summary>
+    /// The player's box, which ValleyScript checks its valley against. PlayerController refreshes
+    /// its bounds every frame.
+    /// </summary>
+    public ColliderObject GetColliderObject()
+    {
+        if (_ColliderObject == null)
+        {
+            _ColliderObject = new ColliderObject(GetComponent<BoxCollider2D>());
+        }
+        return _ColliderObject;
+    }
+
+    /// <summary>
+    /// The player drops into the valley and the run ends once _ValleyFallDuration has passed.
+    /// Only the first hit counts; the next can come after ResetValleyHitAction, a new run, or a
+    /// revive that has left the valley behind.
+    /// </summary>
+    public void TransitionToFallingInValley(ValleyPointsInfo info)
+    {
+        if (_DidHitValley)
+        {
+            return;
+        }
+        _DidHitValley = true;
+        _IsFallingInValley = true;
+        _ValleyFallTimeRemaining = _ValleyFallDuration;
+        _BoostController.KillBoost();
+        _PlayerEffectsHandler.KillBoostBuildUp();
+        _PlayerEffectsHandler.DisableTronTrail();
+        PlayerAnimationController.StopJumpingRightNow();
+        PlayerAnimationController.StartFallAnimation();
+        SoundManager.StopEffects();
+        SoundManager.PlayEffect(SoundEffects.FALL);
+        _CurVelocity.y = Mathf.Min(_CurVelocity.y, 0f);
+    }
+
+    public void ResetValleyHitAction()
+    {
+        _DidHitValley = false;
+        _IsFallingInValley = false;
+    }
+
+    private void FallInValley(float dT)
+    {
+        _CurVelocity += _ValleyFallGravity * dT * Vector3.down;
+        _VirtualSpacePosition += dT * _CurVelocity;
+        _ValleyFallTimeRemaining -= dT;
+        if (_ValleyFallTimeRemaining <= 0.0f)
+        {
+            _IsFallingInValley = false;
+            _GameManager.GameOver();
+            PauseLayer.DisablePause();
+        }
+    }
+
     public void ResumeFromFallen()
     {
         _FallsOnGround.SetCanResume();
@@ -302,6 +358,7 @@ public class PlayerController : MonoBehaviour
 
     public void ResetPlayer(Vector3 virtualPos)
     {
+        ResetValleyHitAction();
         // Each run starts at x-velocity 100, upright, with no enemy offset.
         _CurVelocity.Set(100, 0, 0);
         _UprightDirection.Set(0, 1, 0);
@@ -342,6 +399,17 @@ public class PlayerController : MonoBehaviour
         if (!_GameManager.IsReadyToPlay())
         {
             return;
+        }
+        GetColliderObject().UpdateBounds();
+        if (_IsFallingInValley)
+        {
+            FallInValley(GameManager.SmoothDeltaTime);
+            return;
+        }
+        // After a revive the next valley counts again once this one is behind the player.
+        if (_DidHitValley && !GameTerrainHandler.GetReference().IsPosInValleyPosition(_VirtualSpacePosition))
+        {
+            _DidHitValley = false;
         }
         
         // States step with SmoothDeltaTime, while the invulnerability countdown uses DeltaTime.
@@ -425,6 +493,14 @@ public class PlayerController : MonoBehaviour
     public float _InvulnerabilityDurationForRevive;
 
     private bool _DidReportGSOpenToGA;
+
+    // Valley death: the fall's pull and how long it lasts before the run ends.
+    public float _ValleyFallGravity = 150.0f;
+    public float _ValleyFallDuration = 1.0f;
+    ColliderObject _ColliderObject;
+    bool _DidHitValley;
+    bool _IsFallingInValley;
+    float _ValleyFallTimeRemaining;
 
     public float InvulnerabilityDurationForRevive
     {

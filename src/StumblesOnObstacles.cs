@@ -204,6 +204,14 @@ public class StumblesOnObstacles : MonoBehaviour
 		upDir = hitNorm;
 	}
 
+	/** A rock knocks the player up and slows him down; onDone runs once he is back on the ground. */
+	public void PrepForStumbleOnRockHit(ref Vector3 pos, ref Vector3 upDir, ref Vector3 curV, UnityAction onDone)
+	{
+		_OnDone = onDone;
+		_ContinueStumblingInternal = ContinueStumblingForRockHit;
+		curV = _RockHitStumbleForwardSpeed * upDir.HardRight() + _RockHitStumbleImpulse * upDir;
+	}
+
 	public void ContinueStumbling (float dT, ref Vector3 pos, ref Vector3 upDir, ref Vector3 curV)
 	{
 		_ContinueStumblingInternal(dT, ref pos, ref upDir, ref curV);

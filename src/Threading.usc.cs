@@ -41,6 +41,7 @@ public class ThreadingUtils : MonoBehaviour {
 		});
 		//Sometimes the Unity runtime may ask you for the id even before Start() is run. In such cases, it's a safer bet to find out the ThreadID yourself.
 		_BGThreadID = _bg_t.ManagedThreadId;
+		_bg_t.IsBackground = true;
 		_bg_t.Start();
 	}
 	// ----------------------
@@ -49,8 +50,8 @@ public class ThreadingUtils : MonoBehaviour {
 	void BGUpdate()	{
 		ThreadedTask t = null;
 		lock(_BGTaskQueue.SyncRoot) {
-			// Dequeue happens under the same lock Update uses to check the count, so the queue is
-			// non-empty when the thread wakes.
+			// A signal can outlive the task it was set for, so the queue may be empty on waking.
+			if (_BGTaskQueue.Count == 0) return;
 			t = (ThreadedTask)_BGTaskQueue.Dequeue();
 		}
 		// Runs outside the lock so a long task does not block enqueueing.

@@ -44,7 +44,7 @@ public class ValleyScript : MonoBehaviour
         _colliderAssistant.UpdateBounds();
         if (_colliderAssistant.Check(_playerColliderRef))
         {
-            GameManager.Instance.SetGameOverReason(GameOver_reason.Valley);
+            GameManager.Instance.SetGameOverReason(GameOverReason.VALLEY);
             // Points info uses the parent spawnable's virtual position and type, not this child's
             // transform.
             PlayerUtil.ThePlayerController().TransitionToFallingInValley(new ValleyPointsInfo(_SpawnableObjectRef.GetVirtualPosition(), SpawnableTypeToValleyType(_SpawnableObjectRef._Type)));

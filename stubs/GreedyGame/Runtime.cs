@@ -1,0 +1,70 @@
+// Stand-in for the GreedyGame SDK (sponsored ad units): the campaign loader, the ad manager and the native ad unit component. No network; campaigns count as loaded once the loader is initialised.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GreedyCampaignLoader : MonoBehaviour
+{
+    static bool _Inited;
+
+    public static bool Inited()
+    {
+        return _Inited;
+    }
+
+    public void PerformInit()
+    {
+        _Inited = true;
+        Debug.Log("GreedyGame: campaign loader initialised");
+    }
+
+    public static void ResetForTests()
+    {
+        _Inited = false;
+    }
+}
+
+namespace GreedyGame.Runtime.Common
+{
+    public class GreedyAdManager
+    {
+        static GreedyAdManager _Instance;
+
+        readonly List<string> _AdHeads = new List<string>();
+
+        public static GreedyAdManager Instance
+        {
+            get
+            {
+                if (_Instance == null)
+                {
+                    _Instance = new GreedyAdManager();
+                }
+                return _Instance;
+            }
+        }
+
+        public IList<string> AdHeads
+        {
+            get { return _AdHeads; }
+        }
+
+        public void FetchAdHead(string unitId)
+        {
+            _AdHeads.Add(unitId);
+            Debug.Log("GreedyGame: ad head " + unitId);
+        }
+
+        public void RemoveAllAdHead()
+        {
+            _AdHeads.Clear();
+        }
+    }
+}
+
+namespace GreedyGame.Runtime.Units
+{
+    public class AdUnit : MonoBehaviour
+    {
+        public string Namespace;
+    }
+}
