@@ -57,6 +57,8 @@ public class BackButtonHandler : MonoBehaviour
 	public static bool IsVectorAdActive;
 	public static bool IsStartScreenAcive;
 	public static bool IsChallengeScreenActive;
+	public static bool IsNotificationPanelActive;
+	public static bool IsModeSelectorAvailable;
 
 	/// <summary>
 	/// Each handler pairs with the flag of the same screen. It runs only while that flag is the
@@ -103,6 +105,8 @@ public class BackButtonHandler : MonoBehaviour
 	public static Action forRewardPopUp;
 	public static Action forStartScreen;
 	public static Action forChallengeScreen;
+	public static Action forNotificationPanelPopup;
+	public static Action forModeSelectorScreen = () => { };
 	InputManager _IM;
 
 	#endregion -- VARIABLES --
@@ -150,6 +154,10 @@ public class BackButtonHandler : MonoBehaviour
 			forAd ();
 		else if (IsNoInternetPopUpActive)
 			forNoInternetPopUp ();
+		else if (IsNotificationPanelActive)
+			forNotificationPanelPopup ();
+		else if (IsModeSelectorAvailable)
+			forModeSelectorScreen ();
 		else if (IsRateScreenActive)
 			forRateScreen ();
 		else if (IsRankUpFinishPopUpActive)

@@ -71,12 +71,14 @@ public class FBHandler : MonoBehaviour {
     
     private void Awake() {
         _Instance = this;
+        // LoginCR waits for the SDK to be initialized, and nothing else initializes it.
+        if (!FB.IsInitialized) FB.Init();
         _LeaderBoardUIController = FindObjectOfType<LeaderBoardUIController>();
         _DefaultScoreEntriesList = new List<ScoreEntry>();
         _DefaultScoreEntriesList.AddRange(_DefaultScoreEntries);
         // Defaults are ordered highest score first before StartupFB shows them as the initial
         // roster.
-        _DefaultScoreEntriesList.Sort((x, y) => x.score > y.score ? -1 : 0);
+        _DefaultScoreEntriesList.Sort((x, y) => y.score.CompareTo(x.score));
         
         if (ZPlayerPrefs.HasKey(FB_SHOULD_AUTO_LOGIN_KEY)) {
             shouldAutoLogin = ZPlayerPrefs.GetInt(FB_SHOULD_AUTO_LOGIN_KEY) == 1;
@@ -364,10 +366,10 @@ public class FBHandler : MonoBehaviour {
             // The local high score overrides whatever the server returned for the player.
             myEntry.score = ScoreManager.GetHighScore();
             myEntry.userID = _FBUserID;
-            board.Sort((x, y) => x.score > y.score ? -1 : 0);
+            board.Sort((x, y) => y.score.CompareTo(x.score));
             
             // Truncates to the fixed roster size.
-            board = board.GetRange(0, _RosterSize);
+            board = board.GetRange(0, Mathf.Min(_RosterSize, board.Count));
             myEntry = MyEntry(board);
             // If the player fell off the cut, the last slot goes to the player. With _RosterSize
             // 10 and the player ranked 14th, the player shows in slot 10.

@@ -33,7 +33,8 @@ public class FreeLaddooNotification : MonoBehaviour {
         string messageToPass = "You earned 100";
 
         _AdWatchedSuccessController.AdForFreeNotificationHandler(false, messageToPass, (success) => {
-            LaddooController.AddLaddoosToTotalOnAd(100);
+            if (success)
+                LaddooController.AddLaddoosToTotalOnAd(100);
         });
 
         CBHAAnalyticsHandler.ReportUIButtonPress("Notification:" + NotificationType.FREE_BANK.ToString(), "Clicked");

@@ -791,144 +791,144 @@ public class GameManager : MonoBehaviour
         _trialInitializers = new System.Action[rewardCount];
 
         //Character
-        _trialInitializers[(int)UnlockReward.CHARACTER_APNA_BHEEM] = () =>
+        _trialInitializers[(int)UnlockReward.CLASSIC_BHEEM] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.APNA_BHEEM, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_SWAMIJI] = () =>
+        _trialInitializers[(int)UnlockReward.SWAMIJI] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SWAMIJI, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_KALIA] = () =>
+        _trialInitializers[(int)UnlockReward.KALIA] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.KALIA, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_DANCER] = () =>
+        _trialInitializers[(int)UnlockReward.DANCER] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.DANCER, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_TRON_BHEEM] = () =>
+        _trialInitializers[(int)UnlockReward.TRON_BHEEM] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.TRON_BHEEM, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_WONDER_CHUTKI] = () =>
+        _trialInitializers[(int)UnlockReward.WONDER_CHUTKI] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.WONDER_CHUTKI, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_SALMAN] = () =>
+        _trialInitializers[(int)UnlockReward.SALMAN] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SALMAN, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_DEEPIKA] = () =>
+        _trialInitializers[(int)UnlockReward.DEEPIKA] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.DEEPIKA, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_AMITABH] = () =>
+        _trialInitializers[(int)UnlockReward.AMITABH] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.AMITABH, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_KATRINA] = () =>
+        _trialInitializers[(int)UnlockReward.KATRINA] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.KATRINA, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_SRK] = () =>
+        _trialInitializers[(int)UnlockReward.SRK] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SRK, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_SUNNY] = () =>
+        _trialInitializers[(int)UnlockReward.SUNNY] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SUNNY, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_RAJNI] = () =>
+        _trialInitializers[(int)UnlockReward.RAJNI] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.RAJNI, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_RAJA_BHEEM] = () =>
+        _trialInitializers[(int)UnlockReward.RAJA_BHEEM] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.RAJA_BHEEM, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_SWEET_CHUTKI] = () =>
+        _trialInitializers[(int)UnlockReward.SWEET_CHUTKI] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SWEET_CHUTKI, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_RANI_CHUTKI] = () =>
+        _trialInitializers[(int)UnlockReward.RANI_CHUTKI] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.RANI_CHUTKI, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_WINTER_RAJU] = () =>
+        _trialInitializers[(int)UnlockReward.RAJU] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SHANDAAR_RAJU, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_JAGGU] = () =>
+        _trialInitializers[(int)UnlockReward.JAGGU] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.JAGGU, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_CHRISTMAS_BHEEM] = () =>
+        _trialInitializers[(int)UnlockReward.XMAS_BHEEM] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.CHRISTMAS_BHEEM, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_SHAKTIMAN] = () =>
+        _trialInitializers[(int)UnlockReward.BHAKTIMAAN] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SHAKTIMAN, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_SACHIN] = () =>
+        _trialInitializers[(int)UnlockReward.SACHIN] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SACHIN, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_BOLT] = () =>
+        _trialInitializers[(int)UnlockReward.BOLT] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.BOLT, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_DHONI] = () =>
+        _trialInitializers[(int)UnlockReward.DHONI] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.DHONI, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_MARY] = () =>
+        _trialInitializers[(int)UnlockReward.MARY] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.MARY, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_SANIA] = () =>
+        _trialInitializers[(int)UnlockReward.SANIA] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.SANIA, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_NEHWAL] = () =>
+        _trialInitializers[(int)UnlockReward.NEHWAL] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.NEHWAL, true);
         };
-        _trialInitializers[(int)UnlockReward.CHARACTER_MESSI] = () =>
+        _trialInitializers[(int)UnlockReward.MESSI] = () =>
         {
             CharacterSwitcher charSwitcher = FindObjectOfType<CharacterSwitcher>();
             charSwitcher.SelectCharacter(PlayableCharacter.MESSI, true);
         };
 
         //Mounts
-        _trialInitializers[(int)UnlockReward.DOG] = () =>
+        _trialInitializers[(int)UnlockReward.DOG_WITH_SWEATER] = () =>
         {
             PlayerUtil.ThePlayer().GetComponent<PlayerMountController>().SetMountForTrialMode(MountType.Dog, MountUpgradeType.None);
             _mountTrialModeActive = true;

@@ -289,6 +289,7 @@ public class GameTerrainHandler : MonoBehaviour, ITerrainMoverHelper
 					InitializePlatformPhysicsSystems();
 
 					_tFeatureInfo.Clear();
+					_valleyPointsHolder.Clear();
 					wave = new CatmullRommWave(_terrainMesh.GetXSpan());
 
 					TerrainFeature startFeature = null;
@@ -551,12 +552,49 @@ public class GameTerrainHandler : MonoBehaviour, ITerrainMoverHelper
 	{
 		CBHAAnalyticsHandler.MovablesAnalysisHookOnRegistration(obj);
 		_movableObjects.Add(obj);
+		AddValleyPoints(obj as SpawnableObject);
 	}
 
 	public void DeRegisterMovableObject(IMovabaleObject obj)
 	{
 		_movableObjects.Remove(obj);
+		_valleyPointsHolder.Remove(obj as SpawnableObject);
 	}
+
+	#region Valley_Handling
+	// A valley spans this far on each side of its spawnable's virtual position.
+	public float _SmallValleyHalfWidth = 10.0f;
+	public float _LargeValleyHalfWidth = 20.0f;
+
+	// The valley spawnables on the terrain, each held from its registration to its removal.
+	private List<SpawnableObject> _valleyPointsHolder = new List<SpawnableObject>();
+
+	private void AddValleyPoints(SpawnableObject obj)
+	{
+		if (obj != null && ValleyScript.SpawnableTypeToValleyType(obj._Type) != ValleyType.none)
+		{
+			_valleyPointsHolder.Add(obj);
+		}
+	}
+
+	public bool IsPosInValleyPosition(Vector3 pos)
+	{
+		foreach (var valley in _valleyPointsHolder)
+		{
+			float halfWidth = ValleyScript.SpawnableTypeToValleyType(valley._Type) == ValleyType.LargeValley ? _LargeValleyHalfWidth : _SmallValleyHalfWidth;
+			if (Mathf.Abs(pos.x - valley.GetVirtualPosition().x) <= halfWidth)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public void ClearValleyPointsHolderOnGameOver()
+	{
+		_valleyPointsHolder.Clear();
+	}
+	#endregion
 
 	private void UpdateAllMovableObjects()
 	{

@@ -39,9 +39,10 @@ public class GoogleIMAManager {
             _adTagUrl = _defaultAdTagUrl;
         }
 
+        // Set before showing: the editor handler reports the end of the ad inside ShowAd.
+        _adCompleteCallback = onCompleteCallback;
         Instance.Initialize (_adTagUrl);
         Instance.ShowAd ();
-        _adCompleteCallback = onCompleteCallback;
     }
 
     private void Initialize(string adTagUrl) {

@@ -17,6 +17,9 @@ public class LanguageSelection : MonoBehaviour {
 
     void Start () {
         images = languagePanel.GetComponentsInChildren<Image>();
+        // Nothing else opens the picker: the first start shows it, later starts apply the stored
+        // choice.
+        Show(null);
     }
 	
     public void Show(System.Action onClose)
@@ -27,7 +30,7 @@ public class LanguageSelection : MonoBehaviour {
             Debug.LogWarning ("Language Selected previously => " + ZPlayerPrefs.GetInt (LANGUAGE_SELECTED_KEY));
             Localization obj = Localization.getInstance ();
             obj.SetLanguage (ZPlayerPrefs.GetInt (LANGUAGE_SELECTED_KEY));
-            onClose ();
+            if (onClose != null) onClose ();
         } else {
             languageSelectionPanel.SetActive (true); 
         }
@@ -81,7 +84,7 @@ public class LanguageSelection : MonoBehaviour {
         ZPlayerPrefs.SetInt (LANGUAGE_SELECTED_KEY, selected);
         ZPlayerPrefs.Save ();
         SimpleEventManager.NotifyEvent (GameEvents.Language_Selected);
-        _onClose();
+        if (_onClose != null) _onClose();
         // Cleared so a repeated close cannot call the same callback again.
         _onClose = null;
     }

@@ -50,7 +50,7 @@ public class LeaderBoardUIController : MonoBehaviour {
 		_DefaultScoreEntriesList = new List<FBHandler.ScoreEntry>();
 		_DefaultScoreEntriesList.AddRange(_DefaultScoreEntries);
         // Orders by score, highest first.
-        _DefaultScoreEntriesList.Sort((x, y) => x.score > y.score ? -1 : 0);
+        _DefaultScoreEntriesList.Sort((x, y) => y.score.CompareTo(x.score));
 		_UserIDImageSpriteAvailableHandler += OnSpriteImageAvailable;
 
 
@@ -69,13 +69,13 @@ public class LeaderBoardUIController : MonoBehaviour {
 			me = new FBHandler.ScoreEntry();
 			me.SetMine();
 			me.name = "Me";
-			_DefaultScoreEntriesList.RemoveAt(_DefaultScoreEntriesList.Count - 1);
+			if (_DefaultScoreEntriesList.Count >= _RosterSize) _DefaultScoreEntriesList.RemoveAt(_DefaultScoreEntriesList.Count - 1);
 			_DefaultScoreEntriesList.Add(me);
 		}
 		me.score = ScoreManager.GetHighScore();
 		me.userID = _FBUserID;
 
-        _DefaultScoreEntriesList.Sort((x, y) => x.score > y.score ? -1 : 0);
+        _DefaultScoreEntriesList.Sort((x, y) => y.score.CompareTo(x.score));
 		SetupRoster(_DefaultScoreEntriesList);
     }
 
@@ -94,6 +94,9 @@ public class LeaderBoardUIController : MonoBehaviour {
 		_DefaultScoreEntriesList = entries;
 		for (int ii = 0; ii < _RosterSize; ii++) {
 			Transform heroSlot = _RosterContentParent.transform.FindChild("Item" + ii);
+			// A short roster leaves its last slots empty.
+			heroSlot.gameObject.SetActive(ii < entries.Count);
+			if (ii >= entries.Count) continue;
 			heroSlot.FindChild("naam").GetComponent<Text>().text = entries[ii].name;
 			heroSlot.FindChild("photumask").FindChild("photu").GetComponent<Image>().sprite = CachedSpriteForUserID(entries[ii].userID);
 			heroSlot.FindChild("escore").GetComponent<Text>().text = entries[ii].score.ToString();

@@ -332,15 +332,7 @@ public class MainBobbleScript : MonoBehaviour {
         {
             if (hasInternet)
             {
-                SwitchToDosAndDonts(
-                    () =>
-                    {
-                        // Nested exit handler: when the guide screen is left, it installs the
-                        // caller's onExit as the new exit handler instead of running it. That
-                        // handler runs only on a later exit, for example from the end screen.
-                        _OnExitHandler = onExit;
-                    }
-                );
+                SwitchToDosAndDonts(onExit);
             }
         }
         );

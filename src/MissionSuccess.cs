@@ -179,7 +179,7 @@ public class MissionSuccess : MonoBehaviour
         LaddooController.AddLaddoosToTotal();
         SponsoredCollectableController.AddToTotalCount();
         RankAndMissionsHandler.SaveProgress();
-        _RankUpScene.SetRankUpScene(true);
+        _RankUpScene.SetRankUpScene();
     }
 
     private void SetAllButtons(bool state)

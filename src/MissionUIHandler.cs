@@ -140,7 +140,7 @@ public class MissionUIHandler : MonoBehaviour {
 		}
 		// A mount reward wins over a character reward. A character shows only while it is still
 		// locked, and anything else falls back to the picture.
-		if (rankInfo._MountType != MountType.NONE) {
+		if (rankInfo._MountType != MountType.None) {
 			_AnimatedPuppet.SetActive (true);
 			MountConfigInfo mountInfo = _MountsHandler.GetMountConfig (rankInfo._MountType);
 			if (mountInfo._MountAnimatorForStore != null) {

@@ -885,7 +885,7 @@ public class MountsHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Any positive saved upgrade level is collapsed to Mount_Store_IL, while missing or zero
+	/// Any positive saved upgrade level is collapsed to Magnet, while missing or zero
 	/// levels are left alone. It runs on every Awake and changes nothing the second time.
 	/// </summary>
 	private void Migrate_01()
@@ -905,9 +905,9 @@ public class MountsHandler : MonoBehaviour
 				{
 					continue;
 				}
-				if(level != (int)MountUpgradeType.Mount_Store_IL)
+				if(level != (int)MountUpgradeType.Magnet)
 				{
-                    ZPlayerPrefs.SetInt(key, (int)MountUpgradeType.Mount_Store_IL);
+                    ZPlayerPrefs.SetInt(key, (int)MountUpgradeType.Magnet);
                 }
 			}
 		}

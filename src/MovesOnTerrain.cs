@@ -14,7 +14,7 @@ public class MovesOnTerrain : MonoBehaviour
     public float _MinFSBoost = 60f;
     // Pulls along the slope: downhill speeds up, uphill slows down. The same pull decides when the
     // ground falls away faster than the mover can follow it.
-    public float _GroundGravity = 60f;
+    public float _GroundGravity = 150f;
     // A jump pushes forward along the ground by _JumpImpulse and away from it at _JumpSpeed.
     public float _JumpImpulse = 5f;
     public float _JumpSpeed = 55f;

@@ -396,7 +396,8 @@ public class PlayerController : MonoBehaviour
             CBHAAnalyticsHandler.GSOpenTime();
         }
 
-        if (!_GameManager.IsReadyToPlay())
+        // _GameManager comes with the first play, which waits for the level data.
+        if (_GameManager == null || !_GameManager.IsReadyToPlay())
         {
             return;
         }

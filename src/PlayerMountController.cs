@@ -462,7 +462,7 @@ public class PlayerMountController : MonoBehaviour {
 			Destroy(sortingScript);
 		}
 
-		Puppet2D_GlobalControl 		globalControl 	= gameObject.GetComponent<Puppet2D_GlobalControl>();
+		Puppet2D_GlobalControl 		globalControl 	= discarded.GetComponent<Puppet2D_GlobalControl>();
 		if(globalControl != null) {
 			Destroy(globalControl);
 		}

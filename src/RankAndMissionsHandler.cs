@@ -102,7 +102,7 @@ public class RankAndMissionsHandler : MonoBehaviour
 
     public static void HardSetMissionWord(int val)
     {
-        _missionWord = 0;
+        _missionWord = val;
     }
 
     public static int TryNotBoughtProbability
@@ -1140,6 +1140,36 @@ public class RankAndMissionsHandler : MonoBehaviour
     public static bool IsMissionAchieved()
     {
         return _missionAchieved;
+    }
+
+    /// <summary>
+    /// Share of the present word collected, 0 to 100, spaces counted like letters. A word
+    /// completed in this run gives 100, also after SaveProgress has moved on to the next rank.
+    /// </summary>
+    public static int GetPercentOfWordCollected()
+    {
+        if (_missionAchieved)
+            return 100;
+
+        GetCurrentRank();
+        string word = GetPresentMissionWord();
+        if (string.IsNullOrEmpty(word))
+            return 0;
+
+        return Mathf.Clamp(_missionProgress * 100 / word.Length, 0, 100);
+    }
+
+    /// <summary>
+    /// Length of the present rank's word, spaces included; 0 once every rank is done.
+    /// </summary>
+    public static int GetPhraseLengthForAnalytics()
+    {
+        GetCurrentRank();
+        string word = GetPresentMissionWord();
+        if (word == null)
+            return 0;
+
+        return word.Length;
     }
 
     /// <summary>

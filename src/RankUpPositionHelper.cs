@@ -109,7 +109,7 @@ public class RankUpPositionHelper : MonoBehaviour {
 			if(_TestCharacter != PlayableCharacter.NONE) {
 				_RankUpScene.SetUnlockType(typeof(PlayableCharacter), (int)_TestCharacter);
 				_RankUpScene.SetRankUpScene ();
-			} else if(_TestMount != MountType.NONE) {
+			} else if(_TestMount != MountType.None) {
 				_RankUpScene.SetUnlockType(typeof(MountType), (int)_TestMount);
 				_RankUpScene.SetRankUpScene ();
 			}

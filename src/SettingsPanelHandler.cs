@@ -208,7 +208,7 @@ public class SettingsPanelHandler : MonoBehaviour {
         _Version.gameObject.SetActive(status);
         _RateButton.SetActive(status);
         _FBLogOutButton.SetActive(status);
-        _RateButton.SetActive(status);
+        _CreditsButton.SetActive(status);
         _GPGButton.SetActive(status);
         _AchievementsButton.SetActive(status);
     }

@@ -131,11 +131,11 @@ public class ShareImageGeneratorForRankUp : MonoBehaviour
     {
         Sprite img = null;
 
-        if (pc != PlayableCharacter._NONE)
+        if (pc != PlayableCharacter.NONE)
         {
             img = GetPlayableCharacterImage(pc);
         }
-        else if (mt != MountType._NONE)
+        else if (mt != MountType.None)
         {
             img = GetMountImageFor(mt, mut);
         }

@@ -305,6 +305,10 @@ public class SoundManager : MonoBehaviour {
 	IEnumerator FadeIn(SoundEffects toEffect) {
 		
 		SoundEffectInfo toClip = _instance.FindEffexAudio(toEffect);
+		if(toClip == null)
+		{
+			yield break;
+		}
 		
 		PlayEffect(toEffect);
 		

@@ -251,7 +251,7 @@ public class SpawnableObjectHandler : MonoBehaviour
 		int i = 0;
 		Vector3 playerPos = PlayerUtil.VirtualPosition();
 		float minX = Mathf.Infinity;
-		int index = 0;
+		int index = _objects.Count;
 		for(; i < _objects.Count; i++)
 		{
 			if(_objects[i]._onShadowTerrain)

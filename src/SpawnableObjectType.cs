@@ -87,4 +87,7 @@ public enum SpawnableObjectType
 	/// </summary>
 	GG_AdUnit_2,
 	GG_AdUnit_3,		
+	ValleyObject,
+	ValleyObjectLarge,
+	MilestonePosAnchor,
 }

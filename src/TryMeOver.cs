@@ -168,7 +168,7 @@ public class TryMeOver : MonoBehaviour
                 RankInfo rankInfo = RankAndMissionsHandler.GetRankInfoForReward(reward);
                 // When the rank entry has no mount the purchase is skipped and OnComplete is never
                 // invoked.
-                if (rankInfo._MountType != MountType.NONE)
+                if (rankInfo._MountType != MountType.None)
                 {
                     MountType mountType = rankInfo._MountType;
                     MountUpgradeType _MountUpgrade = rankInfo._MountUpgrade;

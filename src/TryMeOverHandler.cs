@@ -52,7 +52,7 @@ public class TryMeOverHandler : MonoBehaviour
                 _RankInfo = RankAndMissionsHandler.GetRankInfoForReward(reward);
                 // Throws if the rank table has no entry for this reward, since only the mount type
                 // is tested.
-                if (_RankInfo._MountType != MountType.NONE)
+                if (_RankInfo._MountType != MountType.None)
                 {
                     MountType _MountType = _RankInfo._MountType;
                     MountUpgradeType _MountUpgrade = _RankInfo._MountUpgrade;

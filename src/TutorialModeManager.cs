@@ -11,7 +11,15 @@ public class TutorialModeManager : MonoBehaviour
 	/// Stored value: missing or 0 plays the full tutorial, 1 starts at _ReturningUsersTerrainStart
 	/// and restores saved progress on exit, 2 means completed.
 	/// </summary>
-	static string PLAYERPREF_TUTORIAL_KEY = "TUTORIAL_SHOWN";
+	public static string PLAYERPREF_TUTORIAL_KEY = "TUTORIAL_SHOWN";
+
+	/// <summary>
+	/// Values for SetLevelLoopMode; a finished mission turns looping off for good.
+	/// </summary>
+	public static class TutLoopMode
+	{
+		public const int DS_FOREVER = 0;
+	}
 	//input disable is getting used across the game -- so adding static one
 	static bool _disableInputs = false;
 	/// <summary>
@@ -437,7 +445,7 @@ public class TutorialModeManager : MonoBehaviour
 	public void ShowTutorialText(bool state)
 	{
 		_tutRefHandler._TutorialTextPanel.SetActive(state);
-		GetComponent<RectTransform>().anchoredPosition = _PanelInitialPosition;
+		_tutRefHandler._TutorialTextPanel.GetComponent<RectTransform>().anchoredPosition = _PanelInitialPosition;
 	}
 
 
@@ -505,6 +513,11 @@ public class TutorialModeManager : MonoBehaviour
 	public Action _OnScreenTouchedButBackButton;
 	void Update()
 	{
+		// _IM is found at first play; nothing here is pending before that.
+		if(_IM == null)
+		{
+			return;
+		}
 		// Back presses fire _OnScreenTouched but never _OnScreenTouchedButBackButton. Both may
 		// fire on the same frame.
 		if(Input.GetMouseButtonDown(0) || _IM.DidPressBack())

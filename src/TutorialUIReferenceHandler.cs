@@ -144,7 +144,7 @@ public class TutorialUIReferenceHandler : MonoBehaviour
         }
 
         // The default mount has no upgrade parts to switch on.
-        if (mut == MountUpgradeType.Default) return ;
+        if (mut == MountUpgradeType.None) return ;
 
         MountUpgradeReferenceHandler upgradeRefHandler = clonedAnim.GetComponent<MountUpgradeReferenceHandler>();
         if (upgradeRefHandler != null) {

@@ -64,6 +64,48 @@ public class WhatsappShare : MonoBehaviour
         });
     }
 
+    const string ADDA_SHARE_KEY = "adda";
+    const string DEFAULT_ADDA_SHARE_TEXT = "* invites you to a Bheem Da Adda! Join with the code # in Chhota Bheem Himalayan Adventure:";
+
+    /// <summary>
+    /// Invites friends to an adda: the text is the app config's "adda" share text ("*" becomes the
+    /// player's name and "#" the code, as AddaDeeplinkPopup reads them) with a link that carries the
+    /// code, name, picture and MMID; the config's cached "adda" image goes with it when there is
+    /// one. onFinish gets why it failed: NO when the share went out, NO_INTERNET_CONNECTION, or YES
+    /// when WhatsApp is missing.
+    /// </summary>
+    public void ShareAddaCodeOnWhatsapp(string code, string name, string jpgUrl, string mmid, Action<ANALYTICS_STRINGS> onFinish)
+    {
+        string template;
+        if (!AppConfigManager.WhatsappShareTexts.TryGetValue(ADDA_SHARE_KEY, out template) || string.IsNullOrEmpty(template))
+        {
+            template = DEFAULT_ADDA_SHARE_TEXT;
+        }
+        string link = "https://download.example/game?adda_code=" + Uri.EscapeDataString(code ?? "")
+            + "&name=" + Uri.EscapeDataString(name ?? "") + "&pic=" + Uri.EscapeDataString(jpgUrl ?? "")
+            + "&mmid=" + Uri.EscapeDataString(mmid ?? "");
+        string shareText = template.Replace("*", name).Replace("#", code) + " " + link;
+
+        string imagePath = WhatsAppShareImageCacher.CachedImagePath(ADDA_SHARE_KEY);
+        if (!File.Exists(imagePath))
+        {
+            imagePath = string.Empty;
+        }
+
+        _SocialSharingManager.ShareOnWhatsappWithInternetCheck(shareText, imagePath, (shareInitiated, hasWhatsapp) =>
+        {
+            if (shareInitiated == true)
+                GameAnalytics.NewDesignEvent("Share:Whatsapp:Adda:HasInternet");
+            else
+                GameAnalytics.NewDesignEvent("Share:Whatsapp:Adda:NoInternet");
+
+            if (onFinish != null)
+            {
+                onFinish(!shareInitiated ? ANALYTICS_STRINGS.NO_INTERNET_CONNECTION : (hasWhatsapp ? ANALYTICS_STRINGS.NO : ANALYTICS_STRINGS.YES));
+            }
+        });
+    }
+
     IEnumerator TakeScreenShotCR(Action<string> onDone)
     {
         // A new name per capture avoids clashing with an earlier file that has not been moved yet.

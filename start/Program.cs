@@ -1,6 +1,6 @@
 // The start: does the host's part and no more. It builds the main scene's objects, runs the engine
 // stand-in's frame loop and reads the player's input from standard input, one command a line:
-// frames N, tap, hold N, back, click NAME, quit.
+// frames N, tap, hold N, back, click NAME, quit. With --server it starts the game-server stand-in.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -10,6 +10,9 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        // --server: the game-server stand-in answers on this machine instead of the game's own hosts.
+        if (args.Contains("--server"))
+            Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
         EngineLoop.LoadScene(MainScene.Build);
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)

@@ -33,6 +33,11 @@ namespace GameAnalyticsSDK
             Log(eventName + " = " + eventValue);
         }
 
+        public static void NewProgressionEvent(GAProgressionStatus status, string progression01)
+        {
+            Log(status + " " + progression01);
+        }
+
         public static void NewProgressionEvent(GAProgressionStatus status, string progression01, string progression02)
         {
             Log(status + " " + progression01 + ":" + progression02);

@@ -16,11 +16,6 @@ public class GreedyCampaignLoader : MonoBehaviour
         _Inited = true;
         Debug.Log("GreedyGame: campaign loader initialised");
     }
-
-    public static void ResetForTests()
-    {
-        _Inited = false;
-    }
 }
 
 namespace GreedyGame.Runtime.Common
@@ -41,11 +36,6 @@ namespace GreedyGame.Runtime.Common
                 }
                 return _Instance;
             }
-        }
-
-        public IList<string> AdHeads
-        {
-            get { return _AdHeads; }
         }
 
         public void FetchAdHead(string unitId)
