@@ -197,7 +197,6 @@ public class Boostbank : MonoBehaviour
         Action<bool> onComplete = _OnComplete;
         _OnComplete = null;
         _Pack = null;
-        Initialize();
         if (onComplete != null)
         {
             onComplete(success);

@@ -348,6 +348,10 @@ public class PlayerController : MonoBehaviour
             PlayerState.STUMBLE           = new Stumble(_StumblesOnObstacles,_BoostController, _PlayerEffectsHandler);
             PlayerState.DID_FALL          = new DidFall(_FallsOnGround, _PlayerEffectsHandler);
             PlayerState.FLICKERING_REVIVE = new FlickeringRevive(this, _PlayerEffectsHandler);
+            if (_OnBackFlipComplete != null)
+            {
+                ((InAir)PlayerState.IN_AIR).SetOnBackFlipComplete(_OnBackFlipComplete);
+            }
             InitTotalBackflipsSinceLastReport();
         });
         PlayLoop.OnRepeatPlay(() =>
@@ -379,7 +383,13 @@ public class PlayerController : MonoBehaviour
 
     public void OnBackFlipCompleteCallback(System.Action callback)
     {
-        ((InAir)PlayerState.IN_AIR).SetOnBackFlipComplete(callback);
+        // A caller's Start can come before the first play builds the in-air state; it gets the
+        // callback then.
+        _OnBackFlipComplete = callback;
+        if (PlayerState.IN_AIR != null)
+        {
+            ((InAir)PlayerState.IN_AIR).SetOnBackFlipComplete(callback);
+        }
     }
 
     private void Start()
@@ -494,6 +504,7 @@ public class PlayerController : MonoBehaviour
     public float _InvulnerabilityDurationForRevive;
 
     private bool _DidReportGSOpenToGA;
+    private System.Action _OnBackFlipComplete;
 
     // Valley death: the fall's pull and how long it lasts before the run ends.
     public float _ValleyFallGravity = 150.0f;

@@ -13,7 +13,7 @@ public static class Program
         // --server: the game-server stand-in answers on this machine instead of the game's own hosts.
         if (args.Contains("--server"))
             Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
-        EngineLoop.LoadScene(MainScene.Build);
+        MainScene.Load();
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -49,7 +49,16 @@ public static class Program
                 if (button == null)
                     Console.WriteLine("no active button named " + argument);
                 else
-                    button.onClick.Invoke();
+                {
+                    try
+                    {
+                        button.onClick.Invoke();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
                 EngineLoop.Frame();
                 return true;
             case "quit":

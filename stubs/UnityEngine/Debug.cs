@@ -57,7 +57,9 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            string where = exception.TargetSite == null ? "" : " (at " + exception.TargetSite.DeclaringType?.Name + "." + exception.TargetSite.Name + ")";
+            string trace = exception.StackTrace ?? "";
+            int at = trace.IndexOf(" in ");
+            string where = at < 0 ? "" : " (at " + trace.Substring(0, at).Trim().Replace("at ", "") + trace.Substring(at).Split('\n')[0].Trim().Replace("in ", " ").Replace(System.AppContext.BaseDirectory, "") + ")";
             Write("Exception: ", exception.GetType().Name + ": " + exception.Message + where);
         }
 
