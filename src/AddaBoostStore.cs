@@ -196,7 +196,7 @@ public class AddaBoostStore : MonoBehaviour
             ShowButton(_BtnReplayVideo);
         
         Dictionary<ANALYTICS_EVENT_PARAMETERS, object> ArgParameters = new Dictionary<ANALYTICS_EVENT_PARAMETERS, object>{};
-        ChhotaBheemAnalyticsHandler.AddCommonAddaParameters(
+        BraleLiaAnalyticsHandler.AddCommonAddaParameters(
             new List<ANALYTICS_EVENT_PARAMETERS> {
 			ANALYTICS_EVENT_PARAMETERS.ADDA_CODE,
             ANALYTICS_EVENT_PARAMETERS.ADDA_NAME,
@@ -330,7 +330,7 @@ public class AddaBoostStore : MonoBehaviour
 		// A fresh dictionary per press keeps the outcome keys of an earlier purchase out of this
 		// event.
 		buyNitroEventParameters = new Dictionary<ANALYTICS_EVENT_PARAMETERS, object>{ };
-		ChhotaBheemAnalyticsHandler.AddCommonAddaParameters(
+		BraleLiaAnalyticsHandler.AddCommonAddaParameters(
 			new List<ANALYTICS_EVENT_PARAMETERS> {
 			ANALYTICS_EVENT_PARAMETERS.ADDA_CODE,
 			ANALYTICS_EVENT_PARAMETERS.ADDA_NAME,

@@ -27,7 +27,7 @@ public class AddaChallengeEventsBuilder : MonoBehaviour
 
 	void Start ()
 	{
-		ChhotaBheemAnalyticsHandler.RegisterForEvent(GameEvents.Challenge_init_for_analytics, data => {
+		BraleLiaAnalyticsHandler.RegisterForEvent(GameEvents.Challenge_init_for_analytics, data => {
 			_GameStartParameters = (data as Dictionary<ANALYTICS_EVENT_PARAMETERS, object>);
 			OnChallengeInited();
 		});
@@ -35,7 +35,7 @@ public class AddaChallengeEventsBuilder : MonoBehaviour
 
 	private void RegisterForEventsOnChallengeInit()
 	{
-		ChhotaBheemAnalyticsHandler.RegisterForEvent(GameEvents.Challenge_Started, data => {
+		BraleLiaAnalyticsHandler.RegisterForEvent(GameEvents.Challenge_Started, data => {
 			// Merges the start-event data into the init data. A key present in both makes
 			// ToDictionary throw ArgumentException.
 			_GameStartParameters = _GameStartParameters.Concat(data as Dictionary<ANALYTICS_EVENT_PARAMETERS, object>).ToDictionary(e => e.Key, e => e.Value);
@@ -47,29 +47,29 @@ public class AddaChallengeEventsBuilder : MonoBehaviour
 	{
 		// These deregistrations pass a new empty lambda rather than the registered handler, so
 		// what gets removed depends on how DeRegisterForEvent matches handlers.
-		ChhotaBheemAnalyticsHandler.DeRegisterForEvent(GameEvents.Challenge_Started, () => {});
+		BraleLiaAnalyticsHandler.DeRegisterForEvent(GameEvents.Challenge_Started, () => {});
 	}
 
 	private void RegisterForChallengeOverEvents()
 	{
-		ChhotaBheemAnalyticsHandler.RegisterForEvent(GameEvents.Challenge_Ended, () => {
+		BraleLiaAnalyticsHandler.RegisterForEvent(GameEvents.Challenge_Ended, () => {
 			OnChallengeEnded(true);
 		});
 
-		ChhotaBheemAnalyticsHandler.RegisterForEvent(GameEvents.Poke_suffered, (poke) => {
+		BraleLiaAnalyticsHandler.RegisterForEvent(GameEvents.Poke_suffered, (poke) => {
 			AddPoke(ANALYTICS_EVENT_PARAMETERS.POKES, (ANALYTICS_STRINGS)poke);
 			IncrementEvent(_GameEndParameters, ANALYTICS_EVENT_PARAMETERS.POKES_SUFFERED);
 		});
 
-		ChhotaBheemAnalyticsHandler.RegisterForEvent(GameEvents.Nitro_used, () => {
+		BraleLiaAnalyticsHandler.RegisterForEvent(GameEvents.Nitro_used, () => {
 			IncrementEvent(_GameEndParameters, ANALYTICS_EVENT_PARAMETERS.NITROS_USED);
 		});
 
-		ChhotaBheemAnalyticsHandler.RegisterForEvent(GameEvents.Multiplayer_player_die, () => {
+		BraleLiaAnalyticsHandler.RegisterForEvent(GameEvents.Multiplayer_player_die, () => {
 			IncrementEvent(_GameEndParameters, ANALYTICS_EVENT_PARAMETERS.MULTIPLAYER_PLAYER_DEATH);
 		});
 
-		ChhotaBheemAnalyticsHandler.RegisterForEvent(GameEvents.Player_on_mount, (mount) => {
+		BraleLiaAnalyticsHandler.RegisterForEvent(GameEvents.Player_on_mount, (mount) => {
 			// The list starts as just None. The first real mount replaces that placeholder, and
 			// mounts are recorded once each.
 			List<string> mountList = _GameEndParameters[ANALYTICS_EVENT_PARAMETERS.MOUNT_USED] as List<string>;
@@ -85,18 +85,18 @@ public class AddaChallengeEventsBuilder : MonoBehaviour
 			_GameEndParameters[ANALYTICS_EVENT_PARAMETERS.MOUNT_USED] = mountList;
 		});
 
-		ChhotaBheemAnalyticsHandler.RegisterForEvent(GameEvents.Challenge_Ended_abruptly, () => {
+		BraleLiaAnalyticsHandler.RegisterForEvent(GameEvents.Challenge_Ended_abruptly, () => {
 			OnChallengeEnded(false);
 		});
 	}
 
 	private void DeRegisterForChallengeOverEvents()
 	{
-		ChhotaBheemAnalyticsHandler.DeRegisterForEvent(GameEvents.Challenge_Ended, () => {});
-		ChhotaBheemAnalyticsHandler.DeRegisterForEvent(GameEvents.Poke_suffered, () => {});
-		ChhotaBheemAnalyticsHandler.DeRegisterForEvent(GameEvents.Nitro_used, () => {});
-		ChhotaBheemAnalyticsHandler.DeRegisterForEvent(GameEvents.Multiplayer_player_die, () => {});
-		ChhotaBheemAnalyticsHandler.DeRegisterForEvent(GameEvents.Challenge_Ended_abruptly, () => {});
+		BraleLiaAnalyticsHandler.DeRegisterForEvent(GameEvents.Challenge_Ended, () => {});
+		BraleLiaAnalyticsHandler.DeRegisterForEvent(GameEvents.Poke_suffered, () => {});
+		BraleLiaAnalyticsHandler.DeRegisterForEvent(GameEvents.Nitro_used, () => {});
+		BraleLiaAnalyticsHandler.DeRegisterForEvent(GameEvents.Multiplayer_player_die, () => {});
+		BraleLiaAnalyticsHandler.DeRegisterForEvent(GameEvents.Challenge_Ended_abruptly, () => {});
 	}
 
 	private void OnChallengeInited()
@@ -108,7 +108,7 @@ public class AddaChallengeEventsBuilder : MonoBehaviour
 	private void OnGameStarted()
 	{
 		// Also called after re-registering, so repeated starts do not leave duplicate handlers.
-		_GameStartParameters.SetTimeSinceDateTimeInMinutes(ANALYTICS_EVENT_PARAMETERS.MULTIPLAYER_START_TIME_SINCE_APP_LAUNCH, ChhotaBheemAnalyticsHandler.GetAppLaunchTime());
+		_GameStartParameters.SetTimeSinceDateTimeInMinutes(ANALYTICS_EVENT_PARAMETERS.MULTIPLAYER_START_TIME_SINCE_APP_LAUNCH, BraleLiaAnalyticsHandler.GetAppLaunchTime());
 		SimpleEventManager.NotifyEvent(GameEvents.Multiplayer_challenge_started_for_analytics, _GameStartParameters);
 		DeRegisterForChallengeInitEvents();
 

@@ -212,7 +212,7 @@ public class AddaInfoScreen : MonoBehaviour
 
         eventParameters.Add(ANALYTICS_EVENT_PARAMETERS.SOURCE_SCREEN, ANALYTICS_SCREEN_NAMES.ADDA_INFO_SCREEN.ToCustomStr());
 
-        ChhotaBheemAnalyticsHandler.AddCommonAddaParameters(new List<ANALYTICS_EVENT_PARAMETERS> {
+        BraleLiaAnalyticsHandler.AddCommonAddaParameters(new List<ANALYTICS_EVENT_PARAMETERS> {
             ANALYTICS_EVENT_PARAMETERS.ADDA_CODE,
             ANALYTICS_EVENT_PARAMETERS.ADDA_NAME,
             ANALYTICS_EVENT_PARAMETERS.CHALLENGE_TYPE,
@@ -925,7 +925,7 @@ public class AddaInfoScreen : MonoBehaviour
             pokeEventParameters.Add(ANALYTICS_EVENT_PARAMETERS.POKES_ON_SENDER, pokeCountSender);
             pokeEventParameters.Add(ANALYTICS_EVENT_PARAMETERS.POKES_ON_RECEIVER, pokeCountReceiver);
 
-            ChhotaBheemAnalyticsHandler.AddCommonAddaParameters(new List<ANALYTICS_EVENT_PARAMETERS> {
+            BraleLiaAnalyticsHandler.AddCommonAddaParameters(new List<ANALYTICS_EVENT_PARAMETERS> {
                 ANALYTICS_EVENT_PARAMETERS.ADDA_CODE,
                 ANALYTICS_EVENT_PARAMETERS.ADDA_NAME,
                 ANALYTICS_EVENT_PARAMETERS.CHALLENGE_TYPE,
@@ -1029,7 +1029,7 @@ public class AddaInfoScreen : MonoBehaviour
             var eventParameters = new Dictionary<ANALYTICS_EVENT_PARAMETERS, object>();
             eventParameters.Add(ANALYTICS_EVENT_PARAMETERS.POSITION, panelNum + 1);
 
-            ChhotaBheemAnalyticsHandler.AddCommonAddaParameters(new List<ANALYTICS_EVENT_PARAMETERS> {
+            BraleLiaAnalyticsHandler.AddCommonAddaParameters(new List<ANALYTICS_EVENT_PARAMETERS> {
                 ANALYTICS_EVENT_PARAMETERS.ADDA_CODE,
                 ANALYTICS_EVENT_PARAMETERS.ADDA_NAME,
                 ANALYTICS_EVENT_PARAMETERS.CHALLENGE_TYPE,

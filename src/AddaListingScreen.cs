@@ -171,6 +171,7 @@ public class AddaListingScreen : MonoBehaviour
 		AddaApiManager.GetAddaDetails(id, (err, addaDetails) =>
 		{				
 			if (err != null) {
+				MultiplayerModeHandler.ShowLoadingScreen(false);
 				eventParameters.AddOrReplace (ANALYTICS_EVENT_PARAMETERS.FAILED, ANALYTICS_STRINGS.REQUEST_FAILED.ToCustomStr ());
 				SimpleEventManager.NotifyEvent (GameEvents.MP_Listing_Enter_Adda_Analytics, eventParameters);
 				GlobalScreenHolder.ShowToast (err);
@@ -178,7 +179,7 @@ public class AddaListingScreen : MonoBehaviour
 			}
 
 
-			ChhotaBheemAnalyticsHandler.AddCommonAddaParameters (
+			BraleLiaAnalyticsHandler.AddCommonAddaParameters (
 				new List<ANALYTICS_EVENT_PARAMETERS> () { 
 					ANALYTICS_EVENT_PARAMETERS.ADDA_CODE,
 					ANALYTICS_EVENT_PARAMETERS.ADDA_NAME,
@@ -489,7 +490,7 @@ public class AddaListingScreen : MonoBehaviour
 			else
 				eventParameters.AddOrReplace (ANALYTICS_EVENT_PARAMETERS.PROFILE_CREATED, ANALYTICS_STRINGS.NO.ToCustomStr ());
 			if (done) {											
-				ChhotaBheemAnalyticsHandler.AddCommonAddaParameters (
+				BraleLiaAnalyticsHandler.AddCommonAddaParameters (
 					new List<ANALYTICS_EVENT_PARAMETERS> () {
 						ANALYTICS_EVENT_PARAMETERS.ADDA_NAME,
 						ANALYTICS_EVENT_PARAMETERS.CHALLENGE_TYPE,

@@ -124,7 +124,7 @@ public class AddaModeSelectorScreen : MonoBehaviour
 				this.RunASecondAfterLaunch(delegate ()
 				{
 					MultiplayerModeHandler.GetAddaNotifications(
-						delegate (Notification[] notifications)
+						delegate (AddaAPIModel.Notification[] notifications)
 						{
 							// The count is kept as text, and AnalyticsForModeSelect parses it back
 							// from this label.

@@ -29,7 +29,7 @@ public class AddaNotificationScreen : MonoBehaviour
     /// The list is rebuilt inside the focus callback, so it is regenerated every time the window
     /// regains focus.
     /// </summary>
-    public void Show(Notification[] notifications)
+    public void Show(AddaAPIModel.Notification[] notifications)
     {
         _txtNoNotifications.gameObject.SetActive(false);
 
@@ -47,7 +47,7 @@ public class AddaNotificationScreen : MonoBehaviour
                 _txtNoNotifications.gameObject.SetActive(true);
             }
 
-            Array.ForEach<Notification>(notifications, delegate(Notification x) {
+            Array.ForEach<AddaAPIModel.Notification>(notifications, delegate(AddaAPIModel.Notification x) {
                 _notificationList.AddControl().GetComponent<AddaNotificationListPanel>().SetText(x.Message);
             });
 

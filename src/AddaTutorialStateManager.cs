@@ -139,6 +139,11 @@ public static class AddaTutorialStateManager
             RetrieveKeyValue(KEY_ForceCreateAdda, ref _ForceCreateAdda);
             RetrieveKeyValue(KEY_PokeTutorialState, ref _PokeTutorialState);
 
+            // Nothing announces a rank-up, so a rank reached since the last launch unlocks
+            // multiplayer here.
+            if (!CanPlayMultiplayer && RankAndMissionsHandler.LoadCurrentRank() >= 2)
+                CanPlayMultiplayer = true;
+
             // A poke tutorial left part-way is restarted from NotShown on the next run.
             if(PokeTutorialState>PokeTutorialStates.NotShown && PokeTutorialState<PokeTutorialStates.Complete)
                 PokeTutorialState = PokeTutorialStates.NotShown;

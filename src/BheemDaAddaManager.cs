@@ -221,150 +221,229 @@ public class BheemDaAddaManager : MonoBehaviour
 
 	}
 
-	public void GetAddaDetails (Action<AddaDetails, string> cb)
+	/// <summary>
+	/// The player's own participant id in the bot adda (the server's player id is not used there).
+	/// </summary>
+	public static string BheemAddaPlayerId {
+		get { return PLAYER_PARTICIPANT_ID; }
+	}
+
+	/// <summary>
+	/// Puts the active multiplayer profile (name and picture) into the bot adda as its player; until
+	/// there is a profile the player keeps the default name.
+	/// </summary>
+	public static void AddPlayer ()
+	{
+		string name = MultiplayerModeHandler.GetActivePlayerName ();
+		if (Instance != null && !string.IsNullOrEmpty (name)) {
+			Instance._PlayerName = name;
+			Instance._PlayerJpgUrl = MultiplayerModeHandler.GetActivePlayerUrl () ?? Instance._PlayerJpgUrl;
+		}
+	}
+
+	/// <summary>
+	/// The bot adda's details, after the same 2-second round trip the server would take; the callback
+	/// gets (error, details) as AddaAPIManager's do.
+	/// </summary>
+	public static void GetAddaDetails (Action<string, AddaAPIModel.Details> cb)
+	{
+		Instance.GetAddaDetailsAfterDelay (cb);
+	}
+
+	/// <summary>
+	/// The bot adda as the listing shows it, read at once from the stored state (an ended challenge
+	/// is replaced by the next one, rivals do not score here).
+	/// </summary>
+	public static AddaAPIModel.Gist GetGist ()
+	{
+		Dictionary<string, object> details = Instance.BuildAddaState (false);
+		Dictionary<string, object> challenge = null;
+		string lastChallengeIID = string.Empty;
+		List<object> participants = new List<object> ();
+		foreach (object o in (List<object>)details ["shared_objs"]) {
+			Dictionary<string, object> shared = (Dictionary<string, object>)o;
+			string sharedName = (string)shared ["shared_name"];
+			Dictionary<string, object> ext = (Dictionary<string, object>)shared ["ext"];
+			if (sharedName == "current_challenge") {
+				challenge = ext;
+			} else if (sharedName == "last_challenge_gist") {
+				lastChallengeIID = (string)ext ["challenge_iid"];
+			} else if (sharedName.StartsWith ("participant-")) {
+				participants.Add (ext);
+			}
+		}
+		Dictionary<string, object> gist = new Dictionary<string, object> () {
+			{"adda_id", details ["adda_id"]},
+			{"adda_code", details ["adda_code"]},
+			{"adda_name", details ["adda_name"]},
+			{"current_challenge_type", challenge ["type"]},
+			{"current_challenge_is_active", challenge ["is_active"]},
+			{"last_challenge_iid", lastChallengeIID},
+			{"current_challenge_iid", challenge ["challenge_iid"]},
+			{"current_challenge_start_ts", challenge ["start_ts"]},
+			{"current_challenge_end_ts", challenge ["end_ts"]},
+			{"current_challenge_sequence_number", challenge ["sequence_number"]},
+			{"participants_list", participants}
+		};
+		return new AddaAPIModel.Gist (gist, DateTime.UtcNow);
+	}
+
+	void GetAddaDetailsAfterDelay (Action<string, AddaAPIModel.Details> cb)
 	{
 		// The 2-second delay and the random timeout below imitate a network round trip.
 		this.RunLater (2.0f, () => {
-
-			// The first call records creation time. Later calls read the stored value.
-			long createTimestamp = LoadPersisted<long> ("kBAM_create_ts", Epoch ());
-			long challengeSequenceNumber = LoadPersisted<long> ("kBAM_challenge_seq_num", 0);
-			string challengeIID = LoadPersisted<string> ("kBAM_challenge_iid", string.Empty);
-			long challengeStartTimestamp = LoadPersisted<long> ("kBAM_challenge_start_ts", 0);
-			long challengeType = LoadPersisted<long> ("kBAM_challenge_type", 0);
-			string bheemChallengePlayed = LoadPersisted<string> ("kBAM_bheem_challenge_iid", "00000000000000000000000000000000");
-			long bheemScore = LoadPersisted<long> ("kBAM_bheem_score", 0);
-			long bheemScoredAt = LoadPersisted<long> ("kBAM_bheem_scored_at", 0);
-			string chutkiChallengePlayed = LoadPersisted<string> ("kBAM_chutki_challenge_iid", "00000000000000000000000000000000");
-			long chutkiScore = LoadPersisted<long> ("kBAM_chutki_score", 0);
-			long chutkiScoredAt = LoadPersisted<long> ("kBAM_chutki_scored_at", 0);
-			string playerChallengePlayed = LoadPersisted<string> ("kBAM_player_challenge_iid", "00000000000000000000000000000000");
-			long playerScore = LoadPersisted<long> ("kBAM_player_score", 0);
-			long playerScoredAt = LoadPersisted<long> ("kBAM_player_scored_at", 0);
-
-			Dictionary<string, object> lastChallengeGist = null;
-			if (PlayerPrefs.HasKey ("kBAM_last_challenge_gist")) {
-				lastChallengeGist = BestHTTP.JSON.Json.Decode (PlayerPrefs.GetString ("kBAM_last_challenge_gist")) as Dictionary<string, object>;
-			}
-				
-			// A challenge is regenerated only strictly after its end. On a fresh install, start 0
-			// always triggers this.
-			if (EpochForUtcDateTime (DateTime.UtcNow) > challengeStartTimestamp + _ResetInSeconds) {
-				GenerateNextChallenge (ref challengeSequenceNumber,
-					ref challengeIID, ref challengeStartTimestamp, ref challengeType,
-					ref bheemChallengePlayed, ref bheemScore, ref bheemScoredAt,
-					ref chutkiChallengePlayed, ref chutkiScore, ref chutkiScoredAt,
-					ref lastChallengeGist);
-
-				// Rival scores are persisted further down, after the update, so they are saved
-				// even when no new challenge was generated.
-				SetPersisted ("kBAM_challenge_seq_num", challengeSequenceNumber);
-				SetPersisted ("kBAM_challenge_iid", challengeIID);
-				SetPersisted ("kBAM_challenge_start_ts", challengeStartTimestamp);
-				SetPersisted ("kBAM_challenge_type", challengeType);
-				SetPersisted ("kBAM_last_challenge_gist", BestHTTP.JSON.Json.Encode (lastChallengeGist));
-			}
-
-
-			// This runs on every call, so each request is a fresh chance for the rivals to score.
-			UpdateBheemAndChutkiScores (ref challengeIID, ref challengeStartTimestamp, ref challengeType,
-				ref bheemChallengePlayed, ref bheemScore, ref bheemScoredAt,
-				ref chutkiChallengePlayed, ref chutkiScore, ref chutkiScoredAt);
-			SetPersisted ("kBAM_bheem_challenge_iid", bheemChallengePlayed);
-			SetPersisted ("kBAM_bheem_score", bheemScore);
-			SetPersisted ("kBAM_bheem_scored_at", bheemScoredAt);
-			SetPersisted ("kBAM_chutki_challenge_iid", chutkiChallengePlayed);
-			SetPersisted ("kBAM_chutki_score", chutkiScore);
-			SetPersisted ("kBAM_chutki_scored_at", chutkiScoredAt);
-
-
-
-			long endTimestampForChallenge = challengeStartTimestamp + _ResetInSeconds;
-
-			Dictionary<string, object> decoded = new Dictionary<string, object> () {
-				{"adda_id", BHEEM_DA_ADDA_ID},
-				{"adda_name", _AddaName},
-				{"adda_code", _AddaCode},
-				{"created_at_ts", createTimestamp},
-				{"shared_objs", new List<object> {
-						new Dictionary<string, object> () {
-							{"shared_name", "current_challenge"},
-							{
-								"ext",
-								new Dictionary<string, object> () {
-									{"is_active", true},
-									{"challenge_iid", challengeIID},
-									{"type", challengeType},
-									{"start_ts", challengeStartTimestamp},
-									{"end_ts", endTimestampForChallenge},
-									{"terrain_config_min_version", _TerrainConfigMinVersion},
-									{"terrain_config_download_url", _TerrainConfigDownloadUrl},
-									{"sequence_number", challengeSequenceNumber},
-									{"start_terrain_id", _TerrainConfigForTypes [(int)challengeType]._StartTerrainID},
-									{"loopable_terrain_seq", new List<string> (_TerrainConfigForTypes [(int)challengeType]._LoopableTerrainSequence)}
-								}
-							}
-						},
-						new Dictionary<string, object> () {
-							{"shared_name", "participant-c748e0ed6467bcbf45c4c930aa048058"},
-							{
-								"ext",
-								new Dictionary<string, object> () {
-									{"id", "c748e0ed6467bcbf45c4c930aa048058"},
-									{"given_name", "Bheem"},
-									{"jpg_url", "http://avatars.example/bheem.jpg"},
-									{"last_challenge_iid_played", bheemChallengePlayed},
-									{"score", bheemScore},
-									{"scored_at_ts", bheemScoredAt}
-								}
-							}
-						},
-						new Dictionary<string, object> () {
-							{"shared_name", "participant-49813219f21bc62954bb3f7bcba1b0de"},
-							{
-								"ext",
-								new Dictionary<string, object> () {
-									{"id", "49813219f21bc62954bb3f7bcba1b0de"},
-									{"given_name", "Chutki"},
-									{"jpg_url", "http://avatars.example/chutki.jpg"},
-									{"last_challenge_iid_played", chutkiChallengePlayed},
-									{"score", chutkiScore},
-									{"scored_at_ts", chutkiScoredAt}
-								}
-							}
-						},
-						new Dictionary<string, object> () {
-							{"shared_name", "participant-" + PLAYER_PARTICIPANT_ID},
-							{
-								"ext",
-								new Dictionary<string, object> () {
-									{"id", PLAYER_PARTICIPANT_ID},
-									{"given_name", _PlayerName},
-									{"jpg_url", _PlayerJpgUrl},
-									{"last_challenge_iid_played", playerChallengePlayed},
-									{"score", playerScore},
-									{"scored_at_ts", playerScoredAt}
-								}
-							}
-						}
-					}
-				}
-			};
-
-			// Absent until the first challenge has been archived.
-			if (lastChallengeGist != null) {
-				(decoded ["shared_objs"] as List<object>).Add (lastChallengeGist);
-			}
+			Dictionary<string, object> decoded = BuildAddaState (true);
 
 			// Half of all calls report "timeout" with null details, so callers must handle
 			// failure.
 			if (UnityEngine.Random.Range (0, 2) == 1) {
-				cb (null, "timeout");
+				cb ("timeout", null);
 			} else {
-				cb (new AddaDetails (BestHTTP.JSON.Json.Encode (decoded)), string.Empty);
+				cb (null, new AddaAPIModel.Details (BestHTTP.JSON.Json.Encode (decoded), DateTime.UtcNow));
 			}
 		});
+	}
 
+	/// <summary>
+	/// Loads the stored adda, replaces an ended challenge with the next one and, when
+	/// rivalsMayScore, gives Bheem and Chutki their chance to score; saves what changed and returns
+	/// the adda in the server's details shape.
+	/// </summary>
+	Dictionary<string, object> BuildAddaState (bool rivalsMayScore)
+	{
+		// The first call records creation time. Later calls read the stored value.
+		long createTimestamp = LoadPersisted<long> ("kBAM_create_ts", Epoch ());
+		long challengeSequenceNumber = LoadPersisted<long> ("kBAM_challenge_seq_num", 0);
+		string challengeIID = LoadPersisted<string> ("kBAM_challenge_iid", string.Empty);
+		long challengeStartTimestamp = LoadPersisted<long> ("kBAM_challenge_start_ts", 0);
+		long challengeType = LoadPersisted<long> ("kBAM_challenge_type", 0);
+		string bheemChallengePlayed = LoadPersisted<string> ("kBAM_bheem_challenge_iid", "00000000000000000000000000000000");
+		long bheemScore = LoadPersisted<long> ("kBAM_bheem_score", 0);
+		long bheemScoredAt = LoadPersisted<long> ("kBAM_bheem_scored_at", 0);
+		string chutkiChallengePlayed = LoadPersisted<string> ("kBAM_chutki_challenge_iid", "00000000000000000000000000000000");
+		long chutkiScore = LoadPersisted<long> ("kBAM_chutki_score", 0);
+		long chutkiScoredAt = LoadPersisted<long> ("kBAM_chutki_scored_at", 0);
+		string playerChallengePlayed = LoadPersisted<string> ("kBAM_player_challenge_iid", "00000000000000000000000000000000");
+		long playerScore = LoadPersisted<long> ("kBAM_player_score", 0);
+		long playerScoredAt = LoadPersisted<long> ("kBAM_player_scored_at", 0);
+
+		Dictionary<string, object> lastChallengeGist = null;
+		if (PlayerPrefs.HasKey ("kBAM_last_challenge_gist")) {
+			lastChallengeGist = BestHTTP.JSON.Json.Decode (PlayerPrefs.GetString ("kBAM_last_challenge_gist")) as Dictionary<string, object>;
+		}
+			
+		// A challenge is regenerated only strictly after its end. On a fresh install, start 0
+		// always triggers this.
+		if (EpochForUtcDateTime (DateTime.UtcNow) > challengeStartTimestamp + _ResetInSeconds) {
+			GenerateNextChallenge (ref challengeSequenceNumber,
+				ref challengeIID, ref challengeStartTimestamp, ref challengeType,
+				ref bheemChallengePlayed, ref bheemScore, ref bheemScoredAt,
+				ref chutkiChallengePlayed, ref chutkiScore, ref chutkiScoredAt,
+				ref lastChallengeGist);
+
+			// Rival scores are persisted further down, after the update, so they are saved
+			// even when no new challenge was generated.
+			SetPersisted ("kBAM_challenge_seq_num", challengeSequenceNumber);
+			SetPersisted ("kBAM_challenge_iid", challengeIID);
+			SetPersisted ("kBAM_challenge_start_ts", challengeStartTimestamp);
+			SetPersisted ("kBAM_challenge_type", challengeType);
+			SetPersisted ("kBAM_last_challenge_gist", BestHTTP.JSON.Json.Encode (lastChallengeGist));
+		}
+
+
+		// This runs on every details request, so each one is a fresh chance for the rivals to score.
+		if (rivalsMayScore) {
+			UpdateBheemAndChutkiScores (ref challengeIID, ref challengeStartTimestamp, ref challengeType,
+				ref bheemChallengePlayed, ref bheemScore, ref bheemScoredAt,
+				ref chutkiChallengePlayed, ref chutkiScore, ref chutkiScoredAt);
+		}
+		SetPersisted ("kBAM_bheem_challenge_iid", bheemChallengePlayed);
+		SetPersisted ("kBAM_bheem_score", bheemScore);
+		SetPersisted ("kBAM_bheem_scored_at", bheemScoredAt);
+		SetPersisted ("kBAM_chutki_challenge_iid", chutkiChallengePlayed);
+		SetPersisted ("kBAM_chutki_score", chutkiScore);
+		SetPersisted ("kBAM_chutki_scored_at", chutkiScoredAt);
+
+		long endTimestampForChallenge = challengeStartTimestamp + _ResetInSeconds;
+
+		Dictionary<string, object> decoded = new Dictionary<string, object> () {
+			{"adda_id", BHEEM_DA_ADDA_ID},
+			{"adda_name", _AddaName},
+			{"adda_code", _AddaCode},
+			{"created_at_ts", createTimestamp},
+			{"shared_objs", new List<object> {
+					new Dictionary<string, object> () {
+						{"shared_name", "current_challenge"},
+						{
+							"ext",
+							new Dictionary<string, object> () {
+								{"is_active", true},
+								{"challenge_iid", challengeIID},
+								{"type", challengeType},
+								{"start_ts", challengeStartTimestamp},
+								{"end_ts", endTimestampForChallenge},
+								{"terrain_config_min_version", _TerrainConfigMinVersion},
+								{"terrain_config_download_url", _TerrainConfigDownloadUrl},
+								{"sequence_number", challengeSequenceNumber},
+								{"start_terrain_id", _TerrainConfigForTypes [(int)challengeType]._StartTerrainID},
+								{"loopable_terrain_seq", new List<string> (_TerrainConfigForTypes [(int)challengeType]._LoopableTerrainSequence)}
+							}
+						}
+					},
+					new Dictionary<string, object> () {
+						{"shared_name", "participant-c748e0ed6467bcbf45c4c930aa048058"},
+						{"ext_version", "1"},
+						{
+							"ext",
+							new Dictionary<string, object> () {
+								{"id", "c748e0ed6467bcbf45c4c930aa048058"},
+								{"given_name", "Bheem"},
+								{"jpg_url", "http://avatars.example/bheem.jpg"},
+								{"last_challenge_iid_played", bheemChallengePlayed},
+								{"score", bheemScore},
+								{"scored_at_ts", bheemScoredAt}
+							}
+						}
+					},
+					new Dictionary<string, object> () {
+						{"shared_name", "participant-49813219f21bc62954bb3f7bcba1b0de"},
+						{"ext_version", "1"},
+						{
+							"ext",
+							new Dictionary<string, object> () {
+								{"id", "49813219f21bc62954bb3f7bcba1b0de"},
+								{"given_name", "Chutki"},
+								{"jpg_url", "http://avatars.example/chutki.jpg"},
+								{"last_challenge_iid_played", chutkiChallengePlayed},
+								{"score", chutkiScore},
+								{"scored_at_ts", chutkiScoredAt}
+							}
+						}
+					},
+					new Dictionary<string, object> () {
+						{"shared_name", "participant-" + PLAYER_PARTICIPANT_ID},
+						{"ext_version", "1"},
+						{
+							"ext",
+							new Dictionary<string, object> () {
+								{"id", PLAYER_PARTICIPANT_ID},
+								{"given_name", _PlayerName},
+								{"jpg_url", _PlayerJpgUrl},
+								{"last_challenge_iid_played", playerChallengePlayed},
+								{"score", playerScore},
+								{"scored_at_ts", playerScoredAt}
+							}
+						}
+					}
+				}
+			}
+		};
+
+		// Absent until the first challenge has been archived.
+		if (lastChallengeGist != null) {
+			(decoded ["shared_objs"] as List<object>).Add (lastChallengeGist);
+		}
+		return decoded;
 	}
 
 	/// <summary>

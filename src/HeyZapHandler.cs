@@ -12,7 +12,7 @@ public class HeyZapHandler : MonoBehaviour
     public const string HEYZAP_GAMEPLAY_AD = "GamePlay";
     public const string HEYZAP_CONTENT_AD = "Content";
 
-    const string PUBLISHER_ID = "chhotabheemhimalayanadventure";
+    const string PUBLISHER_ID = "publisher-id";
 
     /// <summary>
     /// Raised with true when a rewarded video asked for from the revive screen has no ad to show.

@@ -11,6 +11,11 @@ public class LaddooController : MonoBehaviour
 
     private static int _LaddoosCollectedInCurrentGame;
 
+    /// <summary>
+    /// The part of this run's count already banked: a revived run dies again and banks again.
+    /// </summary>
+    private static int _LaddoosBankedInCurrentGame;
+
     public LaddooController.LaddooIncreased _LaddooIncreasedHandlers;
 
     public static LaddooController _Instance;
@@ -107,15 +112,17 @@ public class LaddooController : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds the run's count to the bank. It does not clear the run count; that happens on repeat
-    /// play.
+    /// Adds the run's count to the bank, less what an earlier death of this run (before a revive)
+    /// banked already. It does not clear the run count; that happens on repeat play.
     /// </summary>
     public static int AddLaddoosToTotal()
     {
-        LaddooController.GA_SRC("laddoo", (float)LaddooController._LaddoosCollectedInCurrentGame, "gameplay", "collected");
-        LaddooController.GA_SRC("earned", (float)LaddooController._LaddoosCollectedInCurrentGame, "gameplay", "collected");
+        int unbanked = LaddooController._LaddoosCollectedInCurrentGame - LaddooController._LaddoosBankedInCurrentGame;
+        LaddooController._LaddoosBankedInCurrentGame = LaddooController._LaddoosCollectedInCurrentGame;
+        LaddooController.GA_SRC("laddoo", (float)unbanked, "gameplay", "collected");
+        LaddooController.GA_SRC("earned", (float)unbanked, "gameplay", "collected");
         GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Laddoos:PerSess:Rank" + RankAndMissionsHandler.GetCurrentRank(), (float)LaddooController._LaddoosCollectedInCurrentGame);
-        LaddooController._SimpleLaddoos.Total += LaddooController._LaddoosCollectedInCurrentGame;
+        LaddooController._SimpleLaddoos.Total += unbanked;
         if (LaddooController._Instance._LaddooIncreasedHandlers != null)
         {
             LaddooController._Instance._LaddooIncreasedHandlers();
@@ -174,6 +181,7 @@ public class LaddooController : MonoBehaviour
     {
         LaddooController._SimpleLaddoos.Total = 0;
         LaddooController._LaddoosCollectedInCurrentGame = 0;
+        LaddooController._LaddoosBankedInCurrentGame = 0;
     }
 
     public static void AddLaddoosToTotal(int amount, string reason)
@@ -230,6 +238,7 @@ public class LaddooController : MonoBehaviour
         PlayLoop.OnRepeatPlay(delegate
         {
             LaddooController._LaddoosCollectedInCurrentGame = 0;
+            LaddooController._LaddoosBankedInCurrentGame = 0;
             this._LaddoosCollectedInCurrentStreak = 0;
             this._CheckTime = Time.time;
         });

@@ -26,8 +26,8 @@ public partial class NewStoreManager : MonoBehaviour
     public static string MIGRATION_STATUS = "MIGRATION";
 
     /// <summary>
-    /// Both caches are static and survive scene reloads. The status cache is only read from prefs
-    /// once, so every status write must go through SetPlayableCharacterStatus.
+    /// Both caches are static and survive scene reloads. The status cache is read from prefs once
+    /// per Awake, so every status write must go through SetPlayableCharacterStatus.
     /// </summary>
     static bool _IsSelectedPlayableCharacterInitialized;
     static PlayableCharacter _CachedSelectedPlayableCharacter;
@@ -461,6 +461,8 @@ public partial class NewStoreManager : MonoBehaviour
 		_Instance = this;
         
         _CachedPlayableCharacterStatus = new int[30];
+        // The new cache is empty, so it is read from prefs again on first use.
+        _IsPlayableCharacterStatusInitialized = false;
         MigrateV01();
         MigrateV12();
         InitializePlayerStatusPref();

@@ -6,5 +6,6 @@ public enum PokeTutorialStates {
 	Started,
 	PlayerGivenPoke,
 	PlayerSentPoke,
+	ShownCompletionCard,
 	Complete
 }

@@ -25,6 +25,8 @@ public class ResetPopUp : MonoBehaviour {
 		ZPlayerPrefs.DeleteKey(PLAYERPREF_RANK_KEY);
 		ZPlayerPrefs.DeleteKey(PLAYERPREF_MISSION_KEY);
 		ZPlayerPrefs.DeleteKey(PLAYERPREF_MISSION_WORD);
+		// The rank held in memory is read again from the wiped prefs, so it starts over at 0.
+		RankAndMissionsHandler.HardSetPlayerRank(-1);
 		// The tutorial flag is kept in PlayerPrefs, not ZPlayerPrefs, so it is removed there.
 		PlayerPrefs.DeleteKey(PLAYERPREF_TUTORIAL_KEY);
 		PlayerPrefs.Save();

@@ -226,6 +226,26 @@ public class StartScreenHandler : MonoBehaviour {
         FirstTimeScroll();
     }
     
+    /// <summary>
+    /// Hides the home screen's carousel, its buttons and settings while the multiplayer screens are
+    /// up; EnableCarouselElements brings back what single player shows before its first scroll.
+    /// </summary>
+    public void DisableCarouselElements()
+    {
+        _OnScreenButtons.SetActive(false);
+        _Scrollbar.SetActive(false);
+        _Slider.SetActive(false);
+        _Play.transform.parent.gameObject.SetActive(false);
+        _SettingsButton.SetActive(false);
+    }
+
+    public void EnableCarouselElements()
+    {
+        _OnScreenButtons.SetActive(true);
+        _Scrollbar.SetActive(true);
+        _SettingsButton.SetActive(true);
+    }
+
     public void HandleGreedyAds()
     {
         GameAnalytics.NewDesignEvent("AdEvents:TotalImp:Float:MainScreen", 1f);

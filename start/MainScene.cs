@@ -277,6 +277,10 @@ public static partial class MainScene
         revive._OverlayPanel = revivePopup;
         revive._RevivePanel = Make("RevivePanel", revivePopup, typeof(RectTransform));
         revive._RevivePanelWithoutVideo = Make("RevivePanelWithoutVideo", revivePopup, typeof(RectTransform));
+        revive._NotEnoughPanel = Make("NotEnoughPanel", revivePopup, typeof(RectTransform));
+        revive._NotEnoughPanel.SetActive(false);
+        revive._PopUp = Make("BuyMorePopup", revivePopup, typeof(RectTransform));
+        revive._PopUp.SetActive(false);
         Make("SlideIn", revive._RevivePanel, typeof(Animator));
         Make("SlideIn", revive._RevivePanelWithoutVideo, typeof(Animator));
         revive._ReviveButton = MakeButton("ReviveButton", revivePopup, () => revive.ReviveClicked());
@@ -302,6 +306,9 @@ public static partial class MainScene
         };
         game.AddComponent<RankUpScene>();
         game.AddComponent<SettingsPanelHandler>();
+        game.AddComponent<NewStoreManager>();
+        game.AddComponent<MountsHandler>();
+        game.AddComponent<NotificationHandler>();
         game.AddComponent<TryMe>();
         Canvas = Make("Canvas", null, typeof(RectTransform));
         AddServices(Canvas);
@@ -322,10 +329,10 @@ public static partial class MainScene
     static readonly string[] Services =
     {
         "AppConfigManager", "CustomAnalytics", "WSAssistant", "BackButtonHandler", "GenericPopup", "ToastHandler", "GlobalScreenHolder",
-        "AudioHandler", "TutorialModeManager", "DailyRewardsHandler", "NewStoreManager", "StoreScreenController", "CoinBank", "Boostbank",
-        "MountsHandler", "TouchPosition", "InternetConnectionHandler", "RankUpFinishPopUp", "RankUpPositionHelper", "GameHUDHelper", "FireWorks",
+        "AudioHandler", "TutorialModeManager", "DailyRewardsHandler", "StoreScreenController", "CoinBank", "Boostbank",
+        "TouchPosition", "InternetConnectionHandler", "RankUpFinishPopUp", "RankUpPositionHelper", "GameHUDHelper", "FireWorks",
         "HeyZapHandler", "InterstitialHandler", "VectorADHandler", "AdWatchedSuccessController", "MysteryBoxUIHandler", "RewardPopUpUIHandler",
-        "LCNotificationController", "NotificationHandler", "GreedyGamesController", "FBHandler", "FBPopUpController", "FBInvitesHandler",
+        "LCNotificationController", "GreedyGamesController", "FBHandler", "FBPopUpController", "FBInvitesHandler",
         "FBShareHandler", "FBNotificationHandler", "LeaderBoardUIController", "BeatFriendController", "GooglePlayGamesController",
         "RateAppController", "SocialSharingManager", "ShareImageGenerator", "ShareImageGeneratorForRankUp", "MainBobbleScript",
         "BobbleHeadManager", "UnityBridge", "GCMController", "VersionUpdateManager", "PaymentsExperimentController", "ProjectileLauncher",
@@ -344,7 +351,7 @@ public static partial class MainScene
     public static IEnumerable<string> ActiveScreens()
     {
         return UnityEngine.Object.FindObjectsOfType<Transform>()
-            .Where(t => t.gameObject.activeInHierarchy && !t.name.StartsWith("_") && ScreenName.IsMatch(t.name))
+            .Where(t => t.gameObject.activeInHierarchy && !t.name.StartsWith("_") && t.name != "Canvas" && !Services.Contains(t.name) && ScreenName.IsMatch(t.name))
             .Select(t => t.name).Distinct().OrderBy(n => n, StringComparer.Ordinal);
     }
 }

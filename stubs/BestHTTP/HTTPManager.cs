@@ -44,13 +44,13 @@ namespace BestHTTP
             return request;
         }
 
-        // The delegator is a hidden scene object; it is made again after the scene is reset. It is not
-        // made from a worker thread of the pool, which must not touch the scene.
+        // The delegator is a hidden scene object; it is made again after the scene is reset. It is made
+        // only on the thread that runs the frames: no other thread may touch the scene.
         private static void CheckDelegator()
         {
             lock (s_Lock)
             {
-                if (s_Delegator != null || Thread.CurrentThread.IsThreadPoolThread)
+                if (s_Delegator != null || Environment.CurrentManagedThreadId != EngineLoop.MainThread)
                 {
                     return;
                 }

@@ -48,11 +48,14 @@ public static class Phone
         Debug.Log("Notification cancelled: id " + id);
     }
 
-    // The phone asks its user, who grants it; the answer means (granted, showRationale).
+    // The stand-in's setting: the phone's user refuses the camera.
+    public static bool RefusesCamera;
+
+    // The phone asks its user, who grants it unless RefusesCamera; the answer means (granted, showRationale).
     public static void AskCameraPermission(Action<bool, bool> onAnswer)
     {
-        CameraPermissionGranted = true;
-        onAnswer(true, false);
+        CameraPermissionGranted = !RefusesCamera;
+        onAnswer(CameraPermissionGranted, false);
     }
 
     public static string RegisterForPush(string senderId)

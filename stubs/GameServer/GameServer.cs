@@ -1,4 +1,4 @@
-// Stand-in for the game's own server (its service hosts, reached through GAME_SERVER): a minimal HTTP/1.1 server on 127.0.0.1 that keeps what it is sent in memory and answers by route; each part of the service adds its routes in its own file (GameServer.Config.cs: app config, experiments, version check, push token, analytics log).
+// Stand-in for the game's own server (its service hosts, reached through GAME_SERVER): a minimal HTTP/1.1 server on 127.0.0.1 that keeps what it is sent in memory and answers by route; each part of the service adds its routes in its own file (GameServer.Config.cs: app config, experiments, version check, push token, analytics log; GameServer.Adda.cs: the Adda API and device identity).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,6 +88,7 @@ public sealed partial class GameServer
     {
         m_Certificate = certificate;
         AddConfigRoutes();
+        AddAddaRoutes();
         m_Listener = new TcpListener(IPAddress.Loopback, 0);
         m_Listener.Start();
         int port = ((IPEndPoint)m_Listener.LocalEndpoint).Port;

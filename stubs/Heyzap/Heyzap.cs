@@ -46,7 +46,6 @@ namespace Heyzap
                 return;
             }
             _Fetched.Add(tag);
-            HeyzapUnityManager.Post(() => Raise("available", tag));
         }
 
         public static bool IsAvailable(string tag)

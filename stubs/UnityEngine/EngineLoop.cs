@@ -19,8 +19,12 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; set; }
 
+        // The thread that runs the frames: the only one that may touch the scene.
+        internal static int MainThread { get; private set; } = -1;
+
         public static void LoadScene(Action build)
         {
+            MainThread = Environment.CurrentManagedThreadId;
             Time.s_LevelLoadTime = Time.s_Time;
             EngineScene.BeginLoad();
             try
@@ -43,6 +47,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            MainThread = Environment.CurrentManagedThreadId;
             Time.BeginFrame(s_FixedDelta);
             EngineScene.RunStarts();
             int steps = 0;

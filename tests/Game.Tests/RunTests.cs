@@ -1,3 +1,5 @@
+using System;
+using Object = UnityEngine.Object;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,19 +13,112 @@ public class RunTests : Scene
         EngineLoop.Frame();
     }
 
-    [Fact]
-    public void PlayStartsARunThatMovesDownTheSlope()
+    static bool Active(string name)
     {
+        GameObject go = GameObject.Find(name);
+        return go != null && go.activeInHierarchy;
+    }
+
+    static void RunUntil(Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
+            EngineLoop.Frame();
+        Assert.True(done());
+    }
+
+    // A returning player: the tutorial is done and a language was picked.
+    static PlayerController Play()
+    {
+        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
+        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
         MainScene.Load();
         RunFor(1f);
         Click("PlayButton");
-        PlayerController player = Object.FindObjectOfType<PlayerController>();
-        RunFor(2f);
+        RunFor(1f);
+        return Object.FindObjectOfType<PlayerController>();
+    }
+
+    [Fact]
+    public void PlayStartsARunThatMovesDownTheSlope()
+    {
+        PlayerController player = Play();
         Vector3 start = player._VirtualSpacePosition;
         int score = ScoreManager.GetInstance().GetScore();
         RunFor(2f);
+        Assert.Equal(GameState.IN_PLAY, GameManager.Instance._GameState);
         Assert.True(player._VirtualSpacePosition.x > start.x + 10);
         Assert.True(player._VirtualSpacePosition.y < start.y);
         Assert.True(ScoreManager.GetInstance().GetScore() > score);
+    }
+
+    [Fact]
+    public void ATapLeavesTheGroundAndLandsAgain()
+    {
+        PlayerController player = Play();
+        Assert.True(player.IsOnGround());
+        Input.HostPointer(true);
+        EngineLoop.Frame();
+        Input.HostPointer(false);
+        RunFor(0.2f);
+        Assert.True(player.IsInAir());
+        RunUntil(player.IsOnGround, 3f);
+    }
+
+    [Fact]
+    public void ReviveWithEnoughGangajalContinuesTheRunAndSpendsIt()
+    {
+        PlayerController player = Play();
+        RunUntil(() => Active("RevivePopup"), 60f);
+        int gangajal = GangajalManager.GetTotalGangajal();
+        int score = ScoreManager.GetInstance().GetScore();
+        Click("ReviveButton");
+        Assert.Equal(gangajal - 1, GangajalManager.GetTotalGangajal());
+        RunFor(5f);
+        Assert.False(Active("GameOverScreen"));
+        Assert.Equal(GameState.IN_PLAY, GameManager.Instance._GameState);
+        Assert.True(ScoreManager.GetInstance().GetScore() > score);
+    }
+
+    [Fact]
+    public void ReviveWithTooLittleGangajalDoesNotContinue()
+    {
+        PlayerController player = Play();
+        GangajalManager.ConsumeGangajal(GangajalManager.GetTotalGangajal());
+        RunUntil(() => Active("RevivePopup"), 60f);
+        Vector3 position = player._VirtualSpacePosition;
+        Click("ReviveButton");
+        RunFor(1f);
+        Assert.Equal(0, GangajalManager.GetTotalGangajal());
+        Assert.Equal(position, player._VirtualSpacePosition);
+    }
+
+    static int RunToGameOver()
+    {
+        Play();
+        RunUntil(() => Active("GameOverScreen"), 90f);
+        return ScoreManager.GetInstance().GetScore();
+    }
+
+    [Fact]
+    public void ARunLeftAloneEndsOnTheGameOverScreenWithItsScore()
+    {
+        int score = RunToGameOver();
+        Assert.True(score > 0);
+        Assert.Equal(GameState.IN_END, GameManager.Instance._GameState);
+        Assert.Contains(score.ToString(), GameObject.Find("ScoreText").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void ABetterScoreIsSavedAsTheHighScoreAndAWorseOneIsNot()
+    {
+        int score = RunToGameOver();
+        Restart();
+        Assert.Equal(score, ScoreManager.GetHighScore());
+
+        PlayerPrefs.SetInt(ScoreManager.HIGHSCORE_STRING, score * 100);
+        Restart();
+        RunToGameOver();
+        Restart();
+        Assert.Equal(score * 100, ScoreManager.GetHighScore());
     }
 }

@@ -1,11 +1,16 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts from an empty scene and a fresh program data folder.
+// Each test starts as a new start of the program: an empty scene, a fresh program data folder and
+// the game's static state as it is before anything runs.
 public abstract class Scene : IDisposable
 {
     protected Scene()
@@ -13,6 +18,31 @@ public abstract class Scene : IDisposable
         string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
         EngineLoop.Reset();
+        ResetGameStatics();
+        UnityEngine.Random.InitState(1);
+    }
+
+    // The game's static fields as they are before any of its code runs, taken once.
+    static readonly List<(FieldInfo Field, object Value)> InitialStatics = typeof(GameManager).Assembly.GetTypes()
+        .Where(type => !type.IsGenericTypeDefinition)
+        .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        .Where(field => !field.IsLiteral && !field.IsInitOnly)
+        .Select(field => (field, field.GetValue(null))).ToList();
+
+    // The program stops and starts again with the same data folder.
+    protected static void Restart()
+    {
+        EngineLoop.Reset();
+        ResetGameStatics();
+    }
+
+    static void ResetGameStatics()
+    {
+        foreach ((FieldInfo field, object value) in InitialStatics)
+        {
+            bool emptyCollection = value is ICollection collection && collection.Count == 0 && !(value is Array);
+            field.SetValue(null, emptyCollection ? Activator.CreateInstance(value.GetType()) : value);
+        }
     }
 
     public void Dispose()

@@ -1,0 +1,164 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Rewarded videos from the start's scene: the ad network's stand-in has a video ready and plays it
+// to the end on the next frame.
+public class AdsTests : Scene
+{
+    static void Tap(string name)
+    {
+        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
+    }
+
+    static void Click(string name)
+    {
+        Tap(name);
+        EngineLoop.Frame();
+    }
+
+    static bool Active(string name)
+    {
+        return Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
+    }
+
+    static void RunUntil(Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
+            EngineLoop.Frame();
+        Assert.True(done());
+    }
+
+    static string Card()
+    {
+        return GameObject.Find("NotificationPanel").transform.Cast<Transform>().Single().name;
+    }
+
+    // A returning player, at this rank and with this many letters of the mission word, plays a run.
+    // Static state outlives the stand-in's reset: earlier tests' game-over cards would still hear the
+    // static click event (unloading their scene would have run their OnDisable), and an earlier
+    // tutorial leaves its game mode, which the mode selector sets back to single player.
+    static void Play(int rank = 0, int letters = 0)
+    {
+        typeof(NotificationHandler).GetField("OnClicked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        GameManager.SetGameMode(GameMode.SINGLE_PLAYER);
+        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
+        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        PlayerPrefs.SetInt("PLAYER_RANK", rank);
+        PlayerPrefs.SetInt("PLAYER_MISSION_PROGRESS", letters);
+        MainScene.Load();
+        RunFor(1f);
+        Click("PlayButton");
+    }
+
+    static void PlayToGameOver(int rank = 0, int letters = 0)
+    {
+        Play(rank, letters);
+        RunUntil(() => Active("GameOverScreen"), 90f);
+    }
+
+    // Past the last rank (the start's scene has three) there is no letter to offer, so the game-over
+    // card is the free laddoos.
+    [Fact]
+    public void TheFreeLaddooCardAddsItsLaddoosOnceAfterTheVideo()
+    {
+        PlayToGameOver(rank: 3);
+        Assert.Equal("FREE_BANKCard(Clone)", Card());
+        int laddoos = LaddooController.GetTotalLaddoos();
+        Click("NotificationPanel");
+        RunFor(0.1f);
+        Assert.Equal(laddoos, LaddooController.GetTotalLaddoos());
+        Click("AdWatchedContinueButton");
+        RunFor(1f);
+        Assert.Equal(laddoos + 100, LaddooController.GetTotalLaddoos());
+        Assert.False(Active("AdWatchedContinueButton"));
+    }
+
+    [Fact]
+    public void TheMysteryBoxGrantsItsRolledRewardOnlyAfterTheVideo()
+    {
+        PlayToGameOver();
+        int laddoos = LaddooController.GetTotalLaddoos(), gangajal = GangajalManager.GetTotalGangajal();
+        Click("FreeButton");
+        Tap("CommonRewardButton");
+        Assert.Equal((laddoos, gangajal), (LaddooController.GetTotalLaddoos(), GangajalManager.GetTotalGangajal()));
+        RunFor(0.1f);
+        int wonLaddoos = LaddooController.GetTotalLaddoos() - laddoos, wonGangajal = GangajalManager.GetTotalGangajal() - gangajal;
+        Assert.True(wonLaddoos > 0 ^ wonGangajal > 0);
+        string won = wonLaddoos > 0 ? wonLaddoos + " LADDOO" : wonGangajal + " BOOSTER";
+        Assert.Equal("You won " + won + "!", RewardPopUpUIHandler._Instance._RewardDescription.text);
+        Click("RewardOKButton");
+        RunFor(1f);
+        Assert.False(Active("RewardPopUp"));
+    }
+
+    // The counter doubles with each video revive (1, 2, 4) and the video is offered up to 2.
+    [Fact]
+    public void ReviveByVideoContinuesTheRunUntilTheCounterPassesItsLimit()
+    {
+        Play();
+        for (int revive = 1; revive <= 2; revive++)
+        {
+            RunUntil(() => Active("RevivePopup"), 60f);
+            int score = ScoreManager.GetInstance().GetScore();
+            Click("ReviveVideoButton");
+            RunFor(0.5f);
+            Assert.False(Active("RevivePopup"));
+            Assert.Equal(GameState.IN_PLAY, GameManager.Instance._GameState);
+            Assert.True(ScoreManager.GetInstance().GetScore() > score);
+            Assert.Equal(revive * 2, ReviveScreen.GetReviveAmount());
+        }
+        RunUntil(() => Active("RevivePopup"), 60f);
+        Assert.False(Active("ReviveVideoButton"));
+        Assert.True(Active("RevivePanelWithoutVideo"));
+    }
+
+    [Fact]
+    public void TheLetterCardGivesTheNextMissionLetterAfterTheVideo()
+    {
+        PlayToGameOver(letters: 1);
+        Assert.Equal("LETTER_COLLECTCard(Clone)", Card());
+        int letters = RankAndMissionsHandler.LoadActiveMissionProgress();
+        Click("NotificationPanel");
+        Click("LCFreeButton");
+        RunFor(0.1f);
+        Assert.Equal(letters, RankAndMissionsHandler.LoadActiveMissionProgress());
+        Click("LCOkButton");
+        Assert.Equal(letters + 1, RankAndMissionsHandler.LoadActiveMissionProgress());
+        Assert.Equal("FREE_BANKCard(Clone)", Card());
+    }
+
+    // Offline no video is offered or played, and a box closed without its video holds nothing.
+    [Fact]
+    public void WithoutAWatchedVideoNothingIsGiven()
+    {
+        Environment.SetEnvironmentVariable("DEVICE_ONLINE", "0");
+        try
+        {
+            Play(letters: 1);
+            RunUntil(() => Active("RevivePopup"), 60f);
+            Assert.False(Active("ReviveVideoButton"));
+            RunUntil(() => Active("GameOverScreen"), 10f);
+            Assert.Equal("LETTER_COLLECTCard(Clone)", Card());
+            int letters = RankAndMissionsHandler.LoadActiveMissionProgress();
+            Click("NotificationPanel");
+            Assert.False(Active("LCFreeButton"));
+            int laddoos = LaddooController.GetTotalLaddoos(), gangajal = GangajalManager.GetTotalGangajal();
+            Click("FreeBoostButton");
+            Click("FreeLaddooButton");
+            Click("FreeButton");
+            Click("MysteryBoxCloseButton");
+            RunFor(1f);
+            Assert.Equal(letters, RankAndMissionsHandler.LoadActiveMissionProgress());
+            Assert.Equal((laddoos, gangajal), (LaddooController.GetTotalLaddoos(), GangajalManager.GetTotalGangajal()));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("DEVICE_ONLINE", null);
+        }
+    }
+}

@@ -1,0 +1,309 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Game.SimpleEventSystem;
+using PelviVex.Core.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The multiplayer lobby, from the start, against the game-server stand-in: profile, create, join,
+// list and leave an adda, and the gateway.
+public class LobbyTests : Scene, IDisposable
+{
+    public LobbyTests()
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
+    }
+
+    // What outlives the scene is put back as a program that leaves multiplayer would: windows
+    // closed, single player, the title's back key its own.
+    void IDisposable.Dispose()
+    {
+        for (int i = 0; i < 10; i++)
+            foreach (UIWindow window in Object.FindObjectsOfType<UIWindow>().Where(w => !w.IsClosed))
+                window.Close();
+        GameManager.SetGameMode(GameMode.SINGLE_PLAYER);
+        BackButtonHandler.IsModeSelectorAvailable = false;
+        StartScreenHandler._ShowModeSelector = null;
+        GameServer.Current.Stop();
+        Environment.SetEnvironmentVariable("GAME_SERVER", null);
+        Environment.SetEnvironmentVariable("DEVICE_ONLINE", null);
+        Dispose();
+    }
+
+    static void Click(string name)
+    {
+        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
+        EngineLoop.Frame();
+    }
+
+    static bool Active(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        return go != null && go.activeInHierarchy;
+    }
+
+    static void RunUntil(Func<bool> done, float seconds = 10f)
+    {
+        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
+        {
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        Assert.True(done());
+    }
+
+    static void Type(string text)
+    {
+        foreach (char c in text)
+            Click("Key" + c);
+        Click("KeyAccept");
+    }
+
+    // A program started with its own data folder, by a returning player of the given rank; the
+    // mode selector is up.
+    static void Start(int rank = 2)
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        EngineLoop.Reset();
+        GameManager.SetGameMode(GameMode.SINGLE_PLAYER);
+        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
+        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        PlayerPrefs.SetInt("PLAYER_RANK", rank);
+        MainScene.Load();
+        if (Object.FindObjectOfType<MultiplayerModeHandler>() == null)
+            EngineLoop.LoadScene(MainScene.BuildLobby);
+        RunFor(1.5f);
+        Assert.True(Active("AddaModeSelectorScreen"));
+    }
+
+    // Multiplayer, then past the gateway that a player new to addas sees.
+    static void OpenListing()
+    {
+        Click("MultiplayerButton");
+        if (Active("AddaGatewayPopup"))
+            Click("GatewayCloseButton");
+        Assert.True(Active("AddaListingScreen"));
+    }
+
+    // Name, then a selfie; the profile is registered on the server.
+    static void MakeProfile(string name)
+    {
+        Assert.True(Active("AddaUserInputScreen"));
+        Type(name);
+        Click("PicTakeButton");
+        RunFor(1f);
+        Click("PicConfirmButton");
+        RunUntil(() => MultiplayerModeHandler.GetActivePlayerId() != null);
+    }
+
+    // From the listing: profile first when there is none, then the adda's name; gives its code.
+    static string CreateAdda(string player, string adda)
+    {
+        Click("AddaCreateButton");
+        if (MultiplayerModeHandler.GetActivePlayerId() == null)
+        {
+            MakeProfile(player);
+            Click("AddaSummaryOkButton");
+        }
+        Type(adda);
+        RunUntil(() => Active("AddaSummaryScreen"));
+        return GameObject.Find("AddaCode").GetComponent<Text>().text;
+    }
+
+    static void JoinWithCode(string code)
+    {
+        Click("AddaJoinButton");
+        Type(code);
+    }
+
+    static AddaAPIModel.Details Details(string addaId)
+    {
+        AddaAPIModel.Details details = null;
+        MultiplayerModeHandler.GetAddaAPIManager().GetAddaDetails(addaId, (err, d) => details = d);
+        RunUntil(() => details != null);
+        return details;
+    }
+
+    // The listing's rows, top to bottom.
+    static string[] ListedAddas()
+    {
+        return Object.FindObjectsOfType<AddaListPanel>().Where(p => p.gameObject.activeInHierarchy)
+            .OrderByDescending(p => p.GetComponent<RectTransform>().anchoredPosition.y)
+            .Select(p => p.transform.Find("AddaName").GetComponent<Text>().text).ToArray();
+    }
+
+    [Fact]
+    public void ANewPlayerMakesAProfileWithANameAndASelfie()
+    {
+        Start();
+        OpenListing();
+        Click("AddaCreateButton");
+        MakeProfile("RAVI");
+
+        GameServer.AddaPlayer player = GameServer.Current.AddaPlayers[MultiplayerModeHandler.GetActivePlayerId()];
+        Assert.Equal("RAVI", player.GivenName);
+        Assert.Equal("RAVI", MultiplayerModeHandler.GetActivePlayerName());
+        Assert.True(player.Jpg.Length > 0);
+        Assert.True(Active("AddaSummaryScreen"));
+    }
+
+    [Fact]
+    public void CreatingAnAddaShowsItsCode()
+    {
+        Start();
+        OpenListing();
+        string code = CreateAdda("RAVI", "GANG");
+
+        GameServer.Adda adda = GameServer.Current.Addas.Single();
+        Assert.Equal(adda.Code, code);
+        Assert.Equal(6, code.Length);
+        Assert.Equal("GANG", adda.Name);
+        Assert.True(MultiplayerModeHandler.HasPlayerEverCreatedOrJoinedAdda());
+    }
+
+    [Fact]
+    public void ASecondPlayerJoinsWithTheCodeAndBothAreInTheAdda()
+    {
+        Start();
+        OpenListing();
+        string code = CreateAdda("RAVI", "GANG");
+
+        Start();
+        OpenListing();
+        JoinWithCode(code);
+        RunUntil(() => Active("AddaUserInputScreen"));
+        MakeProfile("MEERA");
+        Click("AddaSummaryOkButton");
+        RunUntil(() => MultiplayerModeHandler.GetNumberOfAddas() == 1);
+
+        AddaAPIModel.Details details = Details(GameServer.Current.Addas.Single().Id);
+        Assert.Equal(new[] { "MEERA", "RAVI" }, details.Participants.Select(p => p.GivenName).OrderBy(n => n));
+        Assert.True(details.CurrentChallenge.IsActive);
+    }
+
+    [Fact]
+    public void TheListingShowsThePlayersAddasAndTheBotAdda()
+    {
+        Start();
+        OpenListing();
+        Assert.Equal(new[] { "BHEEM" }, ListedAddas());
+        string code = CreateAdda("RAVI", "GANG");
+        Click("AddaSummaryOkButton");
+        Click("AddaRefreshButton");
+        RunUntil(() => ListedAddas().Length == 2);
+
+        Assert.Equal(new[] { "BHEEM", code }, ListedAddas());
+    }
+
+    [Fact]
+    public void AWrongCodeIsRefusedAsInvalid()
+    {
+        Start();
+        OpenListing();
+        CreateAdda("RAVI", "GANG");
+        Click("AddaSummaryOkButton");
+        List<object> failures = new List<object>();
+        SimpleEventManager.RegisterForEvent(GameEvents.MP_Listing_Join_Failure_Analytics, failures.Add);
+        JoinWithCode("ZZZZZZ");
+        RunUntil(() => failures.Count == 1);
+
+        Dictionary<ANALYTICS_EVENT_PARAMETERS, object> reason = (Dictionary<ANALYTICS_EVENT_PARAMETERS, object>)failures[0];
+        Assert.Equal(ANALYTICS_STRINGS.WRONG_CODE.ToCustomStr(), reason[ANALYTICS_EVENT_PARAMETERS.REASON]);
+        Assert.Single(GameServer.Current.Addas.Single().Members);
+    }
+
+    [Fact]
+    public void AFullAddaIsRefused()
+    {
+        Start();
+        OpenListing();
+        string code = CreateAdda("RAVI", "GANG");
+        GameServer.Current.AddaCapacity = 1;
+
+        Start();
+        OpenListing();
+        List<object> failures = new List<object>();
+        SimpleEventManager.RegisterForEvent(GameEvents.MP_Listing_Join_Failure_Analytics, failures.Add);
+        JoinWithCode(code);
+        RunUntil(() => failures.Count == 1);
+
+        Dictionary<ANALYTICS_EVENT_PARAMETERS, object> reason = (Dictionary<ANALYTICS_EVENT_PARAMETERS, object>)failures[0];
+        Assert.Equal(ANALYTICS_STRINGS.ADDA_FULL.ToCustomStr(), reason[ANALYTICS_EVENT_PARAMETERS.REASON]);
+        Assert.Null(MultiplayerModeHandler.GetActivePlayerId());
+    }
+
+    [Fact]
+    public void LeavingAnAddaRemovesItFromTheListing()
+    {
+        Start();
+        OpenListing();
+        string code = CreateAdda("RAVI", "GANG");
+        Click("AddaSummaryOkButton");
+        bool left = false;
+        MultiplayerModeHandler.LeaveAdda(GameServer.Current.Addas.Single().Id, () => left = true);
+        RunUntil(() => left);
+        Click("AddaRefreshButton");
+        RunUntil(() => ListedAddas().Length == 1);
+
+        Assert.Equal(new[] { "BHEEM" }, ListedAddas());
+        Assert.Empty(GameServer.Current.Addas);
+        Assert.Equal(0, MultiplayerModeHandler.GetNumberOfAddas());
+    }
+
+    [Fact]
+    public void BelowRankTwoTheGatewayKeepsBheemsAddaLockedAndAtRankTwoItOpens()
+    {
+        Start(rank: 1);
+        Click("MultiplayerButton");
+        Button joinBheem = GameObject.Find("GatewayJoinBheemButton").GetComponent<Button>();
+        Assert.False(joinBheem.interactable);
+        Assert.Equal("Rank 2", GameObject.Find("JoinBheemText").GetComponent<Text>().text);
+        Click("GatewayJoinBheemButton");
+        Assert.True(Active("AddaGatewayPopup"));
+        Assert.False(Active("AddaLoadingScreen"));
+
+        Start(rank: 2);
+        Click("MultiplayerButton");
+        Assert.True(GameObject.Find("GatewayJoinBheemButton").GetComponent<Button>().interactable);
+        Click("GatewayJoinBheemButton");
+        Assert.False(Active("AddaGatewayPopup"));
+        Assert.True(Active("AddaLoadingScreen"));
+    }
+
+    [Fact]
+    public void OfflineMultiplayerShowsTheNoInternetPopupAndNoListing()
+    {
+        Start();
+        Environment.SetEnvironmentVariable("DEVICE_ONLINE", "0");
+        Click("MultiplayerButton");
+
+        Assert.True(Active("NoInternetPopUp"));
+        Assert.False(Active("AddaListingScreen"));
+    }
+
+    [Fact]
+    public void WhenTheServerCannotBeReachedNoProfileIsMadeAndTheCreateFails()
+    {
+        Start();
+        OpenListing();
+        GameServer.Current.Stop();
+        List<object> failures = new List<object>();
+        SimpleEventManager.RegisterForEvent(GameEvents.MP_Create_Adda_Failure_Analytics, failures.Add);
+        Click("AddaCreateButton");
+        Type("RAVI");
+        Click("PicTakeButton");
+        RunFor(1f);
+        Click("PicConfirmButton");
+        RunUntil(() => failures.Count == 1, 30f);
+
+        Dictionary<ANALYTICS_EVENT_PARAMETERS, object> reason = (Dictionary<ANALYTICS_EVENT_PARAMETERS, object>)failures[0];
+        Assert.Equal(ANALYTICS_STRINGS.REQUEST_FAILED.ToCustomStr(), reason[ANALYTICS_EVENT_PARAMETERS.REASON]);
+        Assert.Null(MultiplayerModeHandler.GetActivePlayerId());
+        Assert.False(Active("AddaUserInputScreen"));
+        Assert.True(Active("AddaListingScreen"));
+    }
+}
