@@ -204,9 +204,12 @@ public class AppConfigManager : MonoBehaviour
 		LoadRankInfoToMemory ();
 		LoadPokeInfoToMemory ();
 		LoadSponsorInfoToMemory ();
+		// Listens from Awake: the title screen announces the main menu in its own Start, which
+		// may run before this component's Start.
+		RegisterForDownloadedConfig ();
 	}
 
-	void Start()
+	void RegisterForDownloadedConfig()
 	{
 		SimpleEventManager.RegisterForEvent (GameEvents.Main_Menu_Shown, () => 
 		{
@@ -236,7 +239,10 @@ public class AppConfigManager : MonoBehaviour
 					PopulateFromDownloadedAppConfig(data);
 				});
 		});
+	}
 
+	void Start()
+	{
 		WhatsAppShareImageCacher.Instance.Initialize();
 	}
 

@@ -272,9 +272,6 @@ public static partial class MainScene
         Transform words = Hud.transform.Find("MissionsPanel/WordsList");
         if (words != null)
             words.SetParent(Hud.transform, false);
-        GameHUDHelper service = DailyService<GameHUDHelper>();
-        if (service != null)
-            UnityEngine.Object.DestroyImmediate(service.gameObject);
         GameHUDHelper hudHelper = Hud.AddComponent<GameHUDHelper>();
         GameObject jump = Make("JumpButton", Hud, typeof(RectTransform), typeof(Image), typeof(Animator));
         hudHelper._ButtonHandlerRef = jump.AddComponent<JumpButtonHandler>();
@@ -317,14 +314,6 @@ public static partial class MainScene
     // The version check, its reminder, and the update popup the main screen may show.
     static void BuildVersionUpdate()
     {
-        // GCMController finds the bridge on its own object.
-        GCMController push = DailyService<GCMController>();
-        if (push != null && push.GetComponent<UnityBridge>() == null)
-        {
-            UnityEngine.Object.DestroyImmediate(push.gameObject);
-            DailyService<UnityBridge>().gameObject.AddComponent<GCMController>();
-        }
-
         VersionUpdateManager version = DailyService<VersionUpdateManager>();
         version._UpdateNotificationTitle = "A new version is out";
         version._UpdateNotificationBody = "Update the game for new adventures";

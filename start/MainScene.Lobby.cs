@@ -14,7 +14,7 @@ public static partial class MainScene
 {
     // Called by Build, after the services; public so a test can add the lobby to a scene built
     // without it.
-    public static void BuildLobby()
+    static void BuildLobby()
     {
         GameObject root = Make("Addas", Canvas, typeof(RectTransform));
 

@@ -72,7 +72,6 @@ public static partial class MainScene
         // The game-over cards (a tap on the card is a notification click): Facebook's asks to log in,
         // or to invite once logged in; the bobble's starts the selfie head; the update's opens the store.
         // The card's handler listens to every card's click, so it lives on its card only.
-        Object.FindObjectOfType<FBNotificationHandler>().gameObject.SetActive(false);
         NotificationHandler notifications = Object.FindObjectOfType<NotificationHandler>();
         GameObject fbCard = notifications.GetPrefabForNotificationType(NotificationType.FACEBOOK);
         FBNotificationHandler card = fbCard.AddComponent<FBNotificationHandler>();

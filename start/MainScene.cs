@@ -312,6 +312,8 @@ public static partial class MainScene
         game.AddComponent<TryMe>();
         Canvas = Make("Canvas", null, typeof(RectTransform));
         AddServices(Canvas);
+        // GCMController finds the bridge on its own object.
+        UnityEngine.Object.FindObjectOfType<UnityBridge>().gameObject.AddComponent<GCMController>();
         UnityEngine.Object.FindObjectOfType<NotificationHandler>()._NotificationOnGO = Enum.GetValues(typeof(NotificationType)).Cast<NotificationType>()
             .Select(type => new Notification { _Type = type, _NotificationPrefab = Make(type + "Card", prefabs), _Priority = 1, _Probablity = 1 }).ToArray();
         UnityEngine.Object.FindObjectOfType<MissionUIHandler>()._WordsList = Make("WordsList", hud, typeof(Text), typeof(Outline), typeof(Shadow));
@@ -323,6 +325,7 @@ public static partial class MainScene
         BuildDailyRewardsTutorialSettings();
         BuildAds();
         BuildSocial();
+        BuildLobby();
     }
 
     // The game's single services and screens, each on an object of its own name, when in the build.
@@ -330,12 +333,12 @@ public static partial class MainScene
     {
         "AppConfigManager", "CustomAnalytics", "WSAssistant", "BackButtonHandler", "GenericPopup", "ToastHandler", "GlobalScreenHolder",
         "AudioHandler", "TutorialModeManager", "DailyRewardsHandler", "StoreScreenController", "CoinBank", "Boostbank",
-        "TouchPosition", "InternetConnectionHandler", "RankUpFinishPopUp", "RankUpPositionHelper", "GameHUDHelper", "FireWorks",
+        "TouchPosition", "InternetConnectionHandler", "RankUpFinishPopUp", "RankUpPositionHelper", "FireWorks",
         "HeyZapHandler", "InterstitialHandler", "VectorADHandler", "AdWatchedSuccessController", "MysteryBoxUIHandler", "RewardPopUpUIHandler",
         "LCNotificationController", "GreedyGamesController", "FBHandler", "FBPopUpController", "FBInvitesHandler",
-        "FBShareHandler", "FBNotificationHandler", "LeaderBoardUIController", "BeatFriendController", "GooglePlayGamesController",
+        "FBShareHandler", "LeaderBoardUIController", "BeatFriendController", "GooglePlayGamesController",
         "RateAppController", "SocialSharingManager", "ShareImageGenerator", "ShareImageGeneratorForRankUp", "MainBobbleScript",
-        "BobbleHeadManager", "UnityBridge", "GCMController", "VersionUpdateManager", "PaymentsExperimentController", "ProjectileLauncher",
+        "BobbleHeadManager", "UnityBridge", "VersionUpdateManager", "PaymentsExperimentController", "ProjectileLauncher",
     };
 
     static void AddServices(GameObject canvas)

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -1326,6 +1327,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // As a scene unload: every live component hears OnDisable, then OnDestroy.
+            List<Component> live = Objects.Where(go => !go.m_Destroyed).SelectMany(go => go.m_Components).ToList();
+            live.ForEach(SendOnDisable);
+            live.Where(c => c.m_Awoken && !c.m_Destroyed).ToList().ForEach(c => Call(c, "OnDestroy"));
             foreach (GameObject go in Objects)
             {
                 go.m_Destroyed = true;

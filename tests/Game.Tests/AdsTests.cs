@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,13 +38,8 @@ public class AdsTests : Scene
     }
 
     // A returning player, at this rank and with this many letters of the mission word, plays a run.
-    // Static state outlives the stand-in's reset: earlier tests' game-over cards would still hear the
-    // static click event (unloading their scene would have run their OnDisable), and an earlier
-    // tutorial leaves its game mode, which the mode selector sets back to single player.
     static void Play(int rank = 0, int letters = 0)
     {
-        typeof(NotificationHandler).GetField("OnClicked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        GameManager.SetGameMode(GameMode.SINGLE_PLAYER);
         PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
         PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
         PlayerPrefs.SetInt("PLAYER_RANK", rank);

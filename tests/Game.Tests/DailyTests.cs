@@ -49,6 +49,10 @@ public class DailyTests : Scene, IDisposable
             setUp();
         MainScene.Load();
         RunFor(1f);
+        // A returning player who has played is asked for the mode first, and picks single player.
+        if (Active("SingleplayerButton"))
+            Click("SingleplayerButton");
+        RunFor(1f);
     }
 
     // Today's reward was unlocked 'days' days ago, after 'unlocked' days had been unlocked.
@@ -245,6 +249,9 @@ public class DailyTests : Scene, IDisposable
         Assert.False(Active("SettingsPopUp"));
         Assert.False(Active("ClosePopUp"));
 
+        // On the title, back goes to the mode selector, and from there it asks to quit.
+        Back();
+        Assert.True(Active("AddaModeSelectorScreen"));
         Back();
         Assert.True(Active("ClosePopUp"));
         Back();
@@ -273,8 +280,6 @@ public class DailyTests : Scene, IDisposable
         Back();
         Assert.Equal((1, 1), (notifications, modeSelector));
         Assert.False(Active("ClosePopUp"));
-        Back();
-        Assert.True(Active("ClosePopUp"));
     }
 
     [Fact]

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Game.SimpleEventSystem;
-using PelviVex.Core.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -18,16 +17,8 @@ public class LobbyTests : Scene, IDisposable
         Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
     }
 
-    // What outlives the scene is put back as a program that leaves multiplayer would: windows
-    // closed, single player, the title's back key its own.
     void IDisposable.Dispose()
     {
-        for (int i = 0; i < 10; i++)
-            foreach (UIWindow window in Object.FindObjectsOfType<UIWindow>().Where(w => !w.IsClosed))
-                window.Close();
-        GameManager.SetGameMode(GameMode.SINGLE_PLAYER);
-        BackButtonHandler.IsModeSelectorAvailable = false;
-        StartScreenHandler._ShowModeSelector = null;
         GameServer.Current.Stop();
         Environment.SetEnvironmentVariable("GAME_SERVER", null);
         Environment.SetEnvironmentVariable("DEVICE_ONLINE", null);
@@ -68,14 +59,11 @@ public class LobbyTests : Scene, IDisposable
     static void Start(int rank = 2)
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
-        EngineLoop.Reset();
-        GameManager.SetGameMode(GameMode.SINGLE_PLAYER);
+        Restart();
         PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
         PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
         PlayerPrefs.SetInt("PLAYER_RANK", rank);
         MainScene.Load();
-        if (Object.FindObjectOfType<MultiplayerModeHandler>() == null)
-            EngineLoop.LoadScene(MainScene.BuildLobby);
         RunFor(1.5f);
         Assert.True(Active("AddaModeSelectorScreen"));
     }

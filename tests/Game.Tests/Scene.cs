@@ -26,7 +26,7 @@ public abstract class Scene : IDisposable
     static readonly List<(FieldInfo Field, object Value)> InitialStatics = typeof(GameManager).Assembly.GetTypes()
         .Where(type => !type.IsGenericTypeDefinition)
         .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-        .Where(field => !field.IsLiteral && !field.IsInitOnly)
+        .Where(field => !field.IsLiteral)
         .Select(field => (field, field.GetValue(null))).ToList();
 
     // The program stops and starts again with the same data folder.
@@ -41,7 +41,13 @@ public abstract class Scene : IDisposable
         foreach ((FieldInfo field, object value) in InitialStatics)
         {
             bool emptyCollection = value is ICollection collection && collection.Count == 0 && !(value is Array);
-            field.SetValue(null, emptyCollection ? Activator.CreateInstance(value.GetType()) : value);
+            if (field.IsInitOnly)
+            {
+                if (emptyCollection)
+                    value.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
+            }
+            else
+                field.SetValue(null, emptyCollection ? Activator.CreateInstance(value.GetType()) : value);
         }
     }
 

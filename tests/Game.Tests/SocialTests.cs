@@ -17,12 +17,7 @@ public class SocialTests : Scene, IDisposable
 {
     public SocialTests()
     {
-        FBStandIn.Reset();
-        PhoneApps.Reset();
-        BobbleSDK.Reset();
-        PlayGamesPlatform.Reset();
-        Phone.RefusesCamera = false;
-        Phone.CameraPermissionGranted = false;
+        ResetStandIns();
         // Statics that outlive a scene: the review flag, cached once per process as in one install of
         // the game, and the live head displays, which a scene's unload would deregister.
         typeof(RateAppController).GetField("_ReviewInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
@@ -34,8 +29,19 @@ public class SocialTests : Scene, IDisposable
 
     public new void Dispose()
     {
+        ResetStandIns();
         ForgetSelectedCharacter();
         base.Dispose();
+    }
+
+    static void ResetStandIns()
+    {
+        FBStandIn.Reset();
+        PhoneApps.Reset();
+        BobbleSDK.Reset();
+        PlayGamesPlatform.Reset();
+        Phone.RefusesCamera = false;
+        Phone.CameraPermissionGranted = false;
     }
 
     // The store's cached choice of character, which its Awake does not clear.
@@ -152,6 +158,8 @@ public class SocialTests : Scene, IDisposable
         FBStandIn.SetScore("2002", "Kirmada Raja", 100);
         Start();
         FacebookFromSettings();
+        // The friends' scores come in on the background queue.
+        RunUntil(() => Rows(row => RowText(row, "naam"))[0] == "Indumati", 5f);
         string[] names = Rows(row => RowText(row, "naam"));
         long[] scores = Rows(row => RowText(row, "escore")).Select(long.Parse).ToArray();
         Assert.Equal(new[] { "Indumati", "Kalia", "Raju", "Chutki", "Jaggu", "Dholu", "Kirmada", "Bholu", "Local" }, names);
@@ -167,9 +175,9 @@ public class SocialTests : Scene, IDisposable
             FBStandIn.SetScore("30" + i, "Friend" + i, 5000 + i);
         Start();
         FacebookFromSettings();
+        RunUntil(() => Rows(row => RowText(row, "naam"))[0] == "Friend11", 5f);
         string[] names = Rows(row => RowText(row, "naam"));
         Assert.Equal(10, names.Length);
-        Assert.Equal("Friend11", names[0]);
         Assert.Equal("Me", names[9]);
         Assert.True(Object.FindObjectOfType<LeaderBoardUIController>()._RosterContentParent.transform.Find("Item9/ForMe").gameObject.activeSelf);
     }
@@ -180,11 +188,11 @@ public class SocialTests : Scene, IDisposable
         Start();
         int first = PlayToGameOver("PlayButton");
         Assert.False(Active("BeatFriendScreen"));
-        FBStandIn.SetScore("4001", "Kalia Pehalwan", first + 1);
+        FBStandIn.SetScore("4001", "Kirmada Raja", first + 1);
         Click("LeaderboardLoginButton");
         if (Active("FBLoginPopUp"))
             Click("FBLoginPopUpLoginButton");
-        RunFor(1f);
+        RunUntil(() => Rows(row => RowText(row, "naam")).Contains("Kirmada"), 5f);
         Click("FBLoginSuccessOKButton");
 
         int second = PlayToGameOver("PlayAgainButton", revive: true);
