@@ -312,6 +312,15 @@ public static partial class MainScene
         game.AddComponent<TryMe>();
         Canvas = Make("Canvas", null, typeof(RectTransform));
         AddServices(Canvas);
+        // The drop-off survey, off until the server turns its experiment on.
+        GameObject survey = Make("DropOffSurvey", Canvas, typeof(RectTransform));
+        survey.SetActive(false);
+        DropOffSurveyExperiment dropOff = survey.AddComponent<DropOffSurveyExperiment>();
+        dropOff._DelayThreshold = -1;
+        dropOff._Wallet = Make("Wallet", survey, typeof(RectTransform));
+        dropOff._Carrier = Make("Carrier", survey, typeof(RectTransform));
+        UnityEngine.Object.FindObjectOfType<PaymentsExperimentController>()._PaymentExperiments =
+            new[] { new ExperimentHolder { _Experiment = Experiment.DROP_OFF, _ExperimentObject = survey } };
         // GCMController finds the bridge on its own object.
         UnityEngine.Object.FindObjectOfType<UnityBridge>().gameObject.AddComponent<GCMController>();
         UnityEngine.Object.FindObjectOfType<NotificationHandler>()._NotificationOnGO = Enum.GetValues(typeof(NotificationType)).Cast<NotificationType>()
@@ -338,7 +347,7 @@ public static partial class MainScene
         "LCNotificationController", "GreedyGamesController", "FBHandler", "FBPopUpController", "FBInvitesHandler",
         "FBShareHandler", "LeaderBoardUIController", "BeatFriendController", "GooglePlayGamesController",
         "RateAppController", "SocialSharingManager", "ShareImageGenerator", "ShareImageGeneratorForRankUp", "MainBobbleScript",
-        "BobbleHeadManager", "UnityBridge", "VersionUpdateManager", "PaymentsExperimentController", "ProjectileLauncher",
+        "BobbleHeadManager", "UnityBridge", "VersionUpdateManager", "PaymentsExperimentController", "GameOverEventsBuilder", "MultiplayerFTUEEventsBuilder", "SessionTimeReporter", "CBHAAppsFlyerHelper", "UserManager", "BranchInitializer", "VariousIDController",  "ProjectileLauncher",
     };
 
     static void AddServices(GameObject canvas)

@@ -52,16 +52,7 @@ public class ConfigTests : Scene, IDisposable
         PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
         PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
         MainScene.Load();
-        // The scene's drop-off survey, off until its experiment runs, as the editor sets it (the
-        // start's scene does not have it yet).
-        Survey = new GameObject("DropOffSurvey");
-        Survey.SetActive(false);
-        DropOffSurveyExperiment survey = Survey.AddComponent<DropOffSurveyExperiment>();
-        survey._DelayThreshold = -1;
-        survey._Wallet = new GameObject("Wallet", typeof(RectTransform));
-        survey._Carrier = new GameObject("Carrier", typeof(RectTransform));
-        Object.FindObjectOfType<PaymentsExperimentController>()._PaymentExperiments =
-            new[] { new ExperimentHolder { _Experiment = Experiment.DROP_OFF, _ExperimentObject = Survey } };
+        Survey = GameObject.Find("Canvas").transform.Find("DropOffSurvey").gameObject;
         RunFor(1f);
     }
 
