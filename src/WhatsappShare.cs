@@ -65,7 +65,7 @@ public class WhatsappShare : MonoBehaviour
     }
 
     const string ADDA_SHARE_KEY = "adda";
-    const string DEFAULT_ADDA_SHARE_TEXT = "* invites you to a Bheem Da Adda! Join with the code # in Chhota Bheem Himalayan Adventure:";
+    const string DEFAULT_ADDA_SHARE_TEXT = "* invites you to a Bheem Da Adda! Join with the code #:";
 
     /// <summary>
     /// Invites friends to an adda: the text is the app config's "adda" share text ("*" becomes the

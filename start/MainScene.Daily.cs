@@ -129,7 +129,7 @@ public static partial class MainScene
         MakeButton("SettingsCloseButton", popup, () => settings.CloseSettingsPopUp());
         settings._CreditsPanel = Make("CreditsPanel", popup, typeof(RectTransform));
         settings._CreditsScroll = settings._CreditsPanel.AddComponent<ScrollRect>();
-        DailyText("CreditsText", settings._CreditsPanel, "Chhota Bheem: Himalayan Adventure");
+        DailyText("CreditsText", settings._CreditsPanel, "The runner game");
         MakeButton("CreditsBackButton", settings._CreditsPanel, () => settings.HideCredits());
         settings._CreditsPanel.SetActive(false);
         popup.SetActive(false);

@@ -56,7 +56,7 @@ public static partial class MainScene
         popups._InvitePopUp = invite;
         MakeButton("FBInviteFriendsButton", invite, () => popups.InviteFriends());
         MakeButton("FBInvitePopUpCloseButton", invite, () => popups.CloseInvitePopUp());
-        Object.FindObjectOfType<FBInvitesHandler>()._InviteMessage = "Come and run with me in Chhota Bheem Himalayan Adventure!";
+        Object.FindObjectOfType<FBInvitesHandler>()._InviteMessage = "Come and run with me!";
 
         // The older login popup, on the handler's own object.
         FBLoginPopupController result = fb.gameObject.AddComponent<FBLoginPopupController>();
@@ -106,7 +106,7 @@ public static partial class MainScene
         beat.gameObject.AddComponent<BeatFriendDetector>();
         GameObject screen = SocialHidden("BeatFriendScreen", beat.gameObject);
         beat._BeatFriendScreen = screen;
-        beat._ContentTitle = "I just beat {0} in Chhota Bheem Himalayan Adventure!";
+        beat._ContentTitle = "I just beat {0}!";
         beat._ContentDescription = "I beat {0} with a score of {1}. Can you beat me?";
         (beat._MyName, beat._MyScore, beat._MyFriendsName, beat._MyFriendsScore) = (SocialLabel("MyName", screen), SocialLabel("MyScore", screen), SocialLabel("FriendsName", screen), SocialLabel("FriendsScore", screen));
         beat._MyPic = Make("MyPic", screen).AddComponent<Image>();
@@ -121,8 +121,8 @@ public static partial class MainScene
     {
         SocialSharingManager sharing = Object.FindObjectOfType<SocialSharingManager>();
         WhatsappShare whatsapp = sharing.gameObject.AddComponent<WhatsappShare>();
-        whatsapp._ShareTextForBobble = "Look at me in Chhota Bheem Himalayan Adventure! Make your own bobble head: https://play.google.com/store/apps/details?id=" + Application.identifier;
-        whatsapp._ShareTextForRankUp = "I reached rank {0} in Chhota Bheem Himalayan Adventure! https://play.google.com/store/apps/details?id=" + Application.identifier;
+        whatsapp._ShareTextForBobble = "Look at me! Make your own bobble head: https://play.google.com/store/apps/details?id=" + Application.identifier;
+        whatsapp._ShareTextForRankUp = "I reached rank {0}! https://play.google.com/store/apps/details?id=" + Application.identifier;
 
         // The rank-up screen's buttons (the screen and its share button are the run's part).
         RankUpScene rankUp = Object.FindObjectOfType<RankUpScene>();
