@@ -20,18 +20,6 @@ public class AdsTests : Scene
         EngineLoop.Frame();
     }
 
-    static bool Active(string name)
-    {
-        return Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
-    }
-
-    static void RunUntil(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
-            EngineLoop.Frame();
-        Assert.True(done());
-    }
-
     static string Card()
     {
         return GameObject.Find("NotificationPanel").transform.Cast<Transform>().Single().name;
@@ -40,8 +28,7 @@ public class AdsTests : Scene
     // A returning player, at this rank and with this many letters of the mission word, plays a run.
     static void Play(int rank = 0, int letters = 0)
     {
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        ReturningPlayer();
         PlayerPrefs.SetInt("PLAYER_RANK", rank);
         PlayerPrefs.SetInt("PLAYER_MISSION_PROGRESS", letters);
         MainScene.Load();

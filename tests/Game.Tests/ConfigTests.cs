@@ -49,17 +49,10 @@ public class ConfigTests : Scene, IDisposable
     // A returning player's start: the title screen shows the main menu at once.
     static void StartGame()
     {
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        ReturningPlayer();
         MainScene.Load();
         Survey = GameObject.Find("Canvas").transform.Find("DropOffSurvey").gameObject;
         RunFor(1f);
-    }
-
-    static void Click(string name)
-    {
-        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
-        EngineLoop.Frame();
     }
 
     [Fact]

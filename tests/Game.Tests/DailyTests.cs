@@ -43,8 +43,7 @@ public class DailyTests : Scene, IDisposable
     // A returning player whose tutorial is done and language picked; setUp writes more saved state.
     static void StartReturning(Action setUp = null)
     {
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        ReturningPlayer();
         if (setUp != null)
             setUp();
         MainScene.Load();
@@ -64,12 +63,6 @@ public class DailyTests : Scene, IDisposable
         ZPlayerPrefs.SetString("DR_KEY_LAST_UNLOCKED_TIME", DateTime.Now.AddDays(-days).AddMinutes(-1).ToString());
     }
 
-    static void Click(string name)
-    {
-        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
-        EngineLoop.Frame();
-    }
-
     static void Back()
     {
         Input.HostKeyDown(KeyCode.Escape);
@@ -82,11 +75,6 @@ public class DailyTests : Scene, IDisposable
         EngineLoop.Frame();
         Input.HostPointer(false);
         EngineLoop.Frame();
-    }
-
-    static bool Active(string name)
-    {
-        return Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
     }
 
     static Text TextOf(string name)

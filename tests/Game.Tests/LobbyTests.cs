@@ -25,18 +25,6 @@ public class LobbyTests : Scene, IDisposable
         Dispose();
     }
 
-    static void Click(string name)
-    {
-        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
-        EngineLoop.Frame();
-    }
-
-    static bool Active(string name)
-    {
-        GameObject go = GameObject.Find(name);
-        return go != null && go.activeInHierarchy;
-    }
-
     static void RunUntil(Func<bool> done, float seconds = 10f)
     {
         for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
@@ -60,8 +48,7 @@ public class LobbyTests : Scene, IDisposable
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
         Restart();
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        ReturningPlayer();
         PlayerPrefs.SetInt("PLAYER_RANK", rank);
         MainScene.Load();
         RunFor(1.5f);

@@ -25,16 +25,10 @@ public class PickupsTests : Scene
         EngineLoop.Frame();
     }
 
-    static bool Active(string name)
-    {
-        return Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
-    }
-
     // A returning player who has done the tutorial, with what earlier sessions saved.
     static void Load(params (string key, int value)[] saved)
     {
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        ReturningPlayer();
         foreach (var (key, value) in saved)
             ZPlayerPrefs.SetInt(key, value);
         MainScene.Load();

@@ -7,30 +7,10 @@ using Xunit;
 
 public class RunTests : Scene
 {
-    static void Click(string name)
-    {
-        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
-        EngineLoop.Frame();
-    }
-
-    static bool Active(string name)
-    {
-        GameObject go = GameObject.Find(name);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static void RunUntil(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
-            EngineLoop.Frame();
-        Assert.True(done());
-    }
-
     // A returning player: the tutorial is done and a language was picked.
     static PlayerController Play()
     {
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        ReturningPlayer();
         MainScene.Load();
         RunFor(1f);
         Click("PlayButton");

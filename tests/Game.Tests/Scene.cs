@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -54,6 +55,31 @@ public abstract class Scene : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
+    }
+
+    protected static void Click(string name)
+    {
+        UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
+        EngineLoop.Frame();
+    }
+
+    protected static bool Active(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
+    }
+
+    protected static void RunUntil(Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
+            EngineLoop.Frame();
+        Assert.True(done());
+    }
+
+    // A returning player: the tutorial is done and a language was picked.
+    protected static void ReturningPlayer()
+    {
+        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
+        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
     }
 
     protected static void RunFor(float seconds)

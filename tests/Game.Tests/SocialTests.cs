@@ -56,23 +56,10 @@ public class SocialTests : Scene, IDisposable
         EngineLoop.Frame();
     }
 
-    static bool Active(string name)
-    {
-        return Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
-    }
-
-    static void RunUntil(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
-            EngineLoop.Frame();
-        Assert.True(done());
-    }
-
     // A returning player: the tutorial is done and a language was picked.
     static void Start()
     {
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        ReturningPlayer();
         MainScene.Load();
         RunFor(1f);
     }

@@ -8,29 +8,10 @@ using Object = UnityEngine.Object;
 
 public class StoreTests : Scene
 {
-    static void Click(string name)
-    {
-        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
-        EngineLoop.Frame();
-    }
-
-    static bool Active(string name)
-    {
-        return Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
-    }
-
-    static void RunUntil(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
-            EngineLoop.Frame();
-        Assert.True(done());
-    }
-
     // A returning player on the title screen, with exactly this many laddoos.
     static void Start(int laddoos)
     {
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        ReturningPlayer();
         MainScene.Load();
         RunFor(1f);
         LaddooController.ResetLadoos();
