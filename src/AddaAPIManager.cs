@@ -154,6 +154,52 @@ public class AddaAPIManager
         });
     }
 
+    /// <summary>
+    /// Tells the adda's other players that the active player now holds the challenge's top score.
+    /// </summary>
+    public void SendHighestScoreNotifications(Details details)
+    {
+        Send(HTTPMethods.Post, "notify/highestScore", new Dictionary<string, string> { { "adda_id", details.AddaID } }, (err, answer) =>
+        {
+            if (err != null)
+            {
+                Debug.LogWarning("[AddaAPI] highest score notification: " + err);
+            }
+        });
+    }
+
+    /// <summary>
+    /// Tells each listed player that the active player has just beaten their score.
+    /// </summary>
+    public void SendBeatScoreNotifications(Details details, string[] beatenPlayerIds)
+    {
+        Dictionary<string, string> fields = new Dictionary<string, string> { { "adda_id", details.AddaID }, { "beaten_ids", string.Join(",", beatenPlayerIds) } };
+        Send(HTTPMethods.Post, "notify/beatScore", fields, (err, answer) =>
+        {
+            if (err != null)
+            {
+                Debug.LogWarning("[AddaAPI] beat score notification: " + err);
+            }
+        });
+    }
+
+    /// <summary>
+    /// Sends a poke to a participant (issue 12's call, smallest form); limitHit runs before onDone
+    /// when the server refuses more pokes for that participant.
+    /// </summary>
+    public void PokeParticipantInAdda(Details details, Participant participant, PokeType type, Action<string> onDone, Action limitHit)
+    {
+        Dictionary<string, string> fields = new Dictionary<string, string> { { "adda_id", details.AddaID }, { "to_id", participant.ParticipantID }, { "poke_type", type.ToString() } };
+        Send(HTTPMethods.Post, "poke", fields, (err, answer) =>
+        {
+            if (err == null && answer.ContainsKey("limit_hit") && (bool)answer["limit_hit"])
+            {
+                limitHit();
+            }
+            onDone(err);
+        });
+    }
+
     void SendForDetails(HTTPMethods method, string path, Dictionary<string, string> fields, Action<string, Details> onDone)
     {
         Send(method, path, fields, (err, answer) =>

@@ -8,8 +8,10 @@ public struct PokeConfigInfo
 	public PokeType _type;
     public string _displayText;
     public Sprite _displayImage;
-	public PokeConfigInfo(PokeType type = PokeType.None, string displayText = "", Sprite displayImage = null)
+    public string _playerName;
+	public PokeConfigInfo(PokeType type = PokeType.None, string displayText = "", Sprite displayImage = null, string playerName = "")
 	{
+        _playerName = playerName;
 		_type = type;
         _displayText = displayText;
         _displayImage = displayImage;

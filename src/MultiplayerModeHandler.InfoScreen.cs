@@ -1,14 +1,30 @@
+using System.Collections.Generic;
 using UnityEngine;
 using PelviVex.Core.UI;
 
 /// <summary>
-/// The adda lobby's link to the adda's own screen (AddaInfoScreen, issue 11): entering an adda
-/// opens it, and the forced-create screen reaches it. Out of the build until AddaInfoScreen joins
-/// it; until then ShowAdda marks the adda entered and opens nothing.
+/// The adda lobby's link to the adda's own screen (AddaInfoScreen): entering an adda opens it, and
+/// the forced-create screen reaches it. Also the adda screen's own state: the notes wallet, the
+/// boosts carried between plays of a challenge, the free-play count, the rank rewards, the
+/// score-notification flags and the per-challenge analytics counters, kept in PlayerPrefs.
 /// </summary>
 public partial class MultiplayerModeHandler
 {
     public AddaInfoScreen _AddaInfoScreen;
+
+    // Notes a finishing rank earns (rank 1 first); ranks past the end earn nothing.
+    public static int[] _RewardsForRank = { 100, 50, 25 };
+
+    // Plays of a challenge that need no video or notes before a replay costs one.
+    public const int NUM_FREE_PLAYS = 1;
+
+    private const string KEY_DEFAULT_BOOSTS = "ADDA_DEFAULT_BOOSTS";
+    private const string KEY_FREE_PLAYS_USED = "ADDA_FREE_PLAYS_USED_";
+    private const string KEY_CHECK_HIGHEST_SCORE = "ADDA_CHECK_HIGHEST_SCORE";
+    private const string KEY_CHECK_BEAT_SCORE = "ADDA_CHECK_BEAT_SCORE";
+
+    // The last leaderboard seen for each challenge, to find whom the player has just passed.
+    private static readonly Dictionary<string, List<AddaAPIModel.Participant>> _OldSortedParticipants = new Dictionary<string, List<AddaAPIModel.Participant>>();
 
     public static AddaInfoScreen GetAddaInfoScreenRef()
     {
@@ -18,5 +34,111 @@ public partial class MultiplayerModeHandler
     static partial void ShowAddaInfoScreen(AddaAPIModel.Details details, string playerId, UIWindow[] history)
     {
         _Instance._AddaInfoScreen.Show(details, GetAddaAPIManager(), playerId, history);
+    }
+
+    // False, taking nothing, when the wallet holds fewer notes than asked.
+    public static bool SpendNotes(int notes)
+    {
+        if (notes < 0 || GetNumberOfNotes() < notes)
+        {
+            return false;
+        }
+        AddNotes(-notes);
+        return true;
+    }
+
+    public static int GetRewardForRank(int rank)
+    {
+        return rank >= 1 && rank <= _RewardsForRank.Length ? _RewardsForRank[rank - 1] : 0;
+    }
+
+    public static void ClearLastChallengePlayedIID(string addaId)
+    {
+        PlayerPrefs.DeleteKey(KEY_LAST_CHALLENGE_PLAYED + addaId);
+    }
+
+    // The boosts the player took into the last play, offered again on a replay of the challenge.
+    public static int GetDefaultNumberOfBoosts()
+    {
+        return PlayerPrefs.GetInt(KEY_DEFAULT_BOOSTS, 0);
+    }
+
+    public static void ClearDefaultNumberOfBoosts()
+    {
+        PlayerPrefs.DeleteKey(KEY_DEFAULT_BOOSTS);
+    }
+
+    // Boosts bought on top of the default: they join the default and the challenge's bought count.
+    public static void SetBoostBoughtInSession(int bought)
+    {
+        if (bought <= 0)
+        {
+            return;
+        }
+        PlayerPrefs.SetInt(KEY_DEFAULT_BOOSTS, GetDefaultNumberOfBoosts() + bought);
+        PlayerPrefs.SetInt(KEY_BOOSTS_BOUGHT, GetTotalBoostBoughtInChallenge() + bought);
+    }
+
+    // True while the plays started in the adda's current challenge stay below the free ones (the
+    // store offers Play), false once a replay must be paid for with a video or notes.
+    public static bool CheckIfNumFreePlaysExceededForChallenge(string addaId)
+    {
+        return PlayerPrefs.GetInt(KEY_FREE_PLAYS_USED + addaId, 0) < NUM_FREE_PLAYS;
+    }
+
+    public static void ResetNumFreePlaysExceededForChallenge(string addaId)
+    {
+        PlayerPrefs.DeleteKey(KEY_FREE_PLAYS_USED + addaId);
+    }
+
+    public static bool ShouldCheckHighestScore()
+    {
+        return PlayerPrefs.GetInt(KEY_CHECK_HIGHEST_SCORE, 0) == 1;
+    }
+
+    public static void SetCheckHighestScore(bool check)
+    {
+        PlayerPrefs.SetInt(KEY_CHECK_HIGHEST_SCORE, check ? 1 : 0);
+    }
+
+    public static bool ShouldCheckBeatScore()
+    {
+        return PlayerPrefs.GetInt(KEY_CHECK_BEAT_SCORE, 0) == 1;
+    }
+
+    public static void SetCheckBeatScore(bool check)
+    {
+        PlayerPrefs.SetInt(KEY_CHECK_BEAT_SCORE, check ? 1 : 0);
+    }
+
+    // Null when no leaderboard of that challenge was seen yet.
+    public static List<AddaAPIModel.Participant> GetOldSortedParticipants(string challengeIID)
+    {
+        List<AddaAPIModel.Participant> old;
+        return _OldSortedParticipants.TryGetValue(challengeIID, out old) ? old : null;
+    }
+
+    public static void SetOldSortedParticipants(string challengeIID, List<AddaAPIModel.Participant> participants)
+    {
+        _OldSortedParticipants[challengeIID] = new List<AddaAPIModel.Participant>(participants);
+    }
+
+    public static void IncrementTotalPokeCountPerChallenge()
+    {
+        PlayerPrefs.SetInt(KEY_POKES_SENT, GetTotalPokeSentInChallenge() + 1);
+    }
+
+    public static void IncrementReplaysCountInChallenge()
+    {
+        PlayerPrefs.SetInt(KEY_REPLAYS, GetTotalReplaysInChallenge() + 1);
+    }
+
+    // Issue 12's entry to a challenge from the adda screen, in its smallest form: the challenge is
+    // recorded as played in this adda, the play counts against the free ones, and the run starts with the challenge type's configuration.
+    public static void InitChallengeMode(AddaAPIModel.Details details, int boosts, PokeConfigInfo[] pokes, OpponentPlayerInfo[] opponents, bool didWatchAd = false, bool didSpendNotes = false)
+    {
+        PlayerPrefs.SetString(KEY_LAST_CHALLENGE_PLAYED + details.AddaID, details.CurrentChallenge.ChallengeIID);
+        PlayerPrefs.SetInt(KEY_FREE_PLAYS_USED + details.AddaID, PlayerPrefs.GetInt(KEY_FREE_PLAYS_USED + details.AddaID, 0) + 1);
+        _Instance.StartChallenge((int)details.CurrentChallenge.Type);
     }
 }

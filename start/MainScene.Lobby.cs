@@ -97,7 +97,9 @@ public static partial class MainScene
     static AddaListingScreen BuildListingScreen(GameObject root)
     {
         AddaListingScreen listing = LobbyWindow("AddaListingScreen", root).AddComponent<AddaListingScreen>();
-        LobbySet(listing, "_NoteButton", LobbyTapButton("NotesButton", listing.gameObject, "Notes").gameObject.AddComponent<AddaNotesButton>());
+        AddaNotesButton notesButton = LobbyTapButton("NotesButton", listing.gameObject, "Notes").gameObject.AddComponent<AddaNotesButton>();
+        LobbySet(notesButton, "_Frames", new[] { Make("Frame0", notesButton.gameObject), Make("Frame1", notesButton.gameObject) });
+        LobbySet(listing, "_NoteButton", notesButton);
 
         ControlList list = Make("AddaList", listing.gameObject, typeof(RectTransform)).AddComponent<ControlList>();
         list.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 500);

@@ -335,6 +335,7 @@ public static partial class MainScene
         BuildAds();
         BuildSocial();
         BuildLobby();
+        BuildAdda();
     }
 
     // The game's single services and screens, each on an object of its own name, when in the build.

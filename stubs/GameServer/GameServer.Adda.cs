@@ -67,6 +67,7 @@ public sealed partial class GameServer
 
     private void AddAddaRoutes()
     {
+        AddAddaScreenRoutes();
         Route("POST", "/adda/player/register", request =>
         {
             Dictionary<string, string> p = Params(request);

@@ -168,6 +168,7 @@ public class LobbyTests : Scene, IDisposable
         Assert.Equal(new[] { "BHEEM" }, ListedAddas());
         string code = CreateAdda("RAVI", "GANG");
         Click("AddaSummaryOkButton");
+        Click("AddaInfoBackButton");
         Click("AddaRefreshButton");
         RunUntil(() => ListedAddas().Length == 2);
 
@@ -218,6 +219,7 @@ public class LobbyTests : Scene, IDisposable
         OpenListing();
         string code = CreateAdda("RAVI", "GANG");
         Click("AddaSummaryOkButton");
+        Click("AddaInfoBackButton");
         bool left = false;
         MultiplayerModeHandler.LeaveAdda(GameServer.Current.Addas.Single().Id, () => left = true);
         RunUntil(() => left);

@@ -1,0 +1,272 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The adda's own screen, from the start, against the game-server stand-in: two players in one
+// adda (RAVI created it, MEERA joined), the leaderboard, the boost and notes stores, the
+// notifications and the winner's claim.
+public class AddaTests : Scene, IDisposable
+{
+    string _code, _ravi, _meera, _raviFolder, _meeraFolder;
+
+    public AddaTests()
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
+    }
+
+    void IDisposable.Dispose()
+    {
+        GameServer.Current.Stop();
+        Environment.SetEnvironmentVariable("GAME_SERVER", null);
+        Dispose();
+    }
+
+    static void Click(string name)
+    {
+        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
+        EngineLoop.Frame();
+    }
+
+    static bool Active(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        return go != null && go.activeInHierarchy;
+    }
+
+    static string TextOf(string path)
+    {
+        return GameObject.Find(path).GetComponent<Text>().text;
+    }
+
+    static void RunUntil(Func<bool> done, float seconds = 10f)
+    {
+        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
+        {
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        Assert.True(done());
+    }
+
+    static void Type(string text)
+    {
+        foreach (char c in text)
+            Click("Key" + c);
+        Click("KeyAccept");
+    }
+
+    // The program started on a player's data folder, past the mode selector to the listing.
+    static void Start(string folder)
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+        Restart();
+        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
+        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        PlayerPrefs.SetInt("PLAYER_RANK", 2);
+        MainScene.Load();
+        RunFor(1.5f);
+        Assert.True(Active("AddaModeSelectorScreen"));
+    }
+
+    static void OpenListing()
+    {
+        Click("MultiplayerButton");
+        if (Active("AddaGatewayPopup"))
+            Click("GatewayCloseButton");
+        Assert.True(Active("AddaListingScreen"));
+    }
+
+    static string MakeProfile(string name)
+    {
+        Type(name);
+        Click("PicTakeButton");
+        RunFor(1f);
+        Click("PicConfirmButton");
+        RunUntil(() => MultiplayerModeHandler.GetActivePlayerId() != null);
+        Click("AddaSummaryOkButton");
+        return MultiplayerModeHandler.GetActivePlayerId();
+    }
+
+    // RAVI creates the adda and MEERA joins it; MEERA's program stays up.
+    void TwoPlayers()
+    {
+        _raviFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        _meeraFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Start(_raviFolder);
+        OpenListing();
+        Click("AddaCreateButton");
+        _ravi = MakeProfile("RAVI");
+        Type("GANG");
+        RunUntil(() => Active("AddaSummaryScreen"));
+        _code = TextOf("AddaCode");
+        Click("AddaSummaryOkButton");
+
+        Start(_meeraFolder);
+        OpenListing();
+        Click("AddaJoinButton");
+        Type(_code);
+        RunUntil(() => Active("AddaUserInputScreen"));
+        _meera = MakeProfile("MEERA");
+        RunUntil(() => MultiplayerModeHandler.GetNumberOfAddas() == 1);
+    }
+
+    static GameServer.Adda Adda()
+    {
+        return GameServer.Current.Addas.Single();
+    }
+
+    // Both played the running challenge, as the server records a posted score.
+    void Scores(long ravi, long meera)
+    {
+        foreach ((string id, long score) in new[] { (_ravi, ravi), (_meera, meera) })
+        {
+            Adda().Participants[id]["score"] = score;
+            Adda().Participants[id]["scored_at_ts"] = 1L;
+            Adda().Participants[id]["last_challenge_iid_played"] = Adda().ChallengeIid;
+            Adda().ParticipantVersions[id]++;
+        }
+    }
+
+    // Joining put MEERA in the adda's screen; back on the listing, a tap on the adda's row opens
+    // it again with the server's latest.
+    void EnterAdda()
+    {
+        Click("AddaInfoBackButton");
+        RunUntil(() => Active("AddaRow_" + _code));
+        Click("AddaRow_" + _code);
+        RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name").Length > 0);
+    }
+
+    // Play opens once the challenge clock has ticked, a real second after the screen shows.
+    static void WaitForTheChallengeClock()
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < 1.5)
+        {
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
+    [Fact]
+    public void TheLeaderboardListsThePlayersHighestScoreFirst()
+    {
+        TwoPlayers();
+        Scores(ravi: 300, meera: 500);
+        EnterAdda();
+
+        Assert.Equal(new[] { "MEERA", "RAVI" }, new[] { TextOf("AddaPlayerPanel0/Name"), TextOf("AddaPlayerPanel1/Name") });
+        Assert.Equal(new[] { "500", "300" }, new[] { TextOf("AddaPlayerPanel0/Score"), TextOf("AddaPlayerPanel1/Score") });
+        Assert.False(Active("AddaPlayerPanel2/Name"));
+    }
+
+    [Fact]
+    public void ABoostSpendsItsNotesAndWithTooFewNotesNothingIsSpent()
+    {
+        TwoPlayers();
+        MultiplayerModeHandler.AddNotes(60);
+        EnterAdda();
+        WaitForTheChallengeClock();
+        Click("AddaPlayButton");
+        RunUntil(() => Active("AddaBoostStore"));
+
+        Click("BoostGetButton");
+        Assert.Equal(10, MultiplayerModeHandler.GetNumberOfNotes());
+        Assert.Equal(1, Object.FindObjectOfType<AddaBoostStore>().Boosts);
+        Click("BoostGetButton");
+        Assert.Equal(10, MultiplayerModeHandler.GetNumberOfNotes());
+        Assert.False(MultiplayerModeHandler.SpendNotes(11));
+        Assert.Equal(10, MultiplayerModeHandler.GetNumberOfNotes());
+    }
+
+    [Fact]
+    public void ClosingTheBoostStoreWithoutPlayingKeepsTheFreePlay()
+    {
+        TwoPlayers();
+        EnterAdda();
+        WaitForTheChallengeClock();
+        Click("AddaPlayButton");
+        RunUntil(() => Active("AddaBoostStore"));
+        Assert.True(Active("BoostPlayButton"));
+        Click("BoostStoreCloseButton");
+        WaitForTheChallengeClock();
+        Click("AddaPlayButton");
+        RunUntil(() => Active("AddaBoostStore"));
+
+        Assert.True(Active("BoostPlayButton"));
+        Assert.False(Active("BoostReplayVideoButton"));
+    }
+
+    [Fact]
+    public void ANotesPackRefusedByBillingGrantsNothing()
+    {
+        TwoPlayers();
+        EnterAdda();
+        Click("AddaInfoNotesButton");
+        Assert.True(Active("AddaNotesStore"));
+        Click("NotesPackButton1");
+        RunFor(1f);
+
+        Assert.Equal(0, MultiplayerModeHandler.GetNumberOfNotes());
+        Assert.True(Active("AddaNotesStore"));
+    }
+
+    [Fact]
+    public void TheOtherPlayersHighestScoreNotificationIsListed()
+    {
+        const string message = "MEERA has the highest score in GANG!";
+        TwoPlayers();
+        Scores(ravi: 300, meera: 500);
+        MultiplayerModeHandler.SetCheckHighestScore(true);
+        EnterAdda();
+        RunUntil(() => GameServer.Current.AddaPlayers[_ravi].Notifications.Any(n => (string)n["message"] == message));
+        Assert.False(MultiplayerModeHandler.ShouldCheckHighestScore());
+
+        Start(_raviFolder);
+        RunUntil(() => TextOf("NotificationCount") == "" + GameServer.Current.AddaPlayers[_ravi].Notifications.Count);
+        Click("NotificationsButton");
+        RunFor(0.5f);
+
+        Assert.Contains(message, Object.FindObjectsOfType<AddaNotificationListPanel>().Where(p => p.gameObject.activeInHierarchy)
+            .Select(p => p.GetComponentInChildren<Text>().text));
+    }
+
+    [Fact]
+    public void PassingAPlayerSeenAheadBeforeNotifiesOnlyThatPlayer()
+    {
+        TwoPlayers();
+        Scores(ravi: 300, meera: 100);
+        EnterAdda();
+        Scores(ravi: 300, meera: 500);
+        MultiplayerModeHandler.SetCheckBeatScore(true);
+        EnterAdda();
+        RunUntil(() => GameServer.Current.AddaPlayers[_ravi].Notifications.Any(n => (string)n["message"] == "MEERA beat your score in GANG!"));
+
+        Assert.False(MultiplayerModeHandler.ShouldCheckBeatScore());
+        Assert.DoesNotContain(GameServer.Current.AddaPlayers[_meera].Notifications, n => ((string)n["message"]).Contains("beat"));
+    }
+
+    [Fact]
+    public void TheWinnerClaimsTheRewardOnce()
+    {
+        TwoPlayers();
+        Scores(ravi: 300, meera: 500);
+        // MEERA played the challenge, which has now ended.
+        PlayerPrefs.SetString("ADDA_LAST_CHALLENGE_PLAYED_" + Adda().Id, Adda().ChallengeIid);
+        Adda().ChallengeEnd = 0;
+        EnterAdda();
+        RunUntil(() => Active("AddaWinnerScreen"));
+
+        Click("WinnerClaimButton");
+        Assert.Equal(MultiplayerModeHandler.GetRewardForRank(1), MultiplayerModeHandler.GetNumberOfNotes());
+        Assert.False(Active("WinnerClaimButton"));
+        Click("AddaRefreshInfoButton");
+        RunFor(1f);
+        Assert.Equal(100, MultiplayerModeHandler.GetNumberOfNotes());
+        Assert.Null(MultiplayerModeHandler.GetLastChallengePlayedIID(Adda().Id));
+    }
+}
