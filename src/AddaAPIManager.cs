@@ -200,6 +200,16 @@ public class AddaAPIManager
         });
     }
 
+    /// <summary>
+    /// Sends the active player's final score of the adda's current challenge; the server keeps the
+    /// player's best of that challenge and answers with the adda's details.
+    /// </summary>
+    public void SubmitScore(Details details, long score, Action<string, Details> onDone)
+    {
+        Dictionary<string, string> fields = new Dictionary<string, string> { { "adda_id", details.AddaID }, { "challenge_iid", details.CurrentChallenge.ChallengeIID }, { "score", score.ToString() } };
+        SendForDetails(HTTPMethods.Post, "score/submit", fields, onDone);
+    }
+
     void SendForDetails(HTTPMethods method, string path, Dictionary<string, string> fields, Action<string, Details> onDone)
     {
         Send(method, path, fields, (err, answer) =>

@@ -43,9 +43,18 @@ public class AddaChallengeModeHandler : MonoBehaviour
 	ChallengeTypeEvaluator _activeChallengeEvaluator;
 
 	bool _evaluateChallenge;
+	int _currentPlayerHighestScore;
+
+	static AddaChallengeModeHandler _Instance;
+
+	public static AddaChallengeModeHandler GetInstance()
+	{
+		return _Instance;
+	}
 
 	void Awake()
 	{
+		_Instance = this;
 		MultiplayerModeHandler mmh = GetComponent<MultiplayerModeHandler>();
 
 		_challengeEvaluator = new Dictionary<AddaChallengeType, ChallengeTypeEvaluator>();
@@ -79,6 +88,8 @@ public class AddaChallengeModeHandler : MonoBehaviour
 		// Throws if the context type has no evaluator, which includes None since only three types
 		// are registered.
 		_activeChallengeEvaluator = _challengeEvaluator[context._type];
+		AddaAPIModel.Participant self = ChallengeLeader.Self(context);
+		_currentPlayerHighestScore = self == null ? 0 : (int)self.CurrentChallengeScore;
 		_activeChallengeEvaluator.Initialize(context);
 		_activeChallengeEvaluator.UpdateHUD();
 
@@ -137,6 +148,19 @@ public class AddaChallengeModeHandler : MonoBehaviour
 	public AddaChallengeType GetActiveChallengeType()
 	{
 		return _ActiveChallengeType;
+	}
+
+	public ChallengeTypeEvaluator GetActiveChallengeEvaluator()
+	{
+		return _activeChallengeEvaluator;
+	}
+
+	// The player's best in this challenge: the one brought into the run, or this run's score once
+	// it is higher.
+	public int GetChallengeCurrentPlayerHighestScore()
+	{
+		int run = _activeChallengeEvaluator == null ? 0 : _activeChallengeEvaluator.GetFinalScore();
+		return Math.Max(_currentPlayerHighestScore, run);
 	}
 
 	#endregion

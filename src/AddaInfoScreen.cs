@@ -249,8 +249,9 @@ public class AddaInfoScreen : MonoBehaviour
     {
         AddaAPIModel.PokeReceiver pokeReceiver = AddaAPIUtils.PokeReceiverForID(addaDetails, playerId);
         List<PokeConfigInfo> configInfo = new List<PokeConfigInfo>();
-        // Pokes from participants without a panel are skipped.
-        for (int i = 0; i < pokeReceiver.Pokes.Count; i++)
+        // Pokes from participants without a panel are skipped; a player never poked has no
+        // receiver record.
+        for (int i = 0; pokeReceiver != null && i < pokeReceiver.Pokes.Count; i++)
         {
             AddaPlayerPanel playerPanel = FindPanelForPlayerId(pokeReceiver.Pokes[i].FromParticipantID);
             if (playerPanel == null)
@@ -1086,26 +1087,28 @@ public class AddaInfoScreen : MonoBehaviour
 
     void StartPokeAnimation(String fromPlayer, String toPlayer, PokeType pokeType, Action onComplete)
     {
-        // None is a placeholder slot, not an animatable poke. Returning early means onComplete
-        // never runs, so an animation chain waiting on it stops.
+        // None is a placeholder slot, not an animatable poke. An early return still runs
+        // onComplete, so an animation chain waiting on it goes on to the next poke.
         if (pokeType == PokeType.None)
         {
+            if (onComplete != null) onComplete();
             return;
         }
 
         Sprite pokeSprite = GetPokeIconFor(pokeType);
         if (pokeSprite == null)
         {
+            if (onComplete != null) onComplete();
             return;
         }
 
         AddaPlayerPanel fromPanel = FindPanelForPlayerId(fromPlayer);
         AddaPlayerPanel toPanel = FindPanelForPlayerId(toPlayer);
 
-        // Without both panels there is nothing to animate between. onComplete is skipped here as
-        // well.
+        // Without both panels there is nothing to animate between; the chain goes on.
         if (fromPanel == null || toPanel == null)
         {
+            if (onComplete != null) onComplete();
             return;
         }
 

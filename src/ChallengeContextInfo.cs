@@ -12,4 +12,7 @@ public struct ChallengeContextInfo
     /// A struct, so copies share this array but not the other fields.
     /// </summary>
     public string[] _gameTerrains;
+    // The adda the run is played in and the player's participant id there; null outside an adda.
+    public AddaAPIModel.Details _details;
+    public string _participantId;
 }

@@ -8,6 +8,7 @@ internal class HighScoreChallengeEvaluator : ChallengeTypeEvaluator
 	ScoreManager _scoreManagerRef;
 	MultiplayerModeHandler _MultiplayerModeHandler;
 	int _currentHighest;
+	int _currentScore;
 
 	public HighScoreChallengeEvaluator(Action highScoreCallback, MultiplayerModeHandler mmRef)
 	{
@@ -22,11 +23,13 @@ internal class HighScoreChallengeEvaluator : ChallengeTypeEvaluator
 		this.callBackMade = false;
 		// The best so far starts from the context's _highScore.
 		_currentHighest = _context._highScore;
+		_currentScore = 0;
 	}
 	
 	public void Evaluate()
 	{
 		int currentScore = _scoreManagerRef.GetScore();
+		_currentScore = currentScore;
 		_MultiplayerModeHandler.SetScore(currentScore);
 
 		// Only a higher score beats the best; the callback fires at most once per run even as
@@ -50,5 +53,15 @@ internal class HighScoreChallengeEvaluator : ChallengeTypeEvaluator
 	public void UpdateHUD()
 	{
 		_MultiplayerModeHandler.SetHighScoreHUD();
+	}
+
+	public int GetFinalScore()
+	{
+		return _currentScore;
+	}
+
+	public AddaAPIModel.Participant GetCurrentLeader()
+	{
+		return ChallengeLeader.Find(_context, GetFinalScore());
 	}
 }

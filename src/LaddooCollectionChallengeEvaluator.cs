@@ -8,6 +8,7 @@ internal class LaddooCollectionChallengeEvaluator : ChallengeTypeEvaluator
 	bool callBackMade = false;
 	MultiplayerModeHandler _MultiplayerModeHandler;
 	int _currentHighest;
+	int _currentScore;
 
 	public LaddooCollectionChallengeEvaluator(Action highScoreCallback, MultiplayerModeHandler mmRef)
 	{
@@ -21,11 +22,13 @@ internal class LaddooCollectionChallengeEvaluator : ChallengeTypeEvaluator
 		this.callBackMade = false;
 		// The best so far starts from the context, so only a score above it counts as beaten.
 		_currentHighest = _context._highScore;
+		_currentScore = 0;
 	}
 	
 	public void Evaluate()
 	{
 		int currentScore = LaddooController.GetLaddoosCollected();
+		_currentScore = currentScore;
 		_MultiplayerModeHandler.SetScore(currentScore);
 
 		// Strictly greater, so matching the best does not count. The callback fires once per
@@ -49,5 +52,15 @@ internal class LaddooCollectionChallengeEvaluator : ChallengeTypeEvaluator
 	public void UpdateHUD()
 	{
 		_MultiplayerModeHandler.SetLaddooHUD();
+	}
+
+	public int GetFinalScore()
+	{
+		return _currentScore;
+	}
+
+	public AddaAPIModel.Participant GetCurrentLeader()
+	{
+		return ChallengeLeader.Find(_context, GetFinalScore());
 	}
 }

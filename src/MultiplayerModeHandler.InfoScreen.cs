@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using PelviVex.Core.UI;
@@ -133,12 +134,70 @@ public partial class MultiplayerModeHandler
         PlayerPrefs.SetInt(KEY_REPLAYS, GetTotalReplaysInChallenge() + 1);
     }
 
-    // Issue 12's entry to a challenge from the adda screen, in its smallest form: the challenge is
-    // recorded as played in this adda, the play counts against the free ones, and the run starts with the challenge type's configuration.
+    // The adda whose challenge is being run; its final score goes to the server at game over.
+    private static AddaAPIModel.Details _ActiveAddaDetails;
+
+    // The entry to a challenge from the adda screen: the challenge is recorded as played in this
+    // adda, the play counts against the free ones, and the run starts with the challenge type's
+    // configuration, the adda's leading score to beat and the boosts taken into it.
     public static void InitChallengeMode(AddaAPIModel.Details details, int boosts, PokeConfigInfo[] pokes, OpponentPlayerInfo[] opponents, bool didWatchAd = false, bool didSpendNotes = false)
     {
         PlayerPrefs.SetString(KEY_LAST_CHALLENGE_PLAYED + details.AddaID, details.CurrentChallenge.ChallengeIID);
         PlayerPrefs.SetInt(KEY_FREE_PLAYS_USED + details.AddaID, PlayerPrefs.GetInt(KEY_FREE_PLAYS_USED + details.AddaID, 0) + 1);
-        _Instance.StartChallenge((int)details.CurrentChallenge.Type);
+        _ActiveAddaDetails = details;
+        ChallengeContextInfo context = _Instance.GetChallengeContext(details.CurrentChallenge.Type);
+        context._details = details;
+        context._participantId = details.AddaID == BheemDaAddaManager.BHEEM_DA_ADDA_ID ? BheemDaAddaManager.BheemAddaPlayerId : GetActivePlayerId();
+        context._highScore = details.Participants.Count == 0 ? 0 : (int)details.GetCurrentLeader().CurrentChallengeScore;
+        if (_Instance._challengModeHandler._BoostPowerUp != null)
+        {
+            _Instance._challengModeHandler._BoostPowerUp._BoostCount = boosts;
+        }
+        _Instance.InitChallengeMode(context);
+    }
+
+    // The run's final score to the server (the bot adda keeps no scores there); a failed send is
+    // tried once more, then given up with a toast.
+    void SubmitChallengeScore()
+    {
+        AddaAPIModel.Details details = _ActiveAddaDetails;
+        _ActiveAddaDetails = null;
+        if (details == null || details.AddaID == BheemDaAddaManager.BHEEM_DA_ADDA_ID)
+        {
+            return;
+        }
+        int score = _challengModeHandler.GetActiveChallengeEvaluator().GetFinalScore();
+        int attemptsLeft = 1;
+        Action<string, AddaAPIModel.Details> onDone = null;
+        onDone = (err, updated) =>
+        {
+            if (err == null)
+            {
+                Debug.Log("[Adda] Score " + score + " submitted in " + updated.AddaName);
+            }
+            else if (attemptsLeft-- > 0)
+            {
+                GetAddaAPIManager().SubmitScore(details, score, onDone);
+            }
+            else
+            {
+                GlobalScreenHolder.ShowToast(err);
+            }
+        };
+        GetAddaAPIManager().SubmitScore(details, score, onDone);
+    }
+
+    public static string GetChallengeObjectiveForType(AddaChallengeType type)
+    {
+        switch (type)
+        {
+            case AddaChallengeType.Laddoo_Collection:
+                return "Collect the most laddoos";
+            case AddaChallengeType.High_Score:
+                return "Score the most points";
+            case AddaChallengeType.Object_Collection:
+                return "Collect the most matkas";
+        }
+        return string.Empty;
     }
 }

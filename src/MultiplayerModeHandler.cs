@@ -191,8 +191,10 @@ public partial class MultiplayerModeHandler : MonoBehaviour
         // lead-in.
         _TimerCallbacks.AddRecurrentCallback(20, () =>
         {
+            // Shown only where the scene has a poke handler on this object.
             PokeConfigInfo pokeConfig = new PokeConfigInfo(PokeType.FogOfWar, "Invert", null);
-            GetComponent<AddaPokeHandler>().ShowPoke(pokeConfig, null);
+            AddaPokeHandler pokeHandler = GetComponent<AddaPokeHandler>();
+            if (pokeHandler != null) pokeHandler.ShowPoke(pokeConfig, null);
         }
         );
     }
@@ -305,6 +307,7 @@ public partial class MultiplayerModeHandler : MonoBehaviour
     public void GameOver()
     {
         GameManager.Instance.SetGameReady(false);
+        SubmitChallengeScore();
         _MultiplayerGameOverScreen.SetActive(true);
         StartCoroutine("LoadingDotsCR", _Dots);
 

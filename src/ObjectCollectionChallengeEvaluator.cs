@@ -65,4 +65,14 @@ internal class ObjectCollectionChallengeEvaluator : ChallengeTypeEvaluator
 	{
 		_MultiplayerModeHandler.SetMatkaHUD();
 	}
+
+	public int GetFinalScore()
+	{
+		return collected;
+	}
+
+	public AddaAPIModel.Participant GetCurrentLeader()
+	{
+		return ChallengeLeader.Find(_context, GetFinalScore());
+	}
 }

@@ -53,17 +53,17 @@ public class TimerCallbacks : MonoBehaviour
         
     }
 
-    public void AddRecurrentCallback(float interval, System.Action callback)
+    public void AddRecurrentCallback(float interval, System.Action callback, float startTime = 0f)
     {
         if (_TotalTime <= 0)
         {
             return;
         }
 
-        // For interval 1 and total 63, this adds callbacks at 1, 2, ... 63. The callback at
-        // exactly the total time may never fire, because the loop stops once time reaches
-        // _TotalTime. An interval of zero or less would never end.
-        for (float i = interval; i <= _TotalTime; i += interval)
+        // For interval 1 and total 63, this adds callbacks at 1, 2, ... 63 (startTime moves them
+        // all later). The callback at exactly the total time may never fire, because the loop
+        // stops once time reaches _TotalTime. An interval of zero or less would never end.
+        for (float i = startTime + interval; i <= _TotalTime; i += interval)
         {
             AddTimedCallback(i, callback);
         }

@@ -336,6 +336,7 @@ public static partial class MainScene
         BuildSocial();
         BuildLobby();
         BuildAdda();
+        BuildChallenge();
     }
 
     // The game's single services and screens, each on an object of its own name, when in the build.

@@ -89,6 +89,7 @@ public sealed partial class GameServer
         m_Certificate = certificate;
         AddConfigRoutes();
         AddAddaRoutes();
+        AddChallengeRoutes();
         m_Listener = new TcpListener(IPAddress.Loopback, 0);
         m_Listener.Start();
         int port = ((IPEndPoint)m_Listener.LocalEndpoint).Port;

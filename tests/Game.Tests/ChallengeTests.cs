@@ -1,0 +1,235 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The challenge run of an adda, from the start, against the game-server stand-in: two players in
+// one adda (RAVI created it, MEERA joined and plays), the laddoo-collection challenge the server
+// starts first.
+public class ChallengeTests : Scene, IDisposable
+{
+    string _code, _ravi, _meera;
+
+    public ChallengeTests()
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
+    }
+
+    void IDisposable.Dispose()
+    {
+        GameServer.Current.Stop();
+        Environment.SetEnvironmentVariable("GAME_SERVER", null);
+        Dispose();
+    }
+
+    static new void Click(string name)
+    {
+        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
+        EngineLoop.Frame();
+    }
+
+    static new bool Active(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        return go != null && go.activeInHierarchy;
+    }
+
+    static string TextOf(string path)
+    {
+        return GameObject.Find(path).GetComponent<Text>().text;
+    }
+
+    static MultiplayerModeHandler Handler()
+    {
+        return Object.FindObjectOfType<MultiplayerModeHandler>();
+    }
+
+    static string CountDown()
+    {
+        return Handler()._MultiplayerUIElements.GetComponent<MultiplayerTimerScript>()._Timer.GetComponent<Text>().text;
+    }
+
+    static void RunUntil(Func<bool> done, float seconds = 10f)
+    {
+        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
+        {
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        Assert.True(done());
+    }
+
+    static void Type(string text)
+    {
+        foreach (char c in text)
+            Click("Key" + c);
+        Click("KeyAccept");
+    }
+
+    static void Start(string folder)
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+        Restart();
+        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
+        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
+        PlayerPrefs.SetInt("PLAYER_RANK", 2);
+        MainScene.Load();
+        RunFor(1.5f);
+        Click("MultiplayerButton");
+        if (Active("AddaGatewayPopup"))
+            Click("GatewayCloseButton");
+    }
+
+    static string MakeProfile(string name)
+    {
+        Type(name);
+        Click("PicTakeButton");
+        RunFor(1f);
+        Click("PicConfirmButton");
+        RunUntil(() => MultiplayerModeHandler.GetActivePlayerId() != null);
+        Click("AddaSummaryOkButton");
+        return MultiplayerModeHandler.GetActivePlayerId();
+    }
+
+    static string NewFolder()
+    {
+        return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+    }
+
+    // RAVI creates the adda, MEERA joins it and her program stays up on the adda's screen.
+    void TwoPlayers()
+    {
+        Start(NewFolder());
+        Click("AddaCreateButton");
+        _ravi = MakeProfile("RAVI");
+        Type("GANG");
+        RunUntil(() => Active("AddaSummaryScreen"));
+        _code = TextOf("AddaCode");
+        Click("AddaSummaryOkButton");
+
+        Start(NewFolder());
+        Click("AddaJoinButton");
+        Type(_code);
+        RunUntil(() => Active("AddaUserInputScreen"));
+        _meera = MakeProfile("MEERA");
+        RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name").Length > 0);
+    }
+
+    // Back on the listing, a tap on the adda's row opens it again with the server's latest.
+    void EnterAdda()
+    {
+        Click("AddaInfoBackButton");
+        RunUntil(() => Active("AddaRow_" + _code));
+        Click("AddaRow_" + _code);
+        RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name").Length > 0);
+    }
+
+    static GameServer.Adda Adda()
+    {
+        return GameServer.Current.Addas.Single();
+    }
+
+    // Play opens once the challenge clock has ticked, a real second after the screen shows.
+    static void PlayChallenge()
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < 1.5)
+        {
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(10);
+        }
+        Click("AddaPlayButton");
+        RunUntil(() => Active("BoostPlayButton"));
+        Click("BoostPlayButton");
+        RunUntil(() => Active("PlayButton"));
+        Click("PlayButton");
+    }
+
+    // The laddoo challenge from its 3-2-1-GO to the timer's game over (60 s of play after 3).
+    static void RunToTheEnd()
+    {
+        RunUntil(() => Handler()._MultiplayerGameOverScreen.activeSelf, 70f);
+    }
+
+    [Fact]
+    public void PlayInAnAddaCountsDownThenRunsTheChallenge()
+    {
+        TwoPlayers();
+        PlayChallenge();
+        Assert.Equal("3", CountDown());
+        RunFor(1.6f);
+        Assert.Equal("2", CountDown());
+        RunFor(1f);
+        Assert.Equal("1", CountDown());
+        Assert.False(GameManager.Instance.IsGamePlaying());
+        RunFor(0.5f);
+        Assert.Equal("Go!", CountDown());
+        Assert.True(GameManager.Instance.IsGamePlaying());
+        Assert.Equal(AddaChallengeType.Laddoo_Collection, AddaChallengeModeHandler.GetInstance().GetActiveChallengeType());
+    }
+
+    [Fact]
+    public void TheLaddoosCollectedAreTheScoreTheServerAndTheLeaderboardGetAndABetterOneLeads()
+    {
+        TwoPlayers();
+        Adda().Participants[_ravi]["score"] = 3L;
+        Adda().Participants[_ravi]["last_challenge_iid_played"] = Adda().ChallengeIid;
+        Adda().ParticipantVersions[_ravi]++;
+        EnterAdda();
+        Assert.Equal("RAVI", TextOf("AddaPlayerPanel0/Name"));
+        PlayChallenge();
+        RunUntil(() => LaddooController.GetLaddoosCollected() > 3, 20f);
+        ChallengeTypeEvaluator evaluator = AddaChallengeModeHandler.GetInstance().GetActiveChallengeEvaluator();
+        Assert.Equal(_meera, evaluator.GetCurrentLeader().ParticipantID);
+        RunToTheEnd();
+        int laddoos = evaluator.GetFinalScore();
+
+        RunUntil(() => Convert.ToInt64(Adda().Participants[_meera]["score"]) == laddoos);
+        Assert.Equal(laddoos, LaddooController.GetLaddoosCollected());
+        EnterAdda();
+        RunUntil(() => TextOf("AddaPlayerPanel0/Name") == "MEERA");
+        Assert.Equal("" + laddoos, TextOf("AddaPlayerPanel0/Score"));
+        Assert.Equal("3", TextOf("AddaPlayerPanel1/Score"));
+    }
+
+    [Fact]
+    public void TheServerKeepsTheBestScoreAndRefusesOneForAnEndedChallenge()
+    {
+        TwoPlayers();
+        AddaAPIManager api = MultiplayerModeHandler.GetAddaAPIManager();
+        AddaAPIModel.Details details = null;
+        api.GetAddaDetails(Adda().Id, (err, d) => details = d);
+        RunUntil(() => details != null);
+        string[] errors = new string[3];
+        api.SubmitScore(details, 20, (err, d) => errors[0] = err ?? "ok");
+        RunUntil(() => errors[0] != null);
+        api.SubmitScore(details, 5, (err, d) => errors[1] = err ?? "ok");
+        RunUntil(() => errors[1] != null);
+        Assert.Equal(new[] { "ok", "ok" }, errors.Take(2));
+        Assert.Equal(20L, Convert.ToInt64(Adda().Participants[_meera]["score"]));
+
+        Adda().ChallengeEnd = 0;
+        api.SubmitScore(details, 50, (err, d) => errors[2] = err ?? "ok");
+        RunUntil(() => errors[2] != null);
+        Assert.Equal(GameServer.ErrorChallengeOver, errors[2]);
+        Assert.Equal(20L, Convert.ToInt64(Adda().Participants[_meera]["score"]));
+    }
+
+    // The adda screen plays queued pokes one after another; a poke it cannot animate (no type, or
+    // a sender without a panel) must still let the queue go on.
+    [Fact]
+    public void APokeThatCannotBeAnimatedStillEndsItsTurn()
+    {
+        TwoPlayers();
+        AddaInfoScreen info = MultiplayerModeHandler.GetAddaInfoScreenRef();
+        System.Reflection.MethodInfo start = typeof(AddaInfoScreen).GetMethod("StartPokeAnimation", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        int done = 0;
+        Action onComplete = () => done++;
+        start.Invoke(info, new object[] { _ravi, _meera, PokeType.None, onComplete });
+        start.Invoke(info, new object[] { "nobody", _meera, PokeType.FogOfWar, onComplete });
+        Assert.Equal(2, done);
+    }
+}
