@@ -9,66 +9,14 @@ using Object = UnityEngine.Object;
 // The adda's own screen, from the start, against the game-server stand-in: two players in one
 // adda (RAVI created it, MEERA joined), the leaderboard, the boost and notes stores, the
 // notifications and the winner's claim.
-public class AddaTests : Scene, IDisposable
+public class AddaTests : ServerScene
 {
     string _code, _ravi, _meera, _raviFolder, _meeraFolder;
-
-    public AddaTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
-    }
-
-    void IDisposable.Dispose()
-    {
-        GameServer.Current.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER", null);
-        Dispose();
-    }
-
-    static void Click(string name)
-    {
-        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
-        EngineLoop.Frame();
-    }
-
-    static bool Active(string name)
-    {
-        GameObject go = GameObject.Find(name);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static string TextOf(string path)
-    {
-        return GameObject.Find(path).GetComponent<Text>().text;
-    }
-
-    static void RunUntil(Func<bool> done, float seconds = 10f)
-    {
-        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
-        {
-            EngineLoop.Frame();
-            System.Threading.Thread.Sleep(1);
-        }
-        Assert.True(done());
-    }
-
-    static void Type(string text)
-    {
-        foreach (char c in text)
-            Click("Key" + c);
-        Click("KeyAccept");
-    }
 
     // The program started on a player's data folder, past the mode selector to the listing.
     static void Start(string folder)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        Restart();
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
-        PlayerPrefs.SetInt("PLAYER_RANK", 2);
-        MainScene.Load();
-        RunFor(1.5f);
+        StartAt(folder);
         Assert.True(Active("AddaModeSelectorScreen"));
     }
 
@@ -94,8 +42,8 @@ public class AddaTests : Scene, IDisposable
     // RAVI creates the adda and MEERA joins it; MEERA's program stays up.
     void TwoPlayers()
     {
-        _raviFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        _meeraFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        _raviFolder = NewFolder();
+        _meeraFolder = NewFolder();
         Start(_raviFolder);
         OpenListing();
         Click("AddaCreateButton");

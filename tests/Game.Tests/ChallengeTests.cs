@@ -9,38 +9,9 @@ using Object = UnityEngine.Object;
 // The challenge run of an adda, from the start, against the game-server stand-in: two players in
 // one adda (RAVI created it, MEERA joined and plays), the laddoo-collection challenge the server
 // starts first.
-public class ChallengeTests : Scene, IDisposable
+public class ChallengeTests : ServerScene
 {
     string _code, _ravi, _meera;
-
-    public ChallengeTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
-    }
-
-    void IDisposable.Dispose()
-    {
-        GameServer.Current.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER", null);
-        Dispose();
-    }
-
-    static new void Click(string name)
-    {
-        Object.FindObjectsOfType<Button>().First(b => b.name == name && b.isActiveAndEnabled).onClick.Invoke();
-        EngineLoop.Frame();
-    }
-
-    static new bool Active(string name)
-    {
-        GameObject go = GameObject.Find(name);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static string TextOf(string path)
-    {
-        return GameObject.Find(path).GetComponent<Text>().text;
-    }
 
     static MultiplayerModeHandler Handler()
     {
@@ -52,32 +23,9 @@ public class ChallengeTests : Scene, IDisposable
         return Handler()._MultiplayerUIElements.GetComponent<MultiplayerTimerScript>()._Timer.GetComponent<Text>().text;
     }
 
-    static void RunUntil(Func<bool> done, float seconds = 10f)
-    {
-        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
-        {
-            EngineLoop.Frame();
-            System.Threading.Thread.Sleep(1);
-        }
-        Assert.True(done());
-    }
-
-    static void Type(string text)
-    {
-        foreach (char c in text)
-            Click("Key" + c);
-        Click("KeyAccept");
-    }
-
     static void Start(string folder)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        Restart();
-        PlayerPrefs.SetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
-        PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
-        PlayerPrefs.SetInt("PLAYER_RANK", 2);
-        MainScene.Load();
-        RunFor(1.5f);
+        StartAt(folder);
         Click("MultiplayerButton");
         if (Active("AddaGatewayPopup"))
             Click("GatewayCloseButton");
@@ -92,11 +40,6 @@ public class ChallengeTests : Scene, IDisposable
         RunUntil(() => MultiplayerModeHandler.GetActivePlayerId() != null);
         Click("AddaSummaryOkButton");
         return MultiplayerModeHandler.GetActivePlayerId();
-    }
-
-    static string NewFolder()
-    {
-        return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
     }
 
     // RAVI creates the adda, MEERA joins it and her program stays up on the adda's screen.

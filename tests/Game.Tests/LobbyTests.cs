@@ -10,48 +10,13 @@ using Object = UnityEngine.Object;
 
 // The multiplayer lobby, from the start, against the game-server stand-in: profile, create, join,
 // list and leave an adda, and the gateway.
-public class LobbyTests : Scene, IDisposable
+public class LobbyTests : ServerScene
 {
-    public LobbyTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
-    }
-
-    void IDisposable.Dispose()
-    {
-        GameServer.Current.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER", null);
-        Environment.SetEnvironmentVariable("DEVICE_ONLINE", null);
-        Dispose();
-    }
-
-    static void RunUntil(Func<bool> done, float seconds = 10f)
-    {
-        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
-        {
-            EngineLoop.Frame();
-            System.Threading.Thread.Sleep(1);
-        }
-        Assert.True(done());
-    }
-
-    static void Type(string text)
-    {
-        foreach (char c in text)
-            Click("Key" + c);
-        Click("KeyAccept");
-    }
-
     // A program started with its own data folder, by a returning player of the given rank; the
     // mode selector is up.
     static void Start(int rank = 2)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
-        Restart();
-        ReturningPlayer();
-        PlayerPrefs.SetInt("PLAYER_RANK", rank);
-        MainScene.Load();
-        RunFor(1.5f);
+        StartAt(NewFolder(), rank);
         Assert.True(Active("AddaModeSelectorScreen"));
     }
 
