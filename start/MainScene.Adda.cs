@@ -74,19 +74,7 @@ public static partial class MainScene
 
     static AddaChallengeIconDropper AddaChallengeIcons(GameObject parent)
     {
-        GameObject holder = Make("AddaChallengeIcons", parent, typeof(RectTransform));
-        AddaChallengeIconDropper icons = holder.AddComponent<AddaChallengeIconDropper>();
-        FieldInfo iconsField = typeof(AddaChallengeIconDropper).GetField("_IconReferences", BindingFlags.Instance | BindingFlags.NonPublic);
-        Array iconRefs = Array.CreateInstance(iconsField.FieldType.GetElementType(), 4);
-        for (int type = 0; type < 4; type++)
-        {
-            object iconRef = Activator.CreateInstance(iconRefs.GetType().GetElementType());
-            LobbySet(iconRef, "_type", (AddaChallengeType)type);
-            LobbySet(iconRef, "_gameObjectRef", Make("Icon" + (AddaChallengeType)type, holder));
-            iconRefs.SetValue(iconRef, type);
-        }
-        iconsField.SetValue(icons, iconRefs);
-        return icons;
+        return ChallengeIcons(Make("AddaChallengeIcons", parent, typeof(RectTransform)));
     }
 
     // The nitro store: a boost for 50 notes (or a video when short), at most 3; a replay for 20

@@ -105,17 +105,7 @@ public static partial class MainScene
         list.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 500);
         GameObject row = Make("AddaListItem", list.gameObject, typeof(RectTransform));
         row.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 120);
-        AddaChallengeIconDropper icons = row.AddComponent<AddaChallengeIconDropper>();
-        FieldInfo iconsField = typeof(AddaChallengeIconDropper).GetField("_IconReferences", BindingFlags.Instance | BindingFlags.NonPublic);
-        Array iconRefs = Array.CreateInstance(iconsField.FieldType.GetElementType(), 4);
-        for (int type = 0; type < 4; type++)
-        {
-            object iconRef = Activator.CreateInstance(iconRefs.GetType().GetElementType());
-            LobbySet(iconRef, "_type", (AddaChallengeType)type);
-            LobbySet(iconRef, "_gameObjectRef", Make("Icon" + (AddaChallengeType)type, row));
-            iconRefs.SetValue(iconRef, type);
-        }
-        iconsField.SetValue(icons, iconRefs);
+        AddaChallengeIconDropper icons = ChallengeIcons(row);
         AddaListPanel panel = row.AddComponent<AddaListPanel>();
         LobbySet(panel, "_TxtAddaName", Make("AddaName", row).AddComponent<Text>());
         foreach (string box in new[] { "Join", "Invite", "ChallengeOn", "ChallengeFirst", "ChallengeMissed", "ChallengeComplete", "ChallengeTutorial", "RefreshingChallenge" })
@@ -253,6 +243,23 @@ public static partial class MainScene
 
     // Sets a serialized field as the editor would, private ones too; boxed structs are changed in
     // place.
+    // One icon a challenge type on this object, as the dropper shows them.
+    static AddaChallengeIconDropper ChallengeIcons(GameObject holder)
+    {
+        AddaChallengeIconDropper icons = holder.AddComponent<AddaChallengeIconDropper>();
+        FieldInfo iconsField = typeof(AddaChallengeIconDropper).GetField("_IconReferences", BindingFlags.Instance | BindingFlags.NonPublic);
+        Array iconRefs = Array.CreateInstance(iconsField.FieldType.GetElementType(), 4);
+        for (int type = 0; type < 4; type++)
+        {
+            object iconRef = Activator.CreateInstance(iconRefs.GetType().GetElementType());
+            LobbySet(iconRef, "_type", (AddaChallengeType)type);
+            LobbySet(iconRef, "_gameObjectRef", Make("Icon" + (AddaChallengeType)type, holder));
+            iconRefs.SetValue(iconRef, type);
+        }
+        iconsField.SetValue(icons, iconRefs);
+        return icons;
+    }
+
     static void LobbySet(object target, string field, object value)
     {
         Type type = target.GetType();
