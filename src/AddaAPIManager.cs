@@ -184,12 +184,12 @@ public class AddaAPIManager
     }
 
     /// <summary>
-    /// Sends a poke to a participant (issue 12's call, smallest form); limitHit runs before onDone
-    /// when the server refuses more pokes for that participant.
+    /// Sends a poke to a participant, its type by number as the poke records keep it; limitHit runs
+    /// before onDone when the server refuses more pokes for that participant.
     /// </summary>
     public void PokeParticipantInAdda(Details details, Participant participant, PokeType type, Action<string> onDone, Action limitHit)
     {
-        Dictionary<string, string> fields = new Dictionary<string, string> { { "adda_id", details.AddaID }, { "to_id", participant.ParticipantID }, { "poke_type", type.ToString() } };
+        Dictionary<string, string> fields = new Dictionary<string, string> { { "adda_id", details.AddaID }, { "to_id", participant.ParticipantID }, { "poke_type", ((int)type).ToString() } };
         Send(HTTPMethods.Post, "poke", fields, (err, answer) =>
         {
             if (err == null && answer.ContainsKey("limit_hit") && (bool)answer["limit_hit"])

@@ -15,4 +15,6 @@ public struct ChallengeContextInfo
     // The adda the run is played in and the player's participant id there; null outside an adda.
     public AddaAPIModel.Details _details;
     public string _participantId;
+    // The pokes the other players sent this player in the adda, shown during the run.
+    public PokeConfigInfo[] _pokes;
 }

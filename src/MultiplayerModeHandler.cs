@@ -187,14 +187,17 @@ public partial class MultiplayerModeHandler : MonoBehaviour
             _CountDownState();
         }
         );
-        // This shows a fog-of-war poke every 20 seconds of timer time, and that includes the
-        // lead-in.
+        // This shows the next poke the other players sent every 20 seconds of timer time, and
+        // that includes the lead-in.
+        int nextPoke = 0;
         _TimerCallbacks.AddRecurrentCallback(20, () =>
         {
-            // Shown only where the scene has a poke handler on this object.
-            PokeConfigInfo pokeConfig = new PokeConfigInfo(PokeType.FogOfWar, "Invert", null);
-            AddaPokeHandler pokeHandler = GetComponent<AddaPokeHandler>();
-            if (pokeHandler != null) pokeHandler.ShowPoke(pokeConfig, null);
+            if (context._pokes == null || nextPoke >= context._pokes.Length)
+            {
+                return;
+            }
+            PokeConfigInfo pokeConfig = context._pokes[nextPoke++];
+            GetComponent<AddaPokeHandler>().ShowPoke(pokeConfig, null);
         }
         );
     }

@@ -38,7 +38,7 @@ public static partial class MainScene
         for (int i = 0; i < panels.Length; i++)
             panels[i] = AddaPlayerPanelIn("AddaPlayerPanel" + i, screen);
         LobbySet(info, "_PlayerPanels", panels);
-        LobbySet(info, "_PokeStore", LobbyWindow("AddaPokeStore", root).AddComponent<AddaPokeStore>());
+        LobbySet(info, "_PokeStore", BuildPokeStore(root));
         LobbySet(info, "_BoostStore", BuildBoostStore(root));
         LobbySet(info, "_NotesStore", BuildNotesStore(root));
         LobbySet(info, "_WinnerIsScreen", BuildWinnerScreen(screen));

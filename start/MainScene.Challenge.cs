@@ -5,7 +5,7 @@ using Object = UnityEngine.Object;
 
 // The challenge run's screens (issue 12) on the lobby's MultiplayerModeHandler: the run's HUD
 // (clock, score, best, objective icon, boost button), the 3-2-1-GO countdown text and the
-// game-over screen with its loading dots.
+// game-over screen with its loading dots; the pokes a run is shown and the store they are bought in.
 public static partial class MainScene
 {
     // Called by Build after BuildAdda; public so a test can add it to a scene built without it.
@@ -70,5 +70,118 @@ public static partial class MainScene
         hud.SetActive(false);
         handler._CountDownTimer.SetActive(false);
         handler._MultiplayerGameOverScreen.SetActive(false);
+
+        // The handler reads its pokes in Awake, so it is added while its object is off.
+        GameObject handlerObject = handler.gameObject;
+        handlerObject.SetActive(false);
+        handlerObject.AddComponent<AddaPokeHandler>()._PokeGameObject = BuildPokes();
+        handlerObject.SetActive(true);
+    }
+
+    // The pokes a run can be shown, a child each, off until shown; every one opens and closes
+    // with a taunt.
+    static GameObject BuildPokes()
+    {
+        AnimationCurve linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        GameObject layer = Make("PokeLayer", Canvas, typeof(RectTransform));
+
+        AddaTauntPoke taunt = Make("TauntPoke", layer, typeof(RectTransform)).AddComponent<AddaTauntPoke>();
+        taunt._TextRef = Make("TauntText", taunt.gameObject).AddComponent<Text>();
+        taunt._PicRef = Make("TauntPic", taunt.gameObject).AddComponent<Image>();
+        taunt.gameObject.AddComponent<PokeTauntAnimation>();
+
+        AddaFogPoke fog = Make("FogPoke", layer, typeof(RectTransform)).AddComponent<AddaFogPoke>();
+        fog._FogRectTrans = Make("Fog", fog.gameObject, typeof(Image)).AddComponent<RectTransform>();
+        fog._MoveInAnimCurve = fog._MoveOutAnimCurve = linear;
+        fog._MoveInDuration = fog._MoveOutDuration = 1f;
+        fog._WaitDuration = 3f;
+        fog._Coverage = 70;
+        fog._StartTauntText = "Fog! Can you see the road?";
+        fog._EndTauntText = "The fog lifts";
+
+        AddaTarPoke tar = Make("TarPoke", layer, typeof(RectTransform), typeof(TimerCallbacks)).AddComponent<AddaTarPoke>();
+        Make("TarSplash", tar.gameObject, typeof(RectTransform), typeof(Image)).SetActive(false);
+        tar._SpawnTime = 2f;
+        tar._FadeOutTime = 1f;
+        tar._NumberOfSpashes = 8;
+        tar._MinSize = 0.5f;
+        tar._MaxSize = 1.5f;
+        tar._StartTauntText = "Tar on your screen!";
+        tar._EndTauntText = "Wiped clean";
+
+        AddaPitchkaariPoke pitchkaari = Make("PitchkaariPoke", layer, typeof(RectTransform), typeof(TimerCallbacks)).AddComponent<AddaPitchkaariPoke>();
+        GameObject splash = Make("PitchkaariSplash", pitchkaari.gameObject, typeof(RectTransform));
+        Make("Colour", splash, typeof(RectTransform), typeof(Image));
+        splash.SetActive(false);
+        pitchkaari._SpawnTime = 2f;
+        pitchkaari._FadeOutTime = 1f;
+        pitchkaari._NumberOfSpashes = 8;
+        pitchkaari._MinSize = 0.5f;
+        pitchkaari._MaxSize = 1.5f;
+        pitchkaari._Colors = new[] { Color.red, Color.green, Color.blue, Color.yellow };
+        pitchkaari._StartTauntText = "Splash!";
+        pitchkaari._EndTauntText = "All dry";
+
+        AddaInvertPoke invert = Make("InvertPoke", layer, typeof(RectTransform)).AddComponent<AddaInvertPoke>();
+        invert._InvertAnimCurve = invert._RevertAnimCurve = linear;
+        invert._InvertTime = invert._RevertTime = 1f;
+        invert._InvertWaitTime = 3f;
+        invert._StartTauntText = "Upside down!";
+        invert._EndTauntText = "Right way up";
+
+        AddaEarthShakerPoke shaker = Make("EarthShakerPoke", layer, typeof(RectTransform)).AddComponent<AddaEarthShakerPoke>();
+        shaker._ShakeAnimCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+        shaker._ShakeAmplitude = 5f;
+        shaker._ShakeTime = 3f;
+        shaker._StartTauntText = "Earthquake!";
+        shaker._EndTauntText = "The ground is still";
+
+        foreach (Transform poke in layer.transform)
+            poke.gameObject.SetActive(false);
+        return layer;
+    }
+
+    // The poke store: a panel for each poke, its price in notes, the fog and tar also for a video.
+    static AddaPokeStore BuildPokeStore(GameObject root)
+    {
+        AddaPokeStore store = LobbyWindow("AddaPokeStore", root).AddComponent<AddaPokeStore>();
+        PokeStoreConfigUtils.PokeStoreConfig[] pokes =
+        {
+            new PokeStoreConfigUtils.PokeStoreConfig { _Type = PokeType.FogOfWar, _Cost = 30, _Name = "Fog", _VideoEnabled = true },
+            new PokeStoreConfigUtils.PokeStoreConfig { _Type = PokeType.Tar, _Cost = 30, _Name = "Tar", _VideoEnabled = true },
+            new PokeStoreConfigUtils.PokeStoreConfig { _Type = PokeType.Pitchkaari, _Cost = 40, _Name = "Pitchkaari" },
+            new PokeStoreConfigUtils.PokeStoreConfig { _Type = PokeType.Invert, _Cost = 50, _Name = "Upside down" },
+            new PokeStoreConfigUtils.PokeStoreConfig { _Type = PokeType.EarthShaker, _Cost = 50, _Name = "Earthquake" },
+        };
+        LobbySet(store, "_PokeConfig", pokes);
+        AddaPokeStorePanel[] panels = new AddaPokeStorePanel[pokes.Length];
+        for (int i = 0; i < panels.Length; i++)
+        {
+            int panelNum = i + 1;
+            panels[i] = MakeButton("PokeStorePanel" + panelNum, store.gameObject, () => store.OnPokeSelected(panelNum)).gameObject.AddComponent<AddaPokeStorePanel>();
+            LobbySet(panels[i], "_PokeCostText", "{0}");
+        }
+        LobbySet(store, "_PokeStorePanels", panels);
+        LobbySet(store, "_NotesButton", AddaNotesButtonIn("PokeStoreNotesButton", store.gameObject));
+        LobbySet(store, "_BackButton", MakeButton("PokeStoreBackButton", store.gameObject, () => store.OnCloseClicked()).gameObject);
+        LobbySet(store, "_VideoNotAvailable", "No video right now");
+        LobbySet(store, "_NotEnoughNotes", "Not enough notes");
+        LobbySet(store, "_PokeTutorialType", PokeType.FogOfWar);
+        return store;
+    }
+}
+
+// The editor's taunt animation: the blank clip's end event tells the taunt it has played.
+public class PokeTauntAnimation : MonoBehaviour
+{
+    void OnEnable()
+    {
+        StartCoroutine(PlayClip());
+    }
+
+    System.Collections.IEnumerator PlayClip()
+    {
+        yield return new WaitForSeconds(1f);
+        GetComponent<AddaTauntPoke>().AnimationComplete();
     }
 }

@@ -34,6 +34,8 @@ public sealed partial class GameServer
         public long ChallengeEnd;
         public long ChallengeSequence;
         public Dictionary<string, object> LastChallengeGist;
+        // The pokes each member received in the running challenge.
+        public readonly Dictionary<string, List<object>> Pokes = new Dictionary<string, List<object>>();
     }
 
     public readonly Dictionary<string, AddaPlayer> AddaPlayers = new Dictionary<string, AddaPlayer>();
@@ -318,6 +320,7 @@ public sealed partial class GameServer
             adda.ChallengeSequence++;
             adda.ChallengeStart = now;
             adda.ChallengeEnd = now + ChallengeSeconds;
+            adda.Pokes.Clear();
         }
     }
 
@@ -344,6 +347,10 @@ public sealed partial class GameServer
         foreach (string member in adda.Members)
         {
             shared.Add(Shared("participant-" + member, adda.ParticipantVersions[member].ToString(), adda.Participants[member]));
+            List<object> pokes;
+            adda.Pokes.TryGetValue(member, out pokes);
+            pokes = pokes ?? new List<object>();
+            shared.Add(Shared("poke-receiver-" + member, pokes.Count.ToString(), new Dictionary<string, object> { { "id", member }, { "pokes", new List<object>(pokes) } }));
         }
         if (adda.LastChallengeGist != null)
         {

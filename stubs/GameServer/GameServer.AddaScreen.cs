@@ -1,12 +1,11 @@
-// Stand-in for the game server's adda-screen calls: score notifications to the other players and pokes, left in each player's notification list.
+// Stand-in for the game server's adda-screen calls: score notifications to the other players and pokes, kept on the receiver's poke record of the running challenge and left in their notification list.
 using System;
 using System.Collections.Generic;
 
 public sealed partial class GameServer
 {
-    // Pokes one player may send another in one challenge.
-    public int PokeLimit = 3;
-    private readonly Dictionary<string, int> _pokesSent = new Dictionary<string, int>();
+    // Pokes one player may receive in one challenge.
+    public int PokeLimit = 2;
 
     private void AddAddaScreenRoutes()
     {
@@ -42,14 +41,22 @@ public sealed partial class GameServer
             {
                 return Response.Json(new Dictionary<string, object> { { "error", ErrorNotMember } }, 403);
             }
-            string key = adda.ChallengeIid + ":" + player.Id + ":" + to;
-            int sent;
-            _pokesSent.TryGetValue(key, out sent);
-            if (sent >= PokeLimit)
+            long type;
+            if (!p.ContainsKey("poke_type") || !long.TryParse(p["poke_type"], out type))
+            {
+                return Response.Json(new Dictionary<string, object> { { "error", "A poke type is needed" } }, 400);
+            }
+            Advance(adda);
+            List<object> pokes;
+            if (!adda.Pokes.TryGetValue(to, out pokes))
+            {
+                pokes = adda.Pokes[to] = new List<object>();
+            }
+            if (pokes.Count >= PokeLimit)
             {
                 return Response.Json(new Dictionary<string, object> { { "limit_hit", true } });
             }
-            _pokesSent[key] = sent + 1;
+            pokes.Add(new Dictionary<string, object> { { "from_participant_id", player.Id }, { "to_participant_id", to }, { "type", type }, { "given_at_ts", Now() } });
             Notify(AddaPlayers[to], player.GivenName + " poked you in " + adda.Name + "!");
             return Response.Json(new Dictionary<string, object> { { "limit_hit", false } });
         }));

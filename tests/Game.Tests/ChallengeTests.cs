@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 // starts first.
 public class ChallengeTests : ServerScene
 {
-    string _code, _ravi, _meera;
+    string _code, _ravi, _meera, _raviFolder;
 
     static MultiplayerModeHandler Handler()
     {
@@ -45,7 +45,8 @@ public class ChallengeTests : ServerScene
     // RAVI creates the adda, MEERA joins it and her program stays up on the adda's screen.
     void TwoPlayers()
     {
-        Start(NewFolder());
+        _raviFolder = NewFolder();
+        Start(_raviFolder);
         Click("AddaCreateButton");
         _ravi = MakeProfile("RAVI");
         Type("GANG");
@@ -68,6 +69,16 @@ public class ChallengeTests : ServerScene
         RunUntil(() => Active("AddaRow_" + _code));
         Click("AddaRow_" + _code);
         RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name").Length > 0);
+    }
+
+    // MEERA taps RAVI's row and picks a poke of the store: the first is the fog for 30 notes
+    // (or a video), the third the pitchkaari for 40.
+    static void PokeRavi(int panelNum = 1)
+    {
+        int row = Enumerable.Range(0, MainScene.AddaPlayerPanels).First(i => TextOf("AddaPlayerPanel" + i + "/Name") == "RAVI");
+        Click("AddaPlayerPanel" + row + "Button");
+        Assert.True(Active("AddaPokeStore"));
+        Click("PokeStorePanel" + panelNum);
     }
 
     static GameServer.Adda Adda()
@@ -174,5 +185,40 @@ public class ChallengeTests : ServerScene
         start.Invoke(info, new object[] { _ravi, _meera, PokeType.None, onComplete });
         start.Invoke(info, new object[] { "nobody", _meera, PokeType.FogOfWar, onComplete });
         Assert.Equal(2, done);
+    }
+
+    [Fact]
+    public void APokeBoughtForNotesIsSentAndTheOtherPlayersNextRunShowsItThenEndsIt()
+    {
+        TwoPlayers();
+        MultiplayerModeHandler.AddNotes(40);
+        PokeRavi();
+        RunUntil(() => MultiplayerModeHandler.GetNumberOfNotes() == 10);
+        System.Collections.Generic.Dictionary<string, object> poke = (System.Collections.Generic.Dictionary<string, object>)Adda().Pokes[_ravi].Single();
+        Assert.Equal((long)PokeType.FogOfWar, poke["type"]);
+        Assert.Equal(_meera, poke["from_participant_id"]);
+
+        Start(_raviFolder);
+        RunUntil(() => Active("AddaRow_" + _code));
+        Click("AddaRow_" + _code);
+        RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name").Length > 0);
+        PlayChallenge();
+        RunUntil(() => Active("FogPoke"), 25f);
+        Assert.True(Active("TauntPoke"));
+        Assert.Equal("Fog! Can you see the road?", TextOf("TauntText"));
+        RunUntil(() => Active("Fog") && !Active("TauntPoke"), 3f);
+        RunUntil(() => !Active("FogPoke"), 10f);
+    }
+
+    [Fact]
+    public void APokeWithTooFewNotesIsNotSent()
+    {
+        TwoPlayers();
+        MultiplayerModeHandler.AddNotes(20);
+        PokeRavi(3);
+        RunFor(1f);
+        Assert.True(Active("AddaPokeStore"));
+        Assert.False(Adda().Pokes.ContainsKey(_ravi));
+        Assert.Equal(20, MultiplayerModeHandler.GetNumberOfNotes());
     }
 }
