@@ -12,6 +12,7 @@ using PelviVex.Core.UI;
 public partial class MultiplayerModeHandler
 {
     public AddaInfoScreen _AddaInfoScreen;
+    public AddaChallengeCompleteScreen _ChallengeCompleteScreen;
 
     // Notes a finishing rank earns (rank 1 first); ranks past the end earn nothing.
     public static int[] _RewardsForRank = { 100, 50, 25 };
@@ -158,8 +159,9 @@ public partial class MultiplayerModeHandler
         _Instance.InitChallengeMode(context);
     }
 
-    // The run's final score to the server (the bot adda keeps no scores there); a failed send is
-    // tried once more, then given up with a toast.
+    // The run's result on the challenge-complete screen while its final score goes to the server
+    // (the bot adda keeps no scores there); a failed send offers a retry, and the screen closes
+    // once the score is in and the result has shown for its time, or when the retry fails too.
     void SubmitChallengeScore()
     {
         AddaAPIModel.Details details = _ActiveAddaDetails;
@@ -169,24 +171,29 @@ public partial class MultiplayerModeHandler
             return;
         }
         int score = _challengModeHandler.GetActiveChallengeEvaluator().GetFinalScore();
-        int attemptsLeft = 1;
-        Action<string, AddaAPIModel.Details> onDone = null;
-        onDone = (err, updated) =>
+        AddaAPIModel.Participant self = details.Participants.Find(p => p.ParticipantID == GetActivePlayerId());
+        AddaAPIModel.Participant leader = details.GetCurrentLeader();
+        AddaChallengeCompleteScreen screen = _ChallengeCompleteScreen;
+        int waiting = 2;
+        Action closeWhenDone = () =>
         {
-            if (err == null)
+            if (--waiting == 0)
             {
-                Debug.Log("[Adda] Score " + score + " submitted in " + updated.AddaName);
-            }
-            else if (attemptsLeft-- > 0)
-            {
-                GetAddaAPIManager().SubmitScore(details, score, onDone);
-            }
-            else
-            {
-                GlobalScreenHolder.ShowToast(err);
+                screen.Close();
             }
         };
-        GetAddaAPIManager().SubmitScore(details, score, onDone);
+        Action submit = () => GetAddaAPIManager().SubmitScore(details, score, (err, updated) =>
+        {
+            if (err != null)
+            {
+                screen.OnScoreSubmitError();
+                return;
+            }
+            Debug.Log("[Adda] Score " + score + " submitted in " + updated.AddaName);
+            closeWhenDone();
+        });
+        screen.Show(details.CurrentChallenge.Type, score, (int)self.CurrentChallengeScore, (int)leader.CurrentChallengeScore, self.JpgUrl, leader.JpgUrl, screen.Close, submit, closeWhenDone);
+        submit();
     }
 
     public static string GetChallengeObjectiveForType(AddaChallengeType type)

@@ -4,8 +4,9 @@ using PelviVex.Core.UI;
 using Object = UnityEngine.Object;
 
 // The challenge run's screens (issue 12) on the lobby's MultiplayerModeHandler: the run's HUD
-// (clock, score, best, objective icon, boost button), the 3-2-1-GO countdown text and the
-// game-over screen with its loading dots; the pokes a run is shown and the store they are bought in.
+// (clock, score, best, objective icon, boost button), the 3-2-1-GO countdown text, the game-over
+// screen with its loading dots and the challenge-complete screen; the pokes a run is shown and
+// the store they are bought in.
 public static partial class MainScene
 {
     // Called by Build after BuildAdda; public so a test can add it to a scene built without it.
@@ -71,11 +72,38 @@ public static partial class MainScene
         handler._CountDownTimer.SetActive(false);
         handler._MultiplayerGameOverScreen.SetActive(false);
 
+        handler._ChallengeCompleteScreen = BuildChallengeCompleteScreen();
+
         // The handler reads its pokes in Awake, so it is added while its object is off.
         GameObject handlerObject = handler.gameObject;
         handlerObject.SetActive(false);
         handlerObject.AddComponent<AddaPokeHandler>()._PokeGameObject = BuildPokes();
         handlerObject.SetActive(true);
+    }
+
+    // The result of a finished challenge run over the game-over screen: the titles, the player's
+    // and the top score with their pictures, and the score submit's error with its retry.
+    static AddaChallengeCompleteScreen BuildChallengeCompleteScreen()
+    {
+        AddaChallengeCompleteScreen screen = LobbyWindow("AddaChallengeCompleteScreen", Canvas).AddComponent<AddaChallengeCompleteScreen>();
+        GameObject window = screen.gameObject;
+        LobbySet(screen, "_TxtCongrats", Make("CompleteTitle", window).AddComponent<Text>());
+        LobbySet(screen, "_TxtChallengeCompleteRef", Make("CompleteBody", window).AddComponent<Text>());
+        LobbySet(screen, "_TxtScoreRef", Make("CompleteScore", window).AddComponent<Text>());
+        GameObject left = Make("CompleteYou", window, typeof(RectTransform));
+        GameObject right = Make("CompleteTop", window, typeof(RectTransform));
+        LobbySet(screen, "_LeftPanel", left);
+        LobbySet(screen, "_RightPanel", right);
+        LobbySet(screen, "_YourLeftScore", Make("Score", left).AddComponent<Text>());
+        LobbySet(screen, "_TopRightScore", Make("Score", right).AddComponent<Text>());
+        LobbySet(screen, "_GlowComponent", Make("CompleteGlow", window, typeof(RectTransform), typeof(Image), typeof(GlowComponent)));
+        LobbySet(screen, "_ErrorText", Make("CompleteError", window).AddComponent<Text>());
+        Button tryAgain = MakeButton("CompleteTryAgainButton", window, () => screen.OnBtnTryAgainClick());
+        LobbySet(screen, "_BtnTryAgain", tryAgain.gameObject);
+        LobbySet(screen, "_BtnTryAgainText", Make("Label", tryAgain.gameObject).AddComponent<Text>());
+        LobbySet(screen, "_dropObjects", new[] { ChallengeIcons(Make("CompleteChallengeIcons", window, typeof(RectTransform))) });
+        LobbySet(screen, "_MinWaitTime", 2f);
+        return screen;
     }
 
     // The pokes a run can be shown, a child each, off until shown; every one opens and closes

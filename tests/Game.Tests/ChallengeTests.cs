@@ -150,6 +150,24 @@ public class ChallengeTests : ServerScene
     }
 
     [Fact]
+    public void AScoreTheServerFailsToTakeIsOfferedAgainAndTheScreenClosesOnceItIsIn()
+    {
+        TwoPlayers();
+        GameServer.Current.Route("POST", "/adda/score/submit", request => GameServer.Response.Json(new System.Collections.Generic.Dictionary<string, object> { { "error", "Busy" } }, 503));
+        PlayChallenge();
+        RunToTheEnd();
+        RunUntil(() => Active("CompleteTryAgainButton"));
+        Assert.Equal("Score update was unsuccessful", TextOf("CompleteError"));
+        Assert.True(LaddooController.GetLaddoosCollected() > 0);
+        Assert.Equal(0L, Convert.ToInt64(Adda().Participants[_meera]["score"]));
+
+        GameServer.Current.AddChallengeRoutes();
+        Click("CompleteTryAgainButton");
+        RunUntil(() => !Active("AddaChallengeCompleteScreen"));
+        Assert.Equal((long)LaddooController.GetLaddoosCollected(), Convert.ToInt64(Adda().Participants[_meera]["score"]));
+    }
+
+    [Fact]
     public void TheServerKeepsTheBestScoreAndRefusesOneForAnEndedChallenge()
     {
         TwoPlayers();
