@@ -819,3 +819,25 @@ public enum ANALYTICS_USER_PROPERTIES {
 	[AnalyticsCustomString("Language Selected")]
 	LANGUAGE_SELECTED
 }
+
+/// <summary>
+/// Hands the analytics events that the builders make on to the game's own analytics log: the
+/// event's name, then each parameter under its analytics label.
+/// </summary>
+public class AmplitudeManager : MonoBehaviour
+{
+	void Awake()
+	{
+		SimpleEventManager.RegisterForEvent(GameEvents.Analytics_On_SinglePlayer_GameOver, data => LogEvent(GameEvents.Analytics_On_SinglePlayer_GameOver, data));
+	}
+
+	static void LogEvent(GameEvents gameEvent, object data)
+	{
+		System.Collections.Generic.Dictionary<string, object> eventObject = new System.Collections.Generic.Dictionary<string, object> { { "cat", "analytics" }, { "act", gameEvent.ToString() } };
+		foreach (System.Collections.Generic.KeyValuePair<ANALYTICS_EVENT_PARAMETERS, object> parameter in (System.Collections.Generic.Dictionary<ANALYTICS_EVENT_PARAMETERS, object>)data)
+		{
+			eventObject[parameter.Key.ToCustomStr()] = parameter.Value;
+		}
+		CustomAnalytics.LogEventObject(eventObject);
+	}
+}

@@ -920,6 +920,15 @@ public class StartScreenHandler : MonoBehaviour {
         else
         {
             _TransitionHandler._OnTransitionFinish = new TransitionHandler.TransitionFinished(GameManager.Instance.FinishedTransitionNowPlayGame);
+            // The run's start, from which GameOverEventsBuilder builds its game-over event.
+            SimpleEventManager.NotifyEvent(GameEvents.Amplitude_Singleplayer_Game_Start, new System.Collections.Generic.Dictionary<ANALYTICS_EVENT_PARAMETERS, object>
+            {
+                { ANALYTICS_EVENT_PARAMETERS.CHARACTER_CHOSEN, NewStoreManager.GetSelectedPlayableCharacter().ToString() },
+                { ANALYTICS_EVENT_PARAMETERS.CHARACTER_TYPE, GameManager.IsTrialModeActive() ? "Trial" : "Owned" },
+                { ANALYTICS_EVENT_PARAMETERS.MOUNT_CHOSEN, MountType.None.ToString() },
+                { ANALYTICS_EVENT_PARAMETERS.PLAYER_LEVEL, RankAndMissionsHandler.GetCurrentRank() },
+                { ANALYTICS_EVENT_PARAMETERS.WORD_COLLECTED, RankAndMissionsHandler.GetPresentMissionWord() },
+            });
         }
         GameManager.Instance.PlayGame();
         EnableButtons(false);

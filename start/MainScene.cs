@@ -349,7 +349,7 @@ public static partial class MainScene
         "LCNotificationController", "GreedyGamesController", "FBHandler", "FBPopUpController", "FBInvitesHandler",
         "FBShareHandler", "LeaderBoardUIController", "BeatFriendController", "GooglePlayGamesController",
         "RateAppController", "SocialSharingManager", "ShareImageGenerator", "ShareImageGeneratorForRankUp", "MainBobbleScript",
-        "BobbleHeadManager", "UnityBridge", "VersionUpdateManager", "PaymentsExperimentController", "GameOverEventsBuilder", "MultiplayerFTUEEventsBuilder", "SessionTimeReporter", "CBHAAppsFlyerHelper", "UserManager", "BranchInitializer", "VariousIDController",  "ProjectileLauncher",
+        "BobbleHeadManager", "UnityBridge", "VersionUpdateManager", "PaymentsExperimentController", "GameOverEventsBuilder", "AmplitudeManager", "MultiplayerFTUEEventsBuilder", "SessionTimeReporter", "CBHAAppsFlyerHelper", "UserManager", "BranchInitializer", "VariousIDController",  "ProjectileLauncher",
     };
 
     static void AddServices(GameObject canvas)

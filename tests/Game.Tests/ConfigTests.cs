@@ -167,6 +167,22 @@ public class ConfigTests : Scene, IDisposable
     }
 
     [Fact]
+    public void AGameOverPostsTheRunsAnalyticsWithItsScoreAndReason()
+    {
+        GameServer server = Serve();
+        StartGame();
+        Click("PlayButton");
+        Wait(90f, () => Active("GameOverScreen"));
+        int score = ScoreManager.GetInstance()._scoreToDisplay;
+        Wait(20f, () => server.AnalyticsEvents.Any(e => (string)e["act"] == "Analytics_On_SinglePlayer_GameOver"));
+        Dictionary<string, object> gameOver = server.AnalyticsEvents.Single(e => (string)e["act"] == "Analytics_On_SinglePlayer_GameOver");
+        Assert.True(score > 0);
+        Assert.Equal(score, Convert.ToInt32(gameOver["Score"]));
+        Assert.Equal("Die", gameOver["GameOver Reason"]);
+        Assert.Equal(NewStoreManager.GetSelectedPlayableCharacter().ToString(), gameOver["Character Chosen"]);
+    }
+
+    [Fact]
     public void TheGameServiceIsRefusedWhenItsCertificateIsNotThePinnedOne()
     {
         using RSA key = RSA.Create(2048);

@@ -24,11 +24,13 @@ public abstract class Scene : IDisposable
     }
 
     // The game's static fields as they are before any of its code runs, taken once.
-    static readonly List<(FieldInfo Field, object Value)> InitialStatics = typeof(GameManager).Assembly.GetTypes()
+    // An empty collection is noted as such then, since the same object fills up later.
+    static readonly List<(FieldInfo Field, object Value, bool Empty)> InitialStatics = typeof(GameManager).Assembly.GetTypes()
         .Where(type => !type.IsGenericTypeDefinition)
         .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
         .Where(field => !field.IsLiteral)
-        .Select(field => (field, field.GetValue(null))).ToList();
+        .Select(field => (field, field.GetValue(null)))
+        .Select(pair => (pair.Item1, pair.Item2, pair.Item2 is ICollection collection && collection.Count == 0 && !(pair.Item2 is Array))).ToList();
 
     // The program stops and starts again with the same data folder.
     protected static void Restart()
@@ -39,9 +41,8 @@ public abstract class Scene : IDisposable
 
     static void ResetGameStatics()
     {
-        foreach ((FieldInfo field, object value) in InitialStatics)
+        foreach ((FieldInfo field, object value, bool emptyCollection) in InitialStatics)
         {
-            bool emptyCollection = value is ICollection collection && collection.Count == 0 && !(value is Array);
             if (field.IsInitOnly)
             {
                 if (emptyCollection)
