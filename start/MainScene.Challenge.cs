@@ -111,7 +111,7 @@ public static partial class MainScene
     static GameObject BuildPokes()
     {
         AnimationCurve linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-        GameObject layer = Make("PokeLayer", Canvas, typeof(RectTransform));
+        GameObject layer = Make("Pokes", Canvas, typeof(RectTransform));
 
         AddaTauntPoke taunt = Make("TauntPoke", layer, typeof(RectTransform)).AddComponent<AddaTauntPoke>();
         taunt._TextRef = Make("TauntText", taunt.gameObject).AddComponent<Text>();
