@@ -140,8 +140,8 @@ public partial class MultiplayerModeHandler
 
     // The entry to a challenge from the adda screen: the challenge is recorded as played in this
     // adda, the play counts against the free ones, and the run starts with the challenge type's
-    // configuration, the adda's leading score to beat, the boosts taken into it and the pokes
-    // received.
+    // configuration on the challenge's terrains, the adda's leading score to beat, the boosts
+    // taken into it and the pokes received.
     public static void InitChallengeMode(AddaAPIModel.Details details, int boosts, PokeConfigInfo[] pokes, OpponentPlayerInfo[] opponents, bool didWatchAd = false, bool didSpendNotes = false)
     {
         PlayerPrefs.SetString(KEY_LAST_CHALLENGE_PLAYED + details.AddaID, details.CurrentChallenge.ChallengeIID);
@@ -149,6 +149,8 @@ public partial class MultiplayerModeHandler
         _ActiveAddaDetails = details;
         ChallengeContextInfo context = _Instance.GetChallengeContext(details.CurrentChallenge.Type);
         context._details = details;
+        context._startTerrain = details.CurrentChallenge.StartTerrainID;
+        context._gameTerrains = details.CurrentChallenge.LoopableTerrainSequence.ToArray();
         context._pokes = pokes;
         context._participantId = details.AddaID == BheemDaAddaManager.BHEEM_DA_ADDA_ID ? BheemDaAddaManager.BheemAddaPlayerId : GetActivePlayerId();
         context._highScore = details.Participants.Count == 0 ? 0 : (int)details.GetCurrentLeader().CurrentChallengeScore;

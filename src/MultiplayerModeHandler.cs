@@ -836,6 +836,7 @@ public partial class MultiplayerModeHandler : MonoBehaviour
     public void SetMultiPlayerMode()
     {
         GameManager.SetGameMode(GameMode.MULTI_PLAYER);
+        SimpleEventManager.NotifyEvent(GameEvents.Multiplayer_GameMode_Activated);
         AddaModeSelectorScreen.SetSeenMultiplayer();
         AddaModeSelectorScreen selector = _ModeSelectorPanel.GetComponent<AddaModeSelectorScreen>();
         if (selector != null)

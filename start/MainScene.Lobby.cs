@@ -34,11 +34,13 @@ public static partial class MainScene
         handler._LoadingScreen = Make("AddaLoadingScreen", root, typeof(RectTransform));
         handler._LoadingScreen.SetActive(false);
 
-        // The bot adda: one terrain set per challenge type, indexed by the type's number.
+        // The bot adda: one terrain set per challenge type, indexed by the type's number, from the
+        // adda level data (Resources/baddalevelconfig).
         BheemDaAddaManager bot = Make("BheemDaAddaManager").AddComponent<BheemDaAddaManager>();
+        string[] loops = { null, "adda_laddoo_", "adda_highscore_", "adda_object_" };
         bot._TerrainConfigForTypes = new BheemDaAddaManager.TerrainConfig[4];
         for (int type = 1; type < 4; type++)
-            bot._TerrainConfigForTypes[type] = new BheemDaAddaManager.TerrainConfig { _StartTerrainID = "adda_start", _LoopableTerrainSequence = new[] { "adda_" + (AddaChallengeType)type }, _MaxPossibleScore = 100 };
+            bot._TerrainConfigForTypes[type] = new BheemDaAddaManager.TerrainConfig { _StartTerrainID = "adda_start", _LoopableTerrainSequence = new[] { loops[type] + 1, loops[type] + 2 }, _MaxPossibleScore = 100 };
 
         AddaModeSelectorScreen selector = LobbyWindow("AddaModeSelectorScreen", root).AddComponent<AddaModeSelectorScreen>();
         handler._ModeSelectorPanel = selector.gameObject;

@@ -109,7 +109,7 @@ public class ChallengeTests : ServerScene
     }
 
     [Fact]
-    public void PlayInAnAddaCountsDownThenRunsTheChallenge()
+    public void PlayInAnAddaCountsDownThenRunsTheChallengeOnItsTerrains()
     {
         TwoPlayers();
         PlayChallenge();
@@ -123,6 +123,8 @@ public class ChallengeTests : ServerScene
         Assert.Equal("Go!", CountDown());
         Assert.True(GameManager.Instance.IsGamePlaying());
         Assert.Equal(AddaChallengeType.Laddoo_Collection, AddaChallengeModeHandler.GetInstance().GetActiveChallengeType());
+        RunFor(10f);
+        Assert.StartsWith("adda_laddoo_", GameTerrainHandler.GetReference().CurrentTerrainName());
     }
 
     [Fact]
