@@ -241,4 +241,17 @@ public class ChallengeTests : ServerScene
         Assert.False(Adda().Pokes.ContainsKey(_ravi));
         Assert.Equal(20, MultiplayerModeHandler.GetNumberOfNotes());
     }
+
+    [Fact]
+    public void APokeOverTheServersLimitIsNotSentAndCostsNothing()
+    {
+        TwoPlayers();
+        GameServer.Current.PokeLimit = 0;
+        MultiplayerModeHandler.AddNotes(40);
+        PokeRavi();
+        RunUntil(() => GameServer.Current.Received.Any(r => r.Path == "/adda/poke"));
+        RunFor(1f);
+        Assert.Empty(Adda().Pokes[_ravi]);
+        Assert.Equal(40, MultiplayerModeHandler.GetNumberOfNotes());
+    }
 }
