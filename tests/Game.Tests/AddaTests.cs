@@ -20,25 +20,6 @@ public class AddaTests : ServerScene
         Assert.True(Active("AddaModeSelectorScreen"));
     }
 
-    static void OpenListing()
-    {
-        Click("MultiplayerButton");
-        if (Active("AddaGatewayPopup"))
-            Click("GatewayCloseButton");
-        Assert.True(Active("AddaListingScreen"));
-    }
-
-    static string MakeProfile(string name)
-    {
-        Type(name);
-        Click("PicTakeButton");
-        RunFor(1f);
-        Click("PicConfirmButton");
-        RunUntil(() => MultiplayerModeHandler.GetActivePlayerId() != null);
-        Click("AddaSummaryOkButton");
-        return MultiplayerModeHandler.GetActivePlayerId();
-    }
-
     // RAVI creates the adda and MEERA joins it; MEERA's program stays up.
     void TwoPlayers()
     {
@@ -48,6 +29,7 @@ public class AddaTests : ServerScene
         OpenListing();
         Click("AddaCreateButton");
         _ravi = MakeProfile("RAVI");
+        Click("AddaSummaryOkButton");
         Type("GANG");
         RunUntil(() => Active("AddaSummaryScreen"));
         _code = TextOf("AddaCode");
@@ -59,6 +41,7 @@ public class AddaTests : ServerScene
         Type(_code);
         RunUntil(() => Active("AddaUserInputScreen"));
         _meera = MakeProfile("MEERA");
+        Click("AddaSummaryOkButton");
         RunUntil(() => MultiplayerModeHandler.GetNumberOfAddas() == 1);
     }
 

@@ -26,20 +26,7 @@ public class ChallengeTests : ServerScene
     static void Start(string folder)
     {
         StartAt(folder);
-        Click("MultiplayerButton");
-        if (Active("AddaGatewayPopup"))
-            Click("GatewayCloseButton");
-    }
-
-    static string MakeProfile(string name)
-    {
-        Type(name);
-        Click("PicTakeButton");
-        RunFor(1f);
-        Click("PicConfirmButton");
-        RunUntil(() => MultiplayerModeHandler.GetActivePlayerId() != null);
-        Click("AddaSummaryOkButton");
-        return MultiplayerModeHandler.GetActivePlayerId();
+        OpenListing();
     }
 
     // RAVI creates the adda, MEERA joins it and her program stays up on the adda's screen.
@@ -49,6 +36,7 @@ public class ChallengeTests : ServerScene
         Start(_raviFolder);
         Click("AddaCreateButton");
         _ravi = MakeProfile("RAVI");
+        Click("AddaSummaryOkButton");
         Type("GANG");
         RunUntil(() => Active("AddaSummaryScreen"));
         _code = TextOf("AddaCode");
@@ -59,6 +47,7 @@ public class ChallengeTests : ServerScene
         Type(_code);
         RunUntil(() => Active("AddaUserInputScreen"));
         _meera = MakeProfile("MEERA");
+        Click("AddaSummaryOkButton");
         RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name").Length > 0);
     }
 

@@ -20,26 +20,6 @@ public class LobbyTests : ServerScene
         Assert.True(Active("AddaModeSelectorScreen"));
     }
 
-    // Multiplayer, then past the gateway that a player new to addas sees.
-    static void OpenListing()
-    {
-        Click("MultiplayerButton");
-        if (Active("AddaGatewayPopup"))
-            Click("GatewayCloseButton");
-        Assert.True(Active("AddaListingScreen"));
-    }
-
-    // Name, then a selfie; the profile is registered on the server.
-    static void MakeProfile(string name)
-    {
-        Assert.True(Active("AddaUserInputScreen"));
-        Type(name);
-        Click("PicTakeButton");
-        RunFor(1f);
-        Click("PicConfirmButton");
-        RunUntil(() => MultiplayerModeHandler.GetActivePlayerId() != null);
-    }
-
     // From the listing: profile first when there is none, then the adda's name; gives its code.
     static string CreateAdda(string player, string adda)
     {

@@ -56,6 +56,27 @@ public abstract class ServerScene : Scene, IDisposable
         RunFor(1.5f);
     }
 
+    // Multiplayer, then past the gateway that a player new to addas sees.
+    protected static void OpenListing()
+    {
+        Click("MultiplayerButton");
+        if (Active("AddaGatewayPopup"))
+            Click("GatewayCloseButton");
+        Assert.True(Active("AddaListingScreen"));
+    }
+
+    // Name, then a selfie; the profile is registered on the server, and its id is given.
+    protected static string MakeProfile(string name)
+    {
+        Assert.True(Active("AddaUserInputScreen"));
+        Type(name);
+        Click("PicTakeButton");
+        RunFor(1f);
+        Click("PicConfirmButton");
+        RunUntil(() => MultiplayerModeHandler.GetActivePlayerId() != null);
+        return MultiplayerModeHandler.GetActivePlayerId();
+    }
+
     protected static string NewFolder()
     {
         return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
