@@ -1,6 +1,8 @@
-// The part of the main scene for issue 7: ads and rewarded videos.
+// The part of the main scene for issues 7 and 20: ads and rewarded videos, native ads and campaigns.
 using System;
 using System.Linq;
+using System.Reflection;
+using GreedyGame.Runtime.Units;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,10 +18,29 @@ public static partial class MainScene
         CBHAGreedyGamesHandler greedy = Make("CBHAGreedyGamesHandler", Canvas, typeof(RectTransform)).AddComponent<CBHAGreedyGamesHandler>();
         greedy._FloatAdsHolderProdOnly = Enum.GetValues(typeof(GreedyAds)).Cast<GreedyAds>()
             .Select(screen => new GreedyFloatAdsHolder { _ScreenName = screen, _AdUnitId = "float-" + screen }).ToArray();
-        greedy._NativeAdsHolderProdOnly = new[] { new GreedyNativeAdsHolder { _ObjectType = SpawnableObjectType.Platform, _AdUnitId = "native-platform" } };
+        greedy._NativeAdsHolderProdOnly = new[]
+        {
+            new GreedyNativeAdsHolder { _ObjectType = SpawnableObjectType.Platform, _ScreenName = GreedyAds.NONE, _AdUnitId = "native-platform" },
+            new GreedyNativeAdsHolder { _ScreenName = GreedyAds.MYSTERY_BOX, _AdUnitId = "native-mysterybox" },
+        };
+
+        // The platform's native ad: a board among the run's background objects, beside the temple.
+        SpawnableObject board = Prefab(Prefabs, SpawnableObjectType.GG_AdUnit_1);
+        PlatformAdController boardAd = board.gameObject.AddComponent<PlatformAdController>();
+        (boardAd._GG_AdUnit, boardAd._GG_NoAdUnit) = NativeAdUnits(board.gameObject);
+        SpawnableObjectHandler spawner = Game.GetComponent<SpawnableObjectHandler>();
+        spawner._SpawnableObjectPrefabs = spawner._SpawnableObjectPrefabs.Append(board).ToArray();
+        GameTerrainHandler terrain = Game.GetComponent<GameTerrainHandler>();
+        terrain._OtherObjectTypes = terrain._OtherObjectTypes.Append(SpawnableObjectType.GG_AdUnit_1).ToArray();
+
+        // The sponsor's banner on the title screen: the app config's "titleBanner" campaign placement.
+        MMCampaignController banner = Make("CampaignBanner", StartScreen, typeof(RectTransform), typeof(Image)).AddComponent<MMCampaignController>();
+        banner._PlacementID = "titleBanner";
+        typeof(MMCampaignController).GetField("_UIPlacement", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(banner, true);
 
         VectorADHandler vector = UnityEngine.Object.FindObjectOfType<VectorADHandler>();
         vector._VectorAD = Make("VectorAD", vector.gameObject, typeof(RectTransform), typeof(Animator), typeof(VectorADClickHandler), typeof(VectorADTimeoutFlag));
+        vector._VectorAD.AddComponent<BoxCollider2D>().isTrigger = true;
 
         // The popup after a watched video; Continue hands out the reward.
         AdWatchedSuccessController adWatched = UnityEngine.Object.FindObjectOfType<AdWatchedSuccessController>();
@@ -41,6 +62,9 @@ public static partial class MainScene
         };
         MysteryBoxUIHandler box = UnityEngine.Object.FindObjectOfType<MysteryBoxUIHandler>();
         box._MysteryBoxPopUp = SlidingPopUp("MysteryBoxPopUp", box.gameObject);
+        GreedyGamesNativeAdsUiHandler boxAd = Make("MysteryBoxNativeAd", box._MysteryBoxPopUp, typeof(RectTransform)).AddComponent<GreedyGamesNativeAdsUiHandler>();
+        boxAd._ScreenName = GreedyAds.MYSTERY_BOX;
+        (boxAd._GG_AdUnit, boxAd._GG_NoAdUnit) = NativeAdUnits(boxAd.gameObject);
         MakeButton("CommonRewardButton", box._MysteryBoxPopUp, () => box.CommonRewardClicked());
         MakeButton("MediumRewardButton", box._MysteryBoxPopUp, () => box.MediumRewardClicked());
         MakeButton("RareRewardButton", box._MysteryBoxPopUp, () => box.RareRewardClicked());
@@ -117,6 +141,18 @@ public static partial class MainScene
         // counter allows it.
         revive._RevivePanel.SetActive(false);
         revive._RevivePanelWithoutVideo.SetActive(false);
+    }
+
+    // A native ad's two faces, both hidden until its controller picks one: GreedyGame's unit on
+    // its renderer, tapped through its collider, and the game's own art for when no ad may show.
+    static (GameObject, GameObject) NativeAdUnits(GameObject holder)
+    {
+        GameObject ad = Make("GG_AdUnit", holder, typeof(SpriteRenderer), typeof(AdUnit));
+        ad.AddComponent<BoxCollider2D>().isTrigger = true;
+        ad.SetActive(false);
+        GameObject noAd = Make("GG_NoAdUnit", holder, typeof(SpriteRenderer));
+        noAd.SetActive(false);
+        return (ad, noAd);
     }
 
     static GameObject SlidingPopUp(string name, GameObject parent)

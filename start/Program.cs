@@ -46,13 +46,22 @@ public static class Program
                 return true;
             case "click":
                 Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == argument && b.isActiveAndEnabled);
-                if (button == null)
-                    Console.WriteLine("no active button named " + argument);
+                // With no such button, the tap goes to the object of that name with a collider, which
+                // hears OnMouseDown and OnMouseUp as Unity sends them to the collider under the pointer.
+                Collider2D touched = button != null ? null : UnityEngine.Object.FindObjectsOfType<Collider2D>().FirstOrDefault(c => c.name == argument && c.isActiveAndEnabled);
+                if (button == null && touched == null)
+                    Console.WriteLine("no active button or collider named " + argument);
                 else
                 {
                     try
                     {
-                        button.onClick.Invoke();
+                        if (button != null)
+                            button.onClick.Invoke();
+                        else
+                        {
+                            touched.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+                            touched.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+                        }
                     }
                     catch (Exception e)
                     {

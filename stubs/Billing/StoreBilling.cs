@@ -1,4 +1,4 @@
-// Stand-in for the app store's in-app billing (Google Play billing, an outside service): every purchase answers unpaid; only a test that sets PaidForTest can make one succeed.
+// Stand-in for the app store's in-app billing (Google Play billing, an outside service): connected while the device is online (stubs/Device); every purchase answers unpaid; only a test that sets PaidForTest can make one succeed.
 using System;
 
 namespace Billing
@@ -18,7 +18,7 @@ namespace Billing
 
         public static bool IsConnected()
         {
-            return true;
+            return Phone.IsOnline;
         }
 
         public static void Purchase(string sku, Action<bool, int> onResult)

@@ -1,4 +1,4 @@
-// Stand-in for the game's config and telemetry services (the game's own server): app config (DwarpalClient), experiments (PaymentsExperimentController), version check (VersionUpdateManager), push token (GCMController) and analytics log (CustomAnalytics), in the JSON shapes their parsers read.
+// Stand-in for the game's config and telemetry services (the game's own server): app config (DwarpalClient) with a campaign's image, experiments (PaymentsExperimentController), version check (VersionUpdateManager), push token (GCMController) and analytics log (CustomAnalytics), in the JSON shapes their parsers read.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -9,12 +9,28 @@ public sealed partial class GameServer
     private static readonly byte[] s_BannerPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
     // The app config served, section by section as AppConfigManager reads it ("laddooRevive" maps a
-    // rank to its revive cost in laddoos).
+    // rank to its revive cost in laddoos; "mmCampaigns" lists each placement's campaigns, running from
+    // a day ago for thirty days, with the image that this server serves).
     public Dictionary<string, object> AppConfig = new Dictionary<string, object>
     {
         { "laddooRevive", new Dictionary<string, object> { { "1", 1 } } },
         { "tutorial", new Dictionary<string, object> { { "showSkipSPTutorialButton", false } } },
-        { "drCharacters", new Dictionary<string, object> { { "shouldShortCircuit", false } } }
+        { "drCharacters", new Dictionary<string, object> { { "shouldShortCircuit", false } } },
+        { "mmCampaigns", new Dictionary<string, object>
+            {
+                { "titleBanner", new List<object>
+                    {
+                        new Dictionary<string, object>
+                        {
+                            { "fileName", "monsoon-banner.png" },
+                            { "fileUrl", "https://campaigns.example/mmcampaigns/monsoon-banner.png" },
+                            { "startTime", DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds() },
+                            { "endTime", DateTimeOffset.UtcNow.AddDays(30).ToUnixTimeSeconds() }
+                        }
+                    }
+                }
+            }
+        }
     };
 
     // The experiments answer: entries made by AddExperiment.
@@ -79,13 +95,17 @@ public sealed partial class GameServer
             }
         });
 
-        Route("GET", "/unglee/banner.png", request =>
+        // The update banner and the campaign's image.
+        foreach (string image in new[] { "/unglee/banner.png", "/mmcampaigns/monsoon-banner.png" })
         {
-            Response r = new Response();
-            r.ContentType = "image/png";
-            r.Body = s_BannerPng;
-            return r;
-        });
+            Route("GET", image, request =>
+            {
+                Response r = new Response();
+                r.ContentType = "image/png";
+                r.Body = s_BannerPng;
+                return r;
+            });
+        }
 
         Route("POST", "/bulava/addToken", request =>
         {

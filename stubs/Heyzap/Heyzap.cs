@@ -1,4 +1,4 @@
-// Stand-in for the Heyzap ads SDK (Heyzap namespace): an ad is ready once fetched; a shown ad plays out on the next frame, and a rewarded video is always watched to the end.
+// Stand-in for the Heyzap ads SDK (Heyzap namespace): an ad is ready once fetched, and only while the device is online (stubs/Device: DEVICE_ONLINE=0 is offline); a shown ad plays out on the next frame, and a rewarded video is always watched to the end.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -50,13 +50,13 @@ namespace Heyzap
 
         public static bool IsAvailable(string tag)
         {
-            return _Fetched.Contains(tag);
+            return Phone.IsOnline && _Fetched.Contains(tag);
         }
 
         public static void ShowWithOptions(HZIncentivizedShowOptions options)
         {
             string tag = options.Tag;
-            if (!_Fetched.Remove(tag))
+            if (!IsAvailable(tag) || !_Fetched.Remove(tag))
             {
                 HeyzapUnityManager.Post(() => Raise("failed", tag));
                 return;
@@ -98,12 +98,12 @@ namespace Heyzap
 
         public static bool IsAvailable()
         {
-            return _Fetched;
+            return Phone.IsOnline && _Fetched;
         }
 
         public static void Show()
         {
-            if (!_Fetched)
+            if (!IsAvailable())
             {
                 HeyzapUnityManager.Post(() => Raise("failed"));
                 return;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -113,7 +114,7 @@ public class AdsTests : Scene
         Assert.Equal("FREE_BANKCard(Clone)", Card());
     }
 
-    // Offline no video is offered or played, and a box closed without its video holds nothing.
+    // Offline no video is offered or played: not for the revive, the letter, the free gifts or the mystery box.
     [Fact]
     public void WithoutAWatchedVideoNothingIsGiven()
     {
@@ -131,8 +132,7 @@ public class AdsTests : Scene
             int laddoos = LaddooController.GetTotalLaddoos(), gangajal = GangajalManager.GetTotalGangajal();
             Click("FreeBoostButton");
             Click("FreeLaddooButton");
-            Click("FreeButton");
-            Click("MysteryBoxCloseButton");
+            Assert.False(Active("FreeButton"));
             RunFor(1f);
             Assert.Equal(letters, RankAndMissionsHandler.LoadActiveMissionProgress());
             Assert.Equal((laddoos, gangajal), (LaddooController.GetTotalLaddoos(), GangajalManager.GetTotalGangajal()));
@@ -141,5 +141,52 @@ public class AdsTests : Scene
         {
             Environment.SetEnvironmentVariable("DEVICE_ONLINE", null);
         }
+    }
+}
+
+// Sponsored ads from a start with the game server: its campaign on the title banner, GreedyGame's
+// native ads on the run's boards and the mystery box, and the vector ad of the server's experiment 5.
+public class SponsoredAdsTests : ServerScene
+{
+    // A tap on an object with a collider, as the start's click gives it.
+    static void Tap(GameObject touched)
+    {
+        touched.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+        touched.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+        EngineLoop.Frame();
+    }
+
+    [Fact]
+    public void TheCampaignAndNativeAdsShowAndTheirTapsAreReported()
+    {
+        string folder = NewFolder();
+        GameServer.Current.AddExperiment(5, true, 7);
+        StartAt(folder);
+        RunUntil(() => File.Exists(Path.Combine(folder, "persisted-app-config.json")));
+        StringWriter log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            // The downloaded config takes effect on the next start.
+            StartAt(folder);
+            Assert.Equal("monsoon-banner", GameObject.Find("CampaignBanner").GetComponent<Image>().sprite.name);
+            Click("PlayButton");
+            RunUntil(() => Active("GameOverScreen"), 90f);
+            Tap(GameObject.Find("VectorAD"));
+            Click("FreeButton");
+            Tap(GameObject.Find("MysteryBoxNativeAd/GG_AdUnit"));
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        Assert.Contains("AdEvents:mmc-monsoon:AdViewed:UI = 1", log.ToString());
+        Assert.Contains("GreedyGame: impression reported for native-platform", log.ToString());
+        Assert.DoesNotContain("AdEvents:AdView:Native:InGame = 0", log.ToString());
+        Assert.Contains("Application.OpenURL: http://www.google.com", log.ToString());
+        Assert.Contains("AdEvents:AdView:Native:UI = 1", log.ToString());
+        Assert.Contains("GreedyGame: click reported for native-mysterybox", log.ToString());
+        Assert.True(File.Exists(Path.Combine(folder, "monsoon-banner.png")));
     }
 }

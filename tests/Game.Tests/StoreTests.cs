@@ -129,6 +129,25 @@ public class StoreTests : Scene
         }
     }
 
+    // Offline the store is not asked, so even a pack that billing would pay for is not bought.
+    [Fact]
+    public void OfflineALaddooPackEndsInTheNoInternetBranch()
+    {
+        Environment.SetEnvironmentVariable("DEVICE_ONLINE", "0");
+        StoreBilling.PaidForTest = sku => true;
+        try
+        {
+            Start(100);
+            BuySmallestPack();
+            Assert.Equal(100, LaddooController.GetTotalLaddoos());
+        }
+        finally
+        {
+            StoreBilling.PaidForTest = null;
+            Environment.SetEnvironmentVariable("DEVICE_ONLINE", null);
+        }
+    }
+
     [Fact]
     public void ACharacterTriedAfterTheTrialOfferPlaysOneRunAndStaysLocked()
     {
