@@ -80,6 +80,7 @@ public class PlayLoop : MonoBehaviour
 
     public void PlayStarted()
     {
+        GameManager.Instance.PauseGame(false);
         Call(_PlayStartedCallbacks);
     }
 
