@@ -885,8 +885,9 @@ public class MountsHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Any positive saved upgrade level is collapsed to Magnet, while missing or zero
-	/// levels are left alone. It runs on every Awake and changes nothing the second time.
+	/// Any positive saved upgrade level is collapsed to Shield, the upgrade the store and the
+	/// rank-ups now give (older magnet levels become it), while missing or zero levels are left
+	/// alone. It runs on every Awake and changes nothing the second time.
 	/// </summary>
 	private void Migrate_01()
 	{
@@ -905,9 +906,9 @@ public class MountsHandler : MonoBehaviour
 				{
 					continue;
 				}
-				if(level != (int)MountUpgradeType.Magnet)
+				if(level != (int)MountUpgradeType.Shield)
 				{
-                    ZPlayerPrefs.SetInt(key, (int)MountUpgradeType.Magnet);
+                    ZPlayerPrefs.SetInt(key, (int)MountUpgradeType.Shield);
                 }
 			}
 		}
