@@ -156,8 +156,6 @@ public class BackButtonHandler : MonoBehaviour
 			forNoInternetPopUp ();
 		else if (IsNotificationPanelActive)
 			forNotificationPanelPopup ();
-		else if (IsModeSelectorAvailable)
-			forModeSelectorScreen ();
 		else if (IsRateScreenActive)
 			forRateScreen ();
 		else if (IsRankUpFinishPopUpActive)
@@ -224,6 +222,8 @@ public class BackButtonHandler : MonoBehaviour
 			forSettingsScreen ();
 		else if (IsDailyRewardsScreenActive)
 			forDailyRewardsScreen ();
+		else if (IsModeSelectorAvailable)
+			forModeSelectorScreen ();
 		else if (IsStartScreenAcive)
 			forStartScreen ();
 		else if (IsChallengeScreenActive)
