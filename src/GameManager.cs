@@ -532,7 +532,7 @@ public class GameManager : MonoBehaviour
                         GetComponent<ReviveScreen>()._UIElements.SetActive(false);
                         GetComponent<ReviveScreen>().SetUIElementsPostRevive();
                         BackButtonHandler.IsGameScreenActive = false;
-                        _GOManager.SetGameOverScreen(false);
+                        _GOManager.SetGameOverScreen(ScoreManager.CheckForHighScore());
                     }
                 });
             }
@@ -540,7 +540,7 @@ public class GameManager : MonoBehaviour
         else
         {
             BackButtonHandler.IsGameScreenActive = false;
-            _GOManager.SetGameOverScreen(false);
+            _GOManager.SetGameOverScreen(ScoreManager.CheckForHighScore());
         }
     }
 
@@ -1065,6 +1065,7 @@ public class GameManager : MonoBehaviour
         ResetUpsellPriorityForTrialMode();
         Instance._StartScreenCanvas.SetActive(false);
         GameObject.FindObjectOfType<StoreScreenController>().CloseStoreScreen();
+        RestoreSelectedPlayableCharacter();
         _instance._bheem.GetComponent<PlayerMountController>().SetMountForTrialMode(mount, upgrade);
 
         _instance.Restart();
