@@ -250,6 +250,26 @@ public class DailyTests : Scene, IDisposable
     }
 
     [Fact]
+    public void OverTheModeSelectorBackClosesTheDailyPanelAndTheSettingsBeforeAskingToQuit()
+    {
+        ReturningPlayer();
+        MainScene.Load();
+        RunFor(1f);
+        Assert.True(Active("AddaModeSelectorScreen") && Active("DailyRewardsPanel"));
+        Back();
+        Assert.False(Active("DailyRewardsPanel"));
+        Assert.False(Active("ClosePopUp"));
+
+        Click("SettingsButton");
+        Click("MoreSettingsButton");
+        Back();
+        Assert.False(Active("SettingsPopUp"));
+        Assert.False(Active("ClosePopUp"));
+        Back();
+        Assert.True(Active("ClosePopUp"));
+    }
+
+    [Fact]
     public void BackGoesToTheHighestScreenOnlyAndAnAdOnScreenSwallowsIt()
     {
         StartReturning(() => DailyState(0, 0));

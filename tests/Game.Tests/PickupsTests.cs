@@ -109,6 +109,21 @@ public class PickupsTests : Scene
     }
 
     [Fact]
+    public void TheRunAfterARankUpMovesAndEnds()
+    {
+        Play(("PLAYER_MISSION_PROGRESS", 3));
+        RunUntil(() => Active("RankUpNextButton"), 120);
+        Click("RankUpNextButton");
+        RunUntil(() => Active("PlayAgainButton"), 5, revive: false);
+        Click("PlayAgainButton");
+        RunFor(1f);
+        float x = Player._VirtualSpacePosition.x;
+        RunFor(1f);
+        Assert.True(Player._VirtualSpacePosition.x > x + 10);
+        RunUntil(() => Active("RevivePopup"), 60, revive: false);
+    }
+
+    [Fact]
     public void AMountRewardIsUnlockedAndTheRankUpLeadsToItInTheStore()
     {
         // Rank 2's word is "LADDOO"; "LADDO" was collected in earlier runs.

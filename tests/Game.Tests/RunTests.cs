@@ -101,4 +101,23 @@ public class RunTests : Scene
         Restart();
         Assert.Equal(score * 100, ScoreManager.GetHighScore());
     }
+
+    [Fact]
+    public void ARunEndedThroughTheLetterOfferIsSavedAsTheHighScore()
+    {
+        // Four of the rank's five letters are held: a fall offers the last letter instead of a revive.
+        ZPlayerPrefs.SetInt("PLAYER_MISSION_PROGRESS", 4);
+        PlayerController player = Play();
+        RunFor(1f);
+        // A rock is hit before the last letter comes.
+        player.ResetInvulnerability();
+        Assert.True(player.TransitionToStumbleOnHittingRock());
+        RunUntil(() => Active("LCCloseButton"), 10f);
+        Click("LCCloseButton");
+        Assert.True(Active("GameOverScreen"));
+        int score = ScoreManager.GetInstance().GetScore();
+        Restart();
+        Assert.True(score > 0);
+        Assert.Equal(score, ScoreManager.GetHighScore());
+    }
 }

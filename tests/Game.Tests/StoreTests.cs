@@ -93,6 +93,56 @@ public class StoreTests : Scene
         Assert.False(Active("StoreBuyMountButton"));
     }
 
+    [Fact]
+    public void ABoughtShieldIsTheDogsUpgradeAfterARestartAndAnOldMagnetBecomesIt()
+    {
+        // An older version saved the rickshaw's magnet.
+        ZPlayerPrefs.SetInt("MOUNT_UPGRADE_LEVEL_" + (int)MountType.Rickshaw, (int)MountUpgradeType.Magnet);
+        Start(2000);
+        Assert.Equal((int)MountUpgradeType.Shield, MountsHandler.GetUnlockedUpgradeLevel(MountType.Rickshaw));
+        // The dog is owned and a rank-up has put its shield on sale.
+        MountsHandler.UnlockMount(MountType.Dog);
+        MountsHandler.UnlockMountUpgradeInStore(MountType.Dog, MountUpgradeType.Shield);
+        Click("Mall");
+        Click("StoreMountsTab");
+        for (int i = 0; i < 3; i++)
+        {
+            RunFor(0.5f);
+            Click("MountsCarouselRight");
+        }
+        RunFor(0.5f);
+        Assert.Equal(MountUpgradeType.Shield, Object.FindObjectOfType<CarouselMountsHandler>()._CurrentMountUpgradeTypeInCenter);
+        Click("StoreBuyMountButton");
+
+        Restart();
+        MainScene.Load();
+        RunFor(1f);
+        Assert.Equal((int)MountUpgradeType.Shield, MountsHandler.GetUnlockedUpgradeLevel(MountType.Dog));
+    }
+
+    [Fact]
+    public void AMountTriedAfterACharacterTrialRunsOnThePlayersOwnCharacter()
+    {
+        Start(500);
+        StoreAt(PlayableCharacter.JAGGU);
+        Click("StoreTryButton");
+        RunFor(2f);
+        Assert.Equal(PlayableCharacter.JAGGU, CharacterOnPlayer());
+        // The run may end on the next-letter card before the game-over screen.
+        RunUntil(() => Active("GameOverScreen") || Active("LCCloseButton"), 120f);
+        if (Active("LCCloseButton"))
+            Click("LCCloseButton");
+        RunUntil(() => Active("GameOverScreen"), 5f);
+
+        Click("GameOverShopButton");
+        Click("StoreMountsTab");
+        RunFor(0.5f);
+        Click("StoreTryMountButton");
+        RunFor(2f);
+        Assert.True(GameManager.IsMountTrialModeActive());
+        Assert.Equal(PlayableCharacter.BARFILA_BHEEM, CharacterOnPlayer());
+    }
+
     // Opens the coin bank from the store and buys the smallest laddoo pack.
     static CoinBankPack BuySmallestPack()
     {
