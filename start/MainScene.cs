@@ -295,6 +295,12 @@ public static partial class MainScene
         pause._GameOverScreen = gameOverScreen;
         pause._UIElements = hud;
         pause._PauseButton = MakeButton("PauseButton", hud, () => pause.PauseFromUI());
+        pause._panel = hud.transform.Find("PauseLayer").gameObject;
+        pause._CountDownLayer = hud.transform.Find("CountDown").gameObject;
+        pause._Music = MakeButton("MusicButton", pause._panel, () => pause.ToggleMusic());
+        pause._SFX = MakeButton("SFXButton", pause._panel, () => pause.ToggleSFX());
+        MakeButton("ResumeButton", pause._panel, () => pause.PerformResume());
+        MakeButton("PauseHomeButton", pause._panel, () => pause.GoHome());
 
         game.AddComponent<MissionUIHandler>();
         game.AddComponent<MissionSuccess>();

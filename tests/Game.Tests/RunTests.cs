@@ -72,6 +72,45 @@ public class RunTests : Scene
         Assert.Equal(position, player._VirtualSpacePosition);
     }
 
+    static void Back()
+    {
+        Input.HostKeyDown(KeyCode.Escape);
+        EngineLoop.Frame();
+    }
+
+    [Fact]
+    public void APausedRunStandsStillBackResumesItAndHomeLeavesTheNext()
+    {
+        ReturningPlayer();
+        MainScene.Load();
+        RunFor(1f);
+        if (Active("SingleplayerButton"))
+            Click("SingleplayerButton");
+        RunFor(1f);
+        Click("PlayButton");
+        RunFor(2f);
+        Click("PauseButton");
+        int score = ScoreManager.GetInstance().GetScore();
+        EngineLoop.Frames(2400);
+        Assert.Equal(score, ScoreManager.GetInstance().GetScore());
+        Assert.False(Active("GameOverScreen"));
+
+        Back();
+        Assert.True(Active("CountDown"));
+        RunUntil(() => Active("GameOverScreen"), 90f);
+        Assert.True(ScoreManager.GetInstance().GetScore() > score);
+
+        Click("PlayAgainButton");
+        RunFor(2f);
+        Back();
+        Assert.True(Active("PauseLayer"));
+        Click("PauseHomeButton");
+        Assert.True(Active("StartScreenCanvas"));
+        Click("PlayButton");
+        RunFor(2f);
+        Assert.Equal(GameState.IN_PLAY, GameManager.Instance._GameState);
+    }
+
     static int RunToGameOver()
     {
         Play();
