@@ -548,8 +548,8 @@ public class DailyRewardsHandler : MonoBehaviour {
 	private void HandleNotifications()
 	{
 		// The schedule for the next day is read at index _LastRewardUnlocked + 1, so this guard
-		// keeps that index inside _NotificationProps; with the array one longer than the number of
-		// days, the last day schedules nothing.
+		// keeps that index inside _NotificationProps; with one entry a day, the last day schedules
+		// nothing.
 		if ( _LastRewardUnlocked >= _NotificationProps.Length - 1 )
 		{
 			Debug.LogWarning("Scheduling notifications after D14 and later is not implemented");
@@ -630,7 +630,7 @@ public class DailyRewardsHandler : MonoBehaviour {
 
 
 		// This indexes _itemList with the next day, so it relies on _NotificationProps being no
-		// longer than _itemList plus one.
+		// longer than _itemList.
 		GameAnalyticsSDK.GameAnalytics.NewDesignEvent("DailyRewards:" + _itemList[ _LastRewardUnlocked + 1].GetComponent<DailyRewardInfo>()._Character.ToString() + ":PN:Scheduled" );
 	}
 

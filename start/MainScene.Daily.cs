@@ -204,10 +204,10 @@ public static partial class MainScene
         handler._RightClampingButton = MakeButton("DailyRightButton", panel, () => handler.ClampTowardsRight());
         daily._CarouselHandler = handler;
 
-        // One set of three reminders for each next day, and one past the last day that is never used.
-        daily._NotificationProps = Enumerable.Range(0, DailyCharacters.Length + 1).Select(day =>
+        // One set of three reminders for each day, read for the day after the one unlocked.
+        daily._NotificationProps = Enumerable.Range(0, DailyCharacters.Length).Select(day =>
         {
-            string who = day < DailyCharacters.Length ? DailyCharacters[day].ToString() : "a new friend";
+            string who = DailyCharacters[day].ToString();
             return new DailyRewardsHandler.DailyNotificationProps
             {
                 _First = new DailyRewardsHandler.LocalNotificationProps { _Title = "Day " + (day + 1) + " reward is ready", _Body = "Play as " + who + " today", _ImageName = "" },

@@ -188,6 +188,14 @@ public class DailyTests : Scene, IDisposable
     }
 
     [Fact]
+    public void TheLastDaysCardIsShownAndGrantedWithNoReminderPastIt()
+    {
+        StartReturning(() => DailyState(12, 1));
+        Assert.True(Active("DailyRewardsPanel"));
+        Assert.Equal(PlayableCharacter.DHONI, NewStoreManager.GetSelectedPlayableCharacter());
+    }
+
+    [Fact]
     public void TurningMusicOffSurvivesARestart()
     {
         StartReturning();
