@@ -213,6 +213,12 @@ public static partial class MainScene
         ScoreManager score = game.AddComponent<ScoreManager>();
         score._increaseScoreBy = 1;
         score._forEvery = 1;
+        score._boostScore = new[]
+        {
+            new BoostScore { _type = BoostType.BackFlip, _score = 50 },
+            new BoostScore { _type = BoostType.Milestone, _score = 100 },
+            new BoostScore { _type = BoostType.Laddoo_Thali, _score = 50 },
+        };
 
         GameTerrainHandler terrain = game.AddComponent<GameTerrainHandler>();
         terrain._PlayerGameObject = bheem;

@@ -147,7 +147,7 @@ public class PickupsTests : Scene
     }
 
     [Fact]
-    public void ABackflipLandingBoostsTheSpeedForTheBoostsTime()
+    public void ABackflipLandingBoostsTheSpeedForTheBoostsTimeAndAddsToTheScore()
     {
         Play();
         RunFor(1f);
@@ -161,6 +161,8 @@ public class PickupsTests : Scene
         RunUntil(() => boost._BoostOn, 3, revive: false);
         RunFor(0.3f);
         Assert.True(Player._CurVelocity.x > cruising + 20);
+        // The distance alone scores one point every ten units.
+        Assert.True(ScoreManager.GetInstance().GetScore() > Object.FindObjectOfType<GameTerrainHandler>().GetDistanceCovered() / 10 + 10);
 
         RunFor(boost._BoostDuration);
         Assert.False(boost._BoostOn);
