@@ -331,8 +331,34 @@ public static partial class MainScene
         dropOff._DelayThreshold = -1;
         dropOff._Wallet = Make("Wallet", survey, typeof(RectTransform));
         dropOff._Carrier = Make("Carrier", survey, typeof(RectTransform));
-        UnityEngine.Object.FindObjectOfType<PaymentsExperimentController>()._PaymentExperiments =
-            new[] { new ExperimentHolder { _Experiment = Experiment.DROP_OFF, _ExperimentObject = survey } };
+        // The payment-method popup, off until the server turns its experiment on; a purchase shows it.
+        GameObject paymentMethod = Make("PaymentMethodExperiment", Canvas, typeof(RectTransform));
+        paymentMethod.SetActive(false);
+        PaymentMethodExperiment method = paymentMethod.AddComponent<PaymentMethodExperiment>();
+        method._Canvas = paymentMethod;
+        GameObject methodPopup = method._BuyLaddoosScenarioPopUp = Make("PaymentMethodPopUp", paymentMethod, typeof(RectTransform));
+        methodPopup.SetActive(false);
+        method._PostSubmitScreen = Make("PaymentPostSubmitScreen", paymentMethod, typeof(RectTransform));
+        method._PostSubmitScreen.SetActive(false);
+        method._Wallet = MakeButton("PaymentWalletButton", methodPopup, method.MarkWalletSelected).gameObject;
+        method._PlayStore = MakeButton("PaymentStoreButton", methodPopup, method.MarkPlayStoreSelected).gameObject;
+        method._PlayStore.transform.localPosition = new Vector3(200, 0, 0);
+        method._SubmitButton = MakeButton("PaymentSubmitButton", methodPopup, method.Submit).gameObject;
+        method._CloseButton = MakeButton("PaymentCloseButton", methodPopup, method.CloseButtonClicked).gameObject;
+        // The buy-button art experiment, off until the server turns it on; a buy click under other
+        // art than the store's shows the sorry popup first.
+        GameObject buyButton = Make("BuyButtonExperiment", Canvas, typeof(RectTransform));
+        buyButton.SetActive(false);
+        BuyButtonReplacerExperiment replacer = buyButton.AddComponent<BuyButtonReplacerExperiment>();
+        replacer._FailedMessageCanvas = Make("BuyButtonSorryPopup", buyButton, typeof(RectTransform));
+        replacer._FailedMessageCanvas.SetActive(false);
+        replacer._ButtonInfo = Enum.GetValues(typeof(ButtonType)).Cast<ButtonType>().Select(type => new ButtonHolder { _Type = type }).ToArray();
+        UnityEngine.Object.FindObjectOfType<PaymentsExperimentController>()._PaymentExperiments = new[]
+        {
+            new ExperimentHolder { _Experiment = Experiment.DROP_OFF, _ExperimentObject = survey },
+            new ExperimentHolder { _Experiment = Experiment.PAYMENT_METHOD, _ExperimentObject = paymentMethod },
+            new ExperimentHolder { _Experiment = Experiment.PAYMENT_BUTTON, _ExperimentObject = buyButton },
+        };
         // GCMController finds the bridge on its own object.
         UnityEngine.Object.FindObjectOfType<UnityBridge>().gameObject.AddComponent<GCMController>();
         UnityEngine.Object.FindObjectOfType<NotificationHandler>()._NotificationOnGO = Enum.GetValues(typeof(NotificationType)).Cast<NotificationType>()

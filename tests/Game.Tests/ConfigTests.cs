@@ -150,6 +150,27 @@ public class ConfigTests : Scene, IDisposable
     }
 
     [Fact]
+    public void ThePaymentExperimentsTheServerTurnsOnAreShownAlongAPurchase()
+    {
+        GameServer server = Serve();
+        foreach (int experiment in new[] { 1, 2, 3, 4 })
+            server.AddExperiment(experiment, true, 3);
+        StartGame();
+        Wait(5f, () => PlayerPrefs.GetInt("ExperimentsControlleR_Experiment4State") == 1);
+        Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { 1, 2, 3, 4 }.Select(i => PlayerPrefs.GetInt("ExperimentsControlleR_Experiment" + i + "State")));
+        Click("Mall");
+        Click("StoreCoinBankButton");
+        Assert.True(Survey.activeSelf && Active("PaymentMethodExperiment") && Active("BuyButtonExperiment"));
+        Click("CoinBankPack0");
+        Wait(3f, () => Active("PaymentMethodPopUp"));
+        Assert.True(Active("PaymentMethodPopUp"));
+        Click("PaymentWalletButton");
+        Click("PaymentSubmitButton");
+        Assert.True(Active("PaymentPostSubmitScreen"));
+        Assert.True(Survey.GetComponent<DropOffSurveyExperiment>()._Screen1.activeSelf);
+    }
+
+    [Fact]
     public void AnalyticsEventsReachTheServersLogAndWaitWhileItIsUnreachable()
     {
         Serve().Stop();
