@@ -4,6 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -310,12 +312,10 @@ public static partial class MainScene
 
         game.AddComponent<MissionUIHandler>();
         game.AddComponent<MissionSuccess>();
-        game.AddComponent<RankAndMissionsHandler>()._Missions = new[]
-        {
-            new RankInfo { _RankName = "Little Runner", _Letters = new[] { "BHEEM" }, _Reward = UnlockReward.COINS_1 },
-            new RankInfo { _RankName = "Laddoo Lover", _Letters = new[] { "LADDOO" }, _Reward = UnlockReward.DOG_WITH_SWEATER, _MountType = MountType.Dog },
-            new RankInfo { _RankName = "Dholakpur Hero", _Letters = new[] { "CHUTKI", "JAGGU" }, _Reward = UnlockReward.SWEET_CHUTKI, _PlayableCharacter = PlayableCharacter.SWEET_CHUTKI },
-        };
+        // The ranks, in order, typed once in the game's Rank_Info.json (which AppConfigManager also reads).
+        JsonSerializerOptions rankFields = new JsonSerializerOptions { IncludeFields = true, Converters = { new JsonStringEnumConverter() } };
+        game.AddComponent<RankAndMissionsHandler>()._Missions = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, RankInfo>>>(Resources.Load<TextAsset>("Rank_Info").text, rankFields)["Rank_Info"]
+            .OrderBy(rank => int.Parse(rank.Key)).Select(rank => rank.Value).ToArray();
         game.AddComponent<RankUpScene>();
         game.AddComponent<SettingsPanelHandler>();
         game.AddComponent<NewStoreManager>();

@@ -251,11 +251,29 @@ public class PickupsTests : Scene
             RankAndMissionsHandler.TextCollected(letter);
         Assert.True(RankAndMissionsHandler.IsMissionAchieved());
 
-        // The last rank's reward is a character: unlocked, and the rank is past the last.
+        // The rank's reward is a character: unlocked, and the next rank's word comes up.
         RankAndMissionsHandler.SaveProgress();
         Assert.Equal(3, ZPlayerPrefs.GetInt("PLAYER_RANK"));
         Assert.False(NewStoreManager.IsPlayableCharacterLocked(PlayableCharacter.SWEET_CHUTKI));
+        Assert.Equal("RAJU", RankAndMissionsHandler.GetPresentMissionWord());
+    }
+
+    [Fact]
+    public void CollectingEveryRanksWordPutsEveryMountAndCharacterOnSale()
+    {
+        Load();
+        for (RankAndMissionsHandler.StartMission(); RankAndMissionsHandler.HasNextRank(); RankAndMissionsHandler.StartMission())
+        {
+            foreach (char letter in RankAndMissionsHandler.GetPresentMissionWord())
+                RankAndMissionsHandler.TextCollected(letter.ToString());
+            RankAndMissionsHandler.SaveProgress();
+        }
+        Assert.Equal(RankAndMissionsHandler.GetTotalRanks(), ZPlayerPrefs.GetInt("PLAYER_RANK"));
         Assert.Equal(string.Empty, RankAndMissionsHandler.GetNextLetterToBeCollected());
+        foreach (MountType mount in new[] { MountType.Dog, MountType.Rickshaw, MountType.Elephant, MountType.Buffalo })
+            Assert.True(MountsHandler.IsMountStoreUnlocked(mount) && MountsHandler.GetUnlockUpgradeInStore(mount) == (int)MountUpgradeType.Shield);
+        foreach (PlayableCharacter character in new[] { PlayableCharacter.SWEET_CHUTKI, PlayableCharacter.RAJA_BHEEM, PlayableCharacter.DANCER, PlayableCharacter.APNA_BHEEM, PlayableCharacter.SHANDAAR_RAJU })
+            Assert.False(NewStoreManager.IsPlayableCharacterLocked(character));
     }
 
     [Fact]
