@@ -4,6 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -213,6 +215,12 @@ public static partial class MainScene
         ScoreManager score = game.AddComponent<ScoreManager>();
         score._increaseScoreBy = 1;
         score._forEvery = 1;
+        score._boostScore = new[]
+        {
+            new BoostScore { _type = BoostType.BackFlip, _score = 50 },
+            new BoostScore { _type = BoostType.Milestone, _score = 100 },
+            new BoostScore { _type = BoostType.Laddoo_Thali, _score = 50 },
+        };
 
         GameTerrainHandler terrain = game.AddComponent<GameTerrainHandler>();
         terrain._PlayerGameObject = bheem;
@@ -295,15 +303,19 @@ public static partial class MainScene
         pause._GameOverScreen = gameOverScreen;
         pause._UIElements = hud;
         pause._PauseButton = MakeButton("PauseButton", hud, () => pause.PauseFromUI());
+        pause._panel = hud.transform.Find("PauseLayer").gameObject;
+        pause._CountDownLayer = hud.transform.Find("CountDown").gameObject;
+        pause._Music = MakeButton("MusicButton", pause._panel, () => pause.ToggleMusic());
+        pause._SFX = MakeButton("SFXButton", pause._panel, () => pause.ToggleSFX());
+        MakeButton("ResumeButton", pause._panel, () => pause.PerformResume());
+        MakeButton("PauseHomeButton", pause._panel, () => pause.GoHome());
 
         game.AddComponent<MissionUIHandler>();
         game.AddComponent<MissionSuccess>();
-        game.AddComponent<RankAndMissionsHandler>()._Missions = new[]
-        {
-            new RankInfo { _RankName = "Little Runner", _Letters = new[] { "BHEEM" }, _Reward = UnlockReward.COINS_1 },
-            new RankInfo { _RankName = "Laddoo Lover", _Letters = new[] { "LADDOO" }, _Reward = UnlockReward.DOG_WITH_SWEATER, _MountType = MountType.Dog },
-            new RankInfo { _RankName = "Dholakpur Hero", _Letters = new[] { "CHUTKI", "JAGGU" }, _Reward = UnlockReward.SWEET_CHUTKI, _PlayableCharacter = PlayableCharacter.SWEET_CHUTKI },
-        };
+        // The ranks, in order, typed once in the game's Rank_Info.json (which AppConfigManager also reads).
+        JsonSerializerOptions rankFields = new JsonSerializerOptions { IncludeFields = true, Converters = { new JsonStringEnumConverter() } };
+        game.AddComponent<RankAndMissionsHandler>()._Missions = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, RankInfo>>>(Resources.Load<TextAsset>("Rank_Info").text, rankFields)["Rank_Info"]
+            .OrderBy(rank => int.Parse(rank.Key)).Select(rank => rank.Value).ToArray();
         game.AddComponent<RankUpScene>();
         game.AddComponent<SettingsPanelHandler>();
         game.AddComponent<NewStoreManager>();
@@ -319,8 +331,34 @@ public static partial class MainScene
         dropOff._DelayThreshold = -1;
         dropOff._Wallet = Make("Wallet", survey, typeof(RectTransform));
         dropOff._Carrier = Make("Carrier", survey, typeof(RectTransform));
-        UnityEngine.Object.FindObjectOfType<PaymentsExperimentController>()._PaymentExperiments =
-            new[] { new ExperimentHolder { _Experiment = Experiment.DROP_OFF, _ExperimentObject = survey } };
+        // The payment-method popup, off until the server turns its experiment on; a purchase shows it.
+        GameObject paymentMethod = Make("PaymentMethodExperiment", Canvas, typeof(RectTransform));
+        paymentMethod.SetActive(false);
+        PaymentMethodExperiment method = paymentMethod.AddComponent<PaymentMethodExperiment>();
+        method._Canvas = paymentMethod;
+        GameObject methodPopup = method._BuyLaddoosScenarioPopUp = Make("PaymentMethodPopUp", paymentMethod, typeof(RectTransform));
+        methodPopup.SetActive(false);
+        method._PostSubmitScreen = Make("PaymentPostSubmitScreen", paymentMethod, typeof(RectTransform));
+        method._PostSubmitScreen.SetActive(false);
+        method._Wallet = MakeButton("PaymentWalletButton", methodPopup, method.MarkWalletSelected).gameObject;
+        method._PlayStore = MakeButton("PaymentStoreButton", methodPopup, method.MarkPlayStoreSelected).gameObject;
+        method._PlayStore.transform.localPosition = new Vector3(200, 0, 0);
+        method._SubmitButton = MakeButton("PaymentSubmitButton", methodPopup, method.Submit).gameObject;
+        method._CloseButton = MakeButton("PaymentCloseButton", methodPopup, method.CloseButtonClicked).gameObject;
+        // The buy-button art experiment, off until the server turns it on; a buy click under other
+        // art than the store's shows the sorry popup first.
+        GameObject buyButton = Make("BuyButtonExperiment", Canvas, typeof(RectTransform));
+        buyButton.SetActive(false);
+        BuyButtonReplacerExperiment replacer = buyButton.AddComponent<BuyButtonReplacerExperiment>();
+        replacer._FailedMessageCanvas = Make("BuyButtonSorryPopup", buyButton, typeof(RectTransform));
+        replacer._FailedMessageCanvas.SetActive(false);
+        replacer._ButtonInfo = Enum.GetValues(typeof(ButtonType)).Cast<ButtonType>().Select(type => new ButtonHolder { _Type = type }).ToArray();
+        UnityEngine.Object.FindObjectOfType<PaymentsExperimentController>()._PaymentExperiments = new[]
+        {
+            new ExperimentHolder { _Experiment = Experiment.DROP_OFF, _ExperimentObject = survey },
+            new ExperimentHolder { _Experiment = Experiment.PAYMENT_METHOD, _ExperimentObject = paymentMethod },
+            new ExperimentHolder { _Experiment = Experiment.PAYMENT_BUTTON, _ExperimentObject = buyButton },
+        };
         // GCMController finds the bridge on its own object.
         UnityEngine.Object.FindObjectOfType<UnityBridge>().gameObject.AddComponent<GCMController>();
         UnityEngine.Object.FindObjectOfType<NotificationHandler>()._NotificationOnGO = Enum.GetValues(typeof(NotificationType)).Cast<NotificationType>()

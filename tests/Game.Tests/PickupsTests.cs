@@ -162,7 +162,7 @@ public class PickupsTests : Scene
     }
 
     [Fact]
-    public void ABackflipLandingBoostsTheSpeedForTheBoostsTime()
+    public void ABackflipLandingBoostsTheSpeedForTheBoostsTimeAndAddsToTheScore()
     {
         Play();
         RunFor(1f);
@@ -176,6 +176,8 @@ public class PickupsTests : Scene
         RunUntil(() => boost._BoostOn, 3, revive: false);
         RunFor(0.3f);
         Assert.True(Player._CurVelocity.x > cruising + 20);
+        // The distance alone scores one point every ten units.
+        Assert.True(ScoreManager.GetInstance().GetScore() > Object.FindObjectOfType<GameTerrainHandler>().GetDistanceCovered() / 10 + 10);
 
         RunFor(boost._BoostDuration);
         Assert.False(boost._BoostOn);
@@ -264,11 +266,29 @@ public class PickupsTests : Scene
             RankAndMissionsHandler.TextCollected(letter);
         Assert.True(RankAndMissionsHandler.IsMissionAchieved());
 
-        // The last rank's reward is a character: unlocked, and the rank is past the last.
+        // The rank's reward is a character: unlocked, and the next rank's word comes up.
         RankAndMissionsHandler.SaveProgress();
         Assert.Equal(3, ZPlayerPrefs.GetInt("PLAYER_RANK"));
         Assert.False(NewStoreManager.IsPlayableCharacterLocked(PlayableCharacter.SWEET_CHUTKI));
+        Assert.Equal("RAJU", RankAndMissionsHandler.GetPresentMissionWord());
+    }
+
+    [Fact]
+    public void CollectingEveryRanksWordPutsEveryMountAndCharacterOnSale()
+    {
+        Load();
+        for (RankAndMissionsHandler.StartMission(); RankAndMissionsHandler.HasNextRank(); RankAndMissionsHandler.StartMission())
+        {
+            foreach (char letter in RankAndMissionsHandler.GetPresentMissionWord())
+                RankAndMissionsHandler.TextCollected(letter.ToString());
+            RankAndMissionsHandler.SaveProgress();
+        }
+        Assert.Equal(RankAndMissionsHandler.GetTotalRanks(), ZPlayerPrefs.GetInt("PLAYER_RANK"));
         Assert.Equal(string.Empty, RankAndMissionsHandler.GetNextLetterToBeCollected());
+        foreach (MountType mount in new[] { MountType.Dog, MountType.Rickshaw, MountType.Elephant, MountType.Buffalo })
+            Assert.True(MountsHandler.IsMountStoreUnlocked(mount) && MountsHandler.GetUnlockUpgradeInStore(mount) == (int)MountUpgradeType.Shield);
+        foreach (PlayableCharacter character in new[] { PlayableCharacter.SWEET_CHUTKI, PlayableCharacter.RAJA_BHEEM, PlayableCharacter.DANCER, PlayableCharacter.APNA_BHEEM, PlayableCharacter.SHANDAAR_RAJU })
+            Assert.False(NewStoreManager.IsPlayableCharacterLocked(character));
     }
 
     [Fact]
