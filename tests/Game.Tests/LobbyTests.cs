@@ -106,6 +106,42 @@ public class LobbyTests : ServerScene
     }
 
     [Fact]
+    public void AStartThroughAnInviteLinkOffersTheAddaAndJoinsIt()
+    {
+        Start();
+        OpenListing();
+        string code = CreateAdda("RAVI", "GANG");
+        Click("AddaSummaryOkButton");
+        RunUntil(() => Active("AddaInfoScreen"));
+        Click("AddaPlayerPanel1Button");
+        string link = PhoneApps.Shares.Last().Text.Split(' ').Last();
+        try
+        {
+            Environment.SetEnvironmentVariable("BRANCH_LINK", link);
+            Start();
+            Assert.True(Active("AddaDeeplinkPopup"));
+            Assert.Equal("RAVI invited you to the adda " + code, TextOf("AddaDeeplinkPopup/_deeplinkMainText"));
+            Click("DeeplinkContinueButton");
+            RunUntil(() => Active("AddaUserInputScreen"));
+            MakeProfile("MEERA");
+            Click("AddaSummaryOkButton");
+            RunUntil(() => MultiplayerModeHandler.GetNumberOfAddas() == 1);
+            Assert.Equal(2, GameServer.Current.Addas.Single().Members.Count);
+
+            Environment.SetEnvironmentVariable("BRANCH_LINK", link.Replace(code, "ZZZZZZ"));
+            Start();
+            Click("DeeplinkContinueButton");
+            RunUntil(() => Active("Toast"));
+            Assert.Equal("There is no adda with that code", TextOf("ToastText"));
+            Assert.Null(MultiplayerModeHandler.GetActivePlayerId());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("BRANCH_LINK", null);
+        }
+    }
+
+    [Fact]
     public void TheListingShowsThePlayersAddasAndTheBotAdda()
     {
         Start();
