@@ -81,8 +81,8 @@ public class FBLoginPopupController : MonoBehaviour
                 _FBLoginPopUp.SetActive(true);
                 BackButtonHandler.IsFBLoginPopUpActive = true;
             }
-            // Only a login that also granted the reward shows the body text and schedules the 1000
-            // Laddoos notification.
+            // Only a login that also granted the reward shows the body text, pays the 1000 Laddoos and
+            // announces them on the notification card.
             if (didLogin && didGet1000Laddoo)
             {
                 _PopUpTitle.gameObject.SetActive(true);
@@ -92,6 +92,7 @@ public class FBLoginPopupController : MonoBehaviour
                 _PopUpTitle.text = _LoginSuccessTitleText;
                 _PopUpBody.text = _LoginSuccessBodyText;
                 _PopUpButtonText.text = _LoginSuccessButtonText;
+                LaddooController.AddLaddoosOnFBLogin(1000);
                 FindObjectOfType<NotificationHandler>().SetNotificationForType(NotificationType.VIDEO_WATCHED, 1000, "Laddoos");
             }
             else if (didLogin && !didGet1000Laddoo)

@@ -58,10 +58,12 @@ public static partial class MainScene
         MakeButton("FBInvitePopUpCloseButton", invite, () => popups.CloseInvitePopUp());
         Object.FindObjectOfType<FBInvitesHandler>()._InviteMessage = "Come and run with me!";
 
-        // The older login popup, on the handler's own object.
+        // The older login popup, on the handler's own object: its login button is on the game-over screen (whose buttons wait
+        // meanwhile), and it opens over that screen with the result.
         FBLoginPopupController result = fb.gameObject.AddComponent<FBLoginPopupController>();
-        result._LoadingPanel = SocialHidden("FBLoginLoadingPanel", fb.gameObject);
-        result._FBLoginPopUp = SocialHidden("FBLoginResultPopup", fb.gameObject);
+        MakeButton("GameOverFBLoginButton", GameOverScreen, () => result.LoginToFBFromUI());
+        result._LoadingPanel = SocialHidden("FBLoginLoadingPanel", GameOverScreen);
+        result._FBLoginPopUp = SocialHidden("FBLoginResultPopup", GameOverScreen);
         result._PopUpTitle = SocialLabel("Title", result._FBLoginPopUp);
         result._PopUpBody = SocialLabel("Body", result._FBLoginPopUp);
         result._PopUpMiddleText = SocialLabel("Middle", result._FBLoginPopUp);
@@ -77,6 +79,8 @@ public static partial class MainScene
         FBNotificationHandler card = fbCard.AddComponent<FBNotificationHandler>();
         card._FBLogin = Make("FBCardLogin", fbCard);
         card._FBInvite = Make("FBCardInvite", fbCard);
+        // The card that announces a reward: its text takes the amount and what it is.
+        SocialLabel("Text", notifications.GetPrefabForNotificationType(NotificationType.VIDEO_WATCHED)).text = "You got {0} {1}!";
         notifications.GetPrefabForNotificationType(NotificationType.BOBBLE).AddComponent<BobbleLauncher>();
         notifications.GetPrefabForNotificationType(NotificationType.APP_UPDATE).AddComponent<JumpToAppStore>();
     }

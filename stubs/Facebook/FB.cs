@@ -1,7 +1,9 @@
 // Stand-in for the Facebook SDK for Unity's FB class (Facebook.Unity): one local player signs in; the friends, scores and pictures are what FBStandIn has been given; answers come back at once.
+// At each login the player's friends (with their scores) and invitable friends are read from facebook-friends.json in the data folder, when it is there.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -58,6 +60,7 @@ namespace Facebook.Unity
                         granted.Add(p);
                     }
                 }
+                FBStandIn.ReadFriendsFile();
                 AccessToken.CurrentAccessToken = new AccessToken("standin-token-" + FBStandIn.LocalUserId, FBStandIn.LocalUserId, DateTime.UtcNow.AddDays(60), granted);
                 Debug.Log("FB: " + FBStandIn.LocalUserName + " logged in with " + Utilities.ToCommaSeparateList(granted));
                 result.AccessToken = AccessToken.CurrentAccessToken;
@@ -131,9 +134,9 @@ namespace Facebook.Unity
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            List<string> sentTo = new List<string>(FBStandIn.InvitedFriends);
+            List<string> sentTo = FBStandIn.InvitableFriends.ConvertAll(f => f.Id);
             FBStandIn.AppRequests.Add(message);
-            Debug.Log("FB: app request \"" + title + "\" sent to " + sentTo.Count + " friends: " + message);
+            Debug.Log("FB: app request \"" + title + "\" sent to " + sentTo.Count + " friends (" + string.Join(", ", FBStandIn.InvitableFriends.ConvertAll(f => f.Name)) + "): " + message);
             if (callback != null)
             {
                 callback(new Result { RequestID = "standin-request-" + FBStandIn.AppRequests.Count, To = sentTo, RawResult = "{}" });
@@ -172,7 +175,7 @@ namespace Facebook.Unity
         public static string LocalUserName = "Local Player";
         public static bool DeclinesLogin;
         public static bool DeclinesPublish;
-        public static readonly List<string> InvitedFriends = new List<string>();
+        public static readonly List<Friend> InvitableFriends = new List<Friend>();
         public static readonly List<string> Shares = new List<string>();
         public static readonly List<string> AppRequests = new List<string>();
 
@@ -187,6 +190,32 @@ namespace Facebook.Unity
             f.Score = score;
         }
 
+        // The file's shape: {"friends": [{"id": "2001", "name": "Indumati Devi", "score": 3000}, ...],
+        //                   "invitable_friends": [{"id": "3001", "name": "Tuntun Mausi"}, ...]}
+        public static void ReadFriendsFile()
+        {
+            string path = Path.Combine(Application.persistentDataPath, "facebook-friends.json");
+            if (!File.Exists(path))
+            {
+                return;
+            }
+            Dictionary<string, object> file = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(File.ReadAllText(path));
+            List<object> friends = (List<object>)file["friends"];
+            List<object> invitable = (List<object>)file["invitable_friends"];
+            foreach (Dictionary<string, object> friend in friends)
+            {
+                SetScore((string)friend["id"], (string)friend["name"], (long)friend["score"]);
+            }
+            foreach (Dictionary<string, object> friend in invitable)
+            {
+                if (!InvitableFriends.Exists(f => f.Id == (string)friend["id"]))
+                {
+                    InvitableFriends.Add(new Friend { Id = (string)friend["id"], Name = (string)friend["name"] });
+                }
+            }
+            Debug.Log("FB: " + friends.Count + " friends and " + invitable.Count + " invitable friends from " + path);
+        }
+
         public static List<Friend> ScoresHighestFirst()
         {
             List<Friend> list = new List<Friend>(s_Scores);
@@ -197,7 +226,7 @@ namespace Facebook.Unity
         public static void Reset()
         {
             s_Scores.Clear();
-            InvitedFriends.Clear();
+            InvitableFriends.Clear();
             Shares.Clear();
             AppRequests.Clear();
             DeclinesLogin = false;

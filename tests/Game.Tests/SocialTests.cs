@@ -196,6 +196,60 @@ public class SocialTests : Scene, IDisposable
         Assert.True(Active("GameOverScreen"));
     }
 
+    // Issue 21: the game-over login popup's reward, and the friends the data folder's file gives.
+    [Fact]
+    public void TheGameOverLoginPaysItsLaddoosOnceThroughTheRewardCard()
+    {
+        Start();
+        PlayToGameOver("PlayButton");
+        int laddoos = LaddooController.GetTotalLaddoos();
+        Click("GameOverFBLoginButton");
+        RunUntil(() => Active("FBLoginResultPopup"), 5f);
+        Assert.Equal("You got 1000 Laddoos!", GameObject.Find("NotificationPanel/VIDEO_WATCHEDCard(Clone)/Text").GetComponent<Text>().text);
+        Assert.Equal(laddoos + 1000, LaddooController.GetTotalLaddoos());
+        Click("FBLoginResultCloseButton");
+
+        Click("GameOverFBLoginButton");
+        RunUntil(() => Active("FBLoginResultPopup"), 5f);
+        Assert.False(Active("VIDEO_WATCHEDCard(Clone)"));
+        Assert.Equal(laddoos + 1000, LaddooController.GetTotalLaddoos());
+    }
+
+    [Fact]
+    public void TheFriendsInTheDataFolderAreListedBeatenAndInvited()
+    {
+        // Indumati just above the scene's default Dholu (150), whom the second run passes too.
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "facebook-friends.json"), "{\"friends\": [{\"id\": \"2001\", \"name\": \"Indumati Devi\", \"score\": 151},"
+            + " {\"id\": \"2002\", \"name\": \"Kirmada Raja\", \"score\": 9000}], \"invitable_friends\": [{\"id\": \"3001\", \"name\": \"Tuntun Mausi\"}]}");
+        Start();
+        PlayToGameOver("PlayButton");
+        Click("LeaderboardLoginButton");
+        if (Active("FBLoginPopUp"))
+            Click("FBLoginPopUpLoginButton");
+        RunUntil(() => Rows(row => RowText(row, "naam")).Contains("Indumati"), 5f);
+        string[] rows = Rows(row => RowText(row, "naam") + " " + RowText(row, "escore"));
+        Assert.Equal("Kirmada 9000", rows[0]);
+        Assert.Contains("Indumati 151", rows);
+        Click("FBLoginSuccessOKButton");
+
+        PlayToGameOver("PlayAgainButton", revive: true);
+        Assert.Equal("Indumati", GameObject.Find("FriendsName").GetComponent<Text>().text);
+        Click("BeatFriendContinueButton");
+        Click("LeaderboardInviteButton");
+        StringWriter log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Click("FBInviteFriendsButton");
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        Assert.Contains("FB:InvitesSent = 1", log.ToString());
+    }
+
     [Fact]
     public void SharingARankUpWritesThePictureAndHandsItToWhatsApp()
     {
