@@ -525,6 +525,7 @@ public class GameTerrainHandler : MonoBehaviour, ITerrainMoverHelper
 		UpdateShadowMesh();
 		
 		HandleTerrainLoading();
+		CheckForMilestone();
 		SetIsReadyForMovers();
 		UpdateTerrainDifficulty(GetDistanceCovered());
 	}

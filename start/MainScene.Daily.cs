@@ -257,6 +257,9 @@ public static partial class MainScene
     {
         TutorialModeManager tutorial = DailyService<TutorialModeManager>();
         tutorial._TutorialText = new[] { "Tap to jump over the rock", "Tap again in the air to jump twice" };
+        // The level data's tutorial pieces in play order: the run-in, then one piece a mission (jump,
+        // thalis, letters, fire), the fire piece once for each of its two fires, and the closing piece.
+        tutorial._TutorialTerrainName = new[] { "tutorial_0", "tutorial_1", "tutorial_2", "tutorial_3", "tutorial_4", "tutorial_4", "tutorial_5" };
         tutorial._ReturningUsersTerrainStart = 2;
         tutorial._PlayerSpawnPosition = Player.GetComponent<PlayerController>()._InitialVirtualSpacePosition;
         tutorial._Missions = new[]

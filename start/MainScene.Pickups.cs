@@ -135,6 +135,77 @@ public static partial class MainScene
         launcher._AnimatorRef = launcher.gameObject.AddComponent<Animator>();
         launcher._ProjectileTargetType = SpawnableObjectType.LauncherTarget;
         launcher._Levels = new[] { new ShooterDifficultyLevel { _ValidTillRank = 5, _XSpeed = -5 }, new ShooterDifficultyLevel { _ValidTillRank = 20, _XSpeed = -10 } };
+        BuildLevelObjects(launcher);
+    }
+
+    // What the level data places besides laddoos, rocks and letters: laddoo thaalis, fire, valleys,
+    // milestones and the launcher's targets, which its projectiles turn into fire.
+    static void BuildLevelObjects(ProjectileLauncher launcher)
+    {
+        launcher._Gravity = 40;
+        SpawnableObject projectile = launcher._ProjectileRef.GetComponent<SpawnableObject>();
+        projectile._SnapToTerrain = false;
+        Game.GetComponent<GameTerrainHandler>()._Milestones = new[] { 500, 1000, 2000, 3000, 5000 };
+        SpawnableObject milestone = Prefab(Prefabs, SpawnableObjectType.Milestone, typeof(BoxCollider2D));
+        milestone.gameObject.AddComponent<Milestone>()._DistTextRef = Make("Distance", milestone.gameObject).AddComponent<TextMesh>();
+        BoxCollider2D boostGate = Make("BoostGate", milestone.gameObject, typeof(BoostTriggerForMilestone)).AddComponent<BoxCollider2D>();
+        boostGate.isTrigger = true;
+        boostGate.size = new Vector2(2, 60);
+        SpawnableObject fire = Fire(SpawnableObjectType.Launcher_fire1, true);
+        SpawnableObject floatingFire = Fire(SpawnableObjectType.Float_Launcher_fire_1, false);
+        Game.GetComponent<SpawnableObjectHandler>()._SpawnableObjectPrefabs = Game.GetComponent<SpawnableObjectHandler>()._SpawnableObjectPrefabs.Concat(new[]
+        {
+            projectile, milestone, fire, floatingFire,
+            Prefab(Prefabs, SpawnableObjectType.MilestonePosAnchor),
+            Fire(SpawnableObjectType.PlatformFire, true),
+            Thaali(SpawnableObjectType.LaddooThaali, true),
+            Thaali(SpawnableObjectType.Float_LaddooThaali, false),
+            LauncherTarget(SpawnableObjectType.LauncherTarget, fire),
+            LauncherTarget(SpawnableObjectType.Float_LauncherTarget, floatingFire),
+            Valley(SpawnableObjectType.ValleyObject, 20),
+            Valley(SpawnableObjectType.ValleyObjectLarge, 40),
+        }).ToArray();
+    }
+
+    // Fire burns like a rock: the player stumbles on it unless he jumps it.
+    static SpawnableObject Fire(SpawnableObjectType type, bool onGround)
+    {
+        SpawnableObject fire = Prefab(Prefabs, type);
+        fire._SnapToTerrain = onGround;
+        BoxCollider2D flames = Make("Flames", fire.gameObject, typeof(SpriteRenderer)).AddComponent<BoxCollider2D>();
+        flames.isTrigger = true;
+        flames.size = new Vector2(6, 6);
+        flames.gameObject.AddComponent<HitsRocksAndDies>();
+        return fire;
+    }
+
+    static SpawnableObject Thaali(SpawnableObjectType type, bool onGround)
+    {
+        SpawnableObject thaali = Prefab(Prefabs, type);
+        thaali._SnapToTerrain = onGround;
+        CircleCollider2D plate = Make("Plate", thaali.gameObject, typeof(SpriteRenderer)).AddComponent<CircleCollider2D>();
+        plate.isTrigger = true;
+        plate.radius = 3;
+        plate.gameObject.AddComponent<ThaliCollection>()._RotationVFX = Make("Shine", plate.gameObject).transform;
+        return thaali;
+    }
+
+    static SpawnableObject LauncherTarget(SpawnableObjectType type, SpawnableObject morph)
+    {
+        SpawnableObject target = Prefab(Prefabs, type, typeof(SpriteRenderer));
+        target._SnapToTerrain = morph._SnapToTerrain;
+        target.gameObject.AddComponent<LauncherObjectTarget>()._MorphObjectType = morph._Type;
+        return target;
+    }
+
+    // A gap in the slope as wide as the terrain handler takes the valley to be; running into it is a fall.
+    static SpawnableObject Valley(SpawnableObjectType type, float width)
+    {
+        SpawnableObject valley = Prefab(Prefabs, type);
+        BoxCollider2D gap = Make("Gap", valley.gameObject, typeof(SpriteRenderer), typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+        gap.size = new Vector2(width, 8);
+        gap.gameObject.AddComponent<ValleyScript>();
+        return valley;
     }
 
     static void BuildPickupMounts()
