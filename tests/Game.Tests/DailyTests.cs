@@ -93,22 +93,16 @@ public class DailyTests : Scene, IDisposable
         Assert.True(done());
     }
 
-    // Waits for the tutorial to show this message, then taps after each of the given numbers of frames.
-    static void TapWhenAsked(string message, params int[] frames)
+    // Taps once the next object of this type on the path is between distance - 5 and distance ahead.
+    static void JumpWhenNear(SpawnableObjectType type, float distance)
     {
-        Text text = TextOf("TutorialText");
-        RunUntil(() => text.text == message && text.gameObject.activeInHierarchy, 10f);
-        int done = -1;
-        foreach (int frame in frames)
-        {
-            EngineLoop.Frames(frame - done - 1);
-            Tap();
-            done = frame;
-        }
+        PlayerController player = Object.FindObjectOfType<PlayerController>();
+        RunUntil(() => Object.FindObjectsOfType<SpawnableObject>().Any(o => o._Type == type && Mathf.Abs(o.GetVirtualPosition().x - player._VirtualSpacePosition.x - distance + 2.5f) < 2.5f), 20f);
+        Tap();
     }
 
     [Fact]
-    public void AFirstStartPlaysTheTutorialToItsEndAndASecondStartDoesNot()
+    public void AFirstStartPlaysTheTutorialsMissionsToItsEndAndASecondStartDoesNot()
     {
         MainScene.Load();
         RunFor(1f);
@@ -118,8 +112,22 @@ public class DailyTests : Scene, IDisposable
         Assert.True(TutorialModeManager.IsTutorialEnabled());
         Assert.Contains(Phone.Scheduled, n => n.Id == 5);
 
-        TapWhenAsked("Tap to jump over the rock", 40);
-        TapWhenAsked("Tap again in the air to jump twice", 18, 33);
+        // A crash during the jump mission shows the tutorial's own popup; a tap plays that part again.
+        Text mission = TextOf("TutorialMissionText");
+        RunUntil(() => Active("TutorialPlayerDiePopup"), 10f);
+        Assert.Equal("Jump over 1 rock", mission.text);
+        Assert.False(Active("RevivePopup"));
+        Tap();
+        Assert.False(Active("TutorialPlayerDiePopup"));
+        JumpWhenNear(SpawnableObjectType.RockSmall, 35);
+        RunUntil(() => mission.text == "Well jumped!", 3f);
+        RunUntil(() => mission.text == "All thalis collected!", 10f);
+        RunUntil(() => RankAndMissionsHandler._missionAchieved, 10f);
+        JumpWhenNear(SpawnableObjectType.PlatformFire, 52);
+        JumpWhenNear(SpawnableObjectType.PlatformFire, 52);
+        RunUntil(() => mission.text == "Fire beaten!", 3f);
+        RunUntil(() => Active("TutorialCompletePopup"), 10f);
+        Tap();
         RunUntil(() => !TutorialModeManager.IsTutorialEnabled(), 10f);
         Assert.Equal((int)TutorialPhaseTypes.COMPLETE, PlayerPrefs.GetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY));
         Assert.Equal(laddoos, LaddooController.GetTotalLaddoos());

@@ -59,6 +59,14 @@ public class PickupsTests : Scene
         Assert.True(done());
     }
 
+    // As a player would, a tap just before a valley jumps it; true while the finger is down.
+    static bool JumpValleys()
+    {
+        bool near = Player.IsOnGround() && Object.FindObjectsOfType<ValleyScript>().Any(v => v.GetComponentInParent<SpawnableObject>().GetVirtualPosition().x - Player._VirtualSpacePosition.x is > 30 and < 36);
+        Input.HostPointer(near);
+        return near;
+    }
+
     [Fact]
     public void LaddoosOnThePathAreBankedOnceWhenTheRunEnds()
     {
@@ -134,9 +142,8 @@ public class PickupsTests : Scene
         Assert.NotEqual(ownShape, Player.GetComponent<BoxCollider2D>().size);
         Assert.Contains(Rider._MountTypes, m => m._Controller.gameObject.activeSelf);
 
-        int brokenRocks = Object.FindObjectsOfType<HitsRocksAndDies>().Count(r => !r.GetComponent<Collider2D>().enabled);
-        RunUntil(() => !Rider.IsOnMount, 60, revive: false);
-        Assert.True(Object.FindObjectsOfType<HitsRocksAndDies>().Count(r => !r.GetComponent<Collider2D>().enabled) > brokenRocks);
+        RunUntil(() => !JumpValleys() && !Rider.IsOnMount, 60, revive: false);
+        Assert.Contains(Object.FindObjectsOfType<HitsRocksAndDies>(), r => !r.GetComponent<Collider2D>().enabled && Mathf.Abs(r.GetComponentInParent<SpawnableObject>().GetVirtualPosition().x - Player._VirtualSpacePosition.x) < 10);
         Assert.False(Player.HasPlayerStumbledOrFallen());
         Assert.True(Player.IsInvulnerable);
         Assert.Equal(ownShape, Player.GetComponent<BoxCollider2D>().size);
@@ -202,8 +209,35 @@ public class PickupsTests : Scene
         RunUntil(() => GameManager.IsProjectileModeOn, 180);
         Assert.True(launcher.gameObject.activeSelf);
         RunUntil(() => ProjectileLauncher.IsReadyToFire(), 3);
+        // It fires at a target on the path, which turns into fire where the shot comes down.
+        RunUntil(() => Spawned(SpawnableObjectType.LauncherProjectile), 5);
+        RunUntil(() => Spawned(SpawnableObjectType.Launcher_fire1) || Spawned(SpawnableObjectType.Float_Launcher_fire_1), 5);
         RunUntil(() => !GameManager.IsProjectileModeOn, 60);
         RunUntil(() => !launcher.gameObject.activeSelf, 3);
+    }
+
+    static bool Spawned(SpawnableObjectType type)
+    {
+        return Object.FindObjectsOfType<SpawnableObject>().Any(o => o._Type == type && o.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void AThaaliPaysItsLaddoosAndAMilestoneBoostsTheRun()
+    {
+        Play();
+        TextPromptController prompts = Object.FindObjectOfType<TextPromptController>();
+        RunUntil(() => prompts._TextPrompt.text == "Laddoo thaali! +50", 10);
+        Assert.Equal("+10", prompts._LaddooText.text);
+        RunUntil(() => prompts._TextPrompt.text == "Milestone! +100", 60);
+        Assert.True(Player.GetComponent<BoostController>()._BoostOn);
+    }
+
+    [Fact]
+    public void RunningIntoAValleyEndsTheRunWithTheValleyReason()
+    {
+        Play();
+        RunUntil(() => GameManager.Instance.GetGameOverReason() == GameOverReason.VALLEY, 120);
+        RunUntil(() => Active("RevivePopup"), 5, revive: false);
     }
 
     [Fact]
