@@ -142,6 +142,7 @@ public static partial class MainScene
     // milestones and the launcher's targets, which its projectiles turn into fire.
     static void BuildLevelObjects(ProjectileLauncher launcher)
     {
+        // The shot flies from the muzzle, off the slope, and comes down 40 a second onto its target.
         launcher._Gravity = 40;
         SpawnableObject projectile = launcher._ProjectileRef.GetComponent<SpawnableObject>();
         projectile._SnapToTerrain = false;
@@ -197,6 +198,7 @@ public static partial class MainScene
         return thaali;
     }
 
+    // A mark the launcher aims at, on the slope or in the air; its shot turns it into that fire.
     static SpawnableObject LauncherTarget(SpawnableObjectType type, SpawnableObject morph)
     {
         SpawnableObject target = Prefab(Prefabs, type, typeof(SpriteRenderer));
