@@ -364,7 +364,6 @@ public static partial class MainScene
         UnityEngine.Object.FindObjectOfType<NotificationHandler>()._NotificationOnGO = Enum.GetValues(typeof(NotificationType)).Cast<NotificationType>()
             .Select(type => new Notification { _Type = type, _NotificationPrefab = Make(type + "Card", prefabs), _Priority = 1, _Probablity = 1 }).ToArray();
         UnityEngine.Object.FindObjectOfType<MissionUIHandler>()._WordsList = Make("WordsList", hud, typeof(Text), typeof(Outline), typeof(Shadow));
-        UnityEngine.Object.FindObjectOfType<TutorialModeManager>()._TutorialTerrainName = new[] { "tutorial_0", "tutorial_1", "tutorial_2" };
         UnityEngine.Object.FindObjectOfType<ProjectileLauncher>()._ProjectileRef = Prefab(prefabs, SpawnableObjectType.LauncherProjectile).gameObject;
         (Game, Player, Prefabs, StartScreen, Hud, GameOverScreen) = (game, bheem, prefabs, startScreen, hud, gameOverScreen);
         BuildPickups();
