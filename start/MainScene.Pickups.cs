@@ -147,8 +147,7 @@ public static partial class MainScene
         SpawnableObject projectile = launcher._ProjectileRef.GetComponent<SpawnableObject>();
         projectile._SnapToTerrain = false;
         Game.GetComponent<GameTerrainHandler>()._Milestones = new[] { 500, 1000, 2000, 3000, 5000 };
-        // What a milestone's boost and a thaali add to the score, and the words that announce them.
-        Game.GetComponent<ScoreManager>()._boostScore = new[] { new BoostScore { _type = BoostType.Milestone, _score = 100 }, new BoostScore { _type = BoostType.Laddoo_Thali, _score = 50 } };
+        // The words that announce a milestone and a thaali.
         Game.GetComponent<TextPrompts>()._Prompts = new[]
         {
             new TextPromptTypes { _MessageType = TextMessageType.Milestone, _Messges = new[] { "Milestone!" } },
