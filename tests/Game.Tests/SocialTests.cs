@@ -218,8 +218,8 @@ public class SocialTests : Scene, IDisposable
     [Fact]
     public void TheFriendsInTheDataFolderAreListedBeatenAndInvited()
     {
-        // Indumati just above the scene's default Dholu (150), whom the second run passes too.
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "facebook-friends.json"), "{\"friends\": [{\"id\": \"2001\", \"name\": \"Indumati Devi\", \"score\": 151},"
+        // Indumati just above the scene's default Jaggu (400), whom the second run passes too.
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "facebook-friends.json"), "{\"friends\": [{\"id\": \"2001\", \"name\": \"Indumati Devi\", \"score\": 401},"
             + " {\"id\": \"2002\", \"name\": \"Kirmada Raja\", \"score\": 9000}], \"invitable_friends\": [{\"id\": \"3001\", \"name\": \"Tuntun Mausi\"}]}");
         Start();
         PlayToGameOver("PlayButton");
@@ -229,7 +229,7 @@ public class SocialTests : Scene, IDisposable
         RunUntil(() => Rows(row => RowText(row, "naam")).Contains("Indumati"), 5f);
         string[] rows = Rows(row => RowText(row, "naam") + " " + RowText(row, "escore"));
         Assert.Equal("Kirmada 9000", rows[0]);
-        Assert.Contains("Indumati 151", rows);
+        Assert.Contains("Indumati 401", rows);
         Click("FBLoginSuccessOKButton");
 
         PlayToGameOver("PlayAgainButton", revive: true);
