@@ -46,9 +46,10 @@ public partial class MultiplayerModeHandler : MonoBehaviour
         _TimerCallbacks = GetComponent<TimerCallbacks>();
         _challengModeHandler = GetComponent<AddaChallengeModeHandler>();
         
+        // The mode selector stays open under the adda listing (SetMultiPlayerMode hides its
+        // elements), so closing the listing shows it again.
         SimpleEventManager.RegisterForEvent(GameEvents.Multiplayer_GameMode_Activated, () =>
         {
-            SetModeSelectorActive(false);
             _MultiplayerUI.SetActive(true);
 
             InitializeAddaChallengeMode();

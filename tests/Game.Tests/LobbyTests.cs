@@ -57,6 +57,18 @@ public class LobbyTests : ServerScene
     }
 
     [Fact]
+    public void BackFromTheListingShowsTheModeSelectorAgain()
+    {
+        Start();
+        OpenListing();
+        Click("AddaListingBackButton");
+
+        Assert.True(Active("AddaModeSelectorScreen"));
+        Assert.True(Active("SingleplayerButton"));
+        Assert.False(Active("AddaListingScreen"));
+    }
+
+    [Fact]
     public void ANewPlayerMakesAProfileWithANameAndASelfie()
     {
         Start();
