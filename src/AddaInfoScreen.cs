@@ -709,10 +709,10 @@ public class AddaInfoScreen : MonoBehaviour
         }
         _addaApiManagerRef.GetAddaDetails(_addaDetails.AddaID, (err, details) =>
         {
-            // On error the toast is shown and the callback is skipped. The loading screen stays as
-            // it was.
+            // On error the loading screen goes, the toast is shown and the callback is skipped.
             if (err != null)
             {
+                MultiplayerModeHandler.ShowLoadingScreen(false);
                 // show error toast
                 GlobalScreenHolder.ShowToast(err);
                 return;
@@ -843,14 +843,15 @@ public class AddaInfoScreen : MonoBehaviour
                     {
                         if (err != null)
                         {
+                            MultiplayerModeHandler.ShowLoadingScreen(false);
                             // show error toast
                             GlobalScreenHolder.ShowToast(err);
                             return;
                         }
 
                         // allowpoke is cleared by the second callback passed to
-                        // PokeParticipantInAdda. When it is cleared, the limit toast is shown
-                        // instead of applying the poke.
+                        // PokeParticipantInAdda. When it is cleared, the loading screen goes and
+                        // the limit toast is shown instead of applying the poke.
                         if (allowpoke)
                         {
                             RefreshDetails(() => {
@@ -874,6 +875,7 @@ public class AddaInfoScreen : MonoBehaviour
                         }
                         else
                         {
+                            MultiplayerModeHandler.ShowLoadingScreen(false);
                             GlobalScreenHolder.ShowToast(MaxPokesReached);
                         }
 
@@ -970,6 +972,7 @@ public class AddaInfoScreen : MonoBehaviour
                                 {
                                     _PokeStore.OnPokeBoughtWithNotesAnalytics(false, ConvertPokeTypeToAnalyticsString(typeSelected), cost);
                                 }
+                                MultiplayerModeHandler.ShowLoadingScreen(false);
                                 GlobalScreenHolder.ShowToast(err);
                                 return;
                             }
@@ -1011,6 +1014,7 @@ public class AddaInfoScreen : MonoBehaviour
                                 {
                                     _PokeStore.OnPokeBoughtWithNotesAnalytics(false, ConvertPokeTypeToAnalyticsString(typeSelected), cost);
                                 }
+                                MultiplayerModeHandler.ShowLoadingScreen(false);
                                 GlobalScreenHolder.ShowToast(MaxPokesReached);
                             }
                         },
