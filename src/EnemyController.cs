@@ -42,7 +42,8 @@ public class EnemyController : MonoBehaviour, IMovabaleObject
         {
             if (PlayerUtil.IsEnemyDisabled())
             {
-                if (_State == null)
+                // A run without the enemy (a challenge) after one with it parks it out of view.
+                if (_State != EnemyState.NOT_THERE)
                 {
                     _State = EnemyState.NOT_THERE;
                     _State.Enter();

@@ -192,6 +192,11 @@ public partial class MultiplayerModeHandler
                 return;
             }
             Debug.Log("[Adda] Score " + score + " submitted in " + updated.AddaName);
+            // The adda screen shows the new standings when it is back in focus, and tells the
+            // others of a new top or beaten score.
+            _AddaInfoScreen.setNewDetails(updated);
+            SetCheckHighestScore(true);
+            SetCheckBeatScore(true);
             closeWhenDone();
         });
         screen.Show(details.CurrentChallenge.Type, score, (int)self.CurrentChallengeScore, (int)leader.CurrentChallengeScore, self.JpgUrl, leader.JpgUrl, screen.Close, submit, closeWhenDone);

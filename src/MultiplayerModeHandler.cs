@@ -312,6 +312,7 @@ public partial class MultiplayerModeHandler : MonoBehaviour
     {
         GameManager.Instance.SetGameReady(false);
         SubmitChallengeScore();
+        SimpleEventManager.NotifyEvent(GameEvents.Challenge_Ended);
         _MultiplayerGameOverScreen.SetActive(true);
         StartCoroutine("LoadingDotsCR", _Dots);
 
@@ -333,6 +334,15 @@ public partial class MultiplayerModeHandler : MonoBehaviour
                      );
              }
         );
+    }
+
+    // Quitting the app in a challenge run leaves the challenge unfinished.
+    void OnApplicationQuit()
+    {
+        if (GameManager.IsGameModeActive(GameMode.MULTI_PLAYER) && GameManager.Instance.IsGamePlaying())
+        {
+            SimpleEventManager.NotifyEvent(GameEvents.Challenge_Ended_abruptly);
+        }
     }
 
     /// <summary>

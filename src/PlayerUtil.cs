@@ -163,10 +163,11 @@ public static class PlayerUtil
         if (_playerEnemySynchHelper == null)
         {
             _playerEnemySynchHelper = ThePlayerController().gameObject.GetComponent<PlayerEnemySyncHelper>();
-            // Computed once and then cached. An inactive or disabled helper counts as a disabled
-            // enemy.
+            // The helper's setting is computed once and then cached. An inactive or disabled
+            // helper counts as a disabled enemy.
             _cachedEnemyDisabledState = (_playerEnemySynchHelper._DisableEnemy || !_playerEnemySynchHelper.isActiveAndEnabled);
         }
-        return _cachedEnemyDisabledState;
+        // A challenge run has no enemy: a fall there flickers and the run goes on.
+        return _cachedEnemyDisabledState || GameManager.IsGameModeActive(GameMode.MULTI_PLAYER);
     }
 }

@@ -46,8 +46,10 @@ public static partial class MainScene
         for (int i = 0; i < handler._Dots.Length; i++)
             handler._Dots[i] = Make("Dot" + i, handler._MultiplayerGameOverScreen);
 
-        // The objective panel the lobby made slides in at GO and out after a while.
+        // The objective panel the lobby made slides in at GO and out after a while; it is one of
+        // the HUD's children, which GO switches on.
         AddaMissionPanel mission = handler._MissionPanel;
+        mission.transform.SetParent(hud.transform);
         UITransition[] slides = mission.GetComponents<UITransition>();
         slides[0]._transitionType = TransitionType.Start;
         slides[1]._transitionType = TransitionType.Finish;

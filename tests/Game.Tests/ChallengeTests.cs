@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Game.SimpleEventSystem;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -75,8 +76,9 @@ public class ChallengeTests : ServerScene
         return GameServer.Current.Addas.Single();
     }
 
-    // Play opens once the challenge clock has ticked, a real second after the screen shows.
-    static void PlayChallenge()
+    // Play opens once the challenge clock has ticked, a real second after the screen shows; the
+    // boosts are bought in the nitro store on the way.
+    static void PlayChallenge(int boosts = 0)
     {
         System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         while (clock.Elapsed.TotalSeconds < 1.5)
@@ -86,6 +88,8 @@ public class ChallengeTests : ServerScene
         }
         Click("AddaPlayButton");
         RunUntil(() => Active("BoostPlayButton"));
+        for (int i = 0; i < boosts; i++)
+            Click("BoostGetButton");
         Click("BoostPlayButton");
         RunUntil(() => Active("PlayButton"));
         Click("PlayButton");
@@ -111,6 +115,7 @@ public class ChallengeTests : ServerScene
         RunFor(0.5f);
         Assert.Equal("Go!", CountDown());
         Assert.True(GameManager.Instance.IsGamePlaying());
+        Assert.Equal("Collect the most laddoos", TextOf("ChallengeObjective"));
         Assert.Equal(AddaChallengeType.Laddoo_Collection, AddaChallengeModeHandler.GetInstance().GetActiveChallengeType());
         RunFor(10f);
         Assert.StartsWith("adda_laddoo_", GameTerrainHandler.GetReference().CurrentTerrainName());
@@ -131,13 +136,14 @@ public class ChallengeTests : ServerScene
         Assert.Equal(_meera, evaluator.GetCurrentLeader().ParticipantID);
         RunToTheEnd();
         int laddoos = evaluator.GetFinalScore();
+        Assert.Equal(laddoos, LaddooController.GetLaddoosCollected());
 
         RunUntil(() => Convert.ToInt64(Adda().Participants[_meera]["score"]) == laddoos);
-        Assert.Equal(laddoos, LaddooController.GetLaddoosCollected());
         EnterAdda();
         RunUntil(() => TextOf("AddaPlayerPanel0/Name") == "MEERA");
         Assert.Equal("" + laddoos, TextOf("AddaPlayerPanel0/Score"));
         Assert.Equal("3", TextOf("AddaPlayerPanel1/Score"));
+        RunUntil(() => GameServer.Current.AddaPlayers[_ravi].Notifications.Any(n => (string)n["message"] == "MEERA has the highest score in GANG!"));
     }
 
     [Fact]
@@ -147,15 +153,16 @@ public class ChallengeTests : ServerScene
         GameServer.Current.Route("POST", "/adda/score/submit", request => GameServer.Response.Json(new System.Collections.Generic.Dictionary<string, object> { { "error", "Busy" } }, 503));
         PlayChallenge();
         RunToTheEnd();
+        long laddoos = LaddooController.GetLaddoosCollected();
         RunUntil(() => Active("CompleteTryAgainButton"));
         Assert.Equal("Score update was unsuccessful", TextOf("CompleteError"));
-        Assert.True(LaddooController.GetLaddoosCollected() > 0);
+        Assert.True(laddoos > 0);
         Assert.Equal(0L, Convert.ToInt64(Adda().Participants[_meera]["score"]));
 
         GameServer.Current.AddChallengeRoutes();
         Click("CompleteTryAgainButton");
         RunUntil(() => !Active("AddaChallengeCompleteScreen"));
-        Assert.Equal((long)LaddooController.GetLaddoosCollected(), Convert.ToInt64(Adda().Participants[_meera]["score"]));
+        Assert.Equal(laddoos, Convert.ToInt64(Adda().Participants[_meera]["score"]));
     }
 
     [Fact]
@@ -242,5 +249,61 @@ public class ChallengeTests : ServerScene
         RunFor(1f);
         Assert.Empty(Adda().Pokes[_ravi]);
         Assert.Equal(40, MultiplayerModeHandler.GetNumberOfNotes());
+        Assert.False(Active("AddaLoadingScreen"));
+    }
+
+    [Fact]
+    public void APokeTheServerFailsToTakeLeavesNoLoadingScreen()
+    {
+        TwoPlayers();
+        GameServer.Current.Route("POST", "/adda/poke", request => GameServer.Response.Json(new System.Collections.Generic.Dictionary<string, object> { { "error", "Busy" } }, 503));
+        MultiplayerModeHandler.AddNotes(40);
+        PokeRavi();
+        RunUntil(() => GameServer.Current.Received.Any(r => r.Path == "/adda/poke"));
+        RunFor(1f);
+        Assert.False(Active("AddaLoadingScreen"));
+        Assert.Equal(40, MultiplayerModeHandler.GetNumberOfNotes());
+    }
+
+    // A rock in a challenge run: the player stumbles, flickers and runs on to the challenge's own
+    // end, with no single-player game over and nothing added to the single-player laddoos or score.
+    [Fact]
+    public void AFallInAChallengeRunFlickersAndTheRunGoesOnToItsEnd()
+    {
+        TwoPlayers();
+        int laddoos = LaddooController.GetTotalLaddoos();
+        PlayChallenge();
+        RunUntil(() => PlayerUtil.ThePlayerController().HasPlayerStumbledOrFallen(), 20f);
+        RunFor(10f);
+        Assert.True(GameManager.Instance.IsGamePlaying());
+        RunToTheEnd();
+
+        Assert.False(Active("GameOverScreen"));
+        Assert.Equal(laddoos, LaddooController.GetTotalLaddoos());
+        Assert.Equal(0, ScoreManager.GetHighScore());
+    }
+
+    // The boosts bought for a run are offered again on a replay only until the challenge run ends.
+    [Fact]
+    public void ABoughtBoostIsNotOfferedFreeOnceTheChallengeRunHasEnded()
+    {
+        TwoPlayers();
+        MultiplayerModeHandler.AddNotes(50);
+        PlayChallenge(boosts: 1);
+        Assert.Equal(1, MultiplayerModeHandler.GetDefaultNumberOfBoosts());
+        RunToTheEnd();
+        Assert.Equal(0, MultiplayerModeHandler.GetDefaultNumberOfBoosts());
+    }
+
+    [Fact]
+    public void QuittingTheAppInAChallengeRunEndsTheChallengeAbruptly()
+    {
+        TwoPlayers();
+        int abrupt = 0;
+        SimpleEventManager.RegisterForEvent(GameEvents.Challenge_Ended_abruptly, () => abrupt++);
+        PlayChallenge();
+        RunFor(5f);
+        Handler().SendMessage("OnApplicationQuit");
+        Assert.Equal(1, abrupt);
     }
 }
