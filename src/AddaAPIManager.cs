@@ -11,7 +11,8 @@ using UnityEngine;
 /// lists and leaves addas, reads an adda's details and the player's notifications. Answers come
 /// on the main thread, in a frame after the call; every callback gets an error text (null on
 /// success) that the screens show as a toast. The bot adda (BheemDaAddaManager) never goes to the
-/// server. Requests are made for the active player (MultiplayerModeHandler.GetActivePlayerId).
+/// server: its details and pokes are its own. Requests are made for the active player
+/// (MultiplayerModeHandler.GetActivePlayerId).
 /// </summary>
 public class AddaAPIManager
 {
@@ -189,6 +190,11 @@ public class AddaAPIManager
     /// </summary>
     public void PokeParticipantInAdda(Details details, Participant participant, PokeType type, Action<string> onDone, Action limitHit)
     {
+        if (details.AddaID == BheemDaAddaManager.BHEEM_DA_ADDA_ID)
+        {
+            BheemDaAddaManager.PokeParticipant(participant.ParticipantID, type, onDone);
+            return;
+        }
         Dictionary<string, string> fields = new Dictionary<string, string> { { "adda_id", details.AddaID }, { "to_id", participant.ParticipantID }, { "poke_type", ((int)type).ToString() } };
         Send(HTTPMethods.Post, "poke", fields, (err, answer) =>
         {

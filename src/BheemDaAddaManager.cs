@@ -198,8 +198,9 @@ public class BheemDaAddaManager : MonoBehaviour
 	                                 ref long chutkiScore, 
 	                                 ref long chutkiScoredAt)
 	{
-		// Rivals only score after a challenge has run for 120 seconds.
-		if (Epoch () - challengeStartTimestamp < 120) {
+		// Rivals only score after a challenge has run for 120 seconds, and not before the player's
+		// tutorial poke, whose target is the third in the ranking.
+		if (Epoch () - challengeStartTimestamp < 120 || AddaTutorialStateManager.PokeTutorialState < PokeTutorialStates.PlayerSentPoke) {
 			return;
 		} 
 
@@ -248,6 +249,19 @@ public class BheemDaAddaManager : MonoBehaviour
 	public static void GetAddaDetails (Action<string, AddaAPIModel.Details> cb)
 	{
 		Instance.GetAddaDetailsAfterDelay (cb);
+	}
+
+	/// <summary>
+	/// The player's poke on a bot, after the same round trip; kept as that bot's received poke.
+	/// </summary>
+	public static void PokeParticipant (string participantId, PokeType type, Action<string> cb)
+	{
+		Instance.RunLater (2.0f, () => {
+			Instance.SetPersisted ("kBAM_player_poked_id", participantId);
+			Instance.SetPersisted ("kBAM_player_poke_type", (long)type);
+			Instance.SetPersisted ("kBAM_player_poked_at", Instance.Epoch ());
+			cb (null);
+		});
 	}
 
 	/// <summary>
@@ -390,6 +404,22 @@ public class BheemDaAddaManager : MonoBehaviour
 							}
 						}
 					},
+					// The player is listed first: among equal scores the player ranks above the bots.
+					new Dictionary<string, object> () {
+						{"shared_name", "participant-" + PLAYER_PARTICIPANT_ID},
+						{"ext_version", "1"},
+						{
+							"ext",
+							new Dictionary<string, object> () {
+								{"id", PLAYER_PARTICIPANT_ID},
+								{"given_name", _PlayerName},
+								{"jpg_url", _PlayerJpgUrl},
+								{"last_challenge_iid_played", playerChallengePlayed},
+								{"score", playerScore},
+								{"scored_at_ts", playerScoredAt}
+							}
+						}
+					},
 					new Dictionary<string, object> () {
 						{"shared_name", "participant-c748e0ed6467bcbf45c4c930aa048058"},
 						{"ext_version", "1"},
@@ -419,25 +449,28 @@ public class BheemDaAddaManager : MonoBehaviour
 								{"scored_at_ts", chutkiScoredAt}
 							}
 						}
-					},
-					new Dictionary<string, object> () {
-						{"shared_name", "participant-" + PLAYER_PARTICIPANT_ID},
-						{"ext_version", "1"},
-						{
-							"ext",
-							new Dictionary<string, object> () {
-								{"id", PLAYER_PARTICIPANT_ID},
-								{"given_name", _PlayerName},
-								{"jpg_url", _PlayerJpgUrl},
-								{"last_challenge_iid_played", playerChallengePlayed},
-								{"score", playerScore},
-								{"scored_at_ts", playerScoredAt}
-							}
-						}
 					}
 				}
 			}
 		};
+
+		// Bheem pokes the player, anew until the poke tutorial has shown it; the player's own poke
+		// on a bot is kept on that bot.
+		long bheemPokedAt = LoadPersisted<long> ("kBAM_bheem_poked_at", Epoch ());
+		if (AddaTutorialStateManager.PokeTutorialState < PokeTutorialStates.PlayerGivenPoke) {
+			bheemPokedAt = Epoch ();
+			SetPersisted ("kBAM_bheem_poked_at", bheemPokedAt);
+		}
+		string playerPokedId = LoadPersisted<string> ("kBAM_player_poked_id", string.Empty);
+		foreach (string id in new[] { "c748e0ed6467bcbf45c4c930aa048058", "49813219f21bc62954bb3f7bcba1b0de", PLAYER_PARTICIPANT_ID }) {
+			List<object> pokes = new List<object> ();
+			if (id == PLAYER_PARTICIPANT_ID) {
+				pokes.Add (new Dictionary<string, object> () { {"from_participant_id", "c748e0ed6467bcbf45c4c930aa048058"}, {"to_participant_id", id}, {"type", (long)PokeType.FogOfWar}, {"given_at_ts", bheemPokedAt} });
+			} else if (id == playerPokedId) {
+				pokes.Add (new Dictionary<string, object> () { {"from_participant_id", PLAYER_PARTICIPANT_ID}, {"to_participant_id", id}, {"type", LoadPersisted<long> ("kBAM_player_poke_type", 0)}, {"given_at_ts", LoadPersisted<long> ("kBAM_player_poked_at", 0)} });
+			}
+			(decoded ["shared_objs"] as List<object>).Add (new Dictionary<string, object> () { {"shared_name", "poke-receiver-" + id}, {"ext_version", "1"}, {"ext", new Dictionary<string, object> () { {"id", id}, {"pokes", pokes} }} });
+		}
 
 		// Absent until the first challenge has been archived.
 		if (lastChallengeGist != null) {

@@ -740,6 +740,11 @@ public partial class MultiplayerModeHandler : MonoBehaviour
         {
             PlayerPrefs.SetString(KEY_USER_STATUS + details.AddaID, STATUS_ENTERED);
         }
+        else if (AddaTutorialStateManager.PokeTutorialState == PokeTutorialStates.NotShown)
+        {
+            // Entering Bheem's adda starts the poke tutorial: Bheem's poke on the player plays first.
+            AddaTutorialStateManager.PokeTutorialState = PokeTutorialStates.Started;
+        }
         Debug.Log("[Adda] Entering " + details.AddaName + " (" + addaState + "), players: " + details.Participants.Count);
         ShowAddaInfoScreen(details, isBotAdda ? BheemDaAddaManager.BheemAddaPlayerId : GetActivePlayerId(), history);
     }

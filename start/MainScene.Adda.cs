@@ -38,6 +38,11 @@ public static partial class MainScene
         for (int i = 0; i < panels.Length; i++)
             panels[i] = AddaPlayerPanelIn("AddaPlayerPanel" + i, screen);
         LobbySet(info, "_PlayerPanels", panels);
+        // The poke tutorial's overlay and its animated text, off until the tutorial shows them.
+        GameObject overlay = Make("TutorialOverlayScreen", screen, typeof(RectTransform));
+        LobbySet(info, "_TutorialOverlayScreen", overlay);
+        LobbySet(info, "_TutorialOverlayText", Make("TutorialText", overlay, typeof(Animator)).AddComponent<Text>());
+        overlay.SetActive(false);
         LobbySet(info, "_PokeStore", BuildPokeStore(root));
         LobbySet(info, "_BoostStore", BuildBoostStore(root));
         LobbySet(info, "_NotesStore", BuildNotesStore(root));
@@ -45,8 +50,9 @@ public static partial class MainScene
         handler._AddaInfoScreen = info;
     }
 
-    // One leaderboard row: rank, name, score, the picture in its frame (Frame/Mask/Pic) and two
-    // poke slots; a tap on it goes to the row's click (poke or invite).
+    // One leaderboard row: rank, name, score, the picture in its frame (Frame/Mask/Pic), two poke
+    // slots, the poke icon and its highlight (the poke tutorial copies them); a tap on it goes to
+    // the row's click (poke or invite).
     static AddaPlayerPanel AddaPlayerPanelIn(string name, GameObject parent)
     {
         GameObject row = Make(name, parent, typeof(RectTransform));
@@ -60,6 +66,8 @@ public static partial class MainScene
         for (int i = 0; i < pokes.Length; i++)
             pokes[i] = Make("Icon", Make("Poke" + i, row, typeof(RectTransform)), typeof(RectTransform)).AddComponent<Image>();
         LobbySet(panel, "_Pokes", pokes);
+        LobbySet(panel, "_animatorRef", Make("PokeIcon", row, typeof(RectTransform), typeof(Image)).AddComponent<Animator>());
+        LobbySet(panel, "_PokeHighlight", Make("PokeHighlight", row, typeof(RectTransform)).AddComponent<Image>());
         MakeButton(name + "Button", row, () => panel.OnClicked());
         return panel;
     }

@@ -190,6 +190,8 @@ public static partial class MainScene
             int panelNum = i + 1;
             panels[i] = MakeButton("PokeStorePanel" + panelNum, store.gameObject, () => store.OnPokeSelected(panelNum)).gameObject.AddComponent<AddaPokeStorePanel>();
             LobbySet(panels[i], "_PokeCostText", "{0}");
+            // The glow the poke tutorial copies onto the poke it asks for.
+            LobbySet(panels[i], "_ImgHighlight", Make("Highlight", panels[i].gameObject, typeof(RectTransform), typeof(Image)));
         }
         LobbySet(store, "_PokeStorePanels", panels);
         LobbySet(store, "_NotesButton", AddaNotesButtonIn("PokeStoreNotesButton", store.gameObject));

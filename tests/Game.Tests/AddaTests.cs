@@ -200,4 +200,32 @@ public class AddaTests : ServerScene
         Assert.Equal(100, MultiplayerModeHandler.GetNumberOfNotes());
         Assert.Null(MultiplayerModeHandler.GetLastChallengePlayedIID(Adda().Id));
     }
+
+    // A new player opens Bheem's adda from the listing: Bheem's poke plays, then the player's poke
+    // on the bot the tutorial points at is sent and played, and the tutorial asks for a play.
+    [Fact]
+    public void ANewPlayersTutorialPokeInBheemsAddaIsSentAndLeadsToPlay()
+    {
+        StartAt(NewFolder());
+        OpenListing();
+        // Bheem's adda answers "timeout" half the time (by its own design); the player waits for
+        // the toast to go and tries again.
+        Click("AddaRow_BHEEM");
+        RunUntil(() => !Active("AddaLoadingScreen"));
+        while (!Active("AddaInfoScreen"))
+        {
+            RunFor(3f);
+            Click("AddaRefreshButton");
+            RunFor(0.1f);
+            Click("AddaRow_BHEEM");
+            RunUntil(() => !Active("AddaLoadingScreen"));
+        }
+        RunUntil(() => Active("PokeIcon(Clone)"), 20f);
+        Click("PokeIcon(Clone)");
+        Click("PokeStorePanel1");
+        RunUntil(() => AddaTutorialStateManager.PokeTutorialState == PokeTutorialStates.PlayerSentPoke, 20f);
+
+        Assert.True(Active("TutorialOverlayScreen"));
+        Assert.False(Active("AddaLoadingScreen"));
+    }
 }
