@@ -47,7 +47,8 @@ public sealed partial class GameServer
 
     // Most players an adda takes; a challenge runs once two are in.
     public int AddaCapacity = 5;
-    public long ChallengeSeconds = 86400;
+    // A challenge's length; the environment variable GAME_CHALLENGE_SECONDS sets it for a start.
+    public long ChallengeSeconds = long.Parse(Environment.GetEnvironmentVariable("GAME_CHALLENGE_SECONDS") ?? "86400");
     public string AddaTerrainConfigUrl = "http://cdn.example/baddalevelconfig_v300.bytes";
     public long AddaTerrainConfigMinVersion = 300;
 
