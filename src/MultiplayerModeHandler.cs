@@ -46,9 +46,10 @@ public partial class MultiplayerModeHandler : MonoBehaviour
         _TimerCallbacks = GetComponent<TimerCallbacks>();
         _challengModeHandler = GetComponent<AddaChallengeModeHandler>();
         
+        // The mode selector stays open under the adda listing (SetMultiPlayerMode hides its
+        // elements), so closing the listing shows it again.
         SimpleEventManager.RegisterForEvent(GameEvents.Multiplayer_GameMode_Activated, () =>
         {
-            SetModeSelectorActive(false);
             _MultiplayerUI.SetActive(true);
 
             InitializeAddaChallengeMode();
@@ -311,6 +312,7 @@ public partial class MultiplayerModeHandler : MonoBehaviour
     {
         GameManager.Instance.SetGameReady(false);
         SubmitChallengeScore();
+        SimpleEventManager.NotifyEvent(GameEvents.Challenge_Ended);
         _MultiplayerGameOverScreen.SetActive(true);
         StartCoroutine("LoadingDotsCR", _Dots);
 
@@ -332,6 +334,15 @@ public partial class MultiplayerModeHandler : MonoBehaviour
                      );
              }
         );
+    }
+
+    // Quitting the app in a challenge run leaves the challenge unfinished.
+    void OnApplicationQuit()
+    {
+        if (GameManager.IsGameModeActive(GameMode.MULTI_PLAYER) && GameManager.Instance.IsGamePlaying())
+        {
+            SimpleEventManager.NotifyEvent(GameEvents.Challenge_Ended_abruptly);
+        }
     }
 
     /// <summary>
@@ -728,6 +739,11 @@ public partial class MultiplayerModeHandler : MonoBehaviour
         if (!isBotAdda)
         {
             PlayerPrefs.SetString(KEY_USER_STATUS + details.AddaID, STATUS_ENTERED);
+        }
+        else if (AddaTutorialStateManager.PokeTutorialState == PokeTutorialStates.NotShown)
+        {
+            // Entering Bheem's adda starts the poke tutorial: Bheem's poke on the player plays first.
+            AddaTutorialStateManager.PokeTutorialState = PokeTutorialStates.Started;
         }
         Debug.Log("[Adda] Entering " + details.AddaName + " (" + addaState + "), players: " + details.Participants.Count);
         ShowAddaInfoScreen(details, isBotAdda ? BheemDaAddaManager.BheemAddaPlayerId : GetActivePlayerId(), history);

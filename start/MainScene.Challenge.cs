@@ -46,8 +46,10 @@ public static partial class MainScene
         for (int i = 0; i < handler._Dots.Length; i++)
             handler._Dots[i] = Make("Dot" + i, handler._MultiplayerGameOverScreen);
 
-        // The objective panel the lobby made slides in at GO and out after a while.
+        // The objective panel the lobby made slides in at GO and out after a while; it is one of
+        // the HUD's children, which GO switches on.
         AddaMissionPanel mission = handler._MissionPanel;
+        mission.transform.SetParent(hud.transform);
         UITransition[] slides = mission.GetComponents<UITransition>();
         slides[0]._transitionType = TransitionType.Start;
         slides[1]._transitionType = TransitionType.Finish;
@@ -188,6 +190,8 @@ public static partial class MainScene
             int panelNum = i + 1;
             panels[i] = MakeButton("PokeStorePanel" + panelNum, store.gameObject, () => store.OnPokeSelected(panelNum)).gameObject.AddComponent<AddaPokeStorePanel>();
             LobbySet(panels[i], "_PokeCostText", "{0}");
+            // The glow the poke tutorial copies onto the poke it asks for.
+            LobbySet(panels[i], "_ImgHighlight", Make("Highlight", panels[i].gameObject, typeof(RectTransform), typeof(Image)));
         }
         LobbySet(store, "_PokeStorePanels", panels);
         LobbySet(store, "_NotesButton", AddaNotesButtonIn("PokeStoreNotesButton", store.gameObject));
