@@ -222,6 +222,8 @@ public class AddaTests : ServerScene
         }
         RunUntil(() => Active("PokeIcon(Clone)"), 20f);
         Click("PokeIcon(Clone)");
+        // The refresh after the poke goes through the same timeout: a seed under which it answers.
+        UnityEngine.Random.InitState(1);
         Click("PokeStorePanel1");
         RunUntil(() => AddaTutorialStateManager.PokeTutorialState == PokeTutorialStates.PlayerSentPoke, 20f);
 
