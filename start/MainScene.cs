@@ -309,6 +309,9 @@ public static partial class MainScene
         pause._SFX = MakeButton("SFXButton", pause._panel, () => pause.ToggleSFX());
         MakeButton("ResumeButton", pause._panel, () => pause.PerformResume());
         MakeButton("PauseHomeButton", pause._panel, () => pause.GoHome());
+        // Hidden in the scene until a pause, so the HUD's saved layout (GameHUDHelper) keeps them hidden.
+        pause._panel.SetActive(false);
+        pause._CountDownLayer.SetActive(false);
 
         game.AddComponent<MissionUIHandler>();
         game.AddComponent<MissionSuccess>();

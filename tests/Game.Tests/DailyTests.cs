@@ -132,6 +132,11 @@ public class DailyTests : Scene, IDisposable
         Assert.Equal((int)TutorialPhaseTypes.COMPLETE, PlayerPrefs.GetInt(TutorialModeManager.PLAYERPREF_TUTORIAL_KEY));
         Assert.Equal(laddoos, LaddooController.GetTotalLaddoos());
         Assert.DoesNotContain(Phone.Scheduled, n => n.Id == 5);
+        // The run goes on after the tutorial, with no pause menu over it.
+        Assert.False(Active("PauseLayer"));
+        float x = Object.FindObjectOfType<PlayerController>()._VirtualSpacePosition.x;
+        RunFor(1f);
+        Assert.True(Object.FindObjectOfType<PlayerController>()._VirtualSpacePosition.x > x + 10);
 
         StartAgain();
         Click("PlayButton");
