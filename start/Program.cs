@@ -12,7 +12,11 @@ public static class Program
     {
         // --server: the game-server stand-in answers on this machine instead of the game's own hosts.
         if (args.Contains("--server"))
+        {
             Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
+            // Other starts reach the same server through GAME_SERVER set to this address.
+            Console.WriteLine("Game server: " + GameServer.Current.BaseAddress);
+        }
         MainScene.Load();
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
