@@ -27,12 +27,8 @@ public class AddaTests : ServerScene
         _meeraFolder = NewFolder();
         Start(_raviFolder);
         OpenListing();
-        Click("AddaCreateButton");
-        _ravi = MakeProfile("RAVI");
-        Click("AddaSummaryOkButton");
-        Type("GANG");
-        RunUntil(() => Active("AddaSummaryScreen"));
-        _code = TextOf("AddaCode");
+        _code = CreateAdda("RAVI", "GANG");
+        _ravi = MultiplayerModeHandler.GetActivePlayerId();
         Click("AddaSummaryOkButton");
 
         Start(_meeraFolder);

@@ -163,10 +163,7 @@ public class SponsoredAdsTests : ServerScene
         GameServer.Current.AddExperiment(5, true, 7);
         StartAt(folder);
         RunUntil(() => File.Exists(Path.Combine(folder, "persisted-app-config.json")));
-        StringWriter log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
+        string log = Logged(() =>
         {
             // The downloaded config takes effect on the next start.
             StartAt(folder);
@@ -176,17 +173,13 @@ public class SponsoredAdsTests : ServerScene
             Tap(GameObject.Find("VectorAD"));
             Click("FreeButton");
             Tap(GameObject.Find("MysteryBoxNativeAd/GG_AdUnit"));
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        Assert.Contains("AdEvents:mmc-monsoon:AdViewed:UI = 1", log.ToString());
-        Assert.Contains("GreedyGame: impression reported for native-platform", log.ToString());
-        Assert.DoesNotContain("AdEvents:AdView:Native:InGame = 0", log.ToString());
-        Assert.Contains("Application.OpenURL: http://www.google.com", log.ToString());
-        Assert.Contains("AdEvents:AdView:Native:UI = 1", log.ToString());
-        Assert.Contains("GreedyGame: click reported for native-mysterybox", log.ToString());
+        });
+        Assert.Contains("AdEvents:mmc-monsoon:AdViewed:UI = 1", log);
+        Assert.Contains("GreedyGame: impression reported for native-platform", log);
+        Assert.DoesNotContain("AdEvents:AdView:Native:InGame = 0", log);
+        Assert.Contains("Application.OpenURL: http://www.google.com", log);
+        Assert.Contains("AdEvents:AdView:Native:UI = 1", log);
+        Assert.Contains("GreedyGame: click reported for native-mysterybox", log);
         Assert.True(File.Exists(Path.Combine(folder, "monsoon-banner.png")));
     }
 }

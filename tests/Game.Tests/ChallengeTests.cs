@@ -35,12 +35,8 @@ public class ChallengeTests : ServerScene
     {
         _raviFolder = NewFolder();
         Start(_raviFolder);
-        Click("AddaCreateButton");
-        _ravi = MakeProfile("RAVI");
-        Click("AddaSummaryOkButton");
-        Type("GANG");
-        RunUntil(() => Active("AddaSummaryScreen"));
-        _code = TextOf("AddaCode");
+        _code = CreateAdda("RAVI", "GANG");
+        _ravi = MultiplayerModeHandler.GetActivePlayerId();
         Click("AddaSummaryOkButton");
 
         Start(NewFolder());

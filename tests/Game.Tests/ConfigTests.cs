@@ -210,19 +210,12 @@ public class ConfigTests : Scene, IDisposable
         CertificateRequest request = new CertificateRequest("CN=service.game.example", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         using X509Certificate2 made = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
         GameServer server = Serve(X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null));
-        StringWriter log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
+        string log = Logged(() =>
         {
             StartGame();
             Wait(3f);
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        Assert.Contains("The certificate chain of service.game.example was refused", log.ToString());
+        });
+        Assert.Contains("The certificate chain of service.game.example was refused", log);
         Assert.Empty(server.Received);
         Assert.False(File.Exists(DataFile("persisted-app-config.json")));
     }

@@ -20,20 +20,6 @@ public class LobbyTests : ServerScene
         Assert.True(Active("AddaModeSelectorScreen"));
     }
 
-    // From the listing: profile first when there is none, then the adda's name; gives its code.
-    static string CreateAdda(string player, string adda)
-    {
-        Click("AddaCreateButton");
-        if (MultiplayerModeHandler.GetActivePlayerId() == null)
-        {
-            MakeProfile(player);
-            Click("AddaSummaryOkButton");
-        }
-        Type(adda);
-        RunUntil(() => Active("AddaSummaryScreen"));
-        return GameObject.Find("AddaCode").GetComponent<Text>().text;
-    }
-
     static void JoinWithCode(string code)
     {
         Click("AddaJoinButton");

@@ -83,6 +83,23 @@ public abstract class Scene : IDisposable
         PlayerPrefs.SetInt("Language_Selected", (int)Language.ENGLISH);
     }
 
+    // What the program writes to standard output (its log) while the action runs.
+    protected static string Logged(Action action)
+    {
+        StringWriter log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        return log.ToString();
+    }
+
     protected static void RunFor(float seconds)
     {
         EngineLoop.Frames(Mathf.CeilToInt(seconds / EngineLoop.FixedDelta));

@@ -77,6 +77,20 @@ public abstract class ServerScene : Scene, IDisposable
         return MultiplayerModeHandler.GetActivePlayerId();
     }
 
+    // From the listing: profile first when there is none, then the adda's name; gives its code.
+    protected static string CreateAdda(string player, string adda)
+    {
+        Click("AddaCreateButton");
+        if (MultiplayerModeHandler.GetActivePlayerId() == null)
+        {
+            MakeProfile(player);
+            Click("AddaSummaryOkButton");
+        }
+        Type(adda);
+        RunUntil(() => Active("AddaSummaryScreen"));
+        return TextOf("AddaCode");
+    }
+
     protected static string NewFolder()
     {
         return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));

@@ -236,18 +236,7 @@ public class SocialTests : Scene, IDisposable
         Assert.Equal("Indumati", GameObject.Find("FriendsName").GetComponent<Text>().text);
         Click("BeatFriendContinueButton");
         Click("LeaderboardInviteButton");
-        StringWriter log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            Click("FBInviteFriendsButton");
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        Assert.Contains("FB:InvitesSent = 1", log.ToString());
+        Assert.Contains("FB:InvitesSent = 1", Logged(() => Click("FBInviteFriendsButton")));
     }
 
     [Fact]
@@ -289,18 +278,7 @@ public class SocialTests : Scene, IDisposable
         RankAndMissionsHandler.HardSetPlayerRank(rate._MinRankForRate);
         rate.ShowRateTheAppWithContext(ContextType.RankUp);
         Assert.True(Active("RateAppPopup") && Active("RateAppNoStar"));
-        StringWriter log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            Click("RateMeButton");
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        Assert.Contains("Application.OpenURL: market://details?id=" + Application.identifier, log.ToString());
+        Assert.Contains("Application.OpenURL: market://details?id=" + Application.identifier, Logged(() => Click("RateMeButton")));
         RunFor(2f);
         Assert.False(Active("RateAppPopup"));
 
