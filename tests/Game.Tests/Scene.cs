@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -41,6 +42,7 @@ public abstract class Scene : IDisposable
 
     static void ResetGameStatics()
     {
+        StopBackgroundWork();
         foreach ((FieldInfo field, object value, bool emptyCollection) in InitialStatics)
         {
             if (field.IsInitOnly)
@@ -51,6 +53,25 @@ public abstract class Scene : IDisposable
             else
                 field.SetValue(null, emptyCollection ? Activator.CreateInstance(value.GetType()) : value);
         }
+    }
+
+    // A program that ends takes its background thread with it. Here the last start's thread lives
+    // on, so its queued tasks are dropped and the task it is running ends before the statics go back.
+    static void StopBackgroundWork()
+    {
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        object utils = typeof(ThreadingUtils).GetField("_I", Private).GetValue(null);
+        if (utils == null)
+            return;
+        Queue queue = (Queue)typeof(ThreadingUtils).GetField("_BGTaskQueue", Private).GetValue(utils);
+        ManualResetEventSlim ran = new ManualResetEventSlim();
+        lock (queue.SyncRoot)
+        {
+            queue.Clear();
+            queue.Enqueue(new ThreadingUtils.ThreadedTask(ran.Set));
+        }
+        ((AutoResetEvent)typeof(ThreadingUtils).GetField("_ARE", Private).GetValue(utils)).Set();
+        ran.Wait(TimeSpan.FromSeconds(30));
     }
 
     public void Dispose()
