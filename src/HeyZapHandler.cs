@@ -82,6 +82,12 @@ public class HeyZapHandler : MonoBehaviour
 
     public static void ShowInterstitial()
     {
+        // The app config's interstitial section: shown (or the vector ad in its place) only while
+        // enabled on game over, once the game overs so far have reached its minimum.
+        if (!AppConfigManager.IsInterstitialEnabledOnGameOver || GameOverManager.GetGameOverCount() < AppConfigManager.MinimumGameOversRequiredBeforeShowingInterstitial)
+        {
+            return;
+        }
         if (_VectorAdsEnabled && VectorADHandler.PlayAD(null))
         {
             return;

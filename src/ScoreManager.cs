@@ -111,6 +111,8 @@ public class ScoreManager : MonoBehaviour
 		_player.GetComponent<BoostController>()._DidBoostHandlers += AddBoostScore;
 		_player.GetComponent<BoostController>()._DidBoostHandlers -= SetBoostText;
 		_player.GetComponent<BoostController>()._DidBoostHandlers += SetBoostText;
+		// Each run set up (play again, home, the store's play, a trial) starts its score from 0.
+		PlayLoop.OnRepeatPlay(RestartGame);
 
 		_Instance = this;
 	}

@@ -120,6 +120,22 @@ public class StartScreenHandler : MonoBehaviour {
         _NumOfLevels = _RankAndMissionsHandler._Missions.Length;
         _FirstTimeScroll = true;
         _ShaktimanOn = true;
+
+        // Every single-player run's start (this screen's play, play again, the store's play, a
+        // trial), from which GameOverEventsBuilder builds its game-over event.
+        PlayLoop.OnPlayStarted(delegate ()
+        {
+            if (GameManager.IsGameModeActive(GameMode.MULTI_PLAYER))
+                return;
+            SimpleEventManager.NotifyEvent(GameEvents.Amplitude_Singleplayer_Game_Start, new System.Collections.Generic.Dictionary<ANALYTICS_EVENT_PARAMETERS, object>
+            {
+                { ANALYTICS_EVENT_PARAMETERS.CHARACTER_CHOSEN, NewStoreManager.GetSelectedPlayableCharacter().ToString() },
+                { ANALYTICS_EVENT_PARAMETERS.CHARACTER_TYPE, GameManager.IsTrialModeActive() ? "Trial" : "Owned" },
+                { ANALYTICS_EVENT_PARAMETERS.MOUNT_CHOSEN, MountType.None.ToString() },
+                { ANALYTICS_EVENT_PARAMETERS.PLAYER_LEVEL, RankAndMissionsHandler.GetCurrentRank() },
+                { ANALYTICS_EVENT_PARAMETERS.WORD_COLLECTED, RankAndMissionsHandler.GetPresentMissionWord() },
+            });
+        });
         
         SimpleEventManager.RegisterForEvent(GameEvents.Singleplayer_GameMode_Activated, delegate ()
                 {
@@ -920,15 +936,6 @@ public class StartScreenHandler : MonoBehaviour {
         else
         {
             _TransitionHandler._OnTransitionFinish = new TransitionHandler.TransitionFinished(GameManager.Instance.FinishedTransitionNowPlayGame);
-            // The run's start, from which GameOverEventsBuilder builds its game-over event.
-            SimpleEventManager.NotifyEvent(GameEvents.Amplitude_Singleplayer_Game_Start, new System.Collections.Generic.Dictionary<ANALYTICS_EVENT_PARAMETERS, object>
-            {
-                { ANALYTICS_EVENT_PARAMETERS.CHARACTER_CHOSEN, NewStoreManager.GetSelectedPlayableCharacter().ToString() },
-                { ANALYTICS_EVENT_PARAMETERS.CHARACTER_TYPE, GameManager.IsTrialModeActive() ? "Trial" : "Owned" },
-                { ANALYTICS_EVENT_PARAMETERS.MOUNT_CHOSEN, MountType.None.ToString() },
-                { ANALYTICS_EVENT_PARAMETERS.PLAYER_LEVEL, RankAndMissionsHandler.GetCurrentRank() },
-                { ANALYTICS_EVENT_PARAMETERS.WORD_COLLECTED, RankAndMissionsHandler.GetPresentMissionWord() },
-            });
         }
         GameManager.Instance.PlayGame();
         EnableButtons(false);

@@ -78,6 +78,20 @@ public class AdsTests : Scene
         Assert.False(Active("RewardPopUp"));
     }
 
+    // The app config shows the game-over interstitial from its third game over on.
+    [Fact]
+    public void TheGameOverInterstitialWaitsForTheConfiguredGameOverCount()
+    {
+        Play(rank: 37);
+        bool[] shown = Enumerable.Range(0, 3).Select(run => Logged(() =>
+        {
+            if (run > 0)
+                Click("PlayAgainButton");
+            RunUntil(() => Active("GameOverScreen"), 90f);
+        }).Contains("Heyzap: interstitial shown")).ToArray();
+        Assert.Equal(new[] { false, false, true }, shown);
+    }
+
     // The counter doubles with each video revive (1, 2, 4) and the video is offered up to 2.
     [Fact]
     public void ReviveByVideoContinuesTheRunUntilTheCounterPassesItsLimit()
@@ -165,7 +179,9 @@ public class SponsoredAdsTests : ServerScene
         RunUntil(() => File.Exists(Path.Combine(folder, "persisted-app-config.json")));
         string log = Logged(() =>
         {
-            // The downloaded config takes effect on the next start.
+            // The downloaded config takes effect on the next start; after two game overs the
+            // next one shows the interstitial, here the vector ad.
+            PlayerPrefs.SetInt("gameover_count", 2);
             StartAt(folder);
             Assert.Equal("monsoon-banner", GameObject.Find("CampaignBanner").GetComponent<Image>().sprite.name);
             Click("PlayButton");

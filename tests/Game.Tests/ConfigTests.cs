@@ -188,7 +188,7 @@ public class ConfigTests : Scene, IDisposable
     }
 
     [Fact]
-    public void AGameOverPostsTheRunsAnalyticsWithItsScoreAndReason()
+    public void EachGameOverPostsItsRunsAnalyticsWithItsScoreAndReason()
     {
         GameServer server = Serve();
         StartGame();
@@ -201,6 +201,13 @@ public class ConfigTests : Scene, IDisposable
         Assert.Equal(score, Convert.ToInt32(gameOver["Score"]));
         Assert.Equal("Die", gameOver["GameOver Reason"]);
         Assert.Equal(NewStoreManager.GetSelectedPlayableCharacter().ToString(), gameOver["Character Chosen"]);
+
+        // The run that play again starts posts its own.
+        Click("PlayAgainButton");
+        RunUntil(() => Active("GameOverScreen"), 90f);
+        score = ScoreManager.GetInstance()._scoreToDisplay;
+        Wait(20f, () => server.AnalyticsEvents.Count(e => (string)e["act"] == "Analytics_On_SinglePlayer_GameOver") == 2);
+        Assert.Equal(score, Convert.ToInt32(server.AnalyticsEvents.Last(e => (string)e["act"] == "Analytics_On_SinglePlayer_GameOver")["Score"]));
     }
 
     [Fact]

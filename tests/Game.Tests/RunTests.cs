@@ -128,6 +128,14 @@ public class RunTests : Scene
     }
 
     [Fact]
+    public void PlayAgainStartsTheNextRunsScoreFromZero()
+    {
+        Assert.True(RunToGameOver() > 0);
+        Click("PlayAgainButton");
+        Assert.Equal(0, ScoreManager.GetInstance().GetScore());
+    }
+
+    [Fact]
     public void ABetterScoreIsSavedAsTheHighScoreAndAWorseOneIsNot()
     {
         int score = RunToGameOver();
