@@ -44,11 +44,15 @@ public class StoreScreenController : MonoBehaviour {
     void Start()
     {
         // Back acts as Next when the store was opened from a flow that continues, such as rank-up,
-        // and otherwise just closes.
+        // as Home when Home is shown, and otherwise just closes.
         BackButtonHandler.forShoppingScreen = delegate() {
             if (_NextButton.activeSelf)
             {
                 NextButtonClicked();
+            }
+            else if (_HomeButton.activeSelf)
+            {
+                HomeButtonClicked();
             }
             else
             {

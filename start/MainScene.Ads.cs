@@ -10,8 +10,7 @@ public static partial class MainScene
 {
     static void BuildAds()
     {
-        // AdController starts both ad networks; FreeBoost is added after MysteryBoxUIHandler so that
-        // its close handler is the one the back key gets (both claim BackButtonHandler.forMysteryBox).
+        // AdController starts both ad networks.
         Make("AdController", Canvas, typeof(RectTransform), typeof(AdController));
         Make("MMCampaignManager", Canvas, typeof(RectTransform), typeof(MMCampaignManager));
         UnityEngine.Object.FindObjectOfType<GreedyGamesController>().gameObject.AddComponent<GreedyCampaignLoader>();
@@ -84,16 +83,6 @@ public static partial class MainScene
         reward._RewardImages = (from RewardType type in Enum.GetValues(typeof(RewardType))
                                 from RewardCategory category in Enum.GetValues(typeof(RewardCategory))
                                 select new RewardImageHolder { _Type = type, _Category = category }).ToArray();
-
-        // Free boosts and laddoos for a video, offered on the game-over screen.
-        FreeBoost free = Make("FreeBoost", Canvas, typeof(RectTransform)).AddComponent<FreeBoost>();
-        free._FreePopUpCanvas = Make("FreePopUpCanvas", free.gameObject, typeof(RectTransform));
-        free._FreePopUpCanvas.SetActive(false);
-        free._FreePopUp = SlidingPopUp("FreePopUp", free._FreePopUpCanvas);
-        free._BoosterButton = MakeButton("FreeBoosterButton", free._FreePopUp, () => free.ShowAd(free._BoosterButton));
-        free._LaddooButton = MakeButton("FreeLaddooButton", free._FreePopUp, () => free.ShowAd(free._LaddooButton));
-        MakeButton("FreePopUpCloseButton", free._FreePopUp, () => free.CloseFreePopUp());
-        free._FreeButton = MakeButton("FreeBoostButton", GameOverScreen, () => free.ShowFreePopUp()).gameObject;
 
         // The next-mission-letter card: the video's Free button, then OK.
         LCNotificationController letters = UnityEngine.Object.FindObjectOfType<LCNotificationController>();

@@ -90,7 +90,8 @@ public static partial class MainScene
         theatre._FBInviteButton = MakeButton("StoreFBInviteButton", panel, theatre.FBInviteClicked);
         theatre._BobbleButton = MakeButton("StoreBobbleButton", panel, theatre.BobbleClicked);
 
-        (MountType, MountUpgradeType)[] mountItems = StoreMounts.SelectMany(m => Enum.GetValues(typeof(MountUpgradeType)).Cast<MountUpgradeType>().Select(u => (m.Item1, u))).ToArray();
+        // Each mount with the upgrades the store keeps: none and the shield.
+        (MountType, MountUpgradeType)[] mountItems = StoreMounts.SelectMany(m => new[] { MountUpgradeType.None, MountUpgradeType.Shield }.Select(u => (m.Item1, u))).ToArray();
         CarouselHandler mountCarousel = Carousel("MountsCarousel", panel, mountItems.Length, (item, i) =>
         {
             item.GetComponent<CarouselItem>()._RepresentedMountType = mountItems[i].Item1;

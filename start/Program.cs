@@ -49,7 +49,8 @@ public static class Program
                 EngineLoop.Frame();
                 return true;
             case "click":
-                Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == argument && b.isActiveAndEnabled);
+                // As in Unity, a button that is not interactable takes no tap.
+                Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == argument && b.isActiveAndEnabled && b.interactable);
                 // With no such button, the tap goes to the object of that name with a collider, which
                 // hears OnMouseDown and OnMouseUp as Unity sends them to the collider under the pointer.
                 Collider2D touched = button != null ? null : UnityEngine.Object.FindObjectsOfType<Collider2D>().FirstOrDefault(c => c.name == argument && c.isActiveAndEnabled);

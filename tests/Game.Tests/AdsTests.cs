@@ -78,6 +78,17 @@ public class AdsTests : Scene
         Assert.False(Active("RewardPopUp"));
     }
 
+    [Fact]
+    public void BackClosesTheMysteryBox()
+    {
+        PlayToGameOver();
+        Click("FreeButton");
+        Input.HostKeyDown(KeyCode.Escape);
+        RunFor(2f);
+        Assert.False(Active("MysteryBoxPopUp"));
+        Assert.True(Active("GameOverScreen"));
+    }
+
     // The counter doubles with each video revive (1, 2, 4) and the video is offered up to 2.
     [Fact]
     public void ReviveByVideoContinuesTheRunUntilTheCounterPassesItsLimit()
@@ -114,7 +125,7 @@ public class AdsTests : Scene
         Assert.Equal("FREE_BANKCard(Clone)", Card());
     }
 
-    // Offline no video is offered or played: not for the revive, the letter, the free gifts or the mystery box.
+    // Offline no video is offered or played: not for the revive, the letter or the mystery box.
     [Fact]
     public void WithoutAWatchedVideoNothingIsGiven()
     {
@@ -129,13 +140,9 @@ public class AdsTests : Scene
             int letters = RankAndMissionsHandler.LoadActiveMissionProgress();
             Click("NotificationPanel");
             Assert.False(Active("LCFreeButton"));
-            int laddoos = LaddooController.GetTotalLaddoos(), gangajal = GangajalManager.GetTotalGangajal();
-            Click("FreeBoostButton");
-            Click("FreeLaddooButton");
             Assert.False(Active("FreeButton"));
             RunFor(1f);
             Assert.Equal(letters, RankAndMissionsHandler.LoadActiveMissionProgress());
-            Assert.Equal((laddoos, gangajal), (LaddooController.GetTotalLaddoos(), GangajalManager.GetTotalGangajal()));
         }
         finally
         {

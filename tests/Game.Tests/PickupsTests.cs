@@ -311,15 +311,18 @@ public class PickupsTests : Scene
     public void CollectingEveryRanksWordPutsEveryMountAndCharacterOnSale()
     {
         Load();
+        MountType[] mounts = { MountType.Dog, MountType.Rickshaw, MountType.Elephant, MountType.Buffalo };
         for (RankAndMissionsHandler.StartMission(); RankAndMissionsHandler.HasNextRank(); RankAndMissionsHandler.StartMission())
         {
             foreach (char letter in RankAndMissionsHandler.GetPresentMissionWord())
                 RankAndMissionsHandler.TextCollected(letter.ToString());
             RankAndMissionsHandler.SaveProgress();
+            // No rank puts on sale an upgrade that the store does not keep (it keeps none and the shield).
+            Assert.All(mounts, mount => Assert.Contains((MountUpgradeType)MountsHandler.GetUnlockUpgradeInStore(mount), new[] { MountUpgradeType.None, MountUpgradeType.Shield }));
         }
         Assert.Equal(RankAndMissionsHandler.GetTotalRanks(), ZPlayerPrefs.GetInt("PLAYER_RANK"));
         Assert.Equal(string.Empty, RankAndMissionsHandler.GetNextLetterToBeCollected());
-        foreach (MountType mount in new[] { MountType.Dog, MountType.Rickshaw, MountType.Elephant, MountType.Buffalo })
+        foreach (MountType mount in mounts)
             Assert.True(MountsHandler.IsMountStoreUnlocked(mount) && MountsHandler.GetUnlockUpgradeInStore(mount) == (int)MountUpgradeType.Shield);
         foreach (PlayableCharacter character in new[] { PlayableCharacter.SWEET_CHUTKI, PlayableCharacter.RAJA_BHEEM, PlayableCharacter.DANCER, PlayableCharacter.APNA_BHEEM, PlayableCharacter.SHANDAAR_RAJU })
             Assert.False(NewStoreManager.IsPlayableCharacterLocked(character));

@@ -111,6 +111,22 @@ public class RunTests : Scene
         Assert.Equal(GameState.IN_PLAY, GameManager.Instance._GameState);
     }
 
+    // The store opened from the game over or the title shows Home, and back does what Home does.
+    [Fact]
+    public void BackInTheStoreFromTheGameOverOrTheTitleGoesHomeWherePlayStartsARun()
+    {
+        RunToGameOver();
+        Click("GameOverShopButton");
+        Back();
+        Assert.True(Active("StartScreenCanvas"));
+        Click("Mall");
+        Back();
+        Assert.True(Active("StartScreenCanvas"));
+        Click("PlayButton");
+        RunFor(2f);
+        Assert.Equal(GameState.IN_PLAY, GameManager.Instance._GameState);
+    }
+
     static int RunToGameOver()
     {
         Play();

@@ -72,47 +72,27 @@ public class StoreTests : Scene
     }
 
     [Fact]
-    public void BuyingAMountUpgradeSpendsItsCostAndUnlocksIt()
+    public void ABoughtShieldSpendsItsCostAndIsTheDogsUpgradeAfterARestartAndAnOldMagnetBecomesIt()
     {
-        Start(1000);
-        // The dog is owned and a rank-up has put its magnet on sale.
+        // An older version saved the rickshaw's magnet.
+        ZPlayerPrefs.SetInt("MOUNT_UPGRADE_LEVEL_" + (int)MountType.Rickshaw, (int)MountUpgradeType.Magnet);
+        Start(2000);
+        Assert.Equal((int)MountUpgradeType.Shield, MountsHandler.GetUnlockedUpgradeLevel(MountType.Rickshaw));
+        // The dog is owned and a rank-up has put its shield on sale: the store's next item after the dog.
         MountsHandler.UnlockMount(MountType.Dog);
-        MountsHandler.UnlockMountUpgradeInStore(MountType.Dog, MountUpgradeType.Magnet);
+        MountsHandler.UnlockMountUpgradeInStore(MountType.Dog, MountUpgradeType.Shield);
         Click("Mall");
         Click("StoreMountsTab");
         RunFor(0.5f);
         Click("MountsCarouselRight");
         RunFor(0.5f);
         CarouselMountsHandler carousel = Object.FindObjectOfType<CarouselMountsHandler>();
-        Assert.Equal((MountType.Dog, MountUpgradeType.Magnet), (carousel._CurrentMountTypeInCenter, carousel._CurrentMountUpgradeTypeInCenter));
-        int cost = Object.FindObjectOfType<MountsHandler>().GetCostForMount(MountType.Dog, MountUpgradeType.Magnet);
+        Assert.Equal((MountType.Dog, MountUpgradeType.Shield), (carousel._CurrentMountTypeInCenter, carousel._CurrentMountUpgradeTypeInCenter));
+        int cost = Object.FindObjectOfType<MountsHandler>().GetCostForMount(MountType.Dog, MountUpgradeType.Shield);
         Click("StoreBuyMountButton");
-        Assert.Equal(1000 - cost, LaddooController.GetTotalLaddoos());
-        Assert.Equal((int)MountUpgradeType.Magnet, MountsHandler.GetUnlockedUpgradeLevel(MountType.Dog));
+        Assert.Equal(2000 - cost, LaddooController.GetTotalLaddoos());
         Assert.True(Active("StoreMountUnlockedButton"));
         Assert.False(Active("StoreBuyMountButton"));
-    }
-
-    [Fact]
-    public void ABoughtShieldIsTheDogsUpgradeAfterARestartAndAnOldMagnetBecomesIt()
-    {
-        // An older version saved the rickshaw's magnet.
-        ZPlayerPrefs.SetInt("MOUNT_UPGRADE_LEVEL_" + (int)MountType.Rickshaw, (int)MountUpgradeType.Magnet);
-        Start(2000);
-        Assert.Equal((int)MountUpgradeType.Shield, MountsHandler.GetUnlockedUpgradeLevel(MountType.Rickshaw));
-        // The dog is owned and a rank-up has put its shield on sale.
-        MountsHandler.UnlockMount(MountType.Dog);
-        MountsHandler.UnlockMountUpgradeInStore(MountType.Dog, MountUpgradeType.Shield);
-        Click("Mall");
-        Click("StoreMountsTab");
-        for (int i = 0; i < 3; i++)
-        {
-            RunFor(0.5f);
-            Click("MountsCarouselRight");
-        }
-        RunFor(0.5f);
-        Assert.Equal(MountUpgradeType.Shield, Object.FindObjectOfType<CarouselMountsHandler>()._CurrentMountUpgradeTypeInCenter);
-        Click("StoreBuyMountButton");
 
         Restart();
         MainScene.Load();
