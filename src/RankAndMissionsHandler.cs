@@ -498,23 +498,24 @@ public class RankAndMissionsHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Binds the action to every mission with this reward (a coin or booster reward may come at
-    /// more than one rank). Rewards no mission uses are ignored, and binding the same reward again
-    /// replaces the action.
+    /// Binds the action to the first mission with this reward only. Rewards no mission uses are
+    /// ignored, and binding the same reward again replaces the action.
     /// </summary>
     void AddUnlockForReward(UnlockReward reward, Action unlock)
     {
         if (_Missions == null || _Missions.Length <= 0)
             return;
 
-        RankInfo[] infos = Array.FindAll<RankInfo>(_Missions, delegate(RankInfo x)
+        RankInfo info = Array.Find<RankInfo>(_Missions, delegate(RankInfo x)
         {
             if (x._Reward == reward) return true;
             return false;
         });
 
-        foreach (RankInfo info in infos)
-            info.OnUnlock = unlock;
+        if (info == null)
+            return;
+
+        info.OnUnlock = unlock;
     }
 
     public static void ShowMissionWord(bool state)

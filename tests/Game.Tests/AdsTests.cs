@@ -43,12 +43,12 @@ public class AdsTests : Scene
         RunUntil(() => Active("GameOverScreen"), 90f);
     }
 
-    // Past the last rank (Rank_Info.json has 37) there is no letter to offer, so the game-over
+    // Past the last rank (Rank_Info.json has 33) there is no letter to offer, so the game-over
     // card is the free laddoos.
     [Fact]
     public void TheFreeLaddooCardAddsItsLaddoosOnceAfterTheVideo()
     {
-        PlayToGameOver(rank: 37);
+        PlayToGameOver(rank: 33);
         Assert.Equal("FREE_BANKCard(Clone)", Card());
         int laddoos = LaddooController.GetTotalLaddoos();
         Click("NotificationPanel");
