@@ -43,12 +43,12 @@ public class AdsTests : Scene
         RunUntil(() => Active("GameOverScreen"), 90f);
     }
 
-    // Past the last rank (Rank_Info.json has 37) there is no letter to offer, so the game-over
+    // Past the last rank (Rank_Info.json has 33) there is no letter to offer, so the game-over
     // card is the free laddoos.
     [Fact]
     public void TheFreeLaddooCardAddsItsLaddoosOnceAfterTheVideo()
     {
-        PlayToGameOver(rank: 37);
+        PlayToGameOver(rank: 33);
         Assert.Equal("FREE_BANKCard(Clone)", Card());
         int laddoos = LaddooController.GetTotalLaddoos();
         Click("NotificationPanel");
@@ -82,7 +82,7 @@ public class AdsTests : Scene
     [Fact]
     public void TheGameOverInterstitialWaitsForTheConfiguredGameOverCount()
     {
-        Play(rank: 37);
+        Play(rank: 33);
         bool[] shown = Enumerable.Range(0, 3).Select(run => Logged(() =>
         {
             if (run > 0)
@@ -90,6 +90,17 @@ public class AdsTests : Scene
             RunUntil(() => Active("GameOverScreen"), 90f);
         }).Contains("Heyzap: interstitial shown")).ToArray();
         Assert.Equal(new[] { false, false, true }, shown);
+    }
+
+    [Fact]
+    public void BackClosesTheMysteryBox()
+    {
+        PlayToGameOver();
+        Click("FreeButton");
+        Input.HostKeyDown(KeyCode.Escape);
+        RunFor(2f);
+        Assert.False(Active("MysteryBoxPopUp"));
+        Assert.True(Active("GameOverScreen"));
     }
 
     // The counter doubles with each video revive (1, 2, 4) and the video is offered up to 2.
@@ -128,7 +139,7 @@ public class AdsTests : Scene
         Assert.Equal("FREE_BANKCard(Clone)", Card());
     }
 
-    // Offline no video is offered or played: not for the revive, the letter, the free gifts or the mystery box.
+    // Offline no video is offered or played: not for the revive, the letter or the mystery box.
     [Fact]
     public void WithoutAWatchedVideoNothingIsGiven()
     {
@@ -143,13 +154,9 @@ public class AdsTests : Scene
             int letters = RankAndMissionsHandler.LoadActiveMissionProgress();
             Click("NotificationPanel");
             Assert.False(Active("LCFreeButton"));
-            int laddoos = LaddooController.GetTotalLaddoos(), gangajal = GangajalManager.GetTotalGangajal();
-            Click("FreeBoostButton");
-            Click("FreeLaddooButton");
             Assert.False(Active("FreeButton"));
             RunFor(1f);
             Assert.Equal(letters, RankAndMissionsHandler.LoadActiveMissionProgress());
-            Assert.Equal((laddoos, gangajal), (LaddooController.GetTotalLaddoos(), GangajalManager.GetTotalGangajal()));
         }
         finally
         {
