@@ -93,7 +93,8 @@ public class DeeplinkController : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows a kept, unused invite; when the player accepts it (join mode), the adda screens open
+    /// Shows a kept, unused invite; when the player accepts it (join mode), the game goes into
+    /// multiplayer mode as choosing Multiplayer does (without the gateway), the adda screens open
     /// and the invite's adda is joined.
     /// </summary>
     public void ShowPopupForDeepLink()
@@ -107,6 +108,8 @@ public class DeeplinkController : MonoBehaviour
         {
             if (joinNow)
             {
+                GameManager.SetGameMode(GameMode.MULTI_PLAYER);
+                SimpleEventManager.NotifyEvent(GameEvents.Multiplayer_GameMode_Activated);
                 MultiplayerModeHandler.ShowAddaScreens(true, true);
                 MultiplayerModeHandler.JoinAddaWithCode(code);
             }

@@ -189,6 +189,7 @@ public static partial class MainScene
             info._TextDescription = "Play as " + character;
             info._CharacterName = DailyText("Name", card, character.ToString());
             info._Coupon = MakeButton("CouponDay" + (i + 1), card, () => daily.OnCouponClicked());
+            info._CouponURL = "https://example.com/coupons/day" + (i + 1);
             foreach (string image in new[] { "_BgFrame", "_BgFrameGreen", "_BgGlow", "_Lock", "_Check", "_Pic" })
                 typeof(DailyRewardInfo).GetField(image).SetValue(info, Make(image.Substring(1), card).AddComponent<Image>());
         }

@@ -332,8 +332,20 @@ public static partial class MainScene
         survey.SetActive(false);
         DropOffSurveyExperiment dropOff = survey.AddComponent<DropOffSurveyExperiment>();
         dropOff._DelayThreshold = -1;
-        dropOff._Wallet = Make("Wallet", survey, typeof(RectTransform));
-        dropOff._Carrier = Make("Carrier", survey, typeof(RectTransform));
+        dropOff._Canvas = survey;
+        // The question screen: the two options, each a button with its check image, Submit and Close;
+        // then the thank-you screen.
+        dropOff._Screen1 = Make("DropOffQuestionScreen", survey, typeof(RectTransform));
+        dropOff._Screen1.SetActive(false);
+        dropOff._Wallet = MakeButton("DropOffWalletButton", dropOff._Screen1, dropOff.OnWalletButtonClickped).gameObject;
+        dropOff._WalletCheck = Make("WalletCheck", dropOff._Wallet, typeof(Image)).GetComponent<Image>();
+        dropOff._Carrier = MakeButton("DropOffCarrierButton", dropOff._Screen1, dropOff.OnCarrierButtonClicked).gameObject;
+        dropOff._Carrier.transform.localPosition = new Vector3(200, 0, 0);
+        dropOff._CarrierCheck = Make("CarrierCheck", dropOff._Carrier, typeof(Image)).GetComponent<Image>();
+        dropOff._Submit = MakeButton("DropOffSubmitButton", dropOff._Screen1, dropOff.OnSubmit);
+        dropOff._Close = MakeButton("DropOffCloseButton", dropOff._Screen1, dropOff.CloseButtonClick);
+        dropOff._Screen2 = Make("DropOffThankYouScreen", survey, typeof(RectTransform));
+        dropOff._Screen2.SetActive(false);
         // The payment-method popup, off until the server turns its experiment on; a purchase shows it.
         GameObject paymentMethod = Make("PaymentMethodExperiment", Canvas, typeof(RectTransform));
         paymentMethod.SetActive(false);

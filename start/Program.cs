@@ -18,8 +18,16 @@ public static class Program
             Console.WriteLine("Game server: " + GameServer.Current.BaseAddress);
         }
         MainScene.Load();
+        ReadCommands(Console.In);
+        return 0;
+    }
+
+    // The commands until `quit`, the end of input or Application.Quit; then, as Unity before it
+    // quits, the scene's components hear OnApplicationQuit.
+    public static void ReadCommands(System.IO.TextReader input)
+    {
         string line;
-        while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+        while (!EngineLoop.QuitRequested && (line = input.ReadLine()) != null)
         {
             string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)
@@ -28,7 +36,7 @@ public static class Program
                 break;
             Console.WriteLine("> " + line.Trim() + " | active: " + string.Join(", ", MainScene.ActiveScreens()));
         }
-        return 0;
+        EngineLoop.SendToAll("OnApplicationQuit");
     }
 
     static bool Run(string command, string argument)

@@ -1,4 +1,4 @@
-// Stand-in-only host API for the Unity engine's player loop (no Unity counterpart): start/ and the tests build the scene and run frames with a fixed delta.
+// Stand-in-only host API for the Unity engine's player loop (no Unity counterpart): start/ and the tests build the scene, run frames with a fixed delta and send a message to every component (OnApplicationQuit).
 using System;
 
 namespace UnityEngine
@@ -80,6 +80,18 @@ namespace UnityEngine
             EngineScene.ResumeCoroutines(true);
             EngineScene.ProcessDestroys();
             Input.EndFrame();
+        }
+
+        // A message to every component of the scene's active objects, as Unity sends OnApplicationQuit before it quits.
+        public static void SendToAll(string message)
+        {
+            foreach (GameObject go in EngineScene.Objects.ToArray())
+            {
+                if (!go.m_Destroyed && go.activeInHierarchy)
+                {
+                    EngineScene.SendMessageTo(go, message, null);
+                }
+            }
         }
 
         public static void Reset()

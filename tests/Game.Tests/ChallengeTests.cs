@@ -117,6 +117,36 @@ public class ChallengeTests : ServerScene
         Assert.StartsWith("adda_laddoo_", GameTerrainHandler.GetReference().CurrentTerrainName());
     }
 
+    // MEERA joins through RAVI's invite link, plays the challenge, and her score is on RAVI's adda screen.
+    [Fact]
+    public void APlayerWhoJoinedThroughTheInviteLinkPlaysTheChallengeAndTheCreatorSeesTheScore()
+    {
+        _raviFolder = NewFolder();
+        Start(_raviFolder);
+        _code = CreateAdda("RAVI", "GANG");
+        Click("AddaSummaryOkButton");
+        RunUntil(() => Active("AddaInfoScreen"));
+        Click("AddaPlayerPanel1Button");
+        Environment.SetEnvironmentVariable("BRANCH_LINK", PhoneApps.Shares.Last().Text.Split(' ').Last());
+        StartAt(NewFolder());
+        Environment.SetEnvironmentVariable("BRANCH_LINK", null);
+        Click("DeeplinkContinueButton");
+        RunUntil(() => Active("AddaUserInputScreen"));
+        _meera = MakeProfile("MEERA");
+        Click("AddaSummaryOkButton");
+        RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name").Length > 0);
+        PlayChallenge();
+        RunToTheEnd();
+        int laddoos = LaddooController.GetLaddoosCollected();
+        RunUntil(() => Convert.ToInt64(Adda().Participants[_meera]["score"]) == laddoos);
+
+        Start(_raviFolder);
+        RunUntil(() => Active("AddaRow_" + _code));
+        Click("AddaRow_" + _code);
+        RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name") == "MEERA");
+        Assert.Equal("" + laddoos, TextOf("AddaPlayerPanel0/Score"));
+    }
+
     [Fact]
     public void TheLaddoosCollectedAreTheScoreTheServerAndTheLeaderboardGetAndABetterOneLeads()
     {
@@ -299,7 +329,7 @@ public class ChallengeTests : ServerScene
         SimpleEventManager.RegisterForEvent(GameEvents.Challenge_Ended_abruptly, () => abrupt++);
         PlayChallenge();
         RunFor(5f);
-        Handler().SendMessage("OnApplicationQuit");
+        Program.ReadCommands(new StringReader("frames 450\nquit\n"));
         Assert.Equal(1, abrupt);
     }
 }

@@ -133,10 +133,12 @@ public class ConfigTests : Scene, IDisposable
         Click("Mall");
         Click("StoreCoinBankButton");
         Click("CoinBankPack0");
-        DropOffSurveyExperiment survey = Survey.GetComponent<DropOffSurveyExperiment>();
-        Assert.True(survey._Screen1.activeSelf);
-        survey.OnWalletButtonClickped();
-        survey.OnSubmit();
+        Button submit = GameObject.Find("DropOffSubmitButton").GetComponent<Button>();
+        Assert.False(submit.interactable);
+        Click("DropOffWalletButton");
+        Assert.True(submit.interactable);
+        Assert.Contains(":Wallet:Submit", Logged(() => Click("DropOffSubmitButton")));
+        Assert.True(Active("DropOffThankYouScreen") && !Active("DropOffQuestionScreen"));
         RunFor(3f);
         Assert.False(Survey.activeSelf);
         Assert.Equal(2, PlayerPrefs.GetInt(Experiment2State));
@@ -167,7 +169,9 @@ public class ConfigTests : Scene, IDisposable
         Click("PaymentWalletButton");
         Click("PaymentSubmitButton");
         Assert.True(Active("PaymentPostSubmitScreen"));
-        Assert.True(Survey.GetComponent<DropOffSurveyExperiment>()._Screen1.activeSelf);
+        // The wallet's purchase goes to the store after the post-submit screen, fails, and the survey asks.
+        Wait(3f, () => Active("DropOffQuestionScreen"));
+        Assert.Contains(":None:Close", Logged(() => Click("DropOffCloseButton")));
     }
 
     [Fact]

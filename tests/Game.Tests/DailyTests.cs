@@ -356,6 +356,17 @@ public class DailyTests : Scene, IDisposable
         StartReturning(setUp);
     }
 
+    // With the server's coupon experiment on, the next start's daily panel opens the day's coupon.
+    [Fact]
+    public void TheDailyCouponOpensTheDaysCouponAddress()
+    {
+        StartWithServer(server => server.AddExperiment(4, true, 3));
+        RunUntil(() => PlayerPrefs.GetInt("ExperimentsControlleR_Experiment4State") == 1, 10f, 5);
+        DailyState(0, 1);
+        StartAgain();
+        Assert.Contains("Application.OpenURL: https://example.com/coupons/day2", Logged(() => Click("DailyCouponButton")));
+    }
+
     [Fact]
     public void ThePushTokenIsSentToTheGameServerOnce()
     {
