@@ -21,10 +21,12 @@ public abstract class ServerScene : Scene, IDisposable
         Dispose();
     }
 
-    // Frames with a short real pause each, so the server's answers arrive.
+    // Frames with a short real pause each, so the server's answers arrive; as many real seconds
+    // at least, since an answer whose code runs for the first time in the process can be slow.
     protected static new void RunUntil(Func<bool> done, float seconds = 10f)
     {
-        for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
+        System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+        for (int i = 0; (i < seconds / EngineLoop.FixedDelta || watch.Elapsed.TotalSeconds < seconds) && !done(); i++)
         {
             EngineLoop.Frame();
             System.Threading.Thread.Sleep(1);
