@@ -97,7 +97,7 @@ public class AdsTests : Scene
     {
         PlayToGameOver();
         Click("FreeButton");
-        Input.HostKeyDown(KeyCode.Escape);
+        Back();
         RunFor(2f);
         Assert.False(Active("MysteryBoxPopUp"));
         Assert.True(Active("GameOverScreen"));

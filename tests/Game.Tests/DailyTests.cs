@@ -63,12 +63,6 @@ public class DailyTests : Scene, IDisposable
         ZPlayerPrefs.SetString("DR_KEY_LAST_UNLOCKED_TIME", DateTime.Now.AddDays(-days).AddMinutes(-1).ToString());
     }
 
-    static void Back()
-    {
-        Input.HostKeyDown(KeyCode.Escape);
-        EngineLoop.Frame();
-    }
-
     static void Tap()
     {
         Input.HostPointer(true);

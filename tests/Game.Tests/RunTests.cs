@@ -72,12 +72,6 @@ public class RunTests : Scene
         Assert.Equal(position, player._VirtualSpacePosition);
     }
 
-    static void Back()
-    {
-        Input.HostKeyDown(KeyCode.Escape);
-        EngineLoop.Frame();
-    }
-
     [Fact]
     public void APausedRunStandsStillBackResumesItAndHomeLeavesTheNext()
     {

@@ -85,6 +85,13 @@ public abstract class Scene : IDisposable
         EngineLoop.Frame();
     }
 
+    // The device's back key.
+    protected static void Back()
+    {
+        Input.HostKeyDown(KeyCode.Escape);
+        EngineLoop.Frame();
+    }
+
     protected static bool Active(string name)
     {
         return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
