@@ -53,12 +53,12 @@ public class AdMobHandler : MonoBehaviour {
     /// The ad is reloaded after each close so that the next show has a fresh ad.
     /// </summary>
     public void HandleInterstitialClosed(object sender, System.EventArgs args) {
-        DestroyAdMobAds();
+        _InterstitialAd.Destroy();
         FetchInterstitial();
     }
 
     public void HandleVideoClosed(object sender, System.EventArgs args) {
-        DestroyAdMobAds();
+        _VideoAd.Destroy();
         FetchVideoAd();
     }
 
