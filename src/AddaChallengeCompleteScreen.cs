@@ -115,7 +115,7 @@ public class AddaChallengeCompleteScreen : MonoBehaviour
             _TxtScoreRef.text = ("" + selfScore + "");
              _GlowComponent.GetComponent<GlowComponent>().SetGlowOn ();
         }
-        else if (selfScore < topScore && selfScore < selfOldScore)
+        else if (selfScore < topScore)
         {
             _TxtCongrats.gameObject.SetActive(true);
             _TxtChallengeCompleteRef.gameObject.SetActive(true);

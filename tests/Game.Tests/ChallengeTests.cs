@@ -297,6 +297,10 @@ public class ChallengeTests : ServerScene
     public void AFallInAChallengeRunFlickersAndTheRunGoesOnToItsEnd()
     {
         TwoPlayers();
+        Adda().Participants[_ravi]["score"] = 1000L;
+        Adda().Participants[_ravi]["last_challenge_iid_played"] = Adda().ChallengeIid;
+        Adda().ParticipantVersions[_ravi]++;
+        EnterAdda();
         int laddoos = LaddooController.GetTotalLaddoos();
         PlayChallenge();
         RunUntil(() => PlayerUtil.ThePlayerController().HasPlayerStumbledOrFallen(), 20f);
@@ -307,6 +311,9 @@ public class ChallengeTests : ServerScene
         Assert.False(Active("GameOverScreen"));
         Assert.Equal(laddoos, LaddooController.GetTotalLaddoos());
         Assert.Equal(0, ScoreManager.GetHighScore());
+        // Short of RAVI's top score, the result is not told as an equal one.
+        RunUntil(() => Active("CompleteTitle"));
+        Assert.Equal("KUDOS", TextOf("CompleteTitle"));
     }
 
     // The boosts bought for a run are offered again on a replay only until the challenge run ends.
