@@ -131,6 +131,8 @@ public class AddaChallengeStartScreen : MonoBehaviour
             ChehraCache.CachedChehraWithURL(highestScorerImage, (s) => { if(highestScorerImage == _ImgUrl) _ImgPlayerPic.sprite = s; });
             _ImgPlayerPic.sprite = ChehraCache.DefaultChehra;
             _ImgPlayerPic.gameObject.SetActive(true);
+            _Taunt.gameObject.SetActive(true);
+            _ImgPlayerPicHolder.gameObject.SetActive(true);
 		} 
 		Array.ForEach(_dropObjects, (d)=>{
 			d.SetChallengeType(type);
