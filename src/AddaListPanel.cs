@@ -75,6 +75,7 @@ public class AddaListPanel : UIControl
 
 	Action _activeStateAction;
 	string _AddaID;
+	int _timerGeneration;
 
 	public AddaChallengeIconDropper ChallengeIcon
 	{
@@ -215,8 +216,10 @@ public class AddaListPanel : UIControl
 		float refreshTimer = 1;
 		var lastDateTime = DateTime.Now;
 		float msSinceLastFrame = 0;
+		int generation = _timerGeneration;
 		RunWhile (
 			delegate {
+				if (generation != _timerGeneration) return false;
 				// This holds seconds despite the name.
 				msSinceLastFrame = (float)(DateTime.Now-lastDateTime).TotalMilliseconds/1000;
 				lastDateTime = DateTime.Now;
@@ -241,6 +244,7 @@ public class AddaListPanel : UIControl
 	}
 
 	void HideAllStatusBoxes() {
+		_timerGeneration++;
 		_StatusBox_Join.SetActive (false);
 		_StatusBox_Invite.SetActive (false);
 		_StatusBox_ChallengeFirst.SetActive (false);
