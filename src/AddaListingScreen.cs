@@ -174,6 +174,7 @@ public class AddaListingScreen : MonoBehaviour
 				MultiplayerModeHandler.ShowLoadingScreen(false);
 				eventParameters.AddOrReplace (ANALYTICS_EVENT_PARAMETERS.FAILED, ANALYTICS_STRINGS.REQUEST_FAILED.ToCustomStr ());
 				SimpleEventManager.NotifyEvent (GameEvents.MP_Listing_Enter_Adda_Analytics, eventParameters);
+				RefreshControlList ();
 				GlobalScreenHolder.ShowToast (err);
 				return;
 			}

@@ -152,6 +152,14 @@ public class LobbyTests : ServerScene
         RunUntil(() => ListedAddas().Length == 2);
 
         Assert.Equal(new[] { "BHEEM", code }, ListedAddas());
+
+        // An adda whose details the server fails to send leaves the listing as it was.
+        GameServer.Current.Route("GET", "/adda/details", request => GameServer.Response.Json(new Dictionary<string, object> { { "error", "Busy" } }, 503));
+        RunUntil(() => Active("AddaRow_" + code));
+        Click("AddaRow_" + code);
+        RunUntil(() => ListedAddas().Length == 2);
+        Assert.Equal(new[] { "BHEEM", code }, ListedAddas());
+        Assert.True(Active("AddaListingScreen"));
     }
 
     [Fact]
