@@ -238,12 +238,11 @@ public class AddaNotesStore : MonoBehaviour
 	{
 		_onComplete = onComplete;
 		WindowRef.Show();
-		// Back closes the window without calling _onComplete, unlike the close button, so the
-		// caller gets no result.
+		// Back closes the window and passes false to _onComplete, like the close button.
 		WindowRef.SetOnBackButtonInterceptHandler(delegate ()
 		{
 			CBHAAnalyticsHandler.ReportUIButtonPress("NotesStore", "Back");
-			WindowRef.Close();
+			SetClosed(false);
 		});
 	}
 
