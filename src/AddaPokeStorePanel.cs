@@ -158,6 +158,7 @@ public class AddaPokeStorePanel : UIControl
         _TxtPokeName.gameObject.SetActive(false);
         _TxtPokeCost.gameObject.SetActive(false);
         _ImgNotesIcon.gameObject.SetActive(false);
+        _TxtComingSoon.gameObject.SetActive(false);
         _BtnVideo.SetActive(false);
         _BtnNotesEnabled.SetActive(false);
         _ImgPanelBackground.color = _PurpleColor;
