@@ -218,6 +218,9 @@ public class AddaUserPicScreen : MonoBehaviour {
 		// Back from preview returns to capture; back from capture leaves the screen.
 		if (_PreviewRef.enabled) {
 			CBHAAnalyticsHandler.ReportUIButtonPress("UserPreviewScreen", "Back");
+			if (_wctRef != null) {
+				_wctRef.Play();
+			}
 			ShowUserPicScreen();
 		} else {
 			if(this._OnBackButton != null){ 
