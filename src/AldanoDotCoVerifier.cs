@@ -59,8 +59,8 @@ class AldanoDotCoVerifier : ICertificateVerifyer
 			return true;
 		}
 
-		// Other hosts get no pin and fall back to the system trust store.
-		return IsChainValid(certs);
+		// Other hosts get no pin and fall back to the system trust store, and the leaf must name the host.
+		return IsChainValid(certs) && new X509Certificate2(certs[0].GetEncoded()).MatchesHostname(serverUri.Host);
 	}
 
 	/// <summary>
