@@ -7,11 +7,7 @@ public class AndroidVibrationController : MonoBehaviour
 {
     public static void Vibrate()
     {
-        AndroidJavaClass androidJava = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject androidContext = androidJava.GetStatic<AndroidJavaObject>("currentActivity");
-        // A device without a vibrator may return null here, and the next call would then throw.
-        AndroidJavaObject vibrator = androidContext.Call<AndroidJavaObject>("getSystemService", "vibrator");
-        vibrator.Call("vibrate");
+        Handheld.Vibrate();
     }
 
     public static void Vibrate(long ms)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Application, Screen and SystemInfo (Unity engine): a fixed 1280x720 Android-like device; data folder from GAME_DATA_DIR.
+// Stand-in for UnityEngine's Application, Screen, SystemInfo and Handheld (Unity engine): a fixed 1280x720 Android-like device with no vibrator; data folder from GAME_DATA_DIR.
 using System;
 using System.IO;
 
@@ -195,6 +195,13 @@ namespace UnityEngine
         public static int systemMemorySize
         {
             get { return 2048; }
+        }
+    }
+
+    public static class Handheld
+    {
+        public static void Vibrate()
+        {
         }
     }
 }
