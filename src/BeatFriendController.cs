@@ -11,6 +11,8 @@ public class BeatFriendController : MonoBehaviour {
     BeatFriendDetector _BeatFriendDetector;
     public string _ContentTitle;
     public string _ContentDescription;
+    string _TitleTemplate;
+    string _DescriptionTemplate;
 
     public Text _MyName;
     public Text _MyFriendsName;
@@ -89,10 +91,11 @@ public class BeatFriendController : MonoBehaviour {
     }
 
     void SetTitleAndDescription() {
-        // Formatting overwrites the template, so a second share reuses the filled text rather than
-        // the placeholders.
-        _ContentTitle = string.Format(_ContentTitle, _MyFriendsName.text);
-        _ContentDescription = string.Format(_ContentDescription, _MyFriendsName.text, _MyScore.text);
+        // The original templates are kept so every share fills the placeholders afresh.
+        if (_TitleTemplate == null) _TitleTemplate = _ContentTitle;
+        if (_DescriptionTemplate == null) _DescriptionTemplate = _ContentDescription;
+        _ContentTitle = string.Format(_TitleTemplate, _MyFriendsName.text);
+        _ContentDescription = string.Format(_DescriptionTemplate, _MyFriendsName.text, _MyScore.text);
 
     }
 
