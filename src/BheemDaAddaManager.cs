@@ -209,15 +209,15 @@ public class BheemDaAddaManager : MonoBehaviour
 		if (UnityEngine.Random.Range (0, 101) < 20) {
 			bheemChallengePlayed = challengeIID;
 			bheemScoredAt = Epoch ();
-			// The increment is drawn from [current score, _MaxPossibleScore - 3). A positive score
-			// therefore at least doubles on each scoring call.
-			bheemScore += UnityEngine.Random.Range ((int)bheemScore, _TerrainConfigForTypes [challengeType]._MaxPossibleScore - 3);
+			// The new score is drawn from [current score, _MaxPossibleScore - 3), so it never
+			// falls and stays below that bound.
+			bheemScore = UnityEngine.Random.Range ((int)bheemScore, _TerrainConfigForTypes [challengeType]._MaxPossibleScore - 3);
 		}
 
 		if (UnityEngine.Random.Range (0, 101) < 20) {
 			chutkiChallengePlayed = challengeIID;
 			chutkiScoredAt = Epoch ();
-			chutkiScore += UnityEngine.Random.Range ((int)chutkiScore, _TerrainConfigForTypes [challengeType]._MaxPossibleScore - 3);
+			chutkiScore = UnityEngine.Random.Range ((int)chutkiScore, _TerrainConfigForTypes [challengeType]._MaxPossibleScore - 3);
 		}
 
 	}
