@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,6 +31,7 @@ public class BuyButtonReplacerExperiment : MonoBehaviour
     #region Private variables
     private ButtonHolder _TheChosenOne;
     private string _ScreenName;
+    private Dictionary<Text, int> _LabelFontSizes = new Dictionary<Text, int>();
     #endregion
 
     #region Singleton
@@ -54,6 +56,7 @@ public class BuyButtonReplacerExperiment : MonoBehaviour
         TryMeOverIAP._OnBuyClickedNotification = null;
         CoinBank._OnBuyButtonReplaceForCoinBank = null;
         CoinBank._OnBuyClicked = null;
+        Boostbank._OnBuyButtonReplace = null;
         _SetSourceScreenForBuyButtonReplacer = null;
 
         // Lets the buttons that are visible redraw now that the hooks are cleared.
@@ -181,19 +184,28 @@ public class BuyButtonReplacerExperiment : MonoBehaviour
     /// <param name="isNewButton">If set to <c>true</c> is new button.</param>
     private void AdjustTextBox(GameObject buttonToEdit, bool isNewButton)
     {
-        // The new art needs the label moved right and made 4 points smaller; the size change
-        // stacks if the same button is edited twice.
+        // The new art needs the label moved right and made 4 points smaller than its original
+        // size; the default path restores the original size.
         if (isNewButton == true)
         {
             Text TextToEdit = buttonToEdit.GetComponentInChildren<Text>();
             TextToEdit.GetComponent<RectTransform>().localPosition = new Vector3(40, 0, 1);
-            int fontSizeBeforeEdit = TextToEdit.GetComponent<Text>().fontSize;
+            if (!_LabelFontSizes.ContainsKey(TextToEdit))
+            {
+                _LabelFontSizes[TextToEdit] = TextToEdit.fontSize;
+            }
+            int fontSizeBeforeEdit = _LabelFontSizes[TextToEdit];
             TextToEdit.GetComponent<Text>().fontSize = fontSizeBeforeEdit - 4;
         }
         else
         {
             Text TextToEdit = buttonToEdit.GetComponentInChildren<Text>();
             TextToEdit.GetComponent<RectTransform>().localPosition = Vector3.zero;
+            int originalFontSize;
+            if (_LabelFontSizes.TryGetValue(TextToEdit, out originalFontSize))
+            {
+                TextToEdit.fontSize = originalFontSize;
+            }
         }
     }
     #endregion
