@@ -86,6 +86,7 @@ public class CameraPermissionController : MonoBehaviour
         {
             _ExplanationPopup.SetActive(false);
             BackButtonHandler.IsNoPermissionPopUpActive = false;
+            _ExplanationPopupCloseButton.onClick.RemoveAllListeners();
             // Pressing OK asks the system again and re-enters this flow, so a second denial can
             // reach the no-permission popup.
             HandleAskingForPermission(onComplete);
