@@ -143,8 +143,16 @@ public class CatmullRomm {
         }
 
         public float CalculateLength(float startT = 0.0f, float endT = 1.0f, float diffT = 0.1f) {
-            Length = (Evaluate(DeltaTAccuracy) - P1).magnitude / DeltaTAccuracy;
-            return Length * (endT - startT);
+            float sum = 0f;
+            Vector3 lastPoint = Evaluate(startT);
+            int steps = Mathf.CeilToInt(Mathf.Abs(endT - startT) / diffT);
+            for (int i = 1; i <= steps; ++i) {
+                Vector3 point = Evaluate(startT + (endT - startT) * i / steps);
+                sum += (point - lastPoint).magnitude;
+                lastPoint = point;
+            }
+            Length = sum;
+            return Length;
         }
 
         /// <summary>
