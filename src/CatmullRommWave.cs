@@ -189,6 +189,14 @@ public class CatmullRommWave {
 
 			w.startT = _sections [ind].GetTForX (x0);
 			w.startSec = ind;
+			if (x1 <= _sections [ind].P2.x) {
+				w.endT = _sections [ind].GetTForX (x1);
+				w.endSec = ind;
+				w.startLength = _sections [ind].CalculateLength (w.startT, w.endT, 0.1f);
+				w.endLength = w.startLength;
+				w.totalLength += w.startLength;
+				return w;
+			}
 			w.startLength = _sections [ind].CalculateLength (w.startT, 1f, 0.1f);
 			w.totalLength += w.startLength;
 			break;
@@ -237,7 +245,9 @@ public class CatmullRommWave {
 		// Rescales t to the chosen section's share of the total. For a share from 0.25 to 0.75 and
 		// t 0.5, sectionT is 0.5.
 		float sectionT = (t - fromT) / (toT - fromT);
-		return _sections [targetSec].Evaluate (sectionT);
+		float fromSecT = targetSec == w.startSec ? w.startT : 0f;
+		float toSecT = targetSec == w.endSec ? w.endT : 1f;
+		return _sections [targetSec].Evaluate (Mathf.Lerp (fromSecT, toSecT, sectionT));
 	}
 
 	public void Debug_DrawWave () {
