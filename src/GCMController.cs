@@ -60,6 +60,8 @@ public class GCMController : MonoBehaviour
 	public void ForceReregistration()
 	{
 		_hasPushToken = false;
+		_cachedTokenID = null;
+		_cachedTokenDigest = null;
 		ZPlayerPrefs.DeleteKey(gcm_token_id_player_prefs_key);
 		ZPlayerPrefs.DeleteKey(gcm_token_digest_player_prefs_key);
 		PlayerPrefs.Save();
@@ -156,6 +158,8 @@ public class GCMController : MonoBehaviour
 								ZPlayerPrefs.SetString(gcm_token_id_player_prefs_key, tokenID);
 								ZPlayerPrefs.SetString(gcm_token_digest_player_prefs_key, tokenDigest);
 								PlayerPrefs.Save();
+								_cachedTokenID = tokenID;
+								_cachedTokenDigest = tokenDigest;
 
 								didCommitSucceed = true;
 							}
