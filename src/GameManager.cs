@@ -1237,9 +1237,10 @@ public class GameManager : MonoBehaviour
     static UnlockReward GetAnyUnPurchased(UnlockReward[] list, int lockedInd)
     {
         list = FilterHigherUpgradeMountRewards(list);
-        // Random.Range with ints excludes the maximum, so the pick is from lockedInd to the last
+        // Random.Range with ints excludes the maximum, so the pick is from the first to the last
         // element. The list was filtered with every entry treated as unlocked.
-        int range = UnityEngine.Random.Range((int)lockedInd, list.Length);
+        if (list.Length == 0) return UnlockReward.NONE;
+        int range = UnityEngine.Random.Range(0, list.Length);
         return list[range];
     }
 
