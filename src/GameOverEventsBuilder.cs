@@ -197,7 +197,7 @@ public class GameOverEventsBuilder : MonoBehaviour {
 		BraleLiaAnalyticsHandler.DeRegisterForEvent (Game.SimpleEventSystem.GameEvents.Singleplayer_Pause, () => {});
 		BraleLiaAnalyticsHandler.DeRegisterForEvent (Game.SimpleEventSystem.GameEvents.Singleplayer_Pause_interrupt, () => {});
 		BraleLiaAnalyticsHandler.DeRegisterForEvent (Game.SimpleEventSystem.GameEvents.Singleplayer_Resume, () => {});
-		BraleLiaAnalyticsHandler.DeRegisterForEvent (Game.SimpleEventSystem.GameEvents.AdWatched, () => {});
+		BraleLiaAnalyticsHandler.DeRegisterForEvent (Game.SimpleEventSystem.GameEvents.Revive_Through_Ad, () => {});
 		BraleLiaAnalyticsHandler.DeRegisterForEvent (Game.SimpleEventSystem.GameEvents.Singleplayer_Booster_used, () => {});
 		BraleLiaAnalyticsHandler.DeRegisterForEvent (Game.SimpleEventSystem.GameEvents.Player_Revived, () => {});
 		BraleLiaAnalyticsHandler.DeRegisterForEvent (Game.SimpleEventSystem.GameEvents.Player_on_mount, () => {});
