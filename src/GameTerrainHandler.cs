@@ -532,7 +532,7 @@ public class GameTerrainHandler : MonoBehaviour, ITerrainMoverHelper
 
 	private void UpdateTerrainDifficulty(float dist)
 	{
-		if (_DifficultyCurve.length <= 0) { return; }
+		if (_DifficultyCurve == null || _DifficultyCurve.length <= 0) { return; }
 
 		// Distance is normalised by _MaxConfigurableDistance, mapped through the rank's curve,
 		// then floored to a level index capped at 2. For example 500 covered of 1000 gives 0.5; a
@@ -1114,7 +1114,7 @@ public class GameTerrainHandler : MonoBehaviour, ITerrainMoverHelper
 	{
 		if(_movingTerrainProbArray == null) { return false; }
 
-		if (_movingTerrainProbArray[level] == null) { return false; }
+		if (!_movingTerrainProbArray.ContainsKey(level) || _movingTerrainProbArray[level] == null) { return false; }
 
 		if (_movingTerrainProbArray[level][_movingObstacleProbabilityHead] == 0) { return false; }
 
