@@ -82,11 +82,12 @@ public class GenericPopup : MonoBehaviour {
     }
 
     public void OnBtnClicked(int evt) {
-        if (_BtnClickedCallBack != null) _BtnClickedCallBack((GenericPopupEvent)evt);
+        System.Action<GenericPopupEvent> btnClicked = _BtnClickedCallBack;
 		// A button press clears the close callback first, so only the button callback runs and not
 		// both.
 		_OnCloseCallback = null;
         ClosePopup();
+        if (btnClicked != null) btnClicked((GenericPopupEvent)evt);
     }
 
     /// <summary>
