@@ -180,7 +180,6 @@ public class GooglePlayGamesController : MonoBehaviour
 						cb(true);
 					}
 					else
-					if(status == UIStatus.NotAuthorized)
 					{
 						cb(false);
 					}
