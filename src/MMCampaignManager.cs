@@ -191,7 +191,7 @@ public class MMCampaignManager : MonoBehaviour
             }
             else
             {
-                return "Ends in " + _CHours.Hours + ":" + _CHours.Minutes + ":" + _CHours.Seconds;
+                return "Ends in " + (int)_CHours.TotalHours + ":" + _CHours.Minutes + ":" + _CHours.Seconds;
             }
         }
         return string.Empty;
