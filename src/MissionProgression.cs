@@ -59,6 +59,8 @@ public class MissionProgression : MonoBehaviour {
 
 	private void OnWordMissionStarted()
 	{
+		if(this == null)
+			return;
 		ResetStates();
 	}
 
@@ -66,7 +68,7 @@ public class MissionProgression : MonoBehaviour {
 	{
 		// Only the first spawn after a reset sets up the panel; later spawns are ignored until the
 		// player arrives.
-		if(_distanceSet)
+		if(this == null || _distanceSet)
 			return;
 
 		// The distance at spawn is the divisor for scaling, so later readings run from about the
