@@ -9,6 +9,7 @@ public class Mount : MonoBehaviour
 {
     public MountPickupInfo[] _MountPickups;
     MountType _type;
+    MountUpgradeType _upgradeType = MountUpgradeType.None;
     Collider2D _colliderRef = null;
     bool _mountable = false;
     bool _activated = false;
@@ -70,6 +71,7 @@ public class Mount : MonoBehaviour
 
         pickupInfo._GameObject.SetActive(true);
         _type = type;
+        _upgradeType = upgradeType;
 
         foreach (UpgradeSpriteInfo upgradeInfo in pickupInfo._Upgrades)
         {
@@ -127,7 +129,7 @@ public class Mount : MonoBehaviour
         {
             EnableRenderers(false);
 
-            PlayerUtil.ThePlayer().GetComponent<PlayerMountController>().AddMount(_type, MountUpgradeType.None);
+            PlayerUtil.ThePlayer().GetComponent<PlayerMountController>().AddMount(_type, _upgradeType);
             if (OnCollected != null)
             {
                 OnCollected();
