@@ -197,6 +197,7 @@ public class MultiplayerFTUEEventsBuilder : MonoBehaviour
         // The death count starts over at each tutorial play. The die handler stays registered
         // until OnPlayFinished removes it.
         _PlayerDieCount = 0;
+        BraleLiaAnalyticsHandler.DeRegisterForEvent (GameEvents.Multiplayer_player_die);
         BraleLiaAnalyticsHandler.RegisterForEvent (GameEvents.Multiplayer_player_die, () => 
         {
             _PlayerDieCount++;
