@@ -86,7 +86,7 @@ public class PauseLayer : MonoBehaviour {
 	{
 		// Skipped while an ad is playing, so the ad taking focus does not open the menu.
 		if(VectorADHandler.IsADPlaying) return;
-		if (!pauseStatus && _GameManager!=null && _GameManager.IsReadyToPlay() && !TutorialModeManager.IsTutorialEnabled())
+		if (!pauseStatus && GameManager.TimeScale == 1 && _GameManager!=null && _GameManager.IsReadyToPlay() && !TutorialModeManager.IsTutorialEnabled())
 		{
 			this.PauseGame();
 		}
@@ -95,7 +95,7 @@ public class PauseLayer : MonoBehaviour {
 	void OnApplicationPause(bool pauseStatus)
 	{
 		if(VectorADHandler.IsADPlaying) return;
-		if (!pauseStatus && _GameManager!=null && _GameManager.IsReadyToPlay() && !TutorialModeManager.IsTutorialEnabled())
+		if (!pauseStatus && GameManager.TimeScale == 1 && _GameManager!=null && _GameManager.IsReadyToPlay() && !TutorialModeManager.IsTutorialEnabled())
 		{
 			this.PauseGame();
 		}
