@@ -207,10 +207,10 @@ namespace PelviVex.Stock.UI {
 		}
 
 		private float CalculateEndScrollPosition() {
-			// Last row y plus template y; rows share the template's y, so this is the last row's
+			// Last row y minus template y; rows share the template's y, so this is the last row's
 			// distance from the template, times minus one.
 			float endScrollPos = CalculateControlPosition( _ControlList.Count - 1 ).y;
-				endScrollPos += _ControlPrefabRef.GetRectTransform().anchoredPosition3D.y;
+				endScrollPos -= _ControlPrefabRef.GetRectTransform().anchoredPosition3D.y;
 			return endScrollPos;
 		}
 
