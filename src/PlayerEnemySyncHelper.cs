@@ -18,9 +18,11 @@ public class PlayerEnemySyncHelper : MonoBehaviour
 
     void Awake()
     {
-        // With the enemy disabled nothing is subscribed and the controller references stay unset.
+        // With the enemy disabled nothing is subscribed and the enemy controller reference stays unset.
         if (PlayerUtil.IsEnemyDisabled())
         {
+            _CachedDisableEnemy = true;
+            _PlayerController = GetComponent<PlayerController>();
             return;
         }
 
