@@ -145,9 +145,13 @@ public class ReviveScreen : MonoBehaviour {
         _RankUpScene = FindObjectOfType<RankUpScene>();
         _CoinBank = FindObjectOfType<CoinBank>();
         _PlayerEnemySyncHelper = FindObjectOfType<PlayerEnemySyncHelper>();
-        BackButtonHandler.forReviveScreen += () => Close();
+        BackButtonHandler.forReviveScreen += Close;
         _RevivePanelOrigPos = _RevivePanel.GetComponent<RectTransform>().anchoredPosition;
         _RevivePanelNoVidOrigPos = _RevivePanelWithoutVideo.GetComponent<RectTransform>().anchoredPosition;
+    }
+
+    void OnDestroy() {
+        BackButtonHandler.forReviveScreen -= Close;
     }
 
     public void SetReviveScreen(int amount = 20, float timer = 5) {
@@ -379,10 +383,9 @@ public class ReviveScreen : MonoBehaviour {
         StopCoroutine("CountDown");
         if (_NotEnoughPanel.activeSelf) {
             if (LaddooController.ConsumeFromTotalLaddoos(_NeededLaddoos, "gameplay", "revive")) {
-                // Spent laddoos are turned back into gangajal at the same rate (45 / 3 = 15 in the
-                // example), bringing the total up to _NeededGangajal so the consume below can take
-                // all of it.
-                var extragg = (int)(_NeededLaddoos / _CostOfEachGangajal);
+                // The spent laddoos pay for the gangajal still missing (15 in the example), bringing
+                // the total up to _NeededGangajal so the consume below can take all of it.
+                var extragg = _NeededGangajal - GangajalManager.GetTotalGangajal();
                 GangajalManager.AddGangajal(extragg);
                 if (GangajalManager.ConsumeGangajal(_NeededGangajal)) {
                     ReallyRevive();
