@@ -61,6 +61,7 @@ public class RotationAnimationHandler : MonoBehaviour
         for (int i = 0; i < targets.Length; i++)
         {
             targets[i].rotation = _TargetRotations[i];
+            ToggleButton(targets[i], true);
         }
     }
 
