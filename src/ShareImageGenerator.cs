@@ -42,8 +42,8 @@ public class ShareImageGenerator : MonoBehaviour
         }
 
         _instance.gameObject.SetActive(true);
-        // The rank-up background and image are hidden only during this method body; they are shown
-        // again before the delayed render.
+        // The rank-up background and image are hidden until the delayed render has finished; they are
+        // shown again afterwards.
         ShareImageGeneratorForRankUp.ToggleForBobbleShare(false);
 
         // Waits a second so the shown objects are active before the render; the callback gets an
@@ -55,7 +55,9 @@ public class ShareImageGenerator : MonoBehaviour
             if (tex != null)
             {
                 outputFile = _instance.SaveTexture(tex);
+                UnityEngine.Object.Destroy(tex);
             }
+            ShareImageGeneratorForRankUp.ToggleForBobbleShare(true);
 
             if (onComplete != null)
             {
@@ -63,8 +65,6 @@ public class ShareImageGenerator : MonoBehaviour
             }
             _instance.gameObject.SetActive(false);
         });
-
-        ShareImageGeneratorForRankUp.ToggleForBobbleShare(true);
     }
 
     void Awake()
@@ -101,7 +101,7 @@ public class ShareImageGenerator : MonoBehaviour
         //camera is disabled by default, need to enable to draw it on the screen
         gameObject.SetActive(true);
         _CamRef.gameObject.SetActive(true);
-        // Depth 24 lets the camera depth-test the model; the RenderTexture is not released here.
+        // Depth 24 lets the camera depth-test the model; the RenderTexture is destroyed after the read.
         RenderTexture rt = new RenderTexture(width, height, 24);
         _CamRef.targetTexture = rt;
         _CamRef.Render();
@@ -114,6 +114,7 @@ public class ShareImageGenerator : MonoBehaviour
 
         RenderTexture.active = null;
         _CamRef.targetTexture = null;
+        Destroy(rt);
         _CamRef.gameObject.SetActive(false);
 
         gameObject.SetActive(false);
