@@ -48,8 +48,8 @@ public class ShareImageGeneratorForRankUp : MonoBehaviour
         _instance.gameObject.SetActive(true);
         AddRankUpImage(pc, mt, mut, isLaddooReward, isBoostReward);
 
-        // The avatar child is hidden only during this method and shown again before the delayed
-        // render runs.
+        // The avatar child is hidden until the delayed render has run and shown again right
+        // after it.
         ShareImageGenerator.ToggleForRankUpShare(false);
 
         // Waits a second so the new sprite and active objects render; onComplete is skipped
@@ -57,10 +57,12 @@ public class ShareImageGeneratorForRankUp : MonoBehaviour
         _instance.RunLater(1.0f, ()=>
             {
                 Texture2D tex = _instance.GenerateTexture();
+                ShareImageGenerator.ToggleForRankUpShare(true);
                 string outputFile = string.Empty;
                 if (tex != null)
                 {
                     outputFile = _instance.SaveTexture(tex);
+                    Destroy(tex);
                 }
 
                 if (onComplete != null)
@@ -71,8 +73,6 @@ public class ShareImageGeneratorForRankUp : MonoBehaviour
                 _instance.gameObject.SetActive(false);
 
             });
-
-        ShareImageGenerator.ToggleForRankUpShare(true);
     }
 
     void Awake()
@@ -93,7 +93,7 @@ public class ShareImageGeneratorForRankUp : MonoBehaviour
         //camera is disabled by default, need to enable to draw it on the screen
         gameObject.SetActive(true);
         _CamRef.gameObject.SetActive(true);
-        // Depth 24 for the camera render; the RenderTexture is not released here.
+        // Depth 24 for the camera render; the RenderTexture is destroyed after the read.
         RenderTexture rt = new RenderTexture(width, height, 24);
         _CamRef.targetTexture = rt;
         _CamRef.Render();
@@ -106,6 +106,7 @@ public class ShareImageGeneratorForRankUp : MonoBehaviour
 
         RenderTexture.active = null;
         _CamRef.targetTexture = null;
+        Destroy(rt);
         _CamRef.gameObject.SetActive(false);
         
         gameObject.SetActive(false);
