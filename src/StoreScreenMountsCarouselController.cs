@@ -170,7 +170,7 @@ public class StoreScreenMountsCarouselController : MonoBehaviour {
                 _LockedButton.GetComponentInChildren<Text>().text = "LEVEL " + unlockRank.ToString();
                 DisableButtons(_LockedButton);
             }
-            else if (unlockUpgradeStatus <= (int)mut && unlockedUpgradesLevelInRank < (int)mut) {
+            else if (unlockUpgradeStatus >= (int)mut && unlockedUpgradesLevelInRank < (int)mut) {
 				ShowButtons(_TryButton, _BuyButton);
                 
                 float buyCost = _MountsHandler.GetCostForMount (mt, mut);
