@@ -59,11 +59,13 @@ public class TryMe : MonoBehaviour {
 
         _GameOverManager = FindObjectOfType<GameOverManager>();
 
-        // A lambda cannot be unsubscribed, so every Start adds another ClosePopUp call to this
-        // static event.
-        BackButtonHandler.forTryMePopUp += () => {
-            ClosePopUp();
-        };
+        // Subscribed as a method so it can be removed again when this object is destroyed.
+        BackButtonHandler.forTryMePopUp += ClosePopUp;
+    }
+
+    private void OnDestroy()
+    {
+        BackButtonHandler.forTryMePopUp -= ClosePopUp;
     }
 
     public void ClosePopUp() {
@@ -291,7 +293,9 @@ public class TryMe : MonoBehaviour {
 
             // When neither a character nor a mount is set, instance is still null when this line
             // runs.
-            Puppet2DHelper.SetSortingLayer(instance.GetComponent<Puppet2D_GlobalControl>(), "bobbleUI");
+            if(instance != null) {
+                Puppet2DHelper.SetSortingLayer(instance.GetComponent<Puppet2D_GlobalControl>(), "bobbleUI");
+            }
             CBHAAnalyticsHandler.ReportScreen("TryMe");
         }
     }
