@@ -29,9 +29,10 @@ public class TryMeOver : MonoBehaviour
         _CharacterSwitcher = FindObjectOfType<CharacterSwitcher>();
         _NewStoreManager = FindObjectOfType<NewStoreManager>();
         _MountsHandler = FindObjectOfType<MountsHandler>();
-        // Takes the first Text found anywhere in the scene, which replaces any Text assigned in
+        // Takes the first Text found anywhere in the scene only when no Text is assigned in
         // the inspector.
-        _Text = FindObjectOfType<Text>();
+        if (_Text == null)
+            _Text = FindObjectOfType<Text>();
 
         // Removing before adding keeps a single subscription if Awake runs again on the same
         // instance, so UpdateButtons never fires twice per notification.
