@@ -146,8 +146,12 @@ public class TryMeOverIAP : MonoBehaviour
         if (lastTried != UnlockReward.XMAS_BHEEM && lastTried != UnlockReward.BHAKTIMAAN)
         {
             int size = _PlayableCharacter.Count;
-            // The integer Range excludes its maximum, so rand is already below size; with an empty
-            // list, indexing throws.
+            if (size == 0)
+            {
+                return;
+            }
+            // The integer Range excludes its maximum, so rand is already below size; an empty
+            // list offers nothing.
             int rand = UnityEngine.Random.Range(0, size);
 
             rand = rand < size ? rand : size - 1;
