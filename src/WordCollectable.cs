@@ -83,7 +83,10 @@ public class WordCollectable : MonoBehaviour
 
 	void Update () 
 	{
-		_RotationVFX.Rotate(new Vector3(0,0,1));
+		if (_RotationVFX != null)
+		{
+			_RotationVFX.Rotate(new Vector3(0,0,1));
+		}
 
 		if (_letterMissedEventFired == false)
 		{
