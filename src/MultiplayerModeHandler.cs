@@ -729,8 +729,8 @@ public partial class MultiplayerModeHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Enters an adda: marks it entered on this device and opens its info screen (the adda screen
-    /// of issue 11) for the player, whose id in the bot adda is the bot adda's own.
+    /// Enters an adda: marks it entered on this device and opens its info screen (the adda screen)
+    /// for the player, whose id in the bot adda is the bot adda's own.
     /// </summary>
     public static void ShowAdda(AddaAPIModel.Details details, string addaState, UIWindow[] history)
     {
@@ -914,7 +914,7 @@ public partial class MultiplayerModeHandler : MonoBehaviour
 
     #endregion
 
-    #region Adda state the lobby screens read (the adda screen, issue 11, writes it)
+    #region Adda state the lobby screens read (the adda screen writes it)
 
     public static int GetNumberOfNotes()
     {

@@ -1,4 +1,4 @@
-// Poke store pack configs as the poke store reads them (issue 12's class, smallest form for the adda screen).
+// Poke store pack configs as the poke store reads them (smallest form for the adda screen).
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// The part of the main scene for issue 11: the adda's own screen. The info screen with its
+// The part of the main scene for the adda's own screen. The info screen with its
 // leaderboard panels, the boost (nitro) store, the notes store and the winner screen, under the
 // lobby's "Addas" root, reached through MultiplayerModeHandler._AddaInfoScreen.
 using System;

@@ -1,4 +1,4 @@
-// The part of the main scene for issues 7 and 20: ads and rewarded videos, native ads and campaigns.
+// The part of the main scene for ads and rewarded videos, native ads and campaigns.
 using System;
 using System.Linq;
 using System.Reflection;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using PelviVex.Core.UI;
 using Object = UnityEngine.Object;
 
-// The challenge run's screens (issue 12) on the lobby's MultiplayerModeHandler: the run's HUD
+// The challenge run's screens on the lobby's MultiplayerModeHandler: the run's HUD
 // (clock, score, best, objective icon, boost button), the 3-2-1-GO countdown text, the game-over
 // screen with its loading dots and the challenge-complete screen; the pokes a run is shown and
 // the store they are bought in.

@@ -1,4 +1,4 @@
-// The part of the main scene for issue 6: daily rewards, tutorial, settings, back key.
+// The part of the main scene for daily rewards, tutorial, settings, back key.
 using System;
 using System.Linq;
 using UnityEngine;

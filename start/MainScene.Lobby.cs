@@ -1,4 +1,4 @@
-// The part of the main scene for issue 10: the multiplayer lobby. The mode selector, the adda
+// The part of the main scene for the multiplayer lobby. The mode selector, the adda
 // listing, the name keyboard, the selfie, the summary, the gateway and invite popups, and the
 // MultiplayerModeHandler that runs them, with the bot adda (BheemDaAddaManager).
 using System;

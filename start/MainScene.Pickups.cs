@@ -1,4 +1,4 @@
-// The part of the main scene for issue 4: laddoos, letters, ranks, mounts, boosts.
+// The part of the main scene for laddoos, letters, ranks, mounts, boosts.
 using System;
 using System.Linq;
 using UnityEngine;

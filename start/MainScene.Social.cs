@@ -1,4 +1,4 @@
-// The part of the main scene for issue 8 and 9: social and the selfie head.
+// The part of the main scene for social and the selfie head.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The part of the main scene for issue 5: the store (characters, mounts, laddoo packs, boosts), the
+// The part of the main scene for the store (characters, mounts, laddoo packs, boosts), the
 // title screen's character carousel and its buy buttons, the try-me offer and the purchase pop-ups.
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 13 from the start's scene with the game-server stand-in: the downloaded app config, the
+// From the start's scene with the game-server stand-in: the downloaded app config, the
 // experiments, the analytics log and the pinned certificate.
 public class ConfigTests : Scene, IDisposable
 {

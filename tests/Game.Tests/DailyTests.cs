@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 6 from the start's scene: the tutorial, daily rewards, settings, language, the back key,
+// From the start's scene: the tutorial, daily rewards, settings, language, the back key,
 // the no-internet popup, the push token and the version check.
 public class DailyTests : Scene, IDisposable
 {

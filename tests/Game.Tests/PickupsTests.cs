@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 4: what the player picks up and earns in a run, from the start's scene, played by hand.
+// What the player picks up and earns in a run, from the start's scene, played by hand.
 public class PickupsTests : Scene
 {
     static PlayerController Player { get { return Object.FindObjectOfType<PlayerController>(); } }

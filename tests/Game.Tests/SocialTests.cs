@@ -11,8 +11,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 8 (Facebook, friends' leaderboard, beat-a-friend, sharing, Google Play Games, rate the app)
-// and issue 9 (the selfie head), from the start's scene.
+// Facebook, friends' leaderboard, beat-a-friend, sharing, Google Play Games, rate the app and the
+// selfie head, from the start's scene.
 public class SocialTests : Scene, IDisposable
 {
     public SocialTests()
@@ -196,7 +196,7 @@ public class SocialTests : Scene, IDisposable
         Assert.True(Active("GameOverScreen"));
     }
 
-    // Issue 21: the game-over login popup's reward, and the friends the data folder's file gives.
+    // The game-over login popup's reward, and the friends the data folder's file gives.
     [Fact]
     public void TheGameOverLoginPaysItsLaddoosOnceThroughTheRewardCard()
     {
@@ -287,7 +287,7 @@ public class SocialTests : Scene, IDisposable
         Assert.False(Active("RateAppPopup"));
     }
 
-    // Issue 9: the selfie head.
+    // The selfie head.
 
     // The store, turned to the bobble character, and its bobble button.
     static void StartBobbleFromTheStore()
