@@ -65,9 +65,4 @@ public class AdMobHandler : MonoBehaviour {
     public void HandleVideoAdFetch(object sender, System.EventArgs args) {
         ShowAdMobVideoAd();
     }
-
-    void DestroyAdMobAds() {
-        _Instance._InterstitialAd.Destroy();
-        _Instance._VideoAd.Destroy();
-    }
 }

@@ -97,7 +97,6 @@ public class CatmullRomm {
 
     public class CurveSection {
 
-        const float DeltaTAccuracy = 0.001f;
         const int MAX_ITERATIONS = 10;
         const float ERROR_THRESHOLD = 0.0001f;
 

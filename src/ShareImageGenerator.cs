@@ -55,7 +55,7 @@ public class ShareImageGenerator : MonoBehaviour
             if (tex != null)
             {
                 outputFile = _instance.SaveTexture(tex);
-                UnityEngine.Object.Destroy(tex);
+                Destroy(tex);
             }
             ShareImageGeneratorForRankUp.ToggleForBobbleShare(true);
 
