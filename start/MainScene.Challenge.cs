@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 // the store they are bought in.
 public static partial class MainScene
 {
-    // Called by Build after BuildAdda; public so a test can add it to a scene built without it.
+    // Called by Build after BuildAdda.
     static void BuildChallenge()
     {
         MultiplayerModeHandler handler = Object.FindObjectOfType<MultiplayerModeHandler>();

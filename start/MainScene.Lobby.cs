@@ -12,8 +12,7 @@ using Object = UnityEngine.Object;
 
 public static partial class MainScene
 {
-    // Called by Build, after the services; public so a test can add the lobby to a scene built
-    // without it.
+    // Called by Build, after the services.
     static void BuildLobby()
     {
         GameObject root = Make("Addas", Canvas, typeof(RectTransform));
@@ -107,7 +106,7 @@ public static partial class MainScene
         list.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 500);
         GameObject row = Make("AddaListItem", list.gameObject, typeof(RectTransform));
         row.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 120);
-        AddaChallengeIconDropper icons = ChallengeIcons(row);
+        ChallengeIcons(row);
         AddaListPanel panel = row.AddComponent<AddaListPanel>();
         LobbySet(panel, "_TxtAddaName", Make("AddaName", row).AddComponent<Text>());
         foreach (string box in new[] { "Join", "Invite", "ChallengeOn", "ChallengeFirst", "ChallengeMissed", "ChallengeComplete", "ChallengeTutorial", "RefreshingChallenge" })
@@ -243,8 +242,6 @@ public static partial class MainScene
         return config;
     }
 
-    // Sets a serialized field as the editor would, private ones too; boxed structs are changed in
-    // place.
     // One icon a challenge type on this object, as the dropper shows them.
     static AddaChallengeIconDropper ChallengeIcons(GameObject holder)
     {
@@ -262,6 +259,8 @@ public static partial class MainScene
         return icons;
     }
 
+    // Sets a serialized field as the editor would, private ones too; boxed structs are changed in
+    // place.
     static void LobbySet(object target, string field, object value)
     {
         Type type = target.GetType();

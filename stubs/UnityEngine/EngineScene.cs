@@ -483,7 +483,8 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        // argMode 0: a method without parameters; 1: one parameter preferred, none accepted.
+        // argMode 0: a method without parameters; 1: one parameter preferred, none accepted; -1: none
+        // preferred, one accepted.
         internal static MethodInfo FindMethod(Type type, string name, int argMode)
         {
             var key = (type, name, argMode);

@@ -488,9 +488,8 @@ namespace UnityEngine
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             Vector2 current = rect.size;
-            int i = (int)axis;
             Vector2 delta = m_SizeDelta;
-            if (i == 0)
+            if (axis == Axis.Horizontal)
             {
                 delta.x += size - current.x;
             }

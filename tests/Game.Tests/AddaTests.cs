@@ -13,7 +13,7 @@ public class AddaTests : ServerScene
 {
     string _code, _ravi, _meera, _raviFolder, _meeraFolder;
 
-    // The program started on a player's data folder, past the mode selector to the listing.
+    // The program started on a player's data folder, with the mode selector up.
     static void Start(string folder)
     {
         StartAt(folder);

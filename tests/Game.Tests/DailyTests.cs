@@ -195,7 +195,7 @@ public class DailyTests : Scene, IDisposable
     }
 
     [Fact]
-    public void TheLastDaysCardIsShownAndGrantedWithNoReminderPastIt()
+    public void TheLastDaysCardIsShownAndGranted()
     {
         StartReturning(() => DailyState(12, 1));
         Assert.True(Active("DailyRewardsPanel"));

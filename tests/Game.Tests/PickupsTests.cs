@@ -42,17 +42,17 @@ public class PickupsTests : Scene
     }
 
     // Runs frames until done; when the player falls, revive or play again is pressed as a player would.
-    static void RunUntil(Func<bool> done, float seconds, bool revive = true)
+    static void RunUntil(Func<bool> done, float seconds, bool playOn = true)
     {
         for (int i = 0; i < seconds / EngineLoop.FixedDelta && !done(); i++)
         {
-            if (revive && Active("RevivePopup") && Active("ReviveButton"))
+            if (playOn && Active("RevivePopup") && Active("ReviveButton"))
                 Click("ReviveButton");
-            else if (revive && Active("RankUpNextButton"))
+            else if (playOn && Active("RankUpNextButton"))
                 Click("RankUpNextButton");
-            else if (revive && Active("LCCloseButton"))
+            else if (playOn && Active("LCCloseButton"))
                 Click("LCCloseButton");
-            else if (revive && Active("GameOverScreen") && Active("PlayAgainButton"))
+            else if (playOn && Active("GameOverScreen") && Active("PlayAgainButton"))
                 Click("PlayAgainButton");
             EngineLoop.Frame();
         }
@@ -74,7 +74,7 @@ public class PickupsTests : Scene
         Text title = GameObject.Find("TotalLaddoosText").GetComponent<Text>();
         Click("PlayButton");
         int before = LaddooController.GetTotalLaddoos();
-        RunUntil(() => Active("RevivePopup"), 60, revive: false);
+        RunUntil(() => Active("RevivePopup"), 60, playOn: false);
         int firstLife = LaddooController.GetLaddoosCollected();
         Assert.True(firstLife > 0);
         Assert.Equal(before + firstLife, LaddooController.GetTotalLaddoos());
@@ -86,7 +86,7 @@ public class PickupsTests : Scene
         if (Active("ReviveButton"))
             Click("ReviveButton");
         int afterRevive = LaddooController.GetTotalLaddoos();
-        RunUntil(() => Active("RevivePopup"), 60, revive: false);
+        RunUntil(() => Active("RevivePopup"), 60, playOn: false);
         Assert.True(LaddooController.GetLaddoosCollected() > firstLife);
         Assert.Equal(afterRevive + LaddooController.GetLaddoosCollected() - firstLife, LaddooController.GetTotalLaddoos());
     }
@@ -122,13 +122,13 @@ public class PickupsTests : Scene
         Play(("PLAYER_MISSION_PROGRESS", 3));
         RunUntil(() => Active("RankUpNextButton"), 120);
         Click("RankUpNextButton");
-        RunUntil(() => Active("PlayAgainButton"), 5, revive: false);
+        RunUntil(() => Active("PlayAgainButton"), 5, playOn: false);
         Click("PlayAgainButton");
         RunFor(1f);
         float x = Player._VirtualSpacePosition.x;
         RunFor(1f);
         Assert.True(Player._VirtualSpacePosition.x > x + 10);
-        RunUntil(() => Active("RevivePopup"), 60, revive: false);
+        RunUntil(() => Active("RevivePopup"), 60, playOn: false);
     }
 
     [Fact]
@@ -157,7 +157,7 @@ public class PickupsTests : Scene
         Assert.NotEqual(ownShape, Player.GetComponent<BoxCollider2D>().size);
         Assert.Contains(Rider._MountTypes, m => m._Controller.gameObject.activeSelf);
 
-        RunUntil(() => !JumpValleys() && !Rider.IsOnMount, 60, revive: false);
+        RunUntil(() => !JumpValleys() && !Rider.IsOnMount, 60, playOn: false);
         Assert.Contains(Object.FindObjectsOfType<HitsRocksAndDies>(), r => !r.GetComponent<Collider2D>().enabled && Mathf.Abs(r.GetComponentInParent<SpawnableObject>().GetVirtualPosition().x - Player._VirtualSpacePosition.x) < 10);
         Assert.False(Player.HasPlayerStumbledOrFallen());
         Assert.True(Player.IsInvulnerable);
@@ -180,7 +180,7 @@ public class PickupsTests : Scene
         Input.HostPointer(true);
         RunFor(1.4f);
         Input.HostPointer(false);
-        RunUntil(() => boost._BoostOn, 3, revive: false);
+        RunUntil(() => boost._BoostOn, 3, playOn: false);
         RunFor(0.3f);
         Assert.True(Player._CurVelocity.x > cruising + 20);
         // The distance alone scores one point every ten units.
@@ -254,7 +254,7 @@ public class PickupsTests : Scene
     {
         Play();
         RunUntil(() => GameManager.Instance.GetGameOverReason() == GameOverReason.VALLEY, 120);
-        RunUntil(() => Active("RevivePopup"), 5, revive: false);
+        RunUntil(() => Active("RevivePopup"), 5, playOn: false);
     }
 
     [Fact]

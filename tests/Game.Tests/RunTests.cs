@@ -47,7 +47,7 @@ public class RunTests : Scene
     [Fact]
     public void ReviveWithEnoughGangajalContinuesTheRunAndSpendsIt()
     {
-        PlayerController player = Play();
+        Play();
         RunUntil(() => Active("RevivePopup"), 60f);
         int gangajal = GangajalManager.GetTotalGangajal();
         int score = ScoreManager.GetInstance().GetScore();

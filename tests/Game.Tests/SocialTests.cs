@@ -78,9 +78,9 @@ public class SocialTests : Scene, IDisposable
 
     // Plays a run to its game over; with revive, every revive that the gangajal pays for is taken.
     // The last letter's video offer is declined.
-    static int PlayToGameOver(string play, bool revive = false)
+    static int PlayToGameOver(string playButton, bool revive = false)
     {
-        Click(play);
+        Click(playButton);
         for (int i = 0; i < 240 / EngineLoop.FixedDelta && !Active("GameOverScreen"); i++)
         {
             EngineLoop.Frame();
