@@ -187,8 +187,8 @@ public class AddaBoostStore : MonoBehaviour
             Initialize(boosts);
 
         _AddaDetails = addaDetails;
-        // Once the free plays for this challenge are used up, Play is shown; otherwise the
-        // replay-by-video button is shown.
+        // While a free play for this challenge remains, Play is shown; once they are used up,
+        // the replay-by-video button is shown.
         _shouldFreePlay = MultiplayerModeHandler.CheckIfNumFreePlaysExceededForChallenge(addaDetails.AddaID);
         if (_shouldFreePlay)
             ShowButton(_BtnPlay);
@@ -414,7 +414,7 @@ public class AddaBoostStore : MonoBehaviour
 			buyNitroEventParameters.AddOrReplace(ANALYTICS_EVENT_PARAMETERS.TOTAL_COUNT, Boosts);
 			SimpleEventManager.NotifyEvent(GameEvents.MP_Buy_Nitro_Analytics, buyNitroEventParameters);
             GlobalScreenHolder.ShowToast(_VideoNotAvailable);
-            // When Play is showing because the free plays are used up, it is kept instead of being
+            // When Play is showing because a free play remains, it is kept instead of being
             // replaced by the notes replay button.
             if(!_shouldFreePlay)
             {

@@ -96,7 +96,7 @@ public class AddaPitchkaariPoke : MonoBehaviour, AddaPoke
 		gameObject.SetActive(true);
 		_OnPokeComplete = onComplete;
 		_positions.Shuffle();
-		// Shuffled once per run, so colours vary between runs but not between splashes of one run.
+		// Shuffled once per run, so the colour order changes per run; each splash takes the next colour.
 		_Colors.Shuffle();
 		var taunt = new PokeConfigInfo(PokeType.Taunt, _StartTauntText);
 		_pokeHandler.ShowPoke(taunt, () => 

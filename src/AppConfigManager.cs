@@ -765,8 +765,8 @@ public class AppConfigManager : MonoBehaviour
 			foreach(var _campaignObj in _campaignObjs)
 			{
 				var campaign = _campaignObj as Dictionary<string, object>;
-				// Times are Unix seconds; e.g. 1500000000 becomes a DateTime roughly 17.4 years
-				// after 1970-01-01. The DateTime has Kind Unspecified but is compared with UtcNow.
+				// Times are Unix seconds; e.g. 1500000000 becomes a DateTime roughly 47.5 years
+				// after 1970-01-01 (mid-2017). The DateTime has Kind Unspecified but is compared with UtcNow.
 				long startTime = long.Parse(campaign["startTime"].ToString());
 				long endTime = long.Parse(campaign["endTime"].ToString());
 

@@ -122,8 +122,8 @@ public class CBHAAppsFlyerHelper : MonoBehaviour
         purchaseValues.Add("af_revenue", amt.ToString());
         purchaseValues.Add("af_quantity", "1");
         AppsFlyer.trackRichEvent("af_purchase", purchaseValues);
-        // Revenue is truncated to whole units; the tiny offset keeps a value such as 49.9999999
-        // from dropping to 49.
+        // Revenue is truncated to whole units; the tiny offset only helps values within 1e-9
+        // below a whole number.
         GameAnalytics.NewBusinessEvent("INR", (int)(amt + 1e-09), "Laddoo", skuID.TrimForGA(), "Coin Bank");
     }
 

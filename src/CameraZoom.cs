@@ -17,7 +17,8 @@ public class CameraZoom : MonoBehaviour
     Vector3 _defaultPos;
     float _defaultSize;
 
-    // Where the camera is headed and how much of the way it covers each frame (1 jumps there).
+    // Where the camera is now (before shake) and its size; each frame they move this share of the
+    // way to the goal (1 jumps there).
     Vector3 _pos;
     float _size;
     float _moveSpeed = 1.0f;

@@ -75,8 +75,8 @@ public class CatmullRommWave {
 		float t = section.GetTForX (inPos.x);
 		outPos = section.Evaluate (t);
 		Vector3 tan = section.EvaluateSlope (t);
-		// Rotates the tangent a quarter turn counterclockwise in the xy plane; the result is not
-		// normalised.
+		// Rotates the tangent a quarter turn counterclockwise in the xy plane; the tangent is unit
+		// length, so the normal is too.
 		normal.x = -tan.y;
 		normal.y = tan.x;
 		normal.z = 0;
