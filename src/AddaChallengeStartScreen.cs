@@ -74,12 +74,12 @@ public class AddaChallengeStartScreen : MonoBehaviour
         ShowCountDown(true, txtTime);
         float time = 0;
 		DateTime lastDateTime = System.DateTime.Now;
-		float ms = 0f;
+		float elapsedSeconds = 0f;
         while (!_CountDownTimer.UpdateCountDown(time))
         {
-			ms = (float) (System.DateTime.Now - lastDateTime).TotalMilliseconds/1000f;
+			elapsedSeconds = (float) (System.DateTime.Now - lastDateTime).TotalMilliseconds/1000f;
 			lastDateTime = System.DateTime.Now;
-			time += ms;
+			time += elapsedSeconds;
             yield return null;
         }
 		ShowCountDown(false, string.Empty);

@@ -1513,22 +1513,22 @@ public class AddaInfoScreen : MonoBehaviour
     IEnumerator CountDownCR(double duration, Action<double> onSecond, Action onComplete)
     {
         double t = duration;
-        float dt = 1;
+        float untilNextSecond = 1;
         DateTime lastDateTime = System.DateTime.Now;
-        float ms = 0;
+        float elapsedSeconds = 0;
         while (t > 0)
         {
             // Elapsed seconds since the previous frame. For example, a 250 ms gap gives 0.25,
             // which is subtracted from both the remaining time and the one-second accumulator.
-            ms = (float)(System.DateTime.Now - lastDateTime).TotalMilliseconds/1000;
+            elapsedSeconds = (float)(System.DateTime.Now - lastDateTime).TotalMilliseconds/1000;
             lastDateTime = System.DateTime.Now;
-            t -= ms;
-            dt -= ms;
+            t -= elapsedSeconds;
+            untilNextSecond -= elapsedSeconds;
             // The accumulator gets one second added back instead of being reset, so leftover
             // fractions carry over. For example, -0.1 becomes 0.9, and the next tick comes 0.9 s
             // later.
-            if (dt < 0) {
-                dt ++;
+            if (untilNextSecond < 0) {
+                untilNextSecond ++;
                 if (onSecond != null) {
                     onSecond(t);
                 }

@@ -215,15 +215,14 @@ public class AddaListPanel : UIControl
 	void ShowTimerText (long timeleft, Text targetText) {
 		float refreshTimer = 1;
 		var lastDateTime = DateTime.Now;
-		float msSinceLastFrame = 0;
+		float secondsSinceLastFrame = 0;
 		int generation = _timerGeneration;
 		RunWhile (
 			delegate {
 				if (generation != _timerGeneration) return false;
-				// This holds seconds despite the name.
-				msSinceLastFrame = (float)(DateTime.Now-lastDateTime).TotalMilliseconds/1000;
+				secondsSinceLastFrame = (float)(DateTime.Now-lastDateTime).TotalMilliseconds/1000;
 				lastDateTime = DateTime.Now;
-				refreshTimer -= msSinceLastFrame;
+				refreshTimer -= secondsSinceLastFrame;
 				if (refreshTimer > 0) return true;
 				// Adding 1 instead of resetting keeps the overshoot, so a slow frame does not
 				// stretch the countdown.
@@ -274,12 +273,12 @@ public class AddaListPanel : UIControl
 		// 225, 315 and 45. With 3 pictures the start is 90 and they land at 210, 330 and 90.
 		float angle = 90 - (180f/len)*(1-(len % 2));
 		float deltaAngle = 360f/len;
-		var workerhero = rect.gameObject;
+		var picTemplate = rect.gameObject;
 		while (len-- > 0) {
-			var newPic = GameObject.Instantiate (workerhero);
+			var newPic = GameObject.Instantiate (picTemplate);
 			newPic.SetActive (true);
-			newPic.transform.SetParent (workerhero.transform.parent);
-			newPic.transform.localPosition = workerhero.transform.localPosition;
+			newPic.transform.SetParent (picTemplate.transform.parent);
+			newPic.transform.localPosition = picTemplate.transform.localPosition;
 			angle += deltaAngle;
 			PlacePlayerPic (newPic.GetComponent<RectTransform>(), distance, angle);
 			SetPlayerPic (newPic, pics [len]);

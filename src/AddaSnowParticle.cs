@@ -50,8 +50,8 @@ public class AddaSnowParticle : MonoBehaviour
         {
             // Horizontal motion is the flake's own speed plus a constant wind; vertical is always
             // downward.
-            Vector3 padta = new Vector3(_SnowSpeedX[i] + _WindSpeed, -_SnowSpeed[i], 0);
-            _SnowPool[i].transform.Translate(padta * Time.deltaTime);
+            Vector3 velocity = new Vector3(_SnowSpeedX[i] + _WindSpeed, -_SnowSpeed[i], 0);
+            _SnowPool[i].transform.Translate(velocity * Time.deltaTime);
 
             // A flake falling below y = 0 respawns at the top at a random x.
             if (_SnowPool[i].transform.localPosition.y < 0)

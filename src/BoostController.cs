@@ -206,13 +206,13 @@ public class BoostController : MonoBehaviour
     /// While the timer runs, the boosted value replaces the caller's value; otherwise the caller's
     /// value is returned unchanged.
     /// </summary>
-    public float MaybeBoostedMaxSpeed(float minUnboosted)
+    public float MaybeBoostedMaxSpeed(float unboosted)
     {
         if (_BoostDurationRemaining > 0.0f)
         {
             return _BoostedMaxForwardSpeed;
         }
-        return minUnboosted;
+        return unboosted;
     }
 
     public float MaybeBoostedMinSpeed(float minUnboosted)
