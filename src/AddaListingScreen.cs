@@ -265,7 +265,7 @@ public class AddaListingScreen : MonoBehaviour
 					});
 			}
 			// Check if anyone scored yet
-			else if(HasAnyoneEvenScoredYet(adda))
+			else if(HasNobodyScoredYet(adda))
 			{
 				addaButton.SetStateChallengeFirst(
 					_Message_PlayFirst,
@@ -297,14 +297,14 @@ public class AddaListingScreen : MonoBehaviour
 	{
 		// Requires a non-empty list. On equal scores the earliest participant is kept, since only
 		// a strictly greater score replaces it.
-		var highestParticipantIndex = participants [0];
-		var highestScore = highestParticipantIndex.Score;
+		var highestParticipant = participants [0];
+		var highestScore = highestParticipant.Score;
 		participants.ForEach (p => {
 			if (p.Score > highestScore) {
-				highestParticipantIndex = p;
-				highestScore = highestParticipantIndex.Score;
+				highestParticipant = p;
+				highestScore = highestParticipant.Score;
 			}});
-		return highestParticipantIndex;
+		return highestParticipant;
 	}
 
 	string FormatMessagePlayerName (string message, string name)
@@ -335,7 +335,7 @@ public class AddaListingScreen : MonoBehaviour
 		if (lastChallengePlayedIID == gist.ChallengeIID) return false;
 		return true;
 	}
-	bool HasAnyoneEvenScoredYet (AddaAPIModel.Gist gist)
+	bool HasNobodyScoredYet (AddaAPIModel.Gist gist)
 	{
 		return gist.Participants.TrueForAll (p =>
 			p.LastChallengeIIDPlayed != gist.ChallengeIID);

@@ -25,7 +25,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     private float _InitialXMyContent;
     private float _CarouselSize;
     private float _CarouselOffset;
-    private bool _CarouselStatus;
+    private bool _NotifyDragListeners;
     public static Action _ScrollThroughEnds;
     private Action<bool> _OnDragCallback;
 
@@ -55,7 +55,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         // Content travel not used for scrolling is two left-padding widths plus one item.
         // _NotifyCarouselDrag values are normalised against _CarouselSize minus this.
         _CarouselOffset = 2 * _MyContent.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta.x + _ItemWidth;
-        _CarouselStatus = true;
+        _NotifyDragListeners = true;
         _MyScrollRect = GetComponent<ScrollRect>();
 
 		_leftPadding = _MyContent.transform.GetChild(0).GetComponent<RectTransform>();
@@ -206,7 +206,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 	// end
     public void OnEndDrag(PointerEventData data)
 	{
-        _CarouselStatus = true;
+        _NotifyDragListeners = true;
 
         if (_OnDragCallback != null)
             _OnDragCallback(false);
@@ -246,9 +246,9 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         positionToset.x += _ItemWidth / 2 + _MyContentRectTransform.transform.GetChild(_ItemCount + 2).GetComponent<RectTransform>().sizeDelta.x / 2;
         _MyContentRectTransform.transform.GetChild(_ItemCount + 2).GetComponent<RectTransform>().anchoredPosition = positionToset;
 
-        Vector2 localPosition = _MyContentRectTransform.sizeDelta;
-        localPosition.x += _ItemWidth;
-        _MyContentRectTransform.sizeDelta = localPosition;
+        Vector2 contentSize = _MyContentRectTransform.sizeDelta;
+        contentSize.x += _ItemWidth;
+        _MyContentRectTransform.sizeDelta = contentSize;
         ++_ItemCount;
         _CarouselSize += _ItemWidth;
         temp.GetComponent<CarouselItem>()._OnClickedByUser += ClampToItem;
@@ -274,7 +274,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 
 		while(Mathf.Abs(_MyScrollRect.velocity.x) > _VelocityThreshold)
         {
-            if (_NotifyCarouselDrag != null && _CarouselStatus)
+            if (_NotifyCarouselDrag != null && _NotifyDragListeners)
             {
                 // Gives 0 at the initial position and rises as content moves left. It is divided
                 // by the usable travel (size minus offset).
@@ -288,15 +288,15 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         _MyScrollRect.velocity = Vector2.zero;
 
         float currX = _MyContentRectTransform.anchoredPosition.x;
-        int itemCount = 0;
+        int nearestIndex = 0;
         float nearestPosition = 0.0f;
         
         // This is the 0-based index of the nearest slot; adding half a width makes the truncation
         // round. For example, a distance of 260 with width 100 gives (int)3.1 = 3. Clamping keeps
         // the content within the real items.
-        itemCount = (int)((_InitialXMyContent - currX + _ItemWidth / 2) / _ItemWidth);
-        itemCount = Mathf.Clamp(itemCount, 0, _ItemCount - 1);
-        nearestPosition = _InitialXMyContent - itemCount * _ItemWidth;
+        nearestIndex = (int)((_InitialXMyContent - currX + _ItemWidth / 2) / _ItemWidth);
+        nearestIndex = Mathf.Clamp(nearestIndex, 0, _ItemCount - 1);
+        nearestPosition = _InitialXMyContent - nearestIndex * _ItemWidth;
 
 		// A lerp never reaches its target exactly, so it stops within 0.001, and the exact
 		// position is set after the loop.
@@ -307,7 +307,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 
             _MyContentRectTransform.anchoredPosition = newVector;
 
-            if (_NotifyCarouselDrag != null && _CarouselStatus)
+            if (_NotifyCarouselDrag != null && _NotifyDragListeners)
             {
                 float val = (_InitialXMyContent - _MyContentRectTransform.anchoredPosition.x) / (_CarouselSize - _CarouselOffset);
                 _NotifyCarouselDrag(val);
@@ -321,12 +321,12 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         _MyContentRectTransform.anchoredPosition = temp;
 
         // At the first and last slot, the arrow button pointing past the end is disabled.
-        if (itemCount == 0)
+        if (nearestIndex == 0)
             _LeftClampingButton.interactable = false;
         else
             _LeftClampingButton.interactable = true;
 
-        if (itemCount == _ItemCount - 1)
+        if (nearestIndex == _ItemCount - 1)
             _RightClampingButton.interactable = false;
         else
             _RightClampingButton.interactable = true;
@@ -376,7 +376,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
                 myOffset = newOffset;
             }
 
-            if (_NotifyCarouselDrag != null && _CarouselStatus)
+            if (_NotifyCarouselDrag != null && _NotifyDragListeners)
             {
                 float val = (_InitialXMyContent - _MyContentRectTransform.anchoredPosition.x) / (_CarouselSize - _CarouselOffset);
                 _NotifyCarouselDrag(val);
@@ -409,7 +409,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     public void ClampToItemIndex(int itemIndex, bool status)
     {
         StopPreviousClamp();
-        _CarouselStatus = status;
+        _NotifyDragListeners = status;
         _StartedClampToIndex = StartCoroutine(ClampToIndex(itemIndex));
     }
 
@@ -420,7 +420,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     public void InstantClampToItemIndex(int itemIndex, bool status = false)
     {
         StopPreviousClamp();
-        _CarouselStatus = status;
+        _NotifyDragListeners = status;
         InstantClampToIndex(itemIndex);
     }
 
@@ -440,7 +440,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
             _MyContentRectTransform.localPosition = newLocalpos;
         }
 
-        if (_NotifyCarouselDrag != null && _CarouselStatus)
+        if (_NotifyCarouselDrag != null && _NotifyDragListeners)
         {
             float val = (_InitialXMyContent - _MyContentRectTransform.anchoredPosition.x) / (_CarouselSize - _CarouselOffset);
             _NotifyCarouselDrag(val);
@@ -468,7 +468,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
             if (_MyContent.transform.GetChild(i).GetComponent<CarouselItem>() == ci)
             {
                 StopPreviousClamp();
-                _CarouselStatus = true;
+                _NotifyDragListeners = true;
                 _StartedClampToIndex = StartCoroutine(ClampToIndex(i - 1));
             }
         }
@@ -516,7 +516,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         if (idx > 0)
         {
             StopPreviousClamp();
-            _CarouselStatus = true;
+            _NotifyDragListeners = true;
             _StartedClampToIndex = StartCoroutine(ClampToIndex(idx - 1));
         }
     }
@@ -535,7 +535,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         if (idx < _ItemCount - 1)
         {
             StopPreviousClamp();
-            _CarouselStatus = true;
+            _NotifyDragListeners = true;
             _StartedClampToIndex = StartCoroutine(ClampToIndex(idx + 1));
         }
     }
@@ -556,7 +556,7 @@ public class CarouselHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     public void Clamp(bool status)
     {
         StopPreviousClamp();
-        _CarouselStatus = status;
+        _NotifyDragListeners = status;
         _StartedClampToCenter = StartCoroutine(ClampToCenter());
     }
 }

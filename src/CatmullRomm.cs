@@ -3,7 +3,7 @@ using UnityEngine;
 public class CatmullRomm {
     CurveSection[] _sections;
     float _totalLength;
-    float[] _secLengths;
+    float[] _sectionEndFractions;
     
     /// <summary>
     /// Turns the per-section lengths into running fractions of the total. For example, lengths 2, 3
@@ -12,13 +12,13 @@ public class CatmullRomm {
     public CatmullRomm(Vector3[] controlPoints) {
         _totalLength = 0;
         _sections = SplitCurveToSections(controlPoints);
-        _secLengths = new float[_sections.Length];
+        _sectionEndFractions = new float[_sections.Length];
         for (int i = 0; i < _sections.Length; ++i) {
             _totalLength += _sections[i].CalculateLength();
-            _secLengths[i] = _totalLength;
+            _sectionEndFractions[i] = _totalLength;
         }
         for(int i=0; i<_sections.Length; ++i) {
-            _secLengths[i] /= _totalLength;
+            _sectionEndFractions[i] /= _totalLength;
         }
     }
     
@@ -83,15 +83,15 @@ public class CatmullRomm {
     public Vector3 Evaluate(float t) {
         int secI = 0;
         // The last section is never tested, so it takes every t past the earlier ends.
-        for (; secI < _secLengths.Length-1; ++secI) {
-            if(t < _secLengths[secI])
+        for (; secI < _sectionEndFractions.Length-1; ++secI) {
+            if(t < _sectionEndFractions[secI])
                 break;
         }
-        float minLength = 0;
+        float sectionStart = 0;
         if (secI > 0) {
-            minLength = _secLengths[secI - 1];
+            sectionStart = _sectionEndFractions[secI - 1];
         }
-        float t2 = (t-minLength) / (_secLengths[secI] - minLength);
+        float t2 = (t-sectionStart) / (_sectionEndFractions[secI] - sectionStart);
         return _sections[secI].Evaluate(t2);
     }
 
