@@ -45,7 +45,7 @@ public class AddaPokeStore : MonoBehaviour
     /// <summary>
     /// Selected config, kept so the ad callbacks that fire later know which poke was chosen.
     /// </summary>
-    private PokeStoreConfigUtils.PokeStoreConfig pc;
+    private PokeStoreConfigUtils.PokeStoreConfig _selectedPokeConfig;
     private UIWindow WindowRef
     {
         get
@@ -210,21 +210,21 @@ public class AddaPokeStore : MonoBehaviour
     /// </summary>
     public void OnPokeSelected(int panelNum)
     {
-        pc = _PokeConfig[panelNum - 1];
+        _selectedPokeConfig = _PokeConfig[panelNum - 1];
         if (_TutorialMode)
         {
             if (_PokeHighlightClone != null)
             {
                 StopPokeHighlightNudge(_PokeHighlightClone);
             }
-            SetOnComplete(true, ANALYTICS_STRINGS.NOTES, pc._Type);
+            SetOnComplete(true, ANALYTICS_STRINGS.NOTES, _selectedPokeConfig._Type);
             _TutorialMode = false;
         }
-        else if (pc._Cost > MultiplayerModeHandler.GetNumberOfNotes())
+        else if (_selectedPokeConfig._Cost > MultiplayerModeHandler.GetNumberOfNotes())
         {
-            if (pc._VideoEnabled)
+            if (_selectedPokeConfig._VideoEnabled)
             {
-                CBHAAnalyticsHandler.ReportUIButtonPress("PokeStore", pc._Type.ToString() + ":Video");
+                CBHAAnalyticsHandler.ReportUIButtonPress("PokeStore", _selectedPokeConfig._Type.ToString() + ":Video");
                 GameAnalytics.NewDesignEvent("Adda:AdWatch:Request:Poke");
                 if (AdController.IsAdAvailable(HeyZapHandler.HEYZAP_CONTENT_AD))
                 {
@@ -240,9 +240,9 @@ public class AddaPokeStore : MonoBehaviour
                 GlobalScreenHolder.ShowToast(_NotEnoughNotes);
             }
         }
-        else if (pc._Type != PokeType.None)
+        else if (_selectedPokeConfig._Type != PokeType.None)
         {
-            SetOnComplete(true, ANALYTICS_STRINGS.NOTES, pc._Type, pc._Cost);
+            SetOnComplete(true, ANALYTICS_STRINGS.NOTES, _selectedPokeConfig._Type, _selectedPokeConfig._Cost);
         }
     }
 
@@ -261,7 +261,7 @@ public class AddaPokeStore : MonoBehaviour
         {
             GameAnalytics.NewDesignEvent("Adda:AdWatch:Error:Poke");
         }
-        SetOnComplete(watchStatus, ANALYTICS_STRINGS.VIDEO, pc._Type);
+        SetOnComplete(watchStatus, ANALYTICS_STRINGS.VIDEO, _selectedPokeConfig._Type);
     }
 
     /// <summary>

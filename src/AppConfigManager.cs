@@ -651,20 +651,19 @@ public class AppConfigManager : MonoBehaviour
 	{
 		get
 		{
-			// Returns the "showToAll" flag despite the property name.
-			return _Instance._ShouldShowInterstitialToAdWatchers;
+			return _Instance._ShowInterstitialToAll;
 		}
 	}
 
 	bool _IsInterstitialEnabledOnGameOver = true;
 	int _MinimumGameOversRequiredBeforeShowingInterstitial = 3;
-	bool _ShouldShowInterstitialToAdWatchers = true;
+	bool _ShowInterstitialToAll = true;
 	void ProcessForInterstitials(Dictionary<string,object> appConfigObj)
 	{
 		var interstitialConfigObj = appConfigObj["interstitial"] as Dictionary<string, object>;
 
 		_IsInterstitialEnabledOnGameOver = Convert.ToBoolean(interstitialConfigObj["isEnabledOnGameOver"]);
-		_ShouldShowInterstitialToAdWatchers = Convert.ToBoolean(interstitialConfigObj["showToAll"]);
+		_ShowInterstitialToAll = Convert.ToBoolean(interstitialConfigObj["showToAll"]);
 		_MinimumGameOversRequiredBeforeShowingInterstitial = Convert.ToInt32(interstitialConfigObj["minGameOversRequired"]);
 	}
 

@@ -11,7 +11,7 @@ public class CBHAAppsFlyerHelper : MonoBehaviour
 {
     static CBHAAppsFlyerHelper _I;
 
-    static DateTime dt;
+    static DateTime _lastVideoWatchedAt;
 
     static int videosWatchedInSession;
 
@@ -149,9 +149,9 @@ public class CBHAAppsFlyerHelper : MonoBehaviour
         PlayerPrefs.Save();
         videosWatchedInSession++;
 
-        // dt starts at DateTime.MinValue, so the first view after launch, or any view more than
-        // two hours after the last one, starts a new session count of 1.
-        if (DateTime.Now - dt > TimeSpan.FromHours(2d))
+        // _lastVideoWatchedAt starts at DateTime.MinValue, so the first view after launch, or any
+        // view more than two hours after the last one, starts a new session count of 1.
+        if (DateTime.Now - _lastVideoWatchedAt > TimeSpan.FromHours(2d))
         {
             videosWatchedInSession = 1;
         }
@@ -173,7 +173,7 @@ public class CBHAAppsFlyerHelper : MonoBehaviour
             ReportOnceCached(ref didWatch3Video, "z_player_prefs_cbha_apps_flyer_did_watch_3video", () => trackEvent("mm_watchThirdVideo"));
         }
 
-        dt = DateTime.Now;
+        _lastVideoWatchedAt = DateTime.Now;
     }
 
     public static bool IsAdWatcher()
