@@ -44,8 +44,7 @@ public class AppConfigManager : MonoBehaviour
 	{
 		get
 		{
-			bool isSponsorMode = false;
-			return isSponsorMode;
+			return false;
 		}
 	}
 

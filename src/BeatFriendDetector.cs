@@ -52,10 +52,9 @@ public class BeatFriendDetector : MonoBehaviour
 
 					// An unchanged position means the new score passed nobody.
 					if(prevIndex == currIndex) return false;
-					int myIndex = _ReferenceScoreEntry.IndexOf(_MyEntry);
 					// My entry only moves toward the front, so the entry right after it is the
 					// friend just overtaken. It always exists because someone was pushed below me.
-					_MyFriendsEntry = _ReferenceScoreEntry[myIndex+1];
+					_MyFriendsEntry = _ReferenceScoreEntry[currIndex+1];
 					return true;
 				}
 			}

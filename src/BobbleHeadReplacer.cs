@@ -68,8 +68,6 @@ public class BobbleHeadReplacer : MonoBehaviour
             MainBobbleScript mainBobbleScript = GetMainBobbleScriptRef();
             if (mainBobbleScript != null)
             {
-                Vector3 tempScalingVector = transform.localScale;
-                transform.localScale = tempScalingVector;
             }
         }
     }
