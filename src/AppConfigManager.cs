@@ -44,8 +44,7 @@ public class AppConfigManager : MonoBehaviour
 	{
 		get
 		{
-			bool isSponsorMode = false;
-			return isSponsorMode;
+			return false;
 		}
 	}
 
@@ -651,20 +650,19 @@ public class AppConfigManager : MonoBehaviour
 	{
 		get
 		{
-			// Returns the "showToAll" flag despite the property name.
-			return _Instance._ShouldShowInterstitialToAdWatchers;
+			return _Instance._ShowInterstitialToAll;
 		}
 	}
 
 	bool _IsInterstitialEnabledOnGameOver = true;
 	int _MinimumGameOversRequiredBeforeShowingInterstitial = 3;
-	bool _ShouldShowInterstitialToAdWatchers = true;
+	bool _ShowInterstitialToAll = true;
 	void ProcessForInterstitials(Dictionary<string,object> appConfigObj)
 	{
 		var interstitialConfigObj = appConfigObj["interstitial"] as Dictionary<string, object>;
 
 		_IsInterstitialEnabledOnGameOver = Convert.ToBoolean(interstitialConfigObj["isEnabledOnGameOver"]);
-		_ShouldShowInterstitialToAdWatchers = Convert.ToBoolean(interstitialConfigObj["showToAll"]);
+		_ShowInterstitialToAll = Convert.ToBoolean(interstitialConfigObj["showToAll"]);
 		_MinimumGameOversRequiredBeforeShowingInterstitial = Convert.ToInt32(interstitialConfigObj["minGameOversRequired"]);
 	}
 
@@ -765,8 +763,8 @@ public class AppConfigManager : MonoBehaviour
 			foreach(var _campaignObj in _campaignObjs)
 			{
 				var campaign = _campaignObj as Dictionary<string, object>;
-				// Times are Unix seconds; e.g. 1500000000 becomes a DateTime roughly 17.4 years
-				// after 1970-01-01. The DateTime has Kind Unspecified but is compared with UtcNow.
+				// Times are Unix seconds; e.g. 1500000000 becomes a DateTime roughly 47.5 years
+				// after 1970-01-01 (mid-2017). The DateTime has Kind Unspecified but is compared with UtcNow.
 				long startTime = long.Parse(campaign["startTime"].ToString());
 				long endTime = long.Parse(campaign["endTime"].ToString());
 
