@@ -120,7 +120,7 @@ public class LaddooCollection : MonoBehaviour
 	/// Static, so the sound cycle is shared by all instances. It runs 1 to 9 and wraps to 1 on
 	/// reaching 10.
 	/// </summary>
-	private static int i = 1;
+	private static int _soundCycleIndex = 1;
 	private bool _pendingConsume;
 
 	void FixedUpdate()
@@ -159,10 +159,10 @@ public class LaddooCollection : MonoBehaviour
 
 			PlaySoundEffect();
 			
-			i++;
-			if (i == 10)
+			_soundCycleIndex++;
+			if (_soundCycleIndex == 10)
 			{
-				i = 1;
+				_soundCycleIndex = 1;
 			}
 		}
 	}
@@ -216,9 +216,9 @@ public class LaddooCollection : MonoBehaviour
 
 	private void PlaySoundEffect() 
 	{	
-		// i is raised before the call, so the first play uses i = 2. For i from 1 to 9 the
-		// remainders are 1,2,3,2,1,2,3,2,1.
-		float remainder = ( Mathf.Pow(i, 3) + 2 * Mathf.Pow(i, 2) + 2 ) % 4;
+		// _soundCycleIndex is raised after the call, so the first play uses _soundCycleIndex = 1.
+		// For _soundCycleIndex from 1 to 9 the remainders are 1,2,3,2,1,2,3,2,1.
+		float remainder = ( Mathf.Pow(_soundCycleIndex, 3) + 2 * Mathf.Pow(_soundCycleIndex, 2) + 2 ) % 4;
 
 		if (remainder == 1)
 		{	
