@@ -19,9 +19,9 @@ public class FBInvitesHandler : MonoBehaviour
     public void InviteFBFriends()
     {
         string friendsInvite = _InviteMessage;
-        List<object> excludeIds = new List<object>();
-        excludeIds.Add("app_non_users");
-        FB.AppRequest(friendsInvite, null, excludeIds, null, null, null, "Its more fun with friends !", invitesCallback);
+        List<object> filters = new List<object>();
+        filters.Add("app_non_users");
+        FB.AppRequest(friendsInvite, null, filters, null, null, null, "Its more fun with friends !", invitesCallback);
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ public class GameObjectPool {
   /// <summary>
   /// Copies are instantiated only on first request and start inactive.
   /// </summary>
-  private GameObject Fish(int i) {
+  private GameObject GetOrCreateAt(int i) {
     if (_pool[i] == null) {
       _pool[i] = MonoBehaviour.Instantiate(_refObject);
       _pool[i].SetActive(false);
@@ -53,8 +53,8 @@ public class GameObjectPool {
     if (_lastObjInd >= _pool.Length) {
       _pool = IncreasePool();
     }
-    Fish(_lastObjInd).SetActive(true);
-    return Fish(_lastObjInd);
+    GetOrCreateAt(_lastObjInd).SetActive(true);
+    return GetOrCreateAt(_lastObjInd);
   }
 
   private GameObject[] IncreasePool() {
