@@ -1256,7 +1256,7 @@ public class GameManager : MonoBehaviour
         if (lockedInd < 0) return UnlockReward.NONE;
 
         // Picks uniformly among the locked tail, from lockedInd to the end of the list.
-        int range = UnityEngine.Random.Range((int)lockedInd, list.Length);
+        int range = UnityEngine.Random.Range(lockedInd, list.Length);
         return list[range];
     }
 

@@ -1094,7 +1094,7 @@ public class GameTerrainHandler : MonoBehaviour, ITerrainMoverHelper
 			// Turns a percentage into a count of set slots in a shuffled 10-slot mask. For example
 			// a ratio of 35 gives 3.5, truncated to 3, so 3 of every 10 appends at that level may
 			// take a moving-obstacle piece. Only the first entry per level is used.
-			int enables = (int)((mov._Ratio / (float)_MO_PROB_RATIO_BASE) * _MO_RATIO_BASE);
+			int enables = (int)((mov._Ratio / _MO_PROB_RATIO_BASE) * _MO_RATIO_BASE);
 			for (int i = 0; i < _MO_RATIO_BASE; i++)
 			{
 				arr[i] = 0;

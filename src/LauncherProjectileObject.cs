@@ -60,7 +60,7 @@ public class LauncherProjectileObject : MonoBehaviour
             return;
         }
         var pos = _spawnableObjectRef.RawVirtualPosition;
-        var deltaTime = (float)GameManager.DeltaTime;
+        var deltaTime = GameManager.DeltaTime;
         pos.y += _ySpeed * deltaTime;
         pos.x += _xSpeed * deltaTime;
 
