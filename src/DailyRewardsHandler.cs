@@ -479,15 +479,15 @@ public class DailyRewardsHandler : MonoBehaviour {
 				SetLastRewardUnlocked( _LastRewardUnlocked );
 
 				// Once the index passes the last item, the daily character is no longer granted;
-				// the previously selected character is demoted to status 2 and the fixed fallback
-				// character is selected and set to status 3 instead.
+				// the previously selected character is demoted to AVAILABLE_UNSELECTED and the fixed fallback
+				// character is selected and set to SELECTED instead.
 				if ( _LastRewardUnlocked < _itemList.Length )
 				{
 					lr = _LastRewardUnlocked;
 					SetLastRewardClaimed(lr);
 
 					DailyRewardInfo drInfo = _itemList[lr].GetComponent<DailyRewardInfo>();
-					NewStoreManager.SetPlayableCharacterStatus(drInfo._Character, 3);
+					NewStoreManager.SetPlayableCharacterStatus(drInfo._Character, PlayableCharacterStatus.SELECTED);
 					// SELECT
 					_characterSwitcherRef.SelectCharacter(drInfo._Character, false);
 					PlayerAnimationController.ResetPlayerForHome();
@@ -496,9 +496,9 @@ public class DailyRewardsHandler : MonoBehaviour {
 				{
 					// Select the card character item
 					PlayableCharacter pChar = NewStoreManager.GetSelectedPlayableCharacter();
-					NewStoreManager.SetPlayableCharacterStatus(pChar, 2);
+					NewStoreManager.SetPlayableCharacterStatus(pChar, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
 					_characterSwitcherRef.SelectCharacter(PlayableCharacter.BARFILA_BHEEM, true);
-					NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.BARFILA_BHEEM, 3);
+					NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.BARFILA_BHEEM, PlayableCharacterStatus.SELECTED);
 				}
 			}
 
@@ -701,7 +701,7 @@ public class DailyRewardsHandler : MonoBehaviour {
 
 	public void OnPlayClicked()
 	{
-		NewStoreManager.SetPlayableCharacterStatus(_lastSelectedItemRef._Character, 3);
+		NewStoreManager.SetPlayableCharacterStatus(_lastSelectedItemRef._Character, PlayableCharacterStatus.SELECTED);
 		// SELECT
 		_characterSwitcherRef.SelectCharacter(_lastSelectedItemRef._Character, false);
 		PlayerAnimationController.ResetPlayerForHome();
