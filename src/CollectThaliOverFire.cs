@@ -98,7 +98,7 @@ public class CollectThaliOverFire : ITutorialMissionHandler {
         // run ahead of pickups.
         if (_jumpsCompleted > 0) {
             if (_jumpsCompleted == _thalisCollected) {
-                _tutManagerRef.SetLevelLoopMode(0);
+                _tutManagerRef.SetLevelLoopMode(TutorialModeManager.TutLoopMode.DS_FOREVER);
             }
             else {
                 _jumpsCompleted = _thalisCollected;
@@ -116,7 +116,7 @@ public class CollectThaliOverFire : ITutorialMissionHandler {
             _tutManagerRef._OnPlayerJumpedOverObstacles = null;
             _missionActive = false;
 
-            _tutManagerRef.SetLevelLoopMode(0);
+            _tutManagerRef.SetLevelLoopMode(TutorialModeManager.TutLoopMode.DS_FOREVER);
 
             UpdateMissionText(_tutMissionInfo._MissionCompleteText);
             _tutManagerRef._CurrentActiveCheckPanel = _checkPanelRef;
