@@ -11,8 +11,8 @@ public class CollectThaliOverFire : ITutorialMissionHandler {
     TutorialModeManager _tutManagerRef;
 
     bool _missionActive;
-    int _thalisCollected;
-    int _jumpsCompleted;
+    int _thalisLeft;
+    int _jumpsLeft;
 
     ItemCheckPanel _checkPanelRef;
 
@@ -29,10 +29,10 @@ public class CollectThaliOverFire : ITutorialMissionHandler {
         if (_missionActive) return;
 
         _tutMissionInfo = tutMissionInfo;
-        // Counters count down, e.g. with _Count 3 and one pickup, _thalisCollected is 2 and the
+        // Counters count down, e.g. with _Count 3 and one pickup, _thalisLeft is 2 and the
         // panel ticks item 1.
-        _thalisCollected = _tutMissionInfo._Count;
-        _jumpsCompleted = _tutMissionInfo._Count;
+        _thalisLeft = _tutMissionInfo._Count;
+        _jumpsLeft = _tutMissionInfo._Count;
 
         GameManager.SetGameOverOverrideForTutorial(OnPlayerDie);
         _tutManagerRef._OnPlayerJumpedOverObstacles = OnPlayerJumped;
@@ -58,16 +58,16 @@ public class CollectThaliOverFire : ITutorialMissionHandler {
         _tutManagerRef.StartTutorialAfterPlayerDie();
 
         // not collected count will be reset on player die
-        if (_thalisCollected != _jumpsCompleted) {
-            _thalisCollected = _jumpsCompleted;
-            _checkPanelRef.CheckItem(_tutMissionInfo._Count - _thalisCollected);
+        if (_thalisLeft != _jumpsLeft) {
+            _thalisLeft = _jumpsLeft;
+            _checkPanelRef.CheckItem(_tutMissionInfo._Count - _thalisLeft);
         }
     }
 
     void UpdateMissionText(string t) {
         // $C is replaced by the remaining count; null or empty text is passed through unchanged.
         if (t != null && t != string.Empty) {
-            t = t.Replace("$C", string.Empty + _thalisCollected);
+            t = t.Replace("$C", string.Empty + _thalisLeft);
         }
 
         _tutManagerRef.SetTutorialMissionText(t);
@@ -80,8 +80,8 @@ public class CollectThaliOverFire : ITutorialMissionHandler {
     void OnThaliCollected() {
         if (!_missionActive) return;
 
-        _thalisCollected--;
-        _checkPanelRef.CheckItem(_tutMissionInfo._Count - _thalisCollected);
+        _thalisLeft--;
+        _checkPanelRef.CheckItem(_tutMissionInfo._Count - _thalisLeft);
     }
 
     /// <summary>
@@ -92,22 +92,22 @@ public class CollectThaliOverFire : ITutorialMissionHandler {
 
         if (!PlayerUtil.ThePlayerController().IsInAir()) return;
 
-        _jumpsCompleted--;
+        _jumpsLeft--;
 
         // A jump without a matching pickup is undone by restoring the jump count, so jumps never
         // run ahead of pickups.
-        if (_jumpsCompleted > 0) {
-            if (_jumpsCompleted == _thalisCollected) {
+        if (_jumpsLeft > 0) {
+            if (_jumpsLeft == _thalisLeft) {
                 _tutManagerRef.SetLevelLoopMode(TutorialModeManager.TutLoopMode.DS_FOREVER);
             }
             else {
-                _jumpsCompleted = _thalisCollected;
+                _jumpsLeft = _thalisLeft;
             }
         }
         else {
             // The last jump only finishes the mission if every thali was also collected.
-            if (_thalisCollected > _jumpsCompleted) {
-                _jumpsCompleted = _thalisCollected;
+            if (_thalisLeft > _jumpsLeft) {
+                _jumpsLeft = _thalisLeft;
                 return;
             }
 

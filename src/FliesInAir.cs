@@ -105,18 +105,18 @@ public class FliesInAir : MonoBehaviour
   /// </summary>
   Vector3 NextUpDir(float dT, Vector3 upDir) {
     float angle = upDir.DirectedAngleFromRight();
-    float percentDueToFriction = 0F;
+    float degreesToTurn = 0F;
     if (angle >= 0F && angle < 90F) {
-      percentDueToFriction = _FormDragQ1 * dT;
+      degreesToTurn = _FormDragQ1 * dT;
     } else if (angle >= 90F && angle <= 180F) {
-      percentDueToFriction = _FormDragQ2 * dT;
+      degreesToTurn = _FormDragQ2 * dT;
     } else if (angle >= -180F && angle < -90F) {
-      percentDueToFriction = _FormDragQ3 * dT;
+      degreesToTurn = _FormDragQ3 * dT;
     } else if (angle >= -90F && angle < 0F) {
-      percentDueToFriction = _FormDragQ4 * dT;
+      degreesToTurn = _FormDragQ4 * dT;
     }
 
-    return upDir.RotatedCounterClockwise(percentDueToFriction);
+    return upDir.RotatedCounterClockwise(degreesToTurn);
   }
 
 

@@ -78,7 +78,7 @@ public class ForceCreateAddaScreen : MonoBehaviour
             Dictionary<ANALYTICS_EVENT_PARAMETERS, object> analyticsParams = new Dictionary<ANALYTICS_EVENT_PARAMETERS, object>();
             analyticsParams.Add(ANALYTICS_EVENT_PARAMETERS.SOURCE_SCREEN, ANALYTICS_SCREEN_NAMES.FORCE_CREATE_ADDA.ToCustomStr());
 
-            bool oldProfileExists = !string.IsNullOrEmpty(MultiplayerModeHandler.GetActivePlayerId());
+            bool profileExistsNow = !string.IsNullOrEmpty(MultiplayerModeHandler.GetActivePlayerId());
 
             // PROFILE_CREATED is YES only when no profile existed before and one exists
             // afterwards.
@@ -86,7 +86,7 @@ public class ForceCreateAddaScreen : MonoBehaviour
             {
                 analyticsParams.Add(ANALYTICS_EVENT_PARAMETERS.PROFILE_CREATED, ANALYTICS_STRINGS.NO.ToCustomStr());
             }
-            else if (oldProfileExists)
+            else if (profileExistsNow)
             {
                 analyticsParams.Add(ANALYTICS_EVENT_PARAMETERS.PROFILE_CREATED, ANALYTICS_STRINGS.YES.ToCustomStr());
             }

@@ -130,9 +130,9 @@ public class GameOverManager : MonoBehaviour
         }
         else
         {
-            int @int = ZPlayerPrefs.GetInt(GAMEOVER_COUNT);
-            @int++;
-            ZPlayerPrefs.SetInt(GAMEOVER_COUNT, @int);
+            int gameOverCount = ZPlayerPrefs.GetInt(GAMEOVER_COUNT);
+            gameOverCount++;
+            ZPlayerPrefs.SetInt(GAMEOVER_COUNT, gameOverCount);
         }
         ZPlayerPrefs.Save();
     }
@@ -264,23 +264,23 @@ public class GameOverManager : MonoBehaviour
             GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Gameplay:TwentiethSession:AvgLen", this._SumSessionLen / 20f);
         }
         System.Collections.Generic.List<float> allTimeDiff = this._FliesInAir.GetAllTimeDiff();
-        float num = 0f;
+        float totalTimeDiff = 0f;
         for (int i = 0; i < allTimeDiff.Count; i++)
         {
-            num += allTimeDiff[i];
+            totalTimeDiff += allTimeDiff[i];
         }
-        float num2;
+        float averageTimeDiff;
         // An empty list reports 0 instead of dividing by zero.
         if ((float)allTimeDiff.Count == 0f)
         {
-            num2 = 0f;
+            averageTimeDiff = 0f;
         }
         else
         {
-            num2 = num / (float)allTimeDiff.Count;
+            averageTimeDiff = totalTimeDiff / (float)allTimeDiff.Count;
         }
         // Rounded to two decimals, e.g. 0.4567 becomes 0.46.
-        CBHAAnalyticsHandler.ReportAverageTimeForDoubleJump((float)Math.Round((double)num2, 2));
+        CBHAAnalyticsHandler.ReportAverageTimeForDoubleJump((float)Math.Round((double)averageTimeDiff, 2));
         // Cleared after reporting so the next run's average starts from an empty list.
         this._FliesInAir.ResetAllTimeDiff();
         TouchPosition.GameEnded();

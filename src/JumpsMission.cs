@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class JumpsMission : ITutorialMissionHandler
 {
     private TutorialMissionInfo _tutMissionInfo;
-    private int _jumpsMade;
+    private int _jumpsLeft;
     private TutorialModeManager _tutManagerRef;
     private bool _missionActive;
     private ItemCheckPanel _checkPanelRef;
@@ -27,7 +27,7 @@ public class JumpsMission : ITutorialMissionHandler
         _tutMissionInfo = tutMissionInfo;
         // Holds the jumps still needed; with _Count 3, after one jump "$C" shows 2 and the panel
         // ticks item 1.
-        _jumpsMade = _tutMissionInfo._Count;
+        _jumpsLeft = _tutMissionInfo._Count;
         GameManager.SetGameOverOverrideForTutorial(OnPlayerDie);
         _tutManagerRef._OnPlayerJumpedOverObstacles = OnPlayerJumped;
 
@@ -60,7 +60,7 @@ public class JumpsMission : ITutorialMissionHandler
         // Null or empty text is passed through unchanged.
         if (t != null && t != string.Empty)
         {
-            t = t.Replace("$C", "" + _jumpsMade);
+            t = t.Replace("$C", "" + _jumpsLeft);
         }
         _tutManagerRef.SetTutorialMissionText(t);
     }
@@ -83,10 +83,10 @@ public class JumpsMission : ITutorialMissionHandler
         if (!PlayerUtil.ThePlayerController().IsInAir())
         { return; }
 
-        _jumpsMade--;
-        _checkPanelRef.CheckItem(_tutMissionInfo._Count - _jumpsMade);
+        _jumpsLeft--;
+        _checkPanelRef.CheckItem(_tutMissionInfo._Count - _jumpsLeft);
 
-        if (_jumpsMade > 0)
+        if (_jumpsLeft > 0)
         {  
             UpdateMissionText(_tutMissionInfo._MissionText);
         }

@@ -152,22 +152,22 @@ public class LaddooController : MonoBehaviour
             }
             // Example: spend 50 with 20 bought and 10 watched gives 20 bought, 10 watched and 20
             // earned.
-            int num = Mathf.Min(amount, LaddooController._BoughtLaddoos.Total);
-            int num2 = Mathf.Min(amount - num, LaddooController._WatchedLaddos.Total);
-            int num3 = amount - num2 - num;
-            if (num > 0)
+            int fromBought = Mathf.Min(amount, LaddooController._BoughtLaddoos.Total);
+            int fromWatched = Mathf.Min(amount - fromBought, LaddooController._WatchedLaddos.Total);
+            int fromEarned = amount - fromWatched - fromBought;
+            if (fromBought > 0)
             {
-                LaddooController.GA_SNK("bought", (float)num, itemType, itemID);
-                LaddooController._BoughtLaddoos.Total -= num;
+                LaddooController.GA_SNK("bought", (float)fromBought, itemType, itemID);
+                LaddooController._BoughtLaddoos.Total -= fromBought;
             }
-            if (num2 > 0)
+            if (fromWatched > 0)
             {
-                LaddooController.GA_SNK("watched", (float)num2, itemType, itemID);
-                LaddooController._WatchedLaddos.Total -= num2;
+                LaddooController.GA_SNK("watched", (float)fromWatched, itemType, itemID);
+                LaddooController._WatchedLaddos.Total -= fromWatched;
             }
-            if (num3 > 0)
+            if (fromEarned > 0)
             {
-                LaddooController.GA_SNK("earned", (float)num3, itemType, itemID);
+                LaddooController.GA_SNK("earned", (float)fromEarned, itemType, itemID);
             }
             return true;
         }
