@@ -39,7 +39,7 @@ public class CharacterSwitcher : MonoBehaviour
     public PlayableCharacterInfo _BobbleBoyCharacter;
     public PlayableCharacterInfo _BobbleGirlCharacter;
 
-    private Animator _Character;
+    private Animator _CharacterAnimator;
 
     PlayableCharacterInfo _ActiveCharacterInfo;
 
@@ -153,7 +153,7 @@ public class CharacterSwitcher : MonoBehaviour
             _BobbleGirlCharacter.SetupCharacter = SelectBobble;
         }
         
-        _Character = null;
+        _CharacterAnimator = null;
 
         PlayLoop.OnFirstPlay(() =>
         {
@@ -205,13 +205,13 @@ public class CharacterSwitcher : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs a selected hero, because _Character is dereferenced. Clears the rig's rotation and its
+    /// Needs a selected hero, because _CharacterAnimator is dereferenced. Clears the rig's rotation and its
     /// holder's local position and rotation.
     /// </summary>
     public void ResetPuppetToolCharacter()
     {
-        _Character.StopPlayback();
-        _Character.gameObject.transform.localRotation = Quaternion.identity;
+        _CharacterAnimator.StopPlayback();
+        _CharacterAnimator.gameObject.transform.localRotation = Quaternion.identity;
         Transform currentCharacterParent = GetCurrentCharacterHolder();
 
         if (currentCharacterParent != null)
@@ -257,43 +257,43 @@ public class CharacterSwitcher : MonoBehaviour
         {
             // Tear down the previous hero before swapping: reset and hide it, and turn off
             // ShaktimaanPPHack if it was Shaktiman. This needs a SHAKTIMAN entry to exist.
-            if (_Character != null)
+            if (_CharacterAnimator != null)
             {
                 PlayerAnimationController.ResetPlayerForHome();
                 ResetPuppetToolCharacter();
                 EnablePuppetCharacterObject(false);
-                if (FindCharacterInfo(PlayableCharacter.SHAKTIMAN)._Animator == _Character)
+                if (FindCharacterInfo(PlayableCharacter.SHAKTIMAN)._Animator == _CharacterAnimator)
                 {
-                    _Character.GetComponent<ShaktimaanPPHack>().enabled = false;
+                    _CharacterAnimator.GetComponent<ShaktimaanPPHack>().enabled = false;
                 }
             }
-            _Character = charInfo._Animator;
+            _CharacterAnimator = charInfo._Animator;
             if (character == PlayableCharacter.SHAKTIMAN)
             {
-                _Character.GetComponent<ShaktimaanPPHack>().enabled = true;
+                _CharacterAnimator.GetComponent<ShaktimaanPPHack>().enabled = true;
             }
-            // Set after _Character, so EnablePuppetCharacterObject shows the new rig and not the
+            // Set after _CharacterAnimator, so EnablePuppetCharacterObject shows the new rig and not the
             // old one.
             _ActiveCharacterInfo = charInfo;
-            if (_Character != null)
+            if (_CharacterAnimator != null)
             {
                 EnablePuppetCharacterObject(true);
             }
             // Cleared before SetupCharacter runs. SelectBobble then sets it back to true, so the
             // order matters.
             _isBobbleCharacter = false;
-            PlayerAnimationController.SetPlayerAnimator(_Character);
+            PlayerAnimationController.SetPlayerAnimator(_CharacterAnimator);
             
             if(charInfo.SetupCharacter != null)
             {
                 charInfo.SetupCharacter(charInfo);
             }
-            // The lines below dereference _Character and _RotatePoint, so every entry needs an
+            // The lines below dereference _CharacterAnimator and _RotatePoint, so every entry needs an
             // Animator and a rotate point.
             GetComponent<PlayerMountController>().SetPlayerSprite(charInfo._MountSprite, charInfo._MountSpriteScale);
             GetComponent<PlayerEffectsHandler>().SetupEffectsForCharacter(charInfo);
             SetRotatePoint(charInfo);
-            GetComponent<StumblesOnObstacles>()._BheemSpriteGO = _Character.gameObject;
+            GetComponent<StumblesOnObstacles>()._BheemSpriteGO = _CharacterAnimator.gameObject;
 
             // Visibility comes last, after effects and props are set up for the new hero.
             ToggleCharacterVisibility(shouldToggleCharacterVisibility);
@@ -329,7 +329,7 @@ public class CharacterSwitcher : MonoBehaviour
     {
         if (_ActiveCharacterInfo == null) return;
         // parent 1 is always the rotate sprite object
-        _Character.transform.parent.parent.gameObject.SetActive(state);
+        _CharacterAnimator.transform.parent.parent.gameObject.SetActive(state);
     }
 
     public bool IsPuppetAnimation()
@@ -340,7 +340,7 @@ public class CharacterSwitcher : MonoBehaviour
     public void SetPositionForInversion()
     {
         // Places the rig at the negated world position of its leg bone reference.
-        _Character.transform.position = -_ActiveCharacterInfo._PuppetLegBoneRef.position;
+        _CharacterAnimator.transform.position = -_ActiveCharacterInfo._PuppetLegBoneRef.position;
     }
 
     public void ToggleCharacterVisibility(bool state)
@@ -348,20 +348,20 @@ public class CharacterSwitcher : MonoBehaviour
         // Does nothing before any hero is selected. Rig, effects and extra props are toggled
         // together.
         if (_ActiveCharacterInfo == null) return;
-        Puppet2DHelper.ToggleVisibleObjects(_Character.GetComponent<Puppet2D_GlobalControl>(), state);
+        Puppet2DHelper.ToggleVisibleObjects(_CharacterAnimator.GetComponent<Puppet2D_GlobalControl>(), state);
         GetComponent<PlayerEffectsHandler>().ToggleEffectsVisibiltyForCharacter(state);
         ToggleExtraProps(state);
     }
 
     public Animator GetCharacterAnimator()
     {
-        return _Character;
+        return _CharacterAnimator;
     }
 
     public Transform GetCurrentCharacterHolder()
     {
-        if (_Character == null) return null;
-        return _Character.gameObject.transform.parent;
+        if (_CharacterAnimator == null) return null;
+        return _CharacterAnimator.gameObject.transform.parent;
     }
 
     #region character_settersInfo

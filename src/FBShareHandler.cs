@@ -11,7 +11,7 @@ public class FBShareHandler : MonoBehaviour
 
     public static FBShareHandler _Instance;
 
-    private string _URIDir = "https://assets.example/ar/cbha-holi-icon.png";
+    private string _ShareImageURL = "https://assets.example/ar/cbha-holi-icon.png";
 
     public GameObject _ShareButton;
 
@@ -68,7 +68,7 @@ public class FBShareHandler : MonoBehaviour
         // goes through the generic share intent.
         if (SocialSharingManager._Instance.IsAppInstalled("com.facebook.katana") || SocialSharingManager._Instance.IsAppInstalled("com.facebook.lite"))
         {
-            FB.ShareLink(new UriBuilder(shareURL).Uri, contentTitle, contentDescription, new UriBuilder(_URIDir).Uri,
+            FB.ShareLink(new UriBuilder(shareURL).Uri, contentTitle, contentDescription, new UriBuilder(_ShareImageURL).Uri,
             (IShareResult res) =>
             {
                 Debug.Log(res.RawResult);

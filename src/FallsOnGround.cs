@@ -50,7 +50,7 @@ public class FallsOnGround : MonoBehaviour
         _PlayerController = GetComponent<PlayerController>();
         _EnemyController = FindObjectOfType<EnemyController>();
         // A revive clears the flag, so the next fall can trigger the kill or the grip again.
-        PlayLoop.OnRevive(() => { _ShouldStartFiddle = false; });
+        PlayLoop.OnRevive(() => { _DidStartFiddle = false; });
     }
 
 
@@ -66,15 +66,15 @@ public class FallsOnGround : MonoBehaviour
     }
 
     /// <summary>
-    /// Called repeatedly. _ShouldStartFiddle makes game over, or the flip and fiddle animation,
+    /// Called repeatedly. _DidStartFiddle makes game over, or the flip and fiddle animation,
     /// happen only once per fall.
     /// </summary>
     public void SnapBheemToHidimbak()
     {
 
         if (PlayerUtil.IsEnemyDisabled()) {
-            if (!_ShouldStartFiddle) {
-                _ShouldStartFiddle = true;
+            if (!_DidStartFiddle) {
+                _DidStartFiddle = true;
                 OnPlayerKilled();
             }
 
@@ -85,8 +85,8 @@ public class FallsOnGround : MonoBehaviour
             // Only entries marked _HasBheem whose sprite name matches the enemy's current frame
             // apply. If none match, the previous offset is kept.
             if (_EnemySpriteToBheemPositionMap[i]._HasBheem && _EnemySpriteToBheemPositionMap[i]._SpriteName == spriteName) {
-                if (!_ShouldStartFiddle) {
-                    _ShouldStartFiddle = true;
+                if (!_DidStartFiddle) {
+                    _DidStartFiddle = true;
                     // Inverted once, so the hero hangs upside down in the grip.
                     _PlayerController._UprightDirection = -_PlayerController._UprightDirection;
                     PlayerAnimationController.StartFiddling();
@@ -113,12 +113,12 @@ public class FallsOnGround : MonoBehaviour
     public float _SlideDamp;
     
     
-    bool _ShouldStartFiddle;
+    bool _DidStartFiddle;
     private ReviveScreen _ReviveScreen;
     public void SlideInFall(float dT, ref Vector3 pos, ref Vector3 upDir, ref Vector3 curV)
     {
         // Once the grip has started, the slide no longer moves the hero.
-        if (_ShouldStartFiddle)
+        if (_DidStartFiddle)
             return;
         
         // Damping only slows forward motion and never reverses it. For example, with x = 2,
@@ -156,6 +156,6 @@ public class FallsOnGround : MonoBehaviour
 
     public void RestartGame()
     {
-        _ShouldStartFiddle = false;
+        _DidStartFiddle = false;
     }
 }
