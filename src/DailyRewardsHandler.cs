@@ -539,10 +539,10 @@ public class DailyRewardsHandler : MonoBehaviour {
 		PlayerPrefs.Save ();
 	}
 
-	private void ScheduleLocalNotification(int rid, int ims, string tit, string bod, string tic, string ico, string img, string bcp, string tid, string pid )
+	private void ScheduleLocalNotification(int id, int delayMs, string title, string body, string ticker, string icon, string image, string buttonCopy, string gaTrackingLabel, string gaPropertyID )
 	{
-		GoogleAnalyticsV4.getInstance().LogEvent("PN", "scheduled", tid, 1);
-		_UnityBridgeRef.ScheduleLocalNotification(rid, ims, tit, bod, tic, ico, img, bcp, false, tid, pid);
+		GoogleAnalyticsV4.getInstance().LogEvent("PN", "scheduled", gaTrackingLabel, 1);
+		_UnityBridgeRef.ScheduleLocalNotification(id, delayMs, title, body, ticker, icon, image, buttonCopy, false, gaTrackingLabel, gaPropertyID);
 	}
 
 	private void HandleNotifications()
