@@ -22,7 +22,7 @@ public class GreedyGamesController : MonoBehaviour
     void Start()
     {
         // The config is read once at start, and only an enabled status triggers the loader.
-        ToggleGreedyGames(GetKillStatusFromJson());
+        ToggleGreedyGames(GetEnabledStatusFromJson());
     }
 
 
@@ -34,7 +34,7 @@ public class GreedyGamesController : MonoBehaviour
     private void UpdateValuesForGreedyGames()
     {
         Debug.Log($"updating values for Greedy Games");
-        ToggleGreedyGames(GetKillStatusFromJson());
+        ToggleGreedyGames(GetEnabledStatusFromJson());
     }
 
     private void ToggleGreedyGames(bool status)
@@ -46,7 +46,7 @@ public class GreedyGamesController : MonoBehaviour
         if (status) { _GreedyGamesCampaignLoader.PerformInit(); return; }
     }
 
-    public bool GetKillStatusFromJson()
+    public bool GetEnabledStatusFromJson()
     {
         Debug.Log($"Loading values to dictionary");
 
