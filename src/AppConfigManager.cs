@@ -214,7 +214,7 @@ public class AppConfigManager : MonoBehaviour
 		SimpleEventManager.RegisterForEvent (GameEvents.Main_Menu_Shown, () => 
 		{
 
-			DwarpalClient.Instance.OnFetchAppConfig(
+			DwarpalClient.Instance.FetchAppConfig(
 				(data, sTS) => 
 				{
 					// Same path that LoadAppConfigToMemory reads on the next launch; the write

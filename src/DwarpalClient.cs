@@ -32,7 +32,7 @@ namespace PelviVex.Core.Chakravyuh
 		/// Calls onFetched on the main thread with the downloaded config and the server's time; on
 		/// any failure it is not called and the config in use stays as it is.
 		/// </summary>
-		public void OnFetchAppConfig(Action<Dictionary<string, object>, DateTime> onFetched)
+		public void FetchAppConfig(Action<Dictionary<string, object>, DateTime> onFetched)
 		{
 			HTTPRequest request = new HTTPRequest(new Uri(APP_CONFIG_URL), HTTPMethods.Get, (req, resp) =>
 			{
