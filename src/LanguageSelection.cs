@@ -10,9 +10,9 @@ public class LanguageSelection : MonoBehaviour {
     public GameObject languageSelectionPanel;
     private Image[] images;
     /// <summary>
-    /// Index 7 is the default and maps to the first image in the panel.
+    /// Index 7 (English) is the default and maps to the first image in the panel.
     /// </summary>
-    private int selected = 7;
+    private int selected = (int)Language.ENGLISH;
     private System.Action _onClose;
 
     void Start () {
@@ -41,7 +41,7 @@ public class LanguageSelection : MonoBehaviour {
     {
         // Images are refetched each time, so the Start cache is not relied on.
         images = languagePanel.GetComponentsInChildren<Image>();
-        if(index == 7)
+        if(index == (int)Language.ENGLISH)
         {
             images[0].sprite = selectedSprite;
         }
@@ -56,7 +56,7 @@ public class LanguageSelection : MonoBehaviour {
     void LanguageUnselected(int index)
     {
         images = languagePanel.GetComponentsInChildren<Image>();
-        if(index == 7)
+        if(index == (int)Language.ENGLISH)
         {
             images[0].sprite = unselctedSprite;
         }
