@@ -34,7 +34,7 @@ public class DropOffSurveyExperiment : MonoBehaviour
 	/// Stays "None" when the survey is closed without a choice, and that value goes into the close
 	/// event.
 	/// </summary>
-	private string trimmedSelectedItem = "None";
+	private string _SelectedOption = "None";
 	private string _OrderOfOptions = string.Empty;
 
 	// For delay handling
@@ -103,7 +103,7 @@ public class DropOffSurveyExperiment : MonoBehaviour
 		_WalletCheck.sprite = _CheckedSprite;
 		_CarrierCheck.sprite = _UncheckedSprite;
 		_Submit.interactable = true;
-		trimmedSelectedItem = "Wallet";
+		_SelectedOption = "Wallet";
 	}
 
 	/// <summary>
@@ -114,7 +114,7 @@ public class DropOffSurveyExperiment : MonoBehaviour
 		_WalletCheck.sprite = _UncheckedSprite;
 		_CarrierCheck.sprite = _CheckedSprite;
 		_Submit.interactable = true;
-		trimmedSelectedItem = "Telco";
+		_SelectedOption = "Telco";
 	}
 
 	/// <summary>
@@ -124,7 +124,7 @@ public class DropOffSurveyExperiment : MonoBehaviour
 	{
 		// The popup is closed before the thank-you screen is shown and the finish callback runs
 		// last, which can turn the experiment off.
-		GameAnalytics.NewDesignEvent("DropOff:" + _SourceScreen.TrimForGA() + ":" + _OrderOfOptions.TrimForGA() + ":" + trimmedSelectedItem.TrimForGA() + ":Submit");
+		GameAnalytics.NewDesignEvent("DropOff:" + _SourceScreen.TrimForGA() + ":" + _OrderOfOptions.TrimForGA() + ":" + _SelectedOption.TrimForGA() + ":Submit");
 		ClosePopup();
 		ShowNextScreen();
 		_Finish(true);
@@ -223,7 +223,7 @@ public class DropOffSurveyExperiment : MonoBehaviour
 	/// </summary>
 	public void CloseButtonClick()
 	{
-		GameAnalytics.NewDesignEvent("DropOff:" + _SourceScreen.TrimForGA() + ":" + _OrderOfOptions.TrimForGA() + ":" + trimmedSelectedItem.TrimForGA() + ":Close");
+		GameAnalytics.NewDesignEvent("DropOff:" + _SourceScreen.TrimForGA() + ":" + _OrderOfOptions.TrimForGA() + ":" + _SelectedOption.TrimForGA() + ":Close");
 		ClosePopup();
 	}
 
