@@ -189,7 +189,7 @@ public class AddaBoostStore : MonoBehaviour
         _AddaDetails = addaDetails;
         // Once the free plays for this challenge are used up, Play is shown; otherwise the
         // replay-by-video button is shown.
-        _shouldFreePlay = MultiplayerModeHandler.CheckIfNumFreePlaysExceededForChallenge(addaDetails.AddaID);
+        _shouldFreePlay = MultiplayerModeHandler.HasFreePlayLeftForChallenge(addaDetails.AddaID);
         if (_shouldFreePlay)
             ShowButton(_BtnPlay);
         else

@@ -83,7 +83,7 @@ public partial class MultiplayerModeHandler
 
     // True while the plays started in the adda's current challenge stay below the free ones (the
     // store offers Play), false once a replay must be paid for with a video or notes.
-    public static bool CheckIfNumFreePlaysExceededForChallenge(string addaId)
+    public static bool HasFreePlayLeftForChallenge(string addaId)
     {
         return PlayerPrefs.GetInt(KEY_FREE_PLAYS_USED + addaId, 0) < NUM_FREE_PLAYS;
     }

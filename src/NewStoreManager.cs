@@ -273,7 +273,7 @@ public partial class NewStoreManager : MonoBehaviour
     /// Returns true when the matching store object's _IsPartOfRankUp is false. Returns false for a
     /// character with no store object.
     /// </summary>
-    public static bool IsPlayableCharacterPartOfRankUp(PlayableCharacter playableCharacter){
+    public static bool IsPlayableCharacterOutsideRankUp(PlayableCharacter playableCharacter){
         for (int i = 0; i < _Instance._StoreObjects.Length; i++)
             {
                 if (_Instance._StoreObjects[i]._Character == playableCharacter)

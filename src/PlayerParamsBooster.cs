@@ -102,7 +102,7 @@ public class PlayerParamsBooster : MonoBehaviour
     {
         _mult1 = mult;
         // Jump speed grows with the square root: a mult of 4 doubles it.
-        float multSq = Mathf.Sqrt(_mult1);
+        float multSqrt = Mathf.Sqrt(_mult1);
 
         // Change moving on terrain values
         _movesOnTerrainRef._MinForwardSpeed *= mult;
@@ -111,7 +111,7 @@ public class PlayerParamsBooster : MonoBehaviour
         _movesOnTerrainRef._MinFSBoost *= mult;
         
         _movesOnTerrainRef._JumpImpulse *= mult;
-        _movesOnTerrainRef._JumpSpeed *= multSq;
+        _movesOnTerrainRef._JumpSpeed *= multSqrt;
 
         // Change InAir values
         _fliesInAirRef._AirGravity *= mult;

@@ -452,7 +452,7 @@ public class StoreScreenCharacterCarouselController : MonoBehaviour {
     /// </summary>
     void AnalyticsForNonRankUp(PlayableCharacter character)
     {
-        if (NewStoreManager.IsPlayableCharacterPartOfRankUp(character))
+        if (NewStoreManager.IsPlayableCharacterOutsideRankUp(character))
         {
             var eventTag = ("StoreChar:" + character.ToString()).TrimForGA();
             CBHAAnalyticsHandler.ReportScreen(eventTag);
@@ -461,7 +461,7 @@ public class StoreScreenCharacterCarouselController : MonoBehaviour {
 
     void AnalyticsForPurchase(PlayableCharacter character)
     {
-        if (NewStoreManager.IsPlayableCharacterPartOfRankUp (character))
+        if (NewStoreManager.IsPlayableCharacterOutsideRankUp (character))
         {
             var eventTag = ("Buy:" + character.ToString()).TrimForGA();
             CBHAAnalyticsHandler.ReportUIButtonPress ("Shopping", eventTag);
@@ -472,7 +472,7 @@ public class StoreScreenCharacterCarouselController : MonoBehaviour {
     {
         var character = _CarouselCharacterHandler._CurrentCharacterInCenter;
 
-        if (NewStoreManager.IsPlayableCharacterPartOfRankUp (character))
+        if (NewStoreManager.IsPlayableCharacterOutsideRankUp (character))
         {
             var eventTag = ("Try:" + character.ToString()).TrimForGA();
             CBHAAnalyticsHandler.ReportUIButtonPress ("Shopping", eventTag);
