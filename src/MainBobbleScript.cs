@@ -206,8 +206,8 @@ public class MainBobbleScript : MonoBehaviour {
             BobbleHeadManager.SetBobblePath(bobblePath);
             BobbleHeadManager.SetGender(gender);
             
-            // Sets the status to 3 for the BOBBLE character before selecting it.
-            NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.BOBBLE, 3);
+            // Sets the status to PlayableCharacterStatus.SELECTED for the BOBBLE character before selecting it.
+            NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.BOBBLE, PlayableCharacterStatus.SELECTED);
             CharacterSwitcher.Instance.SelectCharacter(PlayableCharacter.BOBBLE, true);
 
             SimpleEventManager.NotifyEvent(GameEvents.Bobble_Head_Changed);

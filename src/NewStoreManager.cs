@@ -68,11 +68,11 @@ public partial class NewStoreManager : MonoBehaviour
                 // its default.
                 if(val == 0)
                 {
-                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_1",0);
+                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_1",PlayableCharacterStatus.LOCKED);
                 }
                 else if(val == 1)
                 {
-                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_1",2);
+                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_1",PlayableCharacterStatus.AVAILABLE_UNSELECTED);
                 }
             }
 
@@ -81,11 +81,11 @@ public partial class NewStoreManager : MonoBehaviour
                 int val = ZPlayerPrefs.GetInt("SWEET CHUTKI");
                 if(val == 0)
                 {
-                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_2",0);
+                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_2",PlayableCharacterStatus.LOCKED);
                 }
                 else if(val == 1)
                 {
-                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_2",2);
+                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_2",PlayableCharacterStatus.AVAILABLE_UNSELECTED);
                 }
             }
 
@@ -94,11 +94,11 @@ public partial class NewStoreManager : MonoBehaviour
                 int val = ZPlayerPrefs.GetInt("APNA BHEEM");
                 if(val == 0)
                 {
-                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_3",0);
+                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_3",PlayableCharacterStatus.LOCKED);
                 }
                 else if(val == 1)
                 {
-                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_3",2);
+                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_3",PlayableCharacterStatus.AVAILABLE_UNSELECTED);
                 }
             }
 
@@ -107,11 +107,11 @@ public partial class NewStoreManager : MonoBehaviour
                 int val = ZPlayerPrefs.GetInt("RAJA BHEEM");
                 if(val == 0)
                 {
-                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_4",0);
+                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_4",PlayableCharacterStatus.LOCKED);
                 }
                 else if(val == 1)
                 {
-                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_4",2);
+                    ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_4",PlayableCharacterStatus.AVAILABLE_UNSELECTED);
                 }
             }
             // The old selected character becomes status 3 and SELECTED_CHARACTER. An unknown name
@@ -120,28 +120,28 @@ public partial class NewStoreManager : MonoBehaviour
             if(character == "BARFILA BHEEM")
             {
                 ZPlayerPrefs.SetInt(SELECTED_CHARACTER,1);
-                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_1",3);
+                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_1",PlayableCharacterStatus.SELECTED);
             }
             else if(character == "SWEET CHUTKI")
             {
                 ZPlayerPrefs.SetInt(SELECTED_CHARACTER,2);
-                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_2",3);
+                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_2",PlayableCharacterStatus.SELECTED);
             }
             else if(character == "APNA BHEEM")
             {
                 ZPlayerPrefs.SetInt(SELECTED_CHARACTER,3);
-                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_3",3);
+                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_3",PlayableCharacterStatus.SELECTED);
             }
             else
             if(character == "RAJA BHEEM")
             {
                 ZPlayerPrefs.SetInt(SELECTED_CHARACTER,4);
-                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_4",3);
+                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_4",PlayableCharacterStatus.SELECTED);
             }
             else
             if(character=="SWAMIJI"){
                 ZPlayerPrefs.SetInt(SELECTED_CHARACTER,9);
-                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_9",3);
+                ZPlayerPrefs.SetInt("ITEM_PLAYABLE_CHARACTER_9",PlayableCharacterStatus.SELECTED);
             }
 
             ZPlayerPrefs.Save();// Make sure to save the migrated prefs!
@@ -161,7 +161,7 @@ public partial class NewStoreManager : MonoBehaviour
         }
         if (_Instance._FBHandler.IsFBConfigured())
         {
-            SetPlayableCharacterStatus(PlayableCharacter.TRON_BHEEM, 2);
+            SetPlayableCharacterStatus(PlayableCharacter.TRON_BHEEM, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
         }
     }
 
@@ -221,13 +221,13 @@ public partial class NewStoreManager : MonoBehaviour
         // Selecting demotes any store character already at 3 to 2 before writing the new 3, so at
         // most one store character stays selected. The nested call uses status 2, so it never
         // recurses further. Characters absent from _StoreObjects are not demoted.
-        if (status == 3)
+        if (status == PlayableCharacterStatus.SELECTED)
         {
             for (int i = 0; i < _Instance._StoreObjects.Length; i++)
             {
-                if (GetPlayableCharacterStatus(_Instance._StoreObjects[i]._Character) == 3)
+                if (GetPlayableCharacterStatus(_Instance._StoreObjects[i]._Character) == PlayableCharacterStatus.SELECTED)
                 {
-                    SetPlayableCharacterStatus(_Instance._StoreObjects[i]._Character, 2);
+                    SetPlayableCharacterStatus(_Instance._StoreObjects[i]._Character, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
                 }
             }
             ZPlayerPrefs.SetInt(SELECTED_CHARACTER, (int)playableCharacter);
@@ -247,18 +247,18 @@ public partial class NewStoreManager : MonoBehaviour
 
     public static bool IsPlayableCharacterLocked(PlayableCharacter playableCharacter)
     {
-        return GetPlayableCharacterStatus(playableCharacter) == 0;
+        return GetPlayableCharacterStatus(playableCharacter) == PlayableCharacterStatus.LOCKED;
     }
 
     public static bool IsPlayableCharacterPendingPurchase(PlayableCharacter playableCharacter)
     {       
-        return GetPlayableCharacterStatus(playableCharacter) == 1;
+        return GetPlayableCharacterStatus(playableCharacter) == PlayableCharacterStatus.Unlocked;
     }
 
     public static bool IsPlayableCharacterPurchased(PlayableCharacter playableCharacter)
     {       
         int itemStatus = GetPlayableCharacterStatus(playableCharacter);
-        return itemStatus == 2 || itemStatus == 3;
+        return itemStatus == PlayableCharacterStatus.AVAILABLE_UNSELECTED || itemStatus == PlayableCharacterStatus.SELECTED;
     }
 
     public static bool IsSelectedPlayableCharacter(PlayableCharacter playableCharacter)
@@ -267,7 +267,7 @@ public partial class NewStoreManager : MonoBehaviour
     }
      public static bool IsPlayableCharacterComingSoon(PlayableCharacter playableCharacter)
     {     
-        return GetPlayableCharacterStatus(playableCharacter) == 4;
+        return GetPlayableCharacterStatus(playableCharacter) == PlayableCharacterStatus.COMING_SOON;
     }
     /// <summary>
     /// Returns true when the matching store object's _IsPartOfRankUp is false. Returns false for a
@@ -290,7 +290,7 @@ public partial class NewStoreManager : MonoBehaviour
     /// </summary>
     public bool IsPlayableCharacterPendingIAP(PlayableCharacter playableCharacter)
     {
-        return ((GetPlayableCharacterStatus(playableCharacter) == 0) && (StoreObjectForCharacter(playableCharacter)._IAPObject._IsIAP == true));
+        return ((GetPlayableCharacterStatus(playableCharacter) == PlayableCharacterStatus.LOCKED) && (StoreObjectForCharacter(playableCharacter)._IAPObject._IsIAP == true));
     }
 
     /// <summary>
@@ -347,13 +347,13 @@ public partial class NewStoreManager : MonoBehaviour
 
             if (ZPlayerPrefs.HasKey(kItemKey) == false)
             {
-                ZPlayerPrefs.SetInt(kItemKey, 0);
+                ZPlayerPrefs.SetInt(kItemKey, PlayableCharacterStatus.LOCKED);
                 continue;
             }
 
             int itemStatus = ZPlayerPrefs.GetInt(kItemKey);
 
-            if (itemStatus == 1)
+            if (itemStatus == PlayableCharacterStatus.Unlocked)
             {
                 characterList.Add((PlayableCharacter)i);
             }
@@ -377,13 +377,13 @@ public partial class NewStoreManager : MonoBehaviour
 
             if (ZPlayerPrefs.HasKey(kItemKey) == false)
             {
-                ZPlayerPrefs.SetInt(kItemKey, 0);
+                ZPlayerPrefs.SetInt(kItemKey, PlayableCharacterStatus.LOCKED);
                 continue;
             }
 
             int itemStatus = ZPlayerPrefs.GetInt(kItemKey);
 
-            if (itemStatus == 0)
+            if (itemStatus == PlayableCharacterStatus.LOCKED)
             {
                 characterList.Add((PlayableCharacter)i);
             }
@@ -497,29 +497,29 @@ public partial class NewStoreManager : MonoBehaviour
                     {
                         // The default character starts selected, which also demotes any earlier
                         // selection through SetPlayableCharacterStatus.
-                        statusValue = 3;
+                        statusValue = PlayableCharacterStatus.SELECTED;
                     }
                     else if (_StoreObjects[lItemIdx]._AvailableForPurchase == true)
                     {
-                        statusValue = 0;
+                        statusValue = PlayableCharacterStatus.LOCKED;
                     }
                     else
                     {
-                        statusValue = 4;
+                        statusValue = PlayableCharacterStatus.COMING_SOON;
                     }
 
                     SetPlayableCharacterStatus(_StoreObjects[lItemIdx]._Character, statusValue);
 
                 }
-                else if(GetPlayableCharacterStatus(_StoreObjects[lItemIdx]._Character) == 4)
+                else if(GetPlayableCharacterStatus(_StoreObjects[lItemIdx]._Character) == PlayableCharacterStatus.COMING_SOON)
                 {
                         if (_StoreObjects[lItemIdx]._AvailableForPurchase == true)
                         {
-                            statusValue = 0;
+                            statusValue = PlayableCharacterStatus.LOCKED;
                         }
                         else
                         {
-                            statusValue = 4;
+                            statusValue = PlayableCharacterStatus.COMING_SOON;
                         }
                         SetPlayableCharacterStatus(_StoreObjects[lItemIdx]._Character, statusValue);
                 }
@@ -529,21 +529,21 @@ public partial class NewStoreManager : MonoBehaviour
                 //First time! Compute the status value and save it
                     if ((_StoreObjects[lItemIdx]._AvailableForPurchase == true) && (_StoreObjects[lItemIdx]._IAPObject._IsIAP == false))
                     {
-                        statusValue = 1;
+                        statusValue = PlayableCharacterStatus.Unlocked;
                     }
                     else if ((_StoreObjects[lItemIdx]._AvailableForPurchase == true) && (_StoreObjects[lItemIdx]._IAPObject._IsIAP == true))
                     {
-                        statusValue = 0;
+                        statusValue = PlayableCharacterStatus.LOCKED;
                     }
                     else
                     {
-                        statusValue = 4;
+                        statusValue = PlayableCharacterStatus.COMING_SOON;
                     }
                 
                 SetPlayableCharacterStatus(_StoreObjects[lItemIdx]._Character, statusValue);
 
             }
-            else if(GetPlayableCharacterStatus(_StoreObjects[lItemIdx]._Character) == 4)
+            else if(GetPlayableCharacterStatus(_StoreObjects[lItemIdx]._Character) == PlayableCharacterStatus.COMING_SOON)
             {
                 //leave it Coming Soon
             }
@@ -681,7 +681,7 @@ public partial class NewStoreManager : MonoBehaviour
                 {
                     ReportSessB4Switch();
 
-                    SetPlayableCharacterStatus(character, 2);
+                    SetPlayableCharacterStatus(character, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
 
                     _PurchaseSuccessHandler();
                 };
@@ -717,7 +717,7 @@ public partial class NewStoreManager : MonoBehaviour
                 LaddooController.ConsumeFromTotalLaddoos((int)itemCost,"store",iname);
                 ReportSessB4Switch();
                 
-                SetPlayableCharacterStatus(character, 2);
+                SetPlayableCharacterStatus(character, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
                 
                 _PurchaseSuccessHandler();
             };
@@ -867,7 +867,7 @@ public void PurchaseMount(MountType item, MountUpgradeType upgrade, System.Actio
     public void PurchaseCharacterOnFBLoginSuccess()
     {        
         ReportSessB4Switch();     
-        SetPlayableCharacterStatus(PlayableCharacter.TRON_BHEEM, 3);        
+        SetPlayableCharacterStatus(PlayableCharacter.TRON_BHEEM, PlayableCharacterStatus.SELECTED);        
         _CharacterSwitcher.SelectCharacter(PlayableCharacter.TRON_BHEEM, true);
         StoreScreenController storeScreenController = _StoreScreen.GetComponent<StoreScreenController>();
 
@@ -888,7 +888,7 @@ public void PurchaseMount(MountType item, MountUpgradeType upgrade, System.Actio
     public void PurchaseBobbleCharacter()
     {
         ReportSessB4Switch();
-        SetPlayableCharacterStatus(PlayableCharacter.BOBBLE, 3);
+        SetPlayableCharacterStatus(PlayableCharacter.BOBBLE, PlayableCharacterStatus.SELECTED);
         _CharacterSwitcher.SelectCharacter(PlayableCharacter.BOBBLE, true);
     }
     #endregion
