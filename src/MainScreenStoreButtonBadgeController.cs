@@ -38,7 +38,7 @@ public class MainScreenStoreButtonBadgeController : MonoBehaviour {
 
         // Counts character values 1 to 29; 0 and anything from 30 up are skipped.
         for (int i = 1;
-            i < 30;
+            i < (int)PlayableCharacter.NumberOfTypes;
             i++) {
             if (NewStoreManager.IsPlayableCharacterPendingPurchase((PlayableCharacter)i)) {
                 count++;

@@ -428,7 +428,7 @@ public partial class NewStoreManager : MonoBehaviour
 
         // The bound 1..29 matches the 30-entry status cache. Daily-reward day-7 characters are
         // excluded even when they are IAP-locked.
-        for(int i = 1; i < 30; i++)
+        for(int i = 1; i < (int)PlayableCharacter.NumberOfTypes; i++)
         {
             PlayableCharacter pc = (PlayableCharacter)i;
             
@@ -460,7 +460,7 @@ public partial class NewStoreManager : MonoBehaviour
 	{
 		_Instance = this;
         
-        _CachedPlayableCharacterStatus = new int[30];
+        _CachedPlayableCharacterStatus = new int[(int)PlayableCharacter.NumberOfTypes];
         // The new cache is empty, so it is read from prefs again on first use.
         _IsPlayableCharacterStatusInitialized = false;
         MigrateV01();

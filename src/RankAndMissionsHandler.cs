@@ -320,14 +320,14 @@ public class RankAndMissionsHandler : MonoBehaviour
         AddUnlockForReward(UnlockReward.DOG_WITH_SWEATER, delegate {
             MountsHandler.UnlockMountInStore(MountType.Dog);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Dog, MountUpgradeType.None);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 1);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Dog);
         });
         AddUnlockForReward(UnlockReward.SWEET_CHUTKI, delegate {
             // When the character is no longer locked, a coin amount is shown in its place.
             if (NewStoreManager.IsPlayableCharacterLocked(PlayableCharacter.SWEET_CHUTKI))
             {
                 NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.SWEET_CHUTKI, PlayableCharacterStatus.Unlocked);
-                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), 2);
+                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), (int)PlayableCharacter.SWEET_CHUTKI);
             }
             else
             {
@@ -337,22 +337,22 @@ public class RankAndMissionsHandler : MonoBehaviour
         AddUnlockForReward(UnlockReward.AUTO_RICKSHAW, delegate {
             MountsHandler.UnlockMountInStore(MountType.Rickshaw);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Rickshaw, MountUpgradeType.None);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 2);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Rickshaw);
         });
         AddUnlockForReward(UnlockReward.DOG_WITH_MAGNET, delegate {
             MountsHandler.UnlockMountInStore(MountType.Dog);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Dog, MountUpgradeType.Magnet);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 1);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Dog);
         });
         AddUnlockForReward(UnlockReward.AUTO_WITH_MAGNET, delegate {
             MountsHandler.UnlockMountUpgradeInStore(MountType.Rickshaw, MountUpgradeType.Magnet);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 2);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Rickshaw);
         });
         AddUnlockForReward(UnlockReward.RAJA_BHEEM, delegate {
             if (NewStoreManager.IsPlayableCharacterLocked(PlayableCharacter.RAJA_BHEEM))
             {
                 NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.RAJA_BHEEM, PlayableCharacterStatus.Unlocked);
-                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), 4);
+                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), (int)PlayableCharacter.RAJA_BHEEM);
             }
             else
             {
@@ -364,7 +364,7 @@ public class RankAndMissionsHandler : MonoBehaviour
             if (NewStoreManager.IsPlayableCharacterLocked(PlayableCharacter.DANCER))
             {
                 NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.DANCER, PlayableCharacterStatus.Unlocked);
-                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), 20);
+                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), (int)PlayableCharacter.DANCER);
             }
             else
             {
@@ -374,18 +374,18 @@ public class RankAndMissionsHandler : MonoBehaviour
         AddUnlockForReward(UnlockReward.DOG_MAGNET_CAT, delegate {
             MountsHandler.UnlockMountInStore(MountType.Dog);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Dog, MountUpgradeType.Magnet_Shield);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 1);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Dog);
         });
         AddUnlockForReward(UnlockReward.AUTO_MAGNET_CAT, delegate {
             MountsHandler.UnlockMountInStore(MountType.Rickshaw);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Rickshaw, MountUpgradeType.Magnet_Shield);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 2);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Rickshaw);
         });
         AddUnlockForReward(UnlockReward.CLASSIC_BHEEM, delegate {
             if (NewStoreManager.IsPlayableCharacterLocked(PlayableCharacter.APNA_BHEEM))
             {
                 NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.APNA_BHEEM, PlayableCharacterStatus.Unlocked);
-                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), 3);
+                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), (int)PlayableCharacter.APNA_BHEEM);
             }
             else
             {
@@ -441,7 +441,7 @@ public class RankAndMissionsHandler : MonoBehaviour
             if (NewStoreManager.IsPlayableCharacterLocked(PlayableCharacter.SHANDAAR_RAJU))
             {
                 NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.SHANDAAR_RAJU, PlayableCharacterStatus.Unlocked);
-                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), 6);
+                RankUpScene._Instance.SetUnlockType(typeof(PlayableCharacter), (int)PlayableCharacter.SHANDAAR_RAJU);
             }
             else
             {
@@ -451,12 +451,12 @@ public class RankAndMissionsHandler : MonoBehaviour
         AddUnlockForReward(UnlockReward.BUFFALO, delegate {
             MountsHandler.UnlockMountInStore(MountType.Buffalo);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Buffalo, MountUpgradeType.None);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 5);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Buffalo);
         });
         AddUnlockForReward(UnlockReward.BUFFALO_SHIELD, delegate {
             MountsHandler.UnlockMountInStore(MountType.Buffalo);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Buffalo, MountUpgradeType.Shield);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 5);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Buffalo);
         });
         AddUnlockForReward(UnlockReward.COINS_8, delegate {
             RankUpScene._Instance.SetUnlockType(typeof(int), _CoinUnlock8);
@@ -472,22 +472,22 @@ public class RankAndMissionsHandler : MonoBehaviour
         AddUnlockForReward(UnlockReward.DOG_SHIELD, delegate {
             MountsHandler.UnlockMountInStore(MountType.Dog);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Dog, MountUpgradeType.Shield);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 1);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Dog);
         });
         AddUnlockForReward(UnlockReward.AUTO_SHIELD, delegate {
             MountsHandler.UnlockMountInStore(MountType.Rickshaw);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Rickshaw, MountUpgradeType.Shield);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 2);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Rickshaw);
         });
         AddUnlockForReward(UnlockReward.ELEPHANT, delegate {
             MountsHandler.UnlockMountInStore(MountType.Elephant);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Elephant, MountUpgradeType.None);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 3);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Elephant);
         });
         AddUnlockForReward(UnlockReward.ELEPHANT_SHIELD, delegate {
             MountsHandler.UnlockMountInStore(MountType.Elephant);
             MountsHandler.UnlockMountUpgradeInStore(MountType.Elephant, MountUpgradeType.Shield);
-            RankUpScene._Instance.SetUnlockType(typeof(MountType), 3);
+            RankUpScene._Instance.SetUnlockType(typeof(MountType), (int)MountType.Elephant);
         });
         AddUnlockForReward(UnlockReward.BOOST_9, delegate {
             RankUpScene._Instance.SetUnlockType(typeof(float), _BoostUnlock9);
