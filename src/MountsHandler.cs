@@ -108,7 +108,7 @@ public class MountsHandler : MonoBehaviour
         //mount starts from 1
         for (int count = 1; count < totalTypes; count++)
 		{
-            ZPlayerPrefs.SetInt(MOUNT_LOCK_STATE + (int)count, 0);
+            ZPlayerPrefs.SetInt(MOUNT_LOCK_STATE + count, 0);
             SetUnlockedUpgradeLevel((MountType)count, 0);
         }
     }
@@ -275,7 +275,7 @@ public class MountsHandler : MonoBehaviour
 	private static void SetUnlockedUpgradeLevel(MountType type, int val)
 	{
 		string key = MOUNT_UPGRADE_LEVEL+ (int)type;
-        ZPlayerPrefs.SetInt(key, (int)val);
+        ZPlayerPrefs.SetInt(key, val);
         ZPlayerPrefs.Save();
     }
 
@@ -293,7 +293,7 @@ public class MountsHandler : MonoBehaviour
 		string key = MOUNT_UPGRADE_LEVEL_STORE_ + (int)type;
 		if(ZPlayerPrefs.HasKey(key))
 		{
-			return (int)ZPlayerPrefs.GetInt(key);
+			return ZPlayerPrefs.GetInt(key);
 		}
 		SetUnlockUpgradeStore(type, 0);
 		return 0;

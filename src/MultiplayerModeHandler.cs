@@ -42,7 +42,7 @@ public partial class MultiplayerModeHandler : MonoBehaviour
         _Instance = this;
         AddaTutorialStateManager.Initialize();
 
-        _MultiplayerTimerScript = (MultiplayerTimerScript)_MultiplayerUIElements.GetComponent<MultiplayerTimerScript>();
+        _MultiplayerTimerScript = _MultiplayerUIElements.GetComponent<MultiplayerTimerScript>();
         _TimerCallbacks = GetComponent<TimerCallbacks>();
         _challengModeHandler = GetComponent<AddaChallengeModeHandler>();
         

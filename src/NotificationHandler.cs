@@ -231,7 +231,7 @@ public class NotificationHandler : MonoBehaviour
 		
 		if(notificationType == NotificationType.VIDEO_WATCHED)
 		{
-			SetPrefabForVideoWatched(instantiatedObject as Transform);
+			SetPrefabForVideoWatched(instantiatedObject);
 		}
 
 		CBHAAnalyticsHandler.ReportScreen("Notification:" + notificationType.ToString());

@@ -15,7 +15,7 @@ namespace PelviVex.Stock.UI
         public override void OnBegin()
         {
             // The target is read on every begin, not cached at Awake.
-            _targTrans = GetComponent<RectTransform>() as RectTransform;
+            _targTrans = GetComponent<RectTransform>();
             _targTrans.localScale = Vector3.one * _initScale;
 
             // Per-frame scale is init + diff*val, e.g. 0 to 1 at val 0.5 gives 0.5.

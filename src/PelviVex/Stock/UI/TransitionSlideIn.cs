@@ -16,7 +16,7 @@ namespace PelviVex.Stock.UI
 
         void Awake()
         {
-            _targTrans = GetComponent<RectTransform>() as RectTransform;
+            _targTrans = GetComponent<RectTransform>();
             // Rest position is captured once at Awake; later layout moves are not tracked.
             _finalPosition = _targTrans.anchoredPosition;
         }
