@@ -21,7 +21,7 @@ public struct PlaceHolderInfo
 	public float _probability;
 	
 	/// <summary>
-	/// The instantiation probability of each type of object in this placeholder.
+	/// The candidate object type ids (SpawnableObjectType values) for this placeholder; one of them is picked at random.
 	/// </summary>
 	[XmlArray("ProbableTypes")]
 	[XmlArrayItem("TypeId")]
