@@ -581,9 +581,9 @@ public class MainBobbleScript : MonoBehaviour {
     /// </summary>
     public void ChangePicture()
     {
-        SwitchToSelfieForChangePic((onFinish) =>
+        SwitchToSelfieForChangePic((didOpenCamera) =>
         {
-            if (onFinish)
+            if (didOpenCamera)
             {
                 _TheEnd.SetActive(false);
                 BackButtonHandler.IsBobbleTheEndScreenActive = false;

@@ -318,21 +318,21 @@ public class MissionUIHandler : MonoBehaviour {
 		_collectEffectLetter.SetActive (true);
 		Vector2 finalPos = letter.anchoredPosition;
 		Vector2 startPos = finalPos;
-		RectTransform endPos = _collectEffectLetter.GetComponent<RectTransform>();
+		RectTransform effectLetterRect = _collectEffectLetter.GetComponent<RectTransform>();
 		startPos.x = 0;
 		startPos.y = -Screen.height / 2;
-		endPos.anchoredPosition = startPos;
-		Text endPosText = endPos.GetComponent<Text>();
-		endPosText.color = _AfterCollecting;
-		endPosText.text = letter.GetComponent<Text>().text;
+		effectLetterRect.anchoredPosition = startPos;
+		Text effectLetterText = effectLetterRect.GetComponent<Text>();
+		effectLetterText.color = _AfterCollecting;
+		effectLetterText.text = letter.GetComponent<Text>().text;
 		bool reached = false;
 		while (reached == false) 
 		{
 			// Each frame the letter moves a fifth of the remaining distance. It stops once a step
 			// is shorter than 1 unit, which means less than 5 units remain, and it does not snap
 			// to the end.
-			Vector2 diff = (finalPos - endPos.anchoredPosition) * 0.2f;
-			endPos.anchoredPosition += diff;
+			Vector2 diff = (finalPos - effectLetterRect.anchoredPosition) * 0.2f;
+			effectLetterRect.anchoredPosition += diff;
 			if(diff.sqrMagnitude < 1.0f)
 			{
 				reached = true;

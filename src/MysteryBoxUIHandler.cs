@@ -48,17 +48,17 @@ public class MysteryBoxUIHandler : MonoBehaviour {
     {
         if (HeyZapHandler.IsHeyzapAvailable(HeyZapHandler.HEYZAP_GAMEPLAY_AD))
         {
-            ShowPopUp((onFinish, onVideoWatchComplete, reward) =>
+            ShowPopUp((closed, didWatchVideo, reward) =>
             {
                 CBHAAnalyticsHandler.ReportScreen("MysteryBox");
                 GameAnalyticsSDK.GameAnalytics.NewDesignEvent("AdEvents:TotalImp:Native:UI", 1.0f);
                 GameAnalyticsSDK.GameAnalytics.NewDesignEvent("AdEvents:TotalImpSum", 1.0f);
 
-                if (onFinish && !onVideoWatchComplete)
+                if (closed && !didWatchVideo)
                 {
                     Debug.Log("Video not watched...");
                 }
-                else if (onVideoWatchComplete)
+                else if (didWatchVideo)
                 {
                     Debug.Log("Video watched completely");
                     GiveReward(reward);

@@ -82,11 +82,11 @@ public class PauseLayer : MonoBehaviour {
 		_Instance._PauseButton.interactable = true;
 	}
 
-	void OnApplicationFocus(bool pauseStatus)
+	void OnApplicationFocus(bool hasFocus)
 	{
 		// Skipped while an ad is playing, so the ad taking focus does not open the menu.
 		if(VectorADHandler.IsADPlaying) return;
-		if (!pauseStatus && GameManager.TimeScale == 1 && _GameManager!=null && _GameManager.IsReadyToPlay() && !TutorialModeManager.IsTutorialEnabled())
+		if (!hasFocus && GameManager.TimeScale == 1 && _GameManager!=null && _GameManager.IsReadyToPlay() && !TutorialModeManager.IsTutorialEnabled())
 		{
 			this.PauseGame();
 		}

@@ -205,14 +205,14 @@ public class PaymentMethodExperiment : MonoBehaviour
     /// </summary>
     void HandlePaymentFlow(Action onFinish)
     {
-        ShowPopUp((onSubmit, onClose) => {
-            if (onClose)
+        ShowPopUp((isPlayStore, wasClosed) => {
+            if (wasClosed)
             {
                 onFinish();
                 return;
             }
 
-            if (!onSubmit)
+            if (!isPlayStore)
             {
                 this.RunLater(2, () => 
                 {

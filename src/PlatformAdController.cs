@@ -21,11 +21,11 @@ public class PlatformAdController : MonoBehaviour {
         SpawnableObjectType _SpawnType = SpawnableObjectType.Platform;
         
         _AdUnitId = CBHAGreedyGamesHandler.GetNativeAdUnitFor(_SpawnType);
-        string _NativeAdUnitId = AppConfigUpdater.GetBackendValueFor(_AdUnitId);
+        string backendShowFlag = AppConfigUpdater.GetBackendValueFor(_AdUnitId);
 
         // A missing backend value counts as allowed; any value other than "true" hides this ad
         // unit.
-        bool _CanShowThisAd = _NativeAdUnitId == null || _NativeAdUnitId == "true";
+        bool _CanShowThisAd = backendShowFlag == null || backendShowFlag == "true";
         bool _CanShowNetworkAd = CBHAGreedyGamesHandler.CanShowGreedyAds();
 
         _GG_AdUnit.GetComponent<AdUnit>().Namespace = _AdUnitId;

@@ -41,7 +41,7 @@ public class PlayerController : MonoBehaviour
     public float _EffectorGravityShortCircuitDuration;
     // The duration of invulnerability
     public float _InvulnerabilityDuration;
-    float _invulnerabilityTriggerDuration;
+    float _invulnerabilityTimeRemaining;
     bool _timedInvulnerability;
     bool _toggledInvulnerability;
 
@@ -159,7 +159,7 @@ public class PlayerController : MonoBehaviour
         {
             forceDuration = _InvulnerabilityDuration;
         }
-        _invulnerabilityTriggerDuration += forceDuration;
+        _invulnerabilityTimeRemaining += forceDuration;
     }
 
     public void ToggleInvulnerability(bool toggle)
@@ -180,7 +180,7 @@ public class PlayerController : MonoBehaviour
     {
         _timedInvulnerability = false;
         _toggledInvulnerability = false;
-        _invulnerabilityTriggerDuration = 0.0f;
+        _invulnerabilityTimeRemaining = 0.0f;
         _InvulnerabilityVFX.GetComponent<Invulnerability>().SetInvulnerabilityOff();
     }
 
@@ -433,11 +433,11 @@ public class PlayerController : MonoBehaviour
         // up invulnerability.
         if (_timedInvulnerability)
         {
-            _invulnerabilityTriggerDuration -= GameManager.DeltaTime;
-            if (_invulnerabilityTriggerDuration <= 0.0f)
+            _invulnerabilityTimeRemaining -= GameManager.DeltaTime;
+            if (_invulnerabilityTimeRemaining <= 0.0f)
             {
                 _InvulnerabilityVFX.GetComponent<Invulnerability>().SetInvulnerabilityOff();
-                _invulnerabilityTriggerDuration = 0.0f;
+                _invulnerabilityTimeRemaining = 0.0f;
                 _timedInvulnerability = false;
             }
         }

@@ -892,9 +892,9 @@ public class RankAndMissionsHandler : MonoBehaviour
         }
     }
 
-    private static void SaveMissionState(int status, int word)
+    private static void SaveMissionState(int progress, int word)
     {
-        ZPlayerPrefs.SetInt(PLAYERPREF_MISSION_KEY, status);
+        ZPlayerPrefs.SetInt(PLAYERPREF_MISSION_KEY, progress);
         ZPlayerPrefs.SetInt(PLAYERPREF_MISSION_WORD, word);
         PlayerPrefs.Save();
     }

@@ -76,12 +76,12 @@ namespace PelviVex.Core.UI
 
             _controls.Clear();
 
-            int templateID = transform.childCount;
+            int childIndex = transform.childCount;
 
             // Children are walked last to first, so the list is in reverse sibling order.
-            while (templateID-- > 0)
+            while (childIndex-- > 0)
             {
-                Transform control = transform.GetChild(templateID);
+                Transform control = transform.GetChild(childIndex);
 
                 UIControl item = control.GetComponent<UIControl>();
 

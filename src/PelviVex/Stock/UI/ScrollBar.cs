@@ -21,7 +21,7 @@ namespace PelviVex.Stock.UI {
 
 		private float 			_initPos;
 		private float			_endPos;
-		private float 			_initHeadHeight;
+		private float 			_initHeadScaleY;
 
 		#endregion
 
@@ -36,7 +36,7 @@ namespace PelviVex.Stock.UI {
 				// The head's lowest y is where its bottom meets the track bottom, e.g. track 200,
 				// head 20, start 0 gives -180.
 				_endPos = ( _initPos - GetRectTransform().rect.height ) + _head.rect.height;
-				_initHeadHeight = _head.localScale.y;
+				_initHeadScaleY = _head.localScale.y;
 			}
 		}
 
@@ -48,7 +48,7 @@ namespace PelviVex.Stock.UI {
 			//do scale first
 			Vector3 scale = _head.localScale;
 				// A 0.3 overshoot scales the head to 70 percent, never below _minHeadScale.
-				scale.y = _initHeadHeight * ( 1.0f - Mathf.Abs( remainder ) );
+				scale.y = _initHeadScaleY * ( 1.0f - Mathf.Abs( remainder ) );
 				scale.y = Mathf.Clamp( scale.y, _minHeadScale, 1.0f );
 			_head.localScale = scale;
 
