@@ -137,10 +137,9 @@ public class PauseLayer : MonoBehaviour {
 			GameManager.SetTimeScale(0);
 			_TextPromptController.MakeTextPromptDisappear();
 			_MissionUIHandler.MakeUIDisappear();
-			Color _ScoreText_originalColor = _ScoreText.color;
-			_ScoreText_originalColor = new Color(255,255,255,255);
-			_ScoreText.color = _ScoreText_originalColor;
-			_LaddooText.color = _ScoreText_originalColor;
+			Color pausedTextColor = new Color(255,255,255,255);
+			_ScoreText.color = pausedTextColor;
+			_LaddooText.color = pausedTextColor;
 			_panel.SetActive(true);
 			_GameManager.PauseGame(true);
 

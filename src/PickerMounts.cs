@@ -109,8 +109,7 @@ public class PickerMounts : MonoBehaviour
 				_MountAnimatorForStore.parent = _GO.transform.FindChild("AnimatedPuppet");
 				_MountAnimatorForStore.gameObject.SetActive(true);
 
-				Vector3 _Direction = _MountAnimatorForStore.transform.localPosition;
-				_Direction = new Vector3(0, -60, 0);
+				Vector3 _Direction = new Vector3(0, -60, 0);
 				_MountAnimatorForStore.transform.localPosition = _Direction;
 
 				int _UnlockedUpgradeLevel = MountsHandler.GetUnlockedUpgradeLevel(_MountsHandler._MountConfig[_Index]._Type);
@@ -141,8 +140,7 @@ public class PickerMounts : MonoBehaviour
 						_PowerUp.gameObject.SetActive(true);
 
 						// Any shown power-up lowers the puppet from -60 to -125.
-						Vector3 _PowerUpDirection = _MountAnimatorForStore.transform.localPosition;
-						_PowerUpDirection = new Vector3(0, -125, 0);
+						Vector3 _PowerUpDirection = new Vector3(0, -125, 0);
 						_MountAnimatorForStore.transform.localPosition = _PowerUpDirection;
 					}
 				}

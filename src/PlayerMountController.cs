@@ -102,10 +102,8 @@ public class PlayerMountController : MonoBehaviour {
 
 	void DisableAllUpgrades() {
 		foreach (MountTypeInfo info in _MountTypes) {
-			UpgradeSpriteInfo[] 	info2 	= info._Controller._UpgradeInfo;
-			foreach(UpgradeSpriteInfo _info in info2) {
-				GameObject[] 		temp 	= _info._Holder;
-				foreach(GameObject holder in temp) {
+			foreach(UpgradeSpriteInfo _info in info._Controller._UpgradeInfo) {
+				foreach(GameObject holder in _info._Holder) {
 					holder.SetActive(false);
 				}
 			}

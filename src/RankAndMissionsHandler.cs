@@ -1050,13 +1050,11 @@ public class RankAndMissionsHandler : MonoBehaviour
     {
         if (_instance._Missions[_currentRank - 1]._Reward == UnlockReward.MORE_COINS)
         {
-            Sprite sprite = _instance.GetMoreLaddoosImage();
-            return sprite;
+            return _instance.GetMoreLaddoosImage();
         }
         if (_instance._Missions[_currentRank - 1]._Reward == UnlockReward.MORE_BOOSTER)
         {
-            Sprite sprite = _instance.GetMoreBoostersImage();
-            return sprite;
+            return _instance.GetMoreBoostersImage();
         }
 
         return _instance._Missions[_currentRank - 1]._UnlockedMountAfterCompletion;
@@ -1066,13 +1064,11 @@ public class RankAndMissionsHandler : MonoBehaviour
     {
         if (_instance._Missions[_currentRank]._Reward == UnlockReward.MORE_COINS)
         {
-            Sprite sprite = _instance.GetMoreLaddoosImage();
-            return sprite;
+            return _instance.GetMoreLaddoosImage();
         }
         if (_instance._Missions[_currentRank]._Reward == UnlockReward.MORE_BOOSTER)
         {
-            Sprite sprite = _instance.GetMoreBoostersImage();
-            return sprite;
+            return _instance.GetMoreBoostersImage();
         }
 
         return _instance._Missions[_currentRank]._UnlockedMountAfterCompletion;

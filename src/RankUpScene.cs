@@ -97,8 +97,7 @@ public class RankUpScene : MonoBehaviour {
 
 		foreach(Transform child in _AnimatedPuppet.transform) {
 			GameObject.Destroy(child.gameObject);
-			Vector3 pos = _AnimatedPuppet.transform.localPosition;
-			pos = new Vector3(0f, 0f, 0f); 
+			Vector3 pos = new Vector3(0f, 0f, 0f);
 			_AnimatedPuppet.transform.localPosition = pos;
 		}
 
