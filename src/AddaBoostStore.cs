@@ -189,7 +189,7 @@ public class AddaBoostStore : MonoBehaviour
         _AddaDetails = addaDetails;
         // While a free play for this challenge remains, Play is shown; once they are used up,
         // the replay-by-video button is shown.
-        _shouldFreePlay = MultiplayerModeHandler.CheckIfNumFreePlaysExceededForChallenge(addaDetails.AddaID);
+        _shouldFreePlay = MultiplayerModeHandler.HasFreePlayLeftForChallenge(addaDetails.AddaID);
         if (_shouldFreePlay)
             ShowButton(_BtnPlay);
         else

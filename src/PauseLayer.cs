@@ -82,11 +82,11 @@ public class PauseLayer : MonoBehaviour {
 		_Instance._PauseButton.interactable = true;
 	}
 
-	void OnApplicationFocus(bool pauseStatus)
+	void OnApplicationFocus(bool hasFocus)
 	{
 		// Skipped while an ad is playing, so the ad taking focus does not open the menu.
 		if(VectorADHandler.IsADPlaying) return;
-		if (!pauseStatus && GameManager.TimeScale == 1 && _GameManager!=null && _GameManager.IsReadyToPlay() && !TutorialModeManager.IsTutorialEnabled())
+		if (!hasFocus && GameManager.TimeScale == 1 && _GameManager!=null && _GameManager.IsReadyToPlay() && !TutorialModeManager.IsTutorialEnabled())
 		{
 			this.PauseGame();
 		}
@@ -137,10 +137,9 @@ public class PauseLayer : MonoBehaviour {
 			GameManager.SetTimeScale(0);
 			_TextPromptController.MakeTextPromptDisappear();
 			_MissionUIHandler.MakeUIDisappear();
-			Color _ScoreText_originalColor = _ScoreText.color;
-			_ScoreText_originalColor = new Color(255,255,255,255);
-			_ScoreText.color = _ScoreText_originalColor;
-			_LaddooText.color = _ScoreText_originalColor;
+			Color pausedTextColor = new Color(255,255,255,255);
+			_ScoreText.color = pausedTextColor;
+			_LaddooText.color = pausedTextColor;
 			_panel.SetActive(true);
 			_GameManager.PauseGame(true);
 
