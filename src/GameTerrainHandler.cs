@@ -1271,7 +1271,7 @@ public class GameTerrainHandler : MonoBehaviour, ITerrainMoverHelper
 	public Vector3 _center = new Vector3();
 	private void SetShadowPosition(Vector3 pos)
 	{
-		ShadowMeshCalculationUtil.RebuildTerrainMesh(_terrainSections, _shadowPointOffset, _shadowOffset, _terrainMesh, _shadowMesh, wave, pos);
+		ShadowMeshCalculationUtil.RebuildShadowMesh(_terrainSections, _shadowPointOffset, _shadowOffset, _terrainMesh, _shadowMesh, wave, pos);
 	}
 
 	public Vector3 ViewPosToVirtualShadowPos(Vector3 pos)

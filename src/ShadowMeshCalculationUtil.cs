@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public static class ShadowMeshCalculationUtil
 {
-	public static void RebuildTerrainMesh(int terrainSections, int shadowPointOffset, Vector2 shadowOffset, TerrainMeshGenerator terrainMesh, TerrainMeshGenerator shadowMesh, CatmullRommWave wave, Vector3 pos)
+	public static void RebuildShadowMesh(int terrainSections, int shadowPointOffset, Vector2 shadowOffset, TerrainMeshGenerator terrainMesh, TerrainMeshGenerator shadowMesh, CatmullRommWave wave, Vector3 pos)
 	{
 		float firstX = terrainMesh.GetMeshPoint(0).x;
 		float unitX = (terrainMesh.GetMeshPoint(terrainSections - 1).x - firstX) / (terrainSections - 1);

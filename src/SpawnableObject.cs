@@ -184,8 +184,8 @@ public class SpawnableObject : MonoBehaviour, IMovabaleObject {
         // previous conform's.
         RestoreInitialChildPositions();
         
-        Vector3 firstChildLocalPos = Vector3.zero;
-        Vector3 firstChildLocalUp = Vector3.up;
+        Vector3 lastSnappedChildPos = Vector3.zero;
+        Vector3 lastSnappedChildUp = Vector3.up;
         foreach (Transform child in transform)
         {
             Vector3 childPos = child.position;
@@ -196,12 +196,12 @@ public class SpawnableObject : MonoBehaviour, IMovabaleObject {
             if (_handler.GetTerrainHandler().GetWave().GetPosAndNormal(childPos, out childSnapPos, out childSnapNorm))
             {
 
-                Vector3 newLocPos;
+                Vector3 snappedWorldPos;
                 if (_OrientOnConform)
                 {
                     var newUp = childSnapNorm;
                     child.up = newUp;
-                    firstChildLocalUp = newUp;
+                    lastSnappedChildUp = newUp;
                 }
                 else
                 {
@@ -210,19 +210,19 @@ public class SpawnableObject : MonoBehaviour, IMovabaleObject {
 
                 // Snapped point lifted along the normal by the child's local y. Example: snap (3,
                 // 2), normal (0, 1), local y 0.5 gives (3, 2.5).
-                newLocPos = childSnapPos + childSnapNorm * child.localPosition.y;
-                child.position = newLocPos;
-                firstChildLocalPos = newLocPos;
+                snappedWorldPos = childSnapPos + childSnapNorm * child.localPosition.y;
+                child.position = snappedWorldPos;
+                lastSnappedChildPos = snappedWorldPos;
 
             }
             else
             {
                 // A child off the terrain copies the last snapped child. If the first child
                 // misses, it goes to world zero.
-                child.position = firstChildLocalPos;
+                child.position = lastSnappedChildPos;
                 if (_OrientOnConform)
                 {
-                    child.up = firstChildLocalUp;
+                    child.up = lastSnappedChildUp;
                 }
                 else
                 {

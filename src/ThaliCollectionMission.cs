@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class ThaliCollectionMission : ITutorialMissionHandler
 {
     private TutorialMissionInfo _tutMissionInfo;
-    private int _thalisCollected;
+    private int _thalisRemaining;
     private TutorialModeManager _tutManagerRef;
     private bool _missionActive;
     private ItemCheckPanel _checkPanelRef;
@@ -27,9 +27,8 @@ public class ThaliCollectionMission : ITutorialMissionHandler
         { return; }
 
         _tutMissionInfo = tutMissionInfo;
-        // Holds the number still to collect, not the number collected, so "$C" in the text shows
-        // what remains.
-        _thalisCollected = _tutMissionInfo._Count;
+        // Counts down from the full count, so "$C" in the text shows what remains.
+        _thalisRemaining = _tutMissionInfo._Count;
         SimpleEventManager.RegisterForEvent(GameEvents.Thali_Collected, OnThaliCollected);
         
         _missionActive = true;
@@ -44,7 +43,7 @@ public class ThaliCollectionMission : ITutorialMissionHandler
     {
         if (t != null && t != string.Empty)
         {
-            t = t.Replace("$C", "" + _thalisCollected);
+            t = t.Replace("$C", "" + _thalisRemaining);
         }
         _tutManagerRef.SetTutorialMissionText(t);
     }
@@ -56,7 +55,7 @@ public class ThaliCollectionMission : ITutorialMissionHandler
         if (!_missionActive)
         { return; }
 
-        if (_thalisCollected > 0)
+        if (_thalisRemaining > 0)
         { return; }
 
     }
@@ -67,10 +66,10 @@ public class ThaliCollectionMission : ITutorialMissionHandler
         { return; }
 
         // With _Count 5, the first pickup leaves 4 and ticks item 5 - 4 = 1 on the panel.
-        _thalisCollected--;
-        _checkPanelRef.CheckItem(_tutMissionInfo._Count - _thalisCollected);
+        _thalisRemaining--;
+        _checkPanelRef.CheckItem(_tutMissionInfo._Count - _thalisRemaining);
 
-        if (_thalisCollected > 0)
+        if (_thalisRemaining > 0)
         {  UpdateMissionText(_tutMissionInfo._MissionText);}
         else
         {

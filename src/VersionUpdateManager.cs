@@ -309,9 +309,8 @@ public class VersionUpdateManager :MonoBehaviour {
             return;
         }
 
-		// Despite the name this is milliseconds per day, 86,400,000.
-		int secondsInDay = 24*60*60*1000;
-		int timeToDelay = days * secondsInDay;
+		int millisecondsInDay = 24*60*60*1000;
+		int timeToDelay = days * millisecondsInDay;
 		
 		// Fixed id 4, so a later schedule with the same id can take the place of an earlier one.
 		ScheduleLocalNotification(4, timeToDelay, _UpdateNotificationTitle,_UpdateNotificationBody,_UpdateNotificationTitle, "small_icon", String.Empty, _UpdateNotificationButtonCopy, "version_update", GoogleAnalyticsV4.GAPropertyID());
