@@ -71,7 +71,7 @@ public class RewardPopUpUIHandler : MonoBehaviour {
 		});
 	}
 	
-	void SetUpReward(RewardObject reward, Action onFinish)
+	void SetUpReward(RewardObject reward, Action onMatchFound)
 	{
 		// The first entry matching both type and category wins; duplicates later in the array are
 		// ignored.
@@ -82,7 +82,7 @@ public class RewardPopUpUIHandler : MonoBehaviour {
 				_RewardImage.sprite = _RewardImages[i]._RewardImage;
 				// The callback runs before the description is set, so the text is filled in the
 				// same frame the pop-up activates.
-				onFinish();
+				onMatchFound();
 				// _RewardText is a format string: {0} takes the amount and {1} the reward type,
 				// e.g. "You won {0} {1}!" with 5 gives "You won 5 ...".
 				_RewardDescription.text = string.Format(_RewardText, reward._RewardAmount, reward._Type);

@@ -228,10 +228,10 @@ public class SettingsPanelHandler : MonoBehaviour {
 
     public void HandleFB()
     {
-        _FBHandler.ToggleFBFromUI((bool onFinish) =>
+        _FBHandler.ToggleFBFromUI((bool popUpShown) =>
         {
             // The settings panel closes only when the callback reports true.
-            if(onFinish)
+            if(popUpShown)
             CloseSettingsPopUp();
         });
         CBHAAnalyticsHandler.ReportUIButtonPress("SettingsScreen", "FBLoginButton");

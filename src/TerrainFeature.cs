@@ -74,8 +74,8 @@ public class TerrainFeature : ISerializable, IDeserializationCallback
         _featureName = info.GetString("N");
         _diffLevel = (DifficultyLevel)info.GetInt32("D");
         _startTerrain = info.GetBoolean("S");
-        ncp = info.GetValue("Cs", typeof(IList<SerializableVector3>)) as IList<SerializableVector3>;
-        nphi = info.GetValue("Ps", typeof(IList<SerializablePlaceHolderInfo>)) as IList<SerializablePlaceHolderInfo>;
+        _serializedControlPoints = info.GetValue("Cs", typeof(IList<SerializableVector3>)) as IList<SerializableVector3>;
+        _serializedPlaceHolders = info.GetValue("Ps", typeof(IList<SerializablePlaceHolderInfo>)) as IList<SerializablePlaceHolderInfo>;
     }
 
     public virtual void GetObjectData(SerializationInfo info, StreamingContext ctx) {
@@ -97,19 +97,19 @@ public class TerrainFeature : ISerializable, IDeserializationCallback
     }
 
     // Serialization buffers.  Non-Serializabl
-    private IList<SerializableVector3> ncp;
-    private IList<SerializablePlaceHolderInfo> nphi;
+    private IList<SerializableVector3> _serializedControlPoints;
+    private IList<SerializablePlaceHolderInfo> _serializedPlaceHolders;
 
     /// <summary>
     /// This runs after the whole object graph is restored, so the wrappers are complete here.
     /// </summary>
     public void OnDeserialization(object sender) {
         _controlPoints = new List<Vector3>();
-        foreach (SerializableVector3 scp in ncp) {
+        foreach (SerializableVector3 scp in _serializedControlPoints) {
             _controlPoints.Add(scp.getVector3());
         }
         _placeHolderPoints = new List<PlaceHolderInfo>();
-        foreach (SerializablePlaceHolderInfo sphi in nphi) {
+        foreach (SerializablePlaceHolderInfo sphi in _serializedPlaceHolders) {
             _placeHolderPoints.Add(sphi.getPlaceHolderInfo());
         }
     }

@@ -22,8 +22,8 @@ public class TerrainMeshGenerator : MonoBehaviour {
 	///<summary>Mesh for mesh sprite</summary>
 	private Mesh _mesh;
 
-	///<summary>Mesh collider for mesh sprite</summary>
-	private EdgeCollider2D _meshCollider;
+	///<summary>Edge collider for mesh sprite</summary>
+	private EdgeCollider2D _edgeCollider;
 
 	//Array that holds the all the points for collider
 	private Vector2[] _colliderPath;
@@ -112,7 +112,7 @@ public class TerrainMeshGenerator : MonoBehaviour {
 		//USE TO GENERATE PLANE MESH
 		GeneratePlaneMesh();
 
-		//USE TO GENERATE POLYGON COLLIDER FOR MESH
+		//USE TO GENERATE EDGE COLLIDER FOR MESH
 		if (withCollider)
 		{
 			// GenerateCollider reads _MyVertices, so it must run after GeneratePlaneMesh. Without
@@ -132,7 +132,7 @@ public class TerrainMeshGenerator : MonoBehaviour {
 
 		// The collider is looked up, not added, so an EdgeCollider2D must already be on the
 		// GameObject.
-		_meshCollider = gameObject.GetComponent<EdgeCollider2D>();
+		_edgeCollider = gameObject.GetComponent<EdgeCollider2D>();
 		
 		UpdateCollider();
 	}
@@ -152,8 +152,8 @@ public class TerrainMeshGenerator : MonoBehaviour {
 			// ground surface. The Vector2 conversion drops z.
 			_colliderPath[i] = _MyVertices[ind]; //set value for the collider point
 		}
-		//Assign the path to the mesh collider
-		_meshCollider.points = _colliderPath;
+		//Assign the path to the edge collider
+		_edgeCollider.points = _colliderPath;
 	}
 	
 	/* ************************************************************************************************************************** */

@@ -6,10 +6,10 @@ public class TouchPosition : MonoBehaviour {
 	bool _IsGameOn;
 	
 	//To be sent to analytics
-	int v1;
-	int v2;
-	int v3;
-	int v4;
+	int _touchesQuarter1;
+	int _touchesQuarter2;
+	int _touchesQuarter3;
+	int _touchesQuarter4;
 	
 	public static System.Action GameStarted;
 	public static System.Action GameEnded;
@@ -54,28 +54,28 @@ public class TouchPosition : MonoBehaviour {
     {
 		float screenWidth=Screen.width;
 		// Divides by pixel width, so position must be in pixels; e.g. 300 on a 1000-wide screen
-		// gives 0.3, counted in v2.
-		float TouchPositionPercent=position/screenWidth;
-		// Boundary values fall into the lower strip, so exactly 0.25 counts in v1.
-		if(TouchPositionPercent <= 0.25f) v1++;
-		else if(TouchPositionPercent <= 0.5f) v2++;
-		else if(TouchPositionPercent <= 0.75f) v3++;
-		else v4++;	
+		// gives 0.3, counted in _touchesQuarter2.
+		float touchFraction=position/screenWidth;
+		// Boundary values fall into the lower strip, so exactly 0.25 counts in _touchesQuarter1.
+		if(touchFraction <= 0.25f) _touchesQuarter1++;
+		else if(touchFraction <= 0.5f) _touchesQuarter2++;
+		else if(touchFraction <= 0.75f) _touchesQuarter3++;
+		else _touchesQuarter4++;	
 	}
 
 	void SendAnalyticsEvents()
     {
-		GameAnalytics.NewDesignEvent ("Touch:v1",v1 );
-		GameAnalytics.NewDesignEvent ("Touch:v2",v2 );
-		GameAnalytics.NewDesignEvent ("Touch:v3",v3 );
-		GameAnalytics.NewDesignEvent ("Touch:v4",v4 );
+		GameAnalytics.NewDesignEvent ("Touch:v1",_touchesQuarter1 );
+		GameAnalytics.NewDesignEvent ("Touch:v2",_touchesQuarter2 );
+		GameAnalytics.NewDesignEvent ("Touch:v3",_touchesQuarter3 );
+		GameAnalytics.NewDesignEvent ("Touch:v4",_touchesQuarter4 );
 		// Counts restart after each report, so each event holds only taps since the last send.
 		ResetTouchCounts();
 	}
 
 	void ResetTouchCounts()
 	{
-		v1=v2=v3=v4=0;
+		_touchesQuarter1=_touchesQuarter2=_touchesQuarter3=_touchesQuarter4=0;
 	}
 
 }

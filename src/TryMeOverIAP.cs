@@ -24,7 +24,7 @@ public class TryMeOverIAP : MonoBehaviour
         }
     }
 
-    private PlayableCharacter item;
+    private PlayableCharacter _offeredCharacter;
     public GameObject _PuppetAnimation;
     public Text _Text;
 
@@ -69,7 +69,7 @@ public class TryMeOverIAP : MonoBehaviour
 
     public void OnClickTryMeOverIAPButton()
     {
-        GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Clicked:" + item.ToString().TrimForGA());
+        GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Clicked:" + _offeredCharacter.ToString().TrimForGA());
 
         // A registered click hook decides whether to proceed; the store purchase only starts when
         // the hook calls back, and its bool argument is ignored.
@@ -81,18 +81,18 @@ public class TryMeOverIAP : MonoBehaviour
             {
                 BuyButtonReplacerExperiment._SetSourceScreenForBuyButtonReplacer("TryMeOverIAP");
             }
-            _OnBuyClickedNotification(item, (onFinish) => 
+            _OnBuyClickedNotification(_offeredCharacter, (onFinish) => 
             {
-                _NewStoreManager.PurchasePlayableCharacter(item, delegate(bool success)
+                _NewStoreManager.PurchasePlayableCharacter(_offeredCharacter, delegate(bool success)
                 {
                     if (success)
                     {
                         NewStoreManager.ReportSessB4Switch();
-                        NewStoreManager.SetPlayableCharacterStatus(item, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
-                        FindObjectOfType<CharacterSwitcher>().SelectCharacter((PlayableCharacter)item, true);
+                        NewStoreManager.SetPlayableCharacterStatus(_offeredCharacter, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
+                        FindObjectOfType<CharacterSwitcher>().SelectCharacter((PlayableCharacter)_offeredCharacter, true);
 
                         //GA Business Events Analytics start
-                        GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Purchase:" + item.ToString().TrimForGA());
+                        GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Purchase:" + _offeredCharacter.ToString().TrimForGA());
                         //GA Business Events Analytics end
                     }
 
@@ -109,16 +109,16 @@ public class TryMeOverIAP : MonoBehaviour
 
         // Default path: buy directly, then tag the payment and survey experiments with this
         // screen.
-        _NewStoreManager.PurchasePlayableCharacter(item, delegate(bool success)
+        _NewStoreManager.PurchasePlayableCharacter(_offeredCharacter, delegate(bool success)
         {
             if (success)
             {
                 NewStoreManager.ReportSessB4Switch();
-                NewStoreManager.SetPlayableCharacterStatus(item, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
-                FindObjectOfType<CharacterSwitcher>().SelectCharacter((PlayableCharacter)item, true);
+                NewStoreManager.SetPlayableCharacterStatus(_offeredCharacter, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
+                FindObjectOfType<CharacterSwitcher>().SelectCharacter((PlayableCharacter)_offeredCharacter, true);
 
                 //GA Business Events Analytics start
-                GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Purchase:" + item.ToString().TrimForGA());
+                GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Purchase:" + _offeredCharacter.ToString().TrimForGA());
                 //GA Business Events Analytics end
             }
 
@@ -156,40 +156,40 @@ public class TryMeOverIAP : MonoBehaviour
 
             rand = rand < size ? rand : size - 1;
 
-            item = _PlayableCharacter[rand];
-            GameObject puppetAnimation = Instantiate(_NewStoreManager.GetPuppetAnimationForItem(item)) as GameObject;
+            _offeredCharacter = _PlayableCharacter[rand];
+            GameObject puppetAnimation = Instantiate(_NewStoreManager.GetPuppetAnimationForItem(_offeredCharacter)) as GameObject;
             puppetAnimation.transform.parent = _PuppetAnimation.transform;
             puppetAnimation.transform.localPosition = new Vector3(-10.0f, 20.0f, 0.0f);
             // Fixed placement used for every hero here, unlike the per-item offset tables in
             // TryMeOver.
             puppetAnimation.transform.localScale = 60 * Vector3.one;
             // The price is shown as rupees with the "Rs. " prefix.
-            _Text.text = "Rs. " + _NewStoreManager.GetIAPCostOfItem(item);
+            _Text.text = "Rs. " + _NewStoreManager.GetIAPCostOfItem(_offeredCharacter);
 
 
 
             if (_OnBuyButtonNotificationOn != null)
             {
-                _OnBuyButtonNotificationOn(_BuyButton, item);
+                _OnBuyButtonNotificationOn(_BuyButton, _offeredCharacter);
             }
 
-            GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Shown:" + item.ToString().TrimForGA());
+            GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Shown:" + _offeredCharacter.ToString().TrimForGA());
         }
         else
         {
-            item = _NewStoreManager.GetPlayableCharacterForReward(lastTried);
-            GameObject puppetAnimation = Instantiate(_NewStoreManager.GetPuppetAnimationForItem(item)) as GameObject;
+            _offeredCharacter = _NewStoreManager.GetPlayableCharacterForReward(lastTried);
+            GameObject puppetAnimation = Instantiate(_NewStoreManager.GetPuppetAnimationForItem(_offeredCharacter)) as GameObject;
             puppetAnimation.transform.parent = _PuppetAnimation.transform;
             puppetAnimation.transform.localPosition = new Vector3(-10.0f, 20.0f, 0.0f);
             puppetAnimation.transform.localScale = 60 * Vector3.one;
-            _Text.text = "Rs. " + _NewStoreManager.GetIAPCostOfItem(item);
+            _Text.text = "Rs. " + _NewStoreManager.GetIAPCostOfItem(_offeredCharacter);
 
             if (_OnBuyButtonNotificationOn != null)
             {
-                _OnBuyButtonNotificationOn(_BuyButton, item);
+                _OnBuyButtonNotificationOn(_BuyButton, _offeredCharacter);
             }
 
-            GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Shown:" + item.ToString().TrimForGA());
+            GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Shown:" + _offeredCharacter.ToString().TrimForGA());
         }
     }
 
