@@ -826,7 +826,7 @@ public class StartScreenHandler : MonoBehaviour {
                     {
                         // Status 3 is the same value that Play writes for the character it starts
                         // with.
-                        NewStoreManager.SetPlayableCharacterStatus(character, 3);
+                        NewStoreManager.SetPlayableCharacterStatus(character, PlayableCharacterStatus.SELECTED);
                         UpdateButtons(character);
                     }
 
@@ -841,7 +841,7 @@ public class StartScreenHandler : MonoBehaviour {
                 {
                     if (success)
                     {
-                        NewStoreManager.SetPlayableCharacterStatus(character, 3);
+                        NewStoreManager.SetPlayableCharacterStatus(character, PlayableCharacterStatus.SELECTED);
                         UpdateButtons(character);
                     }
 
@@ -859,7 +859,7 @@ public class StartScreenHandler : MonoBehaviour {
             {
                 if (success)
                 {
-                    NewStoreManager.SetPlayableCharacterStatus(character, 3);
+                    NewStoreManager.SetPlayableCharacterStatus(character, PlayableCharacterStatus.SELECTED);
                     UpdateButtons(character);
                     AnalyticsEvents("BuyLaddoos", _CarouselCharacterHandler._CurrentCharacterInCenter.ToString().TrimForGA(), GetIndexInCarousel(_CarouselCharacterHandler._CurrentCharacterInCenter), RankAndMissionsHandler.GetCurrentRank());
                 }
@@ -908,12 +908,12 @@ public class StartScreenHandler : MonoBehaviour {
     {
         if (TutorialModeManager.IsTutorialEnabled())
         {
-            NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.BARFILA_BHEEM, 3);
+            NewStoreManager.SetPlayableCharacterStatus(PlayableCharacter.BARFILA_BHEEM, PlayableCharacterStatus.SELECTED);
             GameAnalytics.NewDesignEvent("MSCarousel:Tut:PlayButon");
         }
         else if (_Slider.activeSelf)
         {
-            NewStoreManager.SetPlayableCharacterStatus(_CarouselCharacterHandler._CurrentCharacterInCenter, 3);
+            NewStoreManager.SetPlayableCharacterStatus(_CarouselCharacterHandler._CurrentCharacterInCenter, PlayableCharacterStatus.SELECTED);
             _SliderContent.SetActive(false);
             InstantiateDummyCharacters();
             AnalyticsEvents("PlayButton", _CarouselCharacterHandler._CurrentCharacterInCenter.ToString().TrimForGA(), GetIndexInCarousel(_CarouselCharacterHandler._CurrentCharacterInCenter), RankAndMissionsHandler.GetCurrentRank());

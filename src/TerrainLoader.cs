@@ -262,7 +262,7 @@ public class TerrainLoader : ISerializable
         foreach (PlaceHolderInfo phi in placeholders)
         {
             // One matching placeholder is enough. A feature with no placeholders never qualifies.
-            int index = Array.FindIndex(phi._types, x => { if (x == 48 || x == 49) { return true; } return false; });
+            int index = Array.FindIndex(phi._types, x => { if (x == (int)SpawnableObjectType.StartProjectileMode || x == (int)SpawnableObjectType.EndProjectileMode) { return true; } return false; });
             if (index >= 0)
             {
                 hasObstacle = true;
@@ -291,7 +291,7 @@ public class TerrainLoader : ISerializable
 
         foreach (PlaceHolderInfo phi in placeholders)
         {
-            int index = Array.FindIndex(phi._types, x => { if (x == 16 || x == 51) { return true; } return false; });
+            int index = Array.FindIndex(phi._types, x => { if (x == (int)SpawnableObjectType.Word || x == (int)SpawnableObjectType.Float_Word) { return true; } return false; });
             if (index >= 0)
             {
                 hasWordCollectable = true;

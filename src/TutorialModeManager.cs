@@ -76,7 +76,7 @@ public class TutorialModeManager : MonoBehaviour
 			tutVal = PlayerPrefs.GetInt(PLAYERPREF_TUTORIAL_KEY);
 			// A finished tutorial disables itself and nulls _instance. From then on TriggerEvent,
 			// StartTutorial and the play callbacks do nothing.
-			if(tutVal == 2)
+			if(tutVal == (int)TutorialPhaseTypes.COMPLETE)
 			{
 				_instance.DiabaleAllUI();
 				_instance.enabled = false;
@@ -473,7 +473,7 @@ public class TutorialModeManager : MonoBehaviour
 		_GATutWorld = "new_tutorial";
 		_currentTutorialLevel = 1;
 		int val = PlayerPrefs.GetInt(PLAYERPREF_TUTORIAL_KEY);
-		if(val == 1)
+		if(val == (int)TutorialPhaseTypes.RETURNING)
 		{
 			_GATutWorld = "ret_tutorial";
 			_currentTutorialLevel = _ReturningUsersTerrainStart;
@@ -578,7 +578,7 @@ public class TutorialModeManager : MonoBehaviour
 		_instance.enabled = false;
 		_instance = null;
 		HandlePlayerSettings();
-		PlayerPrefs.SetInt(PLAYERPREF_TUTORIAL_KEY, 2);
+		PlayerPrefs.SetInt(PLAYERPREF_TUTORIAL_KEY, (int)TutorialPhaseTypes.COMPLETE);
 		PlayerPrefs.Save();
 		_terrainHandlerRef.ResetDistanceCovered();
 		ScoreManager.GetInstance().ResetDisplay();
@@ -629,7 +629,7 @@ public class TutorialModeManager : MonoBehaviour
 		LaddooController.AddLaddoosToTotal(_laddooCount, "tutorial_"+PlayerPrefs.GetInt(PLAYERPREF_TUTORIAL_KEY));
 		// Rank and mission state are restored only when the key held 1. Other players keep
 		// whatever the tutorial left.
-		if(_returningPlayer == 1)
+		if(_returningPlayer == (int)TutorialPhaseTypes.RETURNING)
 		{
 			RankAndMissionsHandler.HardSetPlayerRank(_rank);
 			RankAndMissionsHandler.HardSetMissionWord(_missionWord);

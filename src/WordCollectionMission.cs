@@ -105,7 +105,7 @@ public class WordCollectionMission : ITutorialMissionHandler {
 
         GameManager.SetGameOverOverrideForTutorial(null);
         _missionActive = false;
-        _tutManagerRef.SetLevelLoopMode(0);
+        _tutManagerRef.SetLevelLoopMode(TutorialModeManager.TutLoopMode.DS_FOREVER);
         _tutManagerRef.EndMission();
 
         GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, _tutManagerRef._GATutWorld, "words");
