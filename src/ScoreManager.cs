@@ -146,7 +146,7 @@ public class ScoreManager : MonoBehaviour
 
 			// Resets to the current value rather than adding _forEvery, so overshoot is dropped. A
 			// jump from 0 to 250 awards once, and the next award is at 350.
-			_initialScore = (int)_scoreInt;
+			_initialScore = _scoreInt;
 		}
 
 		// Labels are rewritten only every fifth frame. Changes in between show at the next

@@ -459,7 +459,7 @@ public class StartScreenHandler : MonoBehaviour {
         if (ind >= 0)
         {
             var go = _CharacterSwitcher._PlayableCharacters[ind]._Animator.gameObject;
-            animation = (GameObject)Instantiate(go, Vector3.zero, Quaternion.identity) as GameObject;
+            animation = (GameObject)Instantiate(go, Vector3.zero, Quaternion.identity);
             duplicatedD14Object.GetComponent<MainScreenScalerAndAnimator>()._Anim = animation.GetComponent<Animator>();
             duplicatedD14Object.GetComponent<CarouselItem>()._RepresentedPlayableCharacter = npc;
             // The old children are cleared before the new animation is attached, so repeated calls

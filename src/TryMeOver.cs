@@ -154,7 +154,7 @@ public class TryMeOver : MonoBehaviour
                         // The hero is marked owned but unselected before SelectCharacter, which
                         // then makes it current.
                         NewStoreManager.SetPlayableCharacterStatus(_PlayableCharacter, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
-                        _CharacterSwitcher.SelectCharacter((PlayableCharacter)_PlayableCharacter, true);
+                        _CharacterSwitcher.SelectCharacter(_PlayableCharacter, true);
 
                         //GA Business Events Analytics start
                         GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Purchase:" + reward.ToString().TrimForGA());

@@ -42,7 +42,7 @@ public class TryMeOverHandler : MonoBehaviour
                     {
                         NewStoreManager.ReportSessB4Switch();
                         NewStoreManager.SetPlayableCharacterStatus(_PlayableCharacter, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
-                        _CharacterSwitcher.SelectCharacter((PlayableCharacter)_PlayableCharacter, true);
+                        _CharacterSwitcher.SelectCharacter(_PlayableCharacter, true);
                     }
                 });
             }

@@ -89,7 +89,7 @@ public class TryMeOverIAP : MonoBehaviour
                     {
                         NewStoreManager.ReportSessB4Switch();
                         NewStoreManager.SetPlayableCharacterStatus(_offeredCharacter, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
-                        FindObjectOfType<CharacterSwitcher>().SelectCharacter((PlayableCharacter)_offeredCharacter, true);
+                        FindObjectOfType<CharacterSwitcher>().SelectCharacter(_offeredCharacter, true);
 
                         //GA Business Events Analytics start
                         GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Purchase:" + _offeredCharacter.ToString().TrimForGA());
@@ -115,7 +115,7 @@ public class TryMeOverIAP : MonoBehaviour
             {
                 NewStoreManager.ReportSessB4Switch();
                 NewStoreManager.SetPlayableCharacterStatus(_offeredCharacter, PlayableCharacterStatus.AVAILABLE_UNSELECTED);
-                FindObjectOfType<CharacterSwitcher>().SelectCharacter((PlayableCharacter)_offeredCharacter, true);
+                FindObjectOfType<CharacterSwitcher>().SelectCharacter(_offeredCharacter, true);
 
                 //GA Business Events Analytics start
                 GameAnalytics.NewDesignEvent("TryMe:TryMeOver:Purchase:" + _offeredCharacter.ToString().TrimForGA());
