@@ -20,7 +20,7 @@ public class SpawnableObject : MonoBehaviour, IMovabaleObject {
     public bool IsPossibleMilestone { get; set; }
 
 
-    public System.Action _OnInitialized; // Subscribed by the Swing Item. Will notify when the object is properlly positioned and oriented on the terrain
+    public System.Action _OnInitialized; // Subscribed by PlatformObject. Will notify when the object is properlly positioned and oriented on the terrain
 
     /// <summary>
     /// Update forces z to this every frame. SetPosition resets it to 5; SetVirtualPosition takes

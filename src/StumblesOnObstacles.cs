@@ -148,7 +148,7 @@ public class StumblesOnObstacles : MonoBehaviour
 		holder.localPosition = Vector3.zero;
 	}
 
-	/** This method is called when you land and keep asking for forward moves multiple times in air. */
+	/** Resets the holder's tilt when the game-over screen shows (GameOverManager.ShowGameOverScreen, through PlayerController.ResetPlayerOrientationAfterFall). */
 	public void RestorePlayerRotationAfterStumble()
 	{
 		if (!_CharacterSwitcherRef.IsPuppetAnimation())

@@ -782,7 +782,7 @@ public class TutorialModeManager : MonoBehaviour
 	}
 
 
-	/// Callback function for Ad done - Functions for handling play after player dies
+	/// Restarts the tutorial after the player dies, once the die popup is tapped.
 	public void StartTutorialAfterPlayerDie()
 	{
 		//Hide the message

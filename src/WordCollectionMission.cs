@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Tutorial mission: the player must pick up a set number of mission-word letters, and the count
-/// the game spawned must match the count the player took.
+/// RankAndMissionsHandler accepted must match the count the player took.
 /// </summary>
 public class WordCollectionMission : ITutorialMissionHandler {
     TutorialMissionInfo _tutMissionInfo;
@@ -72,7 +72,7 @@ public class WordCollectionMission : ITutorialMissionHandler {
     }
 
     /// <summary>
-    /// Counts letters the game spawned, which can run ahead of what the player picked up.
+    /// Counts letters RankAndMissionsHandler accepted as the word's next letter.
     /// </summary>
     void OnLetterCollected() {
         _lettersCollected++;
@@ -90,7 +90,7 @@ public class WordCollectionMission : ITutorialMissionHandler {
     }
 
     /// <summary>
-    /// Completes only when every spawned letter was collected and the word handler reports the
+    /// Completes only when every accepted letter was collected and the word handler reports the
     /// mission achieved; otherwise the tutorial keeps running.
     /// </summary>
     void OnMissionComplete() {
