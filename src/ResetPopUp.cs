@@ -99,9 +99,7 @@ public class ResetPopUp : MonoBehaviour {
 		int _UserRank = ZPlayerPrefs.GetInt(PLAYERPREF_RANK_KEY) + 1;
 
 		// A stored rank of 3 gives 500 × 4 = 2000 coins.
-		int _RewardAmount = _BaseAmount * _UserRank;
-
-		this._RewardAmount = _RewardAmount;
+		_RewardAmount = _BaseAmount * _UserRank;
 	}
 
 	private void GiveReward() {

@@ -77,8 +77,7 @@ public class SoundManager : MonoBehaviour {
 	{
 		if(state)
 		{
-			int i = 1;
-			ZPlayerPrefs.SetInt(PLAYER_SETTINGS_MUSIC, i);
+			ZPlayerPrefs.SetInt(PLAYER_SETTINGS_MUSIC, 1);
 			PlayerPrefs.Save();
 
 			_CachedMusicState = state;
@@ -86,8 +85,7 @@ public class SoundManager : MonoBehaviour {
 		}
 		else
 		{
-			int i = 0;
-			ZPlayerPrefs.SetInt (PLAYER_SETTINGS_MUSIC, i);
+			ZPlayerPrefs.SetInt (PLAYER_SETTINGS_MUSIC, 0);
 			PlayerPrefs.Save();
 
 			_CachedMusicState = state;

@@ -129,14 +129,12 @@ public class TextPromptController : MonoBehaviour
 
     public void SetFallTextPrompt()
     {
-        string _Text = _TextPromptHolder.GetRandomText(TextMessageType.FallenAlive);
-        SetTextPrompt(_Text);
+        SetTextPrompt(_TextPromptHolder.GetRandomText(TextMessageType.FallenAlive));
     }
 
     public void SetReviveText()
     {
-        string _Text = _TextPromptHolder.GetRandomText(TextMessageType.ReviveScreen);
-        SetGOText(_Text);
+        SetGOText(_TextPromptHolder.GetRandomText(TextMessageType.ReviveScreen));
     }
 
     public void ResetDeadText()
