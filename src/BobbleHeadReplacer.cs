@@ -68,6 +68,8 @@ public class BobbleHeadReplacer : MonoBehaviour
             MainBobbleScript mainBobbleScript = GetMainBobbleScriptRef();
             if (mainBobbleScript != null)
             {
+                Vector3 tempScalingVector = transform.localScale;
+                transform.localScale = tempScalingVector;
             }
         }
     }
