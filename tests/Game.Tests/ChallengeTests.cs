@@ -57,6 +57,15 @@ public class ChallengeTests : ServerScene
         RunUntil(() => Active("AddaInfoScreen") && TextOf("AddaPlayerPanel0/Name").Length > 0);
     }
 
+    // RAVI has played the running challenge with this score; MEERA's adda screen shows it.
+    void RaviHasPlayed(long score)
+    {
+        Adda().Participants[_ravi]["score"] = score;
+        Adda().Participants[_ravi]["last_challenge_iid_played"] = Adda().ChallengeIid;
+        Adda().ParticipantVersions[_ravi]++;
+        EnterAdda();
+    }
+
     // MEERA taps RAVI's row and picks a poke of the store: the first is the fog for 30 notes
     // (or a video), the third the pitchkaari for 40.
     static void PokeRavi(int panelNum = 1)
@@ -151,10 +160,7 @@ public class ChallengeTests : ServerScene
     public void TheLaddoosCollectedAreTheScoreTheServerAndTheLeaderboardGetAndABetterOneLeads()
     {
         TwoPlayers();
-        Adda().Participants[_ravi]["score"] = 3L;
-        Adda().Participants[_ravi]["last_challenge_iid_played"] = Adda().ChallengeIid;
-        Adda().ParticipantVersions[_ravi]++;
-        EnterAdda();
+        RaviHasPlayed(3L);
         Assert.Equal("RAVI", TextOf("AddaPlayerPanel0/Name"));
         PlayChallenge();
         RunUntil(() => LaddooController.GetLaddoosCollected() > 3, 20f);
@@ -297,10 +303,7 @@ public class ChallengeTests : ServerScene
     public void AFallInAChallengeRunFlickersAndTheRunGoesOnToItsEnd()
     {
         TwoPlayers();
-        Adda().Participants[_ravi]["score"] = 1000L;
-        Adda().Participants[_ravi]["last_challenge_iid_played"] = Adda().ChallengeIid;
-        Adda().ParticipantVersions[_ravi]++;
-        EnterAdda();
+        RaviHasPlayed(1000L);
         int laddoos = LaddooController.GetTotalLaddoos();
         PlayChallenge();
         RunUntil(() => PlayerUtil.ThePlayerController().HasPlayerStumbledOrFallen(), 20f);
