@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 public class DailyRewardsHandler : MonoBehaviour {
@@ -506,9 +507,8 @@ public class DailyRewardsHandler : MonoBehaviour {
 			// whether the index is advanced; on the very first show the index stays -1 and nothing
 			// is granted.
 			SetFirstTimeComplete();
-			// The unlock time is stored as local DateTime text and parsed back with
-			// DateTime.Parse, so a change of device culture or clock between save and load can
-			// shift or break the day count.
+			// The unlock time is stored as local DateTime text in the invariant culture, so a
+			// change of the device clock between save and load can shift the day count.
 			SetLastUnlockedTime();
 
 
@@ -840,7 +840,7 @@ public class DailyRewardsHandler : MonoBehaviour {
 
 	private void SetLastUnlockedTime()
 	{
-		ZPlayerPrefs.SetString(_DR_KEY_LAST_UNLOCKED_TIME, System.DateTime.Now.ToString());
+		ZPlayerPrefs.SetString(_DR_KEY_LAST_UNLOCKED_TIME, System.DateTime.Now.ToString(CultureInfo.InvariantCulture));
 		PlayerPrefs.Save ();
 	}
 
@@ -877,7 +877,7 @@ public class DailyRewardsHandler : MonoBehaviour {
 		{
 			string lastUnlockedTime = ZPlayerPrefs.GetString(_DR_KEY_LAST_UNLOCKED_TIME);
 			
-			DateTime parsedTime = System.DateTime.Parse(lastUnlockedTime);
+			DateTime parsedTime = System.DateTime.Parse(lastUnlockedTime, CultureInfo.InvariantCulture);
 
 			// Days counts whole elapsed 24-hour spans, not calendar dates: an unlock at 23:00 only
 			// counts as a new day at 23:00 the next evening.
@@ -926,7 +926,7 @@ public class DailyRewardsHandler : MonoBehaviour {
 		if ( ZPlayerPrefs.HasKey (_DR_KEY_LAST_UNLOCKED_TIME ))
 		{
 			string lastUnlockedTime = ZPlayerPrefs.GetString(_DR_KEY_LAST_UNLOCKED_TIME);
-			DateTime parsedTime = System.DateTime.Parse(lastUnlockedTime);
+			DateTime parsedTime = System.DateTime.Parse(lastUnlockedTime, CultureInfo.InvariantCulture);
 			int secondsSince = (int)System.DateTime.Now.Subtract(parsedTime).TotalSeconds;
 
 			// Counts down from 24 hours after the stored unlock time and goes negative once that

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using BestHTTP;
 using System.Text;
@@ -114,10 +115,9 @@ public class PaymentsExperimentController: MonoBehaviour
         {
             //check if experiment duration is over or not
             string dateStr = PlayerPrefs.GetString(_EXPERIMENT1_END_DATE_KEY);
-            // End date was written with DateTime.ToString() under the current culture; parsing
-            // uses the current culture too, so a culture change between runs can make the parse
-            // throw.
-            DateTime endDate = DateTime.Parse(dateStr);
+            // End date is written and parsed in the invariant culture, so a change of device
+            // culture between runs reads the same date.
+            DateTime endDate = DateTime.Parse(dateStr, CultureInfo.InvariantCulture);
 
             // Local clock time is compared, so changing the device clock can end or extend an
             // experiment.
@@ -137,7 +137,7 @@ public class PaymentsExperimentController: MonoBehaviour
         {
             //check if experiment duration is over or not
             string dateStr = PlayerPrefs.GetString(_EXPERIMENT2_END_DATE_KEY);
-            DateTime endDate = DateTime.Parse(dateStr);
+            DateTime endDate = DateTime.Parse(dateStr, CultureInfo.InvariantCulture);
 
             if(DateTime.Now.CompareTo(endDate) > 0) //if current date is ahead of end date
             {
@@ -155,7 +155,7 @@ public class PaymentsExperimentController: MonoBehaviour
         {
             //check if experiment duration is over or not
             string dateStr = PlayerPrefs.GetString(_EXPERIMENT3_END_DATE_KEY);
-            DateTime endDate = DateTime.Parse(dateStr);
+            DateTime endDate = DateTime.Parse(dateStr, CultureInfo.InvariantCulture);
 
             if(DateTime.Now.CompareTo(endDate) > 0) //if current date is ahead of end date
             {
@@ -173,7 +173,7 @@ public class PaymentsExperimentController: MonoBehaviour
         {
             //check if experiment duration is over or not
             string dateStr = PlayerPrefs.GetString(_EXPERIMENT4_END_DATE_KEY);
-            DateTime endDate = DateTime.Parse(dateStr);
+            DateTime endDate = DateTime.Parse(dateStr, CultureInfo.InvariantCulture);
 
             if(DateTime.Now.CompareTo(endDate) > 0) //if current date is ahead of end date
             {
@@ -192,7 +192,7 @@ public class PaymentsExperimentController: MonoBehaviour
         {
             //check if experiment duration is over or not
             string dateStr = PlayerPrefs.GetString(_EXPERIMENT5_END_DATE_KEY);
-            DateTime endDate = DateTime.Parse(dateStr);
+            DateTime endDate = DateTime.Parse(dateStr, CultureInfo.InvariantCulture);
 
             if(DateTime.Now.CompareTo(endDate) > 0) //if current date is ahead of end date
             {
@@ -231,7 +231,7 @@ public class PaymentsExperimentController: MonoBehaviour
 
                     // Stored state 1 and end date are saved together by this Save, so a relaunch
                     // resumes via HandleExperimentStates.
-                    PlayerPrefs.SetString(_EXPERIMENT1_END_DATE_KEY, endDate.ToString());
+                    PlayerPrefs.SetString(_EXPERIMENT1_END_DATE_KEY, endDate.ToString(CultureInfo.InvariantCulture));
                     PlayerPrefs.Save();
                 }
 
@@ -247,7 +247,7 @@ public class PaymentsExperimentController: MonoBehaviour
                     DateTime currentDate = DateTime.Now;
                     DateTime endDate     = currentDate.AddDays(daysRunFor);
 
-                    PlayerPrefs.SetString(_EXPERIMENT2_END_DATE_KEY, endDate.ToString());
+                    PlayerPrefs.SetString(_EXPERIMENT2_END_DATE_KEY, endDate.ToString(CultureInfo.InvariantCulture));
                     PlayerPrefs.Save();
                 }
                 
@@ -263,7 +263,7 @@ public class PaymentsExperimentController: MonoBehaviour
                     DateTime currentDate = DateTime.Now;
                     DateTime endDate     = currentDate.AddDays(daysRunFor);
 
-                    PlayerPrefs.SetString(_EXPERIMENT3_END_DATE_KEY, endDate.ToString());
+                    PlayerPrefs.SetString(_EXPERIMENT3_END_DATE_KEY, endDate.ToString(CultureInfo.InvariantCulture));
                     PlayerPrefs.Save();
                 }
 
@@ -281,7 +281,7 @@ public class PaymentsExperimentController: MonoBehaviour
                     DateTime currentDate = DateTime.Now;
                     DateTime endDate     = currentDate.AddDays(daysRunFor);
 
-                    PlayerPrefs.SetString(_EXPERIMENT4_END_DATE_KEY, endDate.ToString());
+                    PlayerPrefs.SetString(_EXPERIMENT4_END_DATE_KEY, endDate.ToString(CultureInfo.InvariantCulture));
                     PlayerPrefs.Save();
                 }
                 break;
@@ -296,7 +296,7 @@ public class PaymentsExperimentController: MonoBehaviour
                     DateTime currentDate = DateTime.Now;
                     DateTime endDate     = currentDate.AddDays(daysRunFor);
 
-                    PlayerPrefs.SetString(_EXPERIMENT5_END_DATE_KEY, endDate.ToString());
+                    PlayerPrefs.SetString(_EXPERIMENT5_END_DATE_KEY, endDate.ToString(CultureInfo.InvariantCulture));
                     PlayerPrefs.Save();
                 }
                 break;

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 
 using BestHTTP;
 
@@ -223,9 +224,9 @@ public class VersionUpdateManager :MonoBehaviour {
         if(ZPlayerPrefs.HasKey(_VERSION_NUM_DAYS_TO_NAG_KEY))
         {
             string dateString = ZPlayerPrefs.GetString(_VERSION_LAST_INFO_DATE_KEY);
-            // Parsed with the current culture, matching the ToShortDateString format written in
-            // SetNumberOfDaysToNag; a culture change between runs can make this fail.
-            DateTime lastInfoDate = DateTime.Parse(dateString);
+            // Parsed in the invariant culture, as SetNumberOfDaysToNag writes it, so a culture
+            // change between runs reads the same date.
+            DateTime lastInfoDate = DateTime.Parse(dateString, CultureInfo.InvariantCulture);
             // Whole days since the last stored info date; zero on the same day.
             int days = (DateTime.Today - lastInfoDate).Days;      
             int numDaysToNag = ZPlayerPrefs.GetInt(_VERSION_NUM_DAYS_TO_NAG_KEY);      
@@ -253,7 +254,7 @@ public class VersionUpdateManager :MonoBehaviour {
     {
         ZPlayerPrefs.SetInt(_VERSION_NUM_DAYS_TO_NAG_KEY, numDays);
         // Each call restarts the reminder period from today.
-        ZPlayerPrefs.SetString(_VERSION_LAST_INFO_DATE_KEY, DateTime.Today.ToShortDateString());
+        ZPlayerPrefs.SetString(_VERSION_LAST_INFO_DATE_KEY, DateTime.Today.ToString("d", CultureInfo.InvariantCulture));
 
         ScheduleNotification(numDays);
     }

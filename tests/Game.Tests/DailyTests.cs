@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Game.SimpleEventSystem;
 using UnityEngine;
@@ -60,7 +61,7 @@ public class DailyTests : Scene, IDisposable
         ZPlayerPrefs.SetInt("DR_KEY_SHOWD0", 1);
         ZPlayerPrefs.SetInt("DR_KEY_REWARD_UNLOCKED", unlocked);
         ZPlayerPrefs.SetInt("DR_KEY_REWARD_CLAIMED", unlocked);
-        ZPlayerPrefs.SetString("DR_KEY_LAST_UNLOCKED_TIME", DateTime.Now.AddDays(-days).AddMinutes(-1).ToString());
+        ZPlayerPrefs.SetString("DR_KEY_LAST_UNLOCKED_TIME", DateTime.Now.AddDays(-days).AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
     }
 
     static void Tap()
