@@ -3,6 +3,7 @@ using BestHTTP.JSON;
 using PelviVex.Core.Chakravyuh;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -191,8 +192,8 @@ public class AppConfigManager : MonoBehaviour
 		{
 			// Both keys are written together in the sync callback, so the presence of the server
 			// key is taken to imply the client key.
-			_LastSyncedServerTime = DateTime.Parse (PlayerPrefs.GetString (LAST_SYNC_SERVER_TIME_KEY));
-			_LastSyncedClientTime = DateTime.Parse (PlayerPrefs.GetString (LAST_SYNC_CLIENT_TIME_KEY));
+			_LastSyncedServerTime = DateTime.Parse (PlayerPrefs.GetString (LAST_SYNC_SERVER_TIME_KEY), CultureInfo.InvariantCulture);
+			_LastSyncedClientTime = DateTime.Parse (PlayerPrefs.GetString (LAST_SYNC_CLIENT_TIME_KEY), CultureInfo.InvariantCulture);
 		} 
 		else 
 		{
@@ -226,11 +227,10 @@ public class AppConfigManager : MonoBehaviour
 					_LastSyncedServerTime = sTS;
 					_LastSyncedClientTime = DateTime.UtcNow;
 
-					// DateTime.ToString uses the current culture and Awake parses with
-					// DateTime.Parse; a culture change between runs can make the stored value fail
-					// to parse and throw in Awake.
-					PlayerPrefs.SetString(LAST_SYNC_SERVER_TIME_KEY, _LastSyncedServerTime.ToString()); 
-					PlayerPrefs.SetString(LAST_SYNC_CLIENT_TIME_KEY, _LastSyncedClientTime.ToString()); 
+					// Written in the invariant culture, as Awake parses it, so a culture change
+					// between runs reads the same time.
+					PlayerPrefs.SetString(LAST_SYNC_SERVER_TIME_KEY, _LastSyncedServerTime.ToString(CultureInfo.InvariantCulture)); 
+					PlayerPrefs.SetString(LAST_SYNC_CLIENT_TIME_KEY, _LastSyncedClientTime.ToString(CultureInfo.InvariantCulture)); 
 					PlayerPrefs.Save();
 
 					// Only the tutorial and drCharacters sections are applied live; every other
@@ -251,6 +251,11 @@ public class AppConfigManager : MonoBehaviour
 		string appConfigJson = string.Empty;
 		bool result = false;
 		var filePath = Application.persistentDataPath + "/persisted-app-config.json";
+		// The bundled config is applied before the persisted one, so any key the downloaded config
+		// holds overwrites the bundled value; list-type sections such as boot prompts are appended,
+		// not replaced.
+		string bundledConfigJson = Resources.Load<TextAsset> ("persisted-app-config").ToString ();
+		TryPopulatingValues (bundledConfigJson);
 		if(File.Exists(filePath))
 		{
 			appConfigJson = File.ReadAllText(filePath);
@@ -260,14 +265,9 @@ public class AppConfigManager : MonoBehaviour
 			result = TryPopulatingValues(appConfigJson);
 		}
 
-		// The bundled config is always applied after the persisted one, so any key it holds
-		// overwrites the downloaded value; list-type sections such as boot prompts are appended,
-		// not replaced.
-		appConfigJson= Resources.Load<TextAsset> ("persisted-app-config").ToString ();
-		TryPopulatingValues (appConfigJson);
 		// result is overwritten here, so the error log below reflects only the bundled boot-prompt
 		// parse, not the persisted file's parse.
-		result = TryPopulatingValuesForBootPrompts (appConfigJson);
+		result = TryPopulatingValuesForBootPrompts (bundledConfigJson);
 
 		if (!result)
 		{

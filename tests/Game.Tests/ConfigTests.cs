@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -59,7 +60,7 @@ public class ConfigTests : Scene, IDisposable
     public void TheDownloadedConfigIsPersistedAndInForceAfterTheNextStart()
     {
         GameServer server = Serve();
-        server.AppConfig["laddooRevive"] = new Dictionary<string, object> { { "1", 7 } };
+        server.AppConfig["laddooRevive"] = new Dictionary<string, object> { { "1", 7 }, { "5", 9 } };
         server.AppConfig["tutorial"] = new Dictionary<string, object> { { "showSkipSPTutorialButton", true } };
         StartGame();
         Wait(5f, () => File.Exists(DataFile("persisted-app-config.json")));
@@ -70,6 +71,7 @@ public class ConfigTests : Scene, IDisposable
         Restart();
         StartGame();
         Assert.Equal(7, AppConfigManager.LaddooReviveAmount[1]);
+        Assert.Equal(9, AppConfigManager.LaddooReviveAmount[5]);
         Assert.Equal(20, AppConfigManager.LaddooReviveAmount[0]);
     }
 
@@ -111,12 +113,22 @@ public class ConfigTests : Scene, IDisposable
         Assert.Equal(1, PlayerPrefs.GetInt(Experiment2State));
         Assert.Equal(0, PlayerPrefs.GetInt(Experiment3State));
 
+        // The next start is on a device whose culture changed since the end date was saved.
         server.Experiments.Clear();
-        Restart();
-        StartGame();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Restart();
+            StartGame();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.True(Survey.activeSelf);
 
-        PlayerPrefs.SetString("ExperimentsControlleR_Experiment2EndDate", DateTime.Now.AddMinutes(-1).ToString());
+        PlayerPrefs.SetString("ExperimentsControlleR_Experiment2EndDate", DateTime.Now.AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
         Restart();
         StartGame();
         Assert.False(Survey.activeSelf);
