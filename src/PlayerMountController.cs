@@ -67,6 +67,7 @@ public class PlayerMountController : MonoBehaviour {
 			// holder.
 			RemoveUpgrades(null);
 			RestoreTrailPositions();
+			RestorePivotPositions();
 			GetCharacterSwitcher().ToggleCharacterVisibility(true);
 			DisableMountSprites();
 

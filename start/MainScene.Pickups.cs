@@ -260,6 +260,9 @@ public static partial class MainScene
             MountReferenceController controller = rig.AddComponent<MountReferenceController>();
             controller._MountPuppetAnimator = Make("Puppet", rig).AddComponent<Animator>();
             controller._SaddleSprite = Make("Saddle", rig).AddComponent<SpriteRenderer>();
+            // The mounted player sits up on the saddle.
+            controller._PivotPoint = Make("Pivot", rig).transform;
+            controller._PivotPoint.localPosition = new Vector3(0, 4, 0);
             controller._UpgradeInfo = PickupMountUpgrades.Select(upgrade => new UpgradeSpriteInfo { _Type = upgrade, _Holder = new[] { Make(upgrade + "Holder", rig) } }).ToArray();
             rig.SetActive(false);
             return new MountTypeInfo { _Type = type, _Controller = controller };

@@ -169,6 +169,23 @@ public class PickupsTests : Scene
     }
 
     [Fact]
+    public void ARunLeftHomeOnAMountSeatsThePlayerBackOnTheGroundForTheNext()
+    {
+        Play();
+        Transform pivot = Rider._playerPivot.transform;
+        Vector3 seat = pivot.localPosition;
+        RunUntil(() => Rider.IsOnMount, 60);
+        Assert.NotEqual(seat, pivot.localPosition);
+
+        Click("PauseButton");
+        Click("PauseHomeButton");
+        Click("PlayButton");
+        RunFor(1f);
+        Assert.False(Rider.IsOnMount);
+        Assert.Equal(seat, pivot.localPosition);
+    }
+
+    [Fact]
     public void ABackflipLandingBoostsTheSpeedForTheBoostsTimeAndAddsToTheScore()
     {
         Play();
