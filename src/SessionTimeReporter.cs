@@ -30,18 +30,18 @@ public class SessionTimeReporter : MonoBehaviour
 	}
 	
     /// <summary>
-    /// Focus gained records a timestamp and focus lost adds the time since that timestamp to the
-    /// start, so the session is shifted by the span between the two events.
+    /// Focus lost records a timestamp and focus gained adds the time since that timestamp to the
+    /// start, so the session is shifted by the span spent out of focus.
     /// </summary>
     void OnApplicationFocus(bool status)
     {
         if(status)
         {
-            StopTimerForAppFocus();
+            RestartTimerForAppFocus();
         }
         else
         {
-            RestartTimerForAppFocus();
+            StopTimerForAppFocus();
         }
     }
 
