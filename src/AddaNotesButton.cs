@@ -42,12 +42,19 @@ public class AddaNotesButton : MonoBehaviour
 
 		});
 
-		// Any NotesValueChanged event animates toward the stored note count, so gains count up and
-		// losses jump straight to the new value.
-		SimpleEventManager.RegisterForEvent(GameEvents.NotesValueChanged, delegate ()
-		{
-			SetNotes(MultiplayerModeHandler.GetNumberOfNotes(), true);
-		});
+		SimpleEventManager.RegisterForEvent(GameEvents.NotesValueChanged, OnNotesValueChanged);
+	}
+
+	void OnDestroy()
+	{
+		SimpleEventManager.DeRegisterForEvent(GameEvents.NotesValueChanged, (Action)OnNotesValueChanged);
+	}
+
+	// Any NotesValueChanged event animates toward the stored note count, so gains count up and
+	// losses jump straight to the new value.
+	void OnNotesValueChanged()
+	{
+		SetNotes(MultiplayerModeHandler.GetNumberOfNotes(), true);
 	}
 
 	void OnEnable()
