@@ -55,15 +55,24 @@ public class CameraPermissionController : MonoBehaviour
 
     void Start()
     {
-        BackButtonHandler.forNoPermissionPopUp += delegate
-        {
-            _NoPermissionPopupCloseButton.onClick.Invoke();
-        };
+        BackButtonHandler.forNoPermissionPopUp += CloseNoPermissionPopup;
+        BackButtonHandler.forNoPermissionPopUp += CloseExplanationPopup;
+    }
 
-        BackButtonHandler.forNoPermissionPopUp += delegate
-        {
-            _ExplanationPopupCloseButton.onClick.Invoke();
-        };
+    void OnDestroy()
+    {
+        BackButtonHandler.forNoPermissionPopUp -= CloseNoPermissionPopup;
+        BackButtonHandler.forNoPermissionPopUp -= CloseExplanationPopup;
+    }
+
+    void CloseNoPermissionPopup()
+    {
+        _NoPermissionPopupCloseButton.onClick.Invoke();
+    }
+
+    void CloseExplanationPopup()
+    {
+        _ExplanationPopupCloseButton.onClick.Invoke();
     }
 
     private void ShowExplanationPopup(System.Action<bool> onComplete)

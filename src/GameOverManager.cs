@@ -193,7 +193,7 @@ public class GameOverManager : MonoBehaviour
         this._TextPrompts = UnityEngine.Object.FindObjectOfType<TextPrompts>();
         this._CoinBank = UnityEngine.Object.FindObjectOfType<CoinBank>();
         this._BoostBank = UnityEngine.Object.FindObjectOfType<Boostbank>();
-        BackButtonHandler.forGameOverScreen += delegate
+        BackButtonHandler.forGameOverScreen = delegate
         {
             this.ShowHome();
         };

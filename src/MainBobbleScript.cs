@@ -83,9 +83,9 @@ public class MainBobbleScript : MonoBehaviour {
         _SelfieHelper = _TakeSelfie.GetComponent<SelfieHelper>();
         _GalleryHelper = _ChooseFromGallery.GetComponent<GalleryHelper>();
 
-        // These handlers are subscribed with lambdas and never removed. Each Awake adds another
-        // copy, and each copy keeps this instance alive.
-        BackButtonHandler.forBobbleDosAndDontsScreen += () =>
+        // These handlers are assigned, not added, so a reloaded scene's Awake replaces the copies
+        // of the instance it destroyed.
+        BackButtonHandler.forBobbleDosAndDontsScreen = () =>
         {
             _DosAndDontsScreen.SetActive(false);
             BackButtonHandler.IsBobbleDosAndDontsScreenActive = false;
@@ -99,7 +99,7 @@ public class MainBobbleScript : MonoBehaviour {
             CBHAAnalyticsHandler.ReportUIButtonPress("Bobble:DosAndDonts", "BackButton");
         };
 
-        BackButtonHandler.forBobbleFromSelfieScreen += () =>
+        BackButtonHandler.forBobbleFromSelfieScreen = () =>
         {
             _TakeSelfie.SetActive(false);
             Screen.orientation = ScreenOrientation.AutoRotation;
@@ -109,7 +109,7 @@ public class MainBobbleScript : MonoBehaviour {
             CBHAAnalyticsHandler.ReportUIButtonPress("Bobble:TakeSelfie", "BackButton");
         };
 
-        BackButtonHandler.forBobbleFromGalleryScreen += () =>
+        BackButtonHandler.forBobbleFromGalleryScreen = () =>
         {
             _ChooseFromGallery.SetActive(false);
             Screen.orientation = ScreenOrientation.AutoRotation;
@@ -118,19 +118,19 @@ public class MainBobbleScript : MonoBehaviour {
             CBHAAnalyticsHandler.ReportUIButtonPress("Bobble:Gallery", "BackButton");
         };
 
-        BackButtonHandler.forBobblifyingScreen += () =>
+        BackButtonHandler.forBobblifyingScreen = () =>
         {
             CBHAAnalyticsHandler.ReportUIButtonPress("Bobble:Bobblifying", "BackButton");
         };
 
-        BackButtonHandler.forBobbleTryAgainScreen += () =>
+        BackButtonHandler.forBobbleTryAgainScreen = () =>
         {
             TryAgain();
 
             CBHAAnalyticsHandler.ReportUIButtonPress("Bobble:TryAgain", "BackButton");
         };
 
-        BackButtonHandler.forBobbleTheEndScreen += () =>
+        BackButtonHandler.forBobbleTheEndScreen = () =>
         {
             _TheEnd.SetActive(false);
             BackButtonHandler.IsBobbleTheEndScreenActive = false;
@@ -145,8 +145,8 @@ public class MainBobbleScript : MonoBehaviour {
         };
 
         // Removing each handler before adding it keeps this subscription to a single copy if Awake
-        // runs again. Both close handlers run on the same back-button event, since the two popups
-        // share the IsNoPermissionPopUpActive flag.
+        // runs again, and OnDestroy removes them. Both close handlers run on the same back-button
+        // event, since the two popups share the IsNoPermissionPopUpActive flag.
         BackButtonHandler.forNoPermissionPopUp -= CloseNoPermissionPopUp;
         BackButtonHandler.forNoPermissionPopUp += CloseNoPermissionPopUp;
         BackButtonHandler.forNoPermissionPopUp -= CloseExplanationPopUp;
@@ -175,6 +175,12 @@ public class MainBobbleScript : MonoBehaviour {
             GameAnalyticsSDK.GameAnalytics.NewDesignEvent("BobbleAnalytics:OnClick");
             CBHAAnalyticsHandler.ReportUIButtonPress("Bobble:Gallery", "Click");
         };
+    }
+
+    void OnDestroy()
+    {
+        BackButtonHandler.forNoPermissionPopUp -= CloseNoPermissionPopUp;
+        BackButtonHandler.forNoPermissionPopUp -= CloseExplanationPopUp;
     }
     
     public void BackButtonPessed()

@@ -59,8 +59,8 @@ public class PauseLayer : MonoBehaviour {
 		_CountDownLayer.SetActive(false);
 		// Back on the pause screen resumes. On the game screen it pauses, except in the tutorial
 		// or while the countdown is running.
-		BackButtonHandler.forPauseScreen += ()=> { PerformResume();};
-		BackButtonHandler.forGameScreen += ()=> {
+		BackButtonHandler.forPauseScreen = ()=> { PerformResume();};
+		BackButtonHandler.forGameScreen = ()=> {
 			if(!TutorialModeManager.IsTutorialEnabled() && !_CountDownLayer.activeSelf)
 				PauseGame();
 		};
