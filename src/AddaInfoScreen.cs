@@ -61,6 +61,7 @@ public class AddaInfoScreen : MonoBehaviour
     private bool _isPlayButtonActive;
     private string _isPlayButtonDisabledReason;
     private float _lastTimeShown;
+    private Coroutine _countDownRoutine;
 
     public void OnBackButtonClicked()
     {
@@ -1458,10 +1459,14 @@ public class AddaInfoScreen : MonoBehaviour
 
     void StartCountDown(double timeLeft)
     {
-        // The countdown coroutine starts one second after launch.
+        // The countdown coroutine starts one second after launch, in place of one still running.
         this.RunASecondAfterLaunch(() =>
         {
-             base.StartCoroutine(this.CountDownCR(timeLeft, (x) => 
+             if (_countDownRoutine != null)
+             {
+                 StopCoroutine(_countDownRoutine);
+             }
+             _countDownRoutine = base.StartCoroutine(this.CountDownCR(timeLeft, (x) => 
              {
                  SetTimerText(x);
 

@@ -177,6 +177,28 @@ public class AddaTests : ServerScene
         Assert.DoesNotContain(GameServer.Current.AddaPlayers[_meera].Notifications, n => ((string)n["message"]).Contains("beat"));
     }
 
+    // The refresh button reads the challenge's new end, and from then on only that end is counted down.
+    [Fact]
+    public void ARefreshCountsDownToTheChallengesNewEndOnly()
+    {
+        TwoPlayers();
+        EnterAdda();
+        WaitForTheChallengeClock();
+        Text timer = (Text)typeof(AddaInfoScreen).GetField("_TxtAddaTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<AddaInfoScreen>());
+        Assert.StartsWith("23:59:", timer.text);
+
+        Adda().ChallengeEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 30;
+        Click("AddaRefreshInfoButton");
+        RunUntil(() => timer.text.StartsWith("00:00:"));
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < 2.5)
+        {
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(10);
+            Assert.StartsWith("00:00:", timer.text);
+        }
+    }
+
     [Fact]
     public void TheWinnerClaimsTheRewardOnce()
     {
